@@ -134,7 +134,7 @@ public class ediblescript : MonoBehaviour
         index = _index;
         UpdParts(true);
     }
-    public float Eat(out float _shitvalue, out float _hpValue, out float _waterValue, bool _playSound, bool auto = false)
+    public float Eat(out float _shitvalue, out float _hpValue, out float _waterValue, bool _playSound = true, bool auto = false)
     {
         _shitvalue = 0;
         _hpValue = 0;

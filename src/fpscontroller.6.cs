@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.XR;
-using ls;
+using static ls;
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine.Rendering.PostProcessing;

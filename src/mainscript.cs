@@ -8,7 +8,7 @@ using NAudio;
 using NAudio.Wave;
 using System.Linq;
 using TMPro;
-using ls;
+using static ls;
 using UnityEngine.SceneManagement;
 using UnityEngine.XR;
 using UnityEngine.Rendering.PostProcessing;
@@ -1685,6 +1685,7 @@ public class mainscript : MonoBehaviour
             // it.
             Time.timeScale = 0f;
             Physics.autoSimulation = false;
+            savedatascript.d.SetDataFromSave();
         }
         else
         {

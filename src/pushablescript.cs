@@ -28,7 +28,7 @@ public class pushablescript : MonoBehaviour
         Push(_dir, _pos, false);
     }
 
-    public void Push(Vector3 _dir, Vector3 _pos, bool _sendMulti)
+    public void Push(Vector3 _dir, Vector3 _pos, bool _sendMulti = true)
     {
         if (RB == null)
         {

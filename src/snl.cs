@@ -1,5 +1,5 @@
 using System;
-using ls;
+using static ls;
 using Steamworks;
 using System.Collections;
 using System.Collections.Generic;

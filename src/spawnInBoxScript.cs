@@ -127,7 +127,7 @@ public class spawnInBoxScript : MonoBehaviour
 		if (null != mount)
 		{
 			mount.FStart();
-			mount.QuickFreeze(_b: true);
+			mount.QuickFreeze(_prescan: true);
 			mount.enabled = false;
 		}
 		spawned = true;

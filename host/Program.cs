@@ -1,0 +1,19 @@
+// The start: does the engine's part and no more. Registers the two scenes, loads "SceneMenu" (or the scene
+// named on the command line) and runs frames until Application.Quit or the frame count given.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string scene = args.Length > 0 ? args[0] : "SceneMenu";
+        long frames = args.Length > 1 ? long.Parse(args[1]) : long.MaxValue;
+        Scenes.Register();
+        SceneManager.LoadScene(scene);
+        for (long f = 0; f < frames && !Engine.QuitRequested; f++)
+            Engine.Frame();
+        return 0;
+    }
+}

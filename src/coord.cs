@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct coord
+{
+    public float x, y, z;
+}

@@ -1,0 +1,324 @@
+// Stand-in for the Unity engine: Collider and its kinds (box, sphere, capsule, mesh, wheel) with real shapes for the physics queries; Collision, ContactPoint, PhysicMaterial.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger;
+        public PhysicMaterial sharedMaterial;
+        public PhysicMaterial material
+        {
+            get { if (sharedMaterial == null) sharedMaterial = new PhysicMaterial(); return sharedMaterial; }
+            set => sharedMaterial = value;
+        }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+        // World-space shape: the closest point of the solid to p (p itself when inside) and a ray entry test.
+        internal virtual Vector3 Closest(Vector3 p) => transform.position;
+        internal virtual bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) { t = 0; n = default; return false; }
+        internal virtual Vector3[] Extremes() => new[] { transform.position };
+
+        public Vector3 ClosestPoint(Vector3 position) => Closest(position);
+        public Bounds bounds
+        {
+            get
+            {
+                var e = Extremes();
+                var b = new Bounds(e[0], Vector3.zero);
+                foreach (var p in e) b.Encapsulate(p);
+                return b;
+            }
+        }
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            var d = ray.direction.normalized;
+            if (!RayTest(ray.origin, d, maxDistance, out float t, out Vector3 n)) return false;
+            hitInfo = new RaycastHit { point = ray.origin + d * t, normal = n, distance = t, col = this };
+            return true;
+        }
+
+        // Distance between the convex query core (given by its projection) and this collider, by alternating projection.
+        internal static float Distance(Func<Vector3, Vector3> core, Collider c, Vector3 start)
+        {
+            Vector3 a = core(start), b = c.Closest(a);
+            for (int i = 0; i < 24; i++)
+            {
+                Vector3 a2 = core(b), b2 = c.Closest(a2);
+                bool done = (a2 - a).sqrMagnitude < 1e-10f && (b2 - b).sqrMagnitude < 1e-10f;
+                a = a2; b = b2;
+                if (done) break;
+            }
+            return (a - b).magnitude;
+        }
+        internal static Vector3 OnSegment(Vector3 a, Vector3 b, Vector3 p)
+        {
+            Vector3 ab = b - a;
+            float l = ab.sqrMagnitude;
+            return l < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / l);
+        }
+        internal static bool RaySphere(Vector3 o, Vector3 d, Vector3 c, float r, float max, out float t, out Vector3 n)
+        {
+            t = 0; n = default;
+            Vector3 oc = o - c;
+            float b = Vector3.Dot(oc, d), cc = oc.sqrMagnitude - r * r;
+            if (cc <= 0f) return false;
+            float h = b * b - cc;
+            if (h < 0f) return false;
+            t = -b - Mathf.Sqrt(h);
+            if (t < 0f || t > max) return false;
+            n = (o + d * t - c).normalized;
+            return true;
+        }
+        internal static bool RayCapsule(Vector3 o, Vector3 d, Vector3 a, Vector3 b, float r, float max, out float t, out Vector3 n)
+        {
+            t = float.MaxValue; n = default;
+            if ((o - OnSegment(a, b, o)).sqrMagnitude <= r * r) return false;
+            bool hit = false;
+            Vector3 ba = b - a, oa = o - a;
+            float baba = ba.sqrMagnitude, bard = Vector3.Dot(ba, d), baoa = Vector3.Dot(ba, oa);
+            float A = baba - bard * bard, B = baba * Vector3.Dot(d, oa) - baoa * bard, C = baba * oa.sqrMagnitude - baoa * baoa - r * r * baba;
+            if (A > 1e-9f)
+            {
+                float h = B * B - A * C;
+                if (h >= 0f)
+                {
+                    float tc = (-B - Mathf.Sqrt(h)) / A, y = baoa + tc * bard;
+                    if (y > 0f && y < baba && tc >= 0f && tc <= max) { t = tc; n = (oa + d * tc - ba * (y / baba)).normalized; hit = true; }
+                }
+            }
+            if (RaySphere(o, d, a, r, max, out float t1, out Vector3 n1) && t1 < t) { t = t1; n = n1; hit = true; }
+            if (RaySphere(o, d, b, r, max, out float t2, out Vector3 n2) && t2 < t) { t = t2; n = n2; hit = true; }
+            return hit;
+        }
+        internal static Vector3 LossyScale(Transform t)
+        {
+            Vector3 s = Vector3.one;
+            for (; t != null; t = t.parent) s = Vector3.Scale(s, t.localScale);
+            return s;
+        }
+        internal static float MaxAbs(Vector3 v) => Mathf.Max(Mathf.Abs(v.x), Mathf.Max(Mathf.Abs(v.y), Mathf.Abs(v.z)));
+
+        // Oriented box in this transform's local space (center, size); used by Box and Mesh colliders.
+        internal Vector3 BoxClosest(Vector3 c, Vector3 s, Vector3 p)
+        {
+            Vector3 h = s * 0.5f, l = transform.InverseTransformPoint(p) - c;
+            return transform.TransformPoint(c + Vector3.Max(-h, Vector3.Min(h, l)));
+        }
+        internal bool BoxRay(Vector3 c, Vector3 s, Vector3 o, Vector3 d, float max, out float t, out Vector3 n, bool fromInside = false)
+        {
+            t = 0; n = default;
+            Vector3 lo = transform.InverseTransformPoint(o), ld = transform.InverseTransformPoint(o + d) - lo, h = s * 0.5f;
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+            int axis = -1; float sign = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                float oi = lo[i] - c[i], di = ld[i];
+                if (Mathf.Abs(di) < 1e-12f) { if (oi < -h[i] || oi > h[i]) return false; continue; }
+                float t1 = (-h[i] - oi) / di, t2 = (h[i] - oi) / di, sg = -1f;
+                if (t1 > t2) { float x = t1; t1 = t2; t2 = x; sg = 1f; }
+                if (t1 > tmin) { tmin = t1; axis = i; sign = sg; }
+                if (t2 < tmax) tmax = t2;
+                if (tmin > tmax) return false;
+            }
+            if (fromInside && tmax >= 0f && tmin <= max) { t = Mathf.Max(tmin, 0f); return true; }
+            if (axis < 0 || tmin < 0f || tmin > max) return false;
+            t = tmin;
+            Vector3 ln = Vector3.zero; ln[axis] = sign;
+            n = (transform.rotation * ln).normalized;
+            return true;
+        }
+        internal Vector3[] BoxCorners(Vector3 c, Vector3 s)
+        {
+            var r = new Vector3[8];
+            for (int i = 0; i < 8; i++)
+                r[i] = transform.TransformPoint(c + Vector3.Scale(s * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1)));
+            return r;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override Vector3 Closest(Vector3 p) => BoxClosest(center, size, p);
+        internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => BoxRay(center, size, o, d, max, out t, out n);
+        internal override Vector3[] Extremes() => BoxCorners(center, size);
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal Vector3 WorldCenter => transform.TransformPoint(center);
+        internal float WorldRadius => radius * MaxAbs(LossyScale(transform));
+        internal override Vector3 Closest(Vector3 p)
+        {
+            Vector3 c = WorldCenter, v = p - c;
+            float r = WorldRadius;
+            return v.sqrMagnitude <= r * r ? p : c + v.normalized * r;
+        }
+        internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => RaySphere(o, d, WorldCenter, WorldRadius, max, out t, out n);
+        internal override Vector3[] Extremes() { Vector3 c = WorldCenter, r = Vector3.one * WorldRadius; return new[] { c - r, c + r }; }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        void Seg(out Vector3 a, out Vector3 b, out float r)
+        {
+            Vector3 s = LossyScale(transform), ax = Vector3.zero;
+            ax[direction] = 1f;
+            float sa = Mathf.Abs(s[direction]);
+            s[direction] = 0f;
+            r = radius * MaxAbs(s);
+            float half = Mathf.Max(0f, height * sa * 0.5f - r);
+            Vector3 c = transform.TransformPoint(center), w = (transform.rotation * ax) * half;
+            a = c - w; b = c + w;
+        }
+        internal override Vector3 Closest(Vector3 p)
+        {
+            Seg(out var a, out var b, out float r);
+            Vector3 q = OnSegment(a, b, p), v = p - q;
+            return v.sqrMagnitude <= r * r ? p : q + v.normalized * r;
+        }
+        internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n)
+        {
+            Seg(out var a, out var b, out float r);
+            return RayCapsule(o, d, a, b, r, max, out t, out n);
+        }
+        internal override Vector3[] Extremes()
+        {
+            Seg(out var a, out var b, out float r);
+            Vector3 e = Vector3.one * r;
+            return new[] { a - e, a + e, b - e, b + e };
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh;
+        internal override Vector3 Closest(Vector3 p) => sharedMesh == null ? new Vector3(float.MaxValue, float.MaxValue, float.MaxValue) : BoxClosest(sharedMesh.bounds.center, sharedMesh.bounds.size, p);
+        // Front faces of the mesh's triangles (the bounds box for a mesh without triangles).
+        internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n)
+        {
+            t = 0; n = default;
+            if (sharedMesh == null) return false;
+            Bounds bb = sharedMesh.bounds;
+            int[] tri = sharedMesh.triangles;
+            Vector3[] v = sharedMesh.vertices;
+            if (tri.Length == 0) return BoxRay(bb.center, bb.size, o, d, max, out t, out n);
+            if (!BoxRay(bb.center, bb.size + Vector3.one * 1e-3f, o, d, max, out _, out _, true)) return false;
+            Vector3 lo = transform.InverseTransformPoint(o), ld = transform.InverseTransformPoint(o + d) - lo;
+            int best = -1; float bt = max;
+            for (int i = 0; i + 2 < tri.Length; i += 3)
+            {
+                Vector3 a = v[tri[i]], e1 = v[tri[i + 1]] - a, e2 = v[tri[i + 2]] - a;
+                Vector3 p = Vector3.Cross(ld, e2);
+                float det = Vector3.Dot(e1, p);
+                if (det < 1e-12f) continue;
+                Vector3 s = lo - a;
+                float u = Vector3.Dot(s, p) / det;
+                if (u < 0f || u > 1f) continue;
+                Vector3 q = Vector3.Cross(s, e1);
+                float w = Vector3.Dot(ld, q) / det;
+                if (w < 0f || u + w > 1f) continue;
+                float tt = Vector3.Dot(e2, q) / det;
+                if (tt >= 0f && tt <= bt) { bt = tt; best = i; }
+            }
+            if (best < 0) return false;
+            t = bt;
+            Vector3 w0 = transform.TransformPoint(v[tri[best]]);
+            n = Vector3.Cross(transform.TransformPoint(v[tri[best + 1]]) - w0, transform.TransformPoint(v[tri[best + 2]]) - w0).normalized;
+            return true;
+        }
+        internal override Vector3[] Extremes() => sharedMesh == null ? base.Extremes() : BoxCorners(sharedMesh.bounds.center, sharedMesh.bounds.size);
+    }
+
+    public struct JointSpring { public float spring, damper, targetPosition; }
+    public struct WheelHit
+    {
+        public Collider collider;
+        public Vector3 point, normal;
+    }
+
+    // Motor, brake and steer are held as data; ground contact is a ray down the suspension; rpm follows the body's speed.
+    public class WheelCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, suspensionDistance = 0.3f;
+        public float motorTorque, brakeTorque, steerAngle;
+        public JointSpring suspensionSpring = new JointSpring { spring = 35000f, damper = 4500f, targetPosition = 0.5f };
+        public float rpm { get; internal set; }
+        float spin;
+        internal Vector3 WorldCenter => transform.TransformPoint(center);
+        internal float WorldRadius => radius * Mathf.Abs(LossyScale(transform).y);
+        public bool isGrounded => GetGroundHit(out _);
+
+        public bool GetGroundHit(out WheelHit hit)
+        {
+            hit = default;
+            Rigidbody own = attachedRigidbody;
+            Vector3 down = -transform.up;
+            float best = float.MaxValue;
+            foreach (var h in Physics.RaycastAll(WorldCenter, down, suspensionDistance + WorldRadius, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+            {
+                if (h.collider == this || (own != null && h.collider.attachedRigidbody == own) || h.distance >= best) continue;
+                best = h.distance;
+                hit = new WheelHit { collider = h.collider, point = h.point, normal = h.normal };
+            }
+            return best < float.MaxValue;
+        }
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
+        {
+            Vector3 up = transform.up;
+            float travel = suspensionDistance;
+            if (GetGroundHit(out var h)) travel = Mathf.Clamp(Vector3.Dot(WorldCenter - h.point, up) - WorldRadius, 0f, suspensionDistance);
+            pos = WorldCenter - up * travel;
+            quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Quaternion.Euler(spin, 0f, 0f);
+        }
+        internal override Vector3 Closest(Vector3 p)
+        {
+            Vector3 c = WorldCenter, v = p - c;
+            float r = WorldRadius;
+            return v.sqrMagnitude <= r * r ? p : c + v.normalized * r;
+        }
+        internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => RaySphere(o, d, WorldCenter, WorldRadius, max, out t, out n);
+        internal override Vector3[] Extremes() { Vector3 c = WorldCenter, r = Vector3.one * WorldRadius; return new[] { c - r, c + r }; }
+        internal void Step(float dt)
+        {
+            Rigidbody rb = attachedRigidbody;
+            if (rb == null || !isGrounded) { rpm *= Mathf.Clamp01(1f - 0.25f * dt); }
+            else
+            {
+                Vector3 fwd = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Vector3.forward;
+                rpm = Vector3.Dot(rb.GetPointVelocity(WorldCenter), fwd) / (2f * Mathf.PI * Mathf.Max(WorldRadius, 1e-4f)) * 60f;
+            }
+            spin = (spin + rpm * 6f * dt) % 360f;
+        }
+    }
+
+    public class PhysicMaterial : Object { }
+
+    public struct ContactPoint
+    {
+        public Vector3 point, normal;
+        public Collider otherCollider;
+    }
+
+    public class Collision
+    {
+        public Collider collider;
+        public Rigidbody rigidbody;
+        public Vector3 relativeVelocity;
+        public ContactPoint[] contacts = new ContactPoint[0];
+        public int contactCount => contacts.Length;
+        public ContactPoint GetContact(int index) => contacts[index];
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Transform transform => collider != null ? collider.transform : null;
+    }
+}

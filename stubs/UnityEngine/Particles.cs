@@ -1,0 +1,115 @@
+// Stand-in for the Unity engine: ParticleSystem and its modules, held as data (no simulation; emitted particles live for the start lifetime).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ParticleSystemSimulationSpace { Local, World, Custom }
+
+    public struct ParticleCollisionEvent
+    {
+        public Vector3 intersection;
+    }
+
+    public static class ParticlePhysicsExtensions
+    {
+        // No particles are simulated, so none collide.
+        public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, List<ParticleCollisionEvent> collisionEvents) { collisionEvents.Clear(); return 0; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public struct MinMaxCurve
+        {
+            public float constant;
+            public MinMaxCurve(float constant) { this.constant = constant; }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+        public struct MinMaxGradient
+        {
+            public Color color;
+            public MinMaxGradient(Color color) { this.color = color; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+        public struct MainModule
+        {
+            internal ParticleSystem p;
+            public MinMaxCurve startSpeed { get => p.startSpeed; set => p.startSpeed = value; }
+            public MinMaxGradient startColor { get => p.startColor; set => p.startColor = value; }
+            public float simulationSpeed { get => p.simulationSpeed; set => p.simulationSpeed = value; }
+            public Transform customSimulationSpace { get => p.customSpace; set => p.customSpace = value; }
+        }
+        public struct EmissionModule
+        {
+            internal ParticleSystem p;
+            public bool enabled { get => p.emissionEnabled; set => p.emissionEnabled = value; }
+            public MinMaxCurve rateOverTime { get => p.rateOverTime; set => p.rateOverTime = value; }
+            public float rateOverTimeMultiplier { get => p.rateOverTime.constant; set => p.rateOverTime.constant = value; }
+            public MinMaxCurve rateOverDistance { get => p.rateOverDistance; set => p.rateOverDistance = value; }
+            public float rateOverDistanceMultiplier { get => p.rateOverDistance.constant; set => p.rateOverDistance.constant = value; }
+        }
+        public struct ShapeModule
+        {
+            internal ParticleSystem p;
+            public float radius { get => p.shapeRadius; set => p.shapeRadius = value; }
+            public Vector3 rotation { get => p.shapeRotation; set => p.shapeRotation = value; }
+        }
+        public struct TriggerModule
+        {
+            internal ParticleSystem p;
+            public void SetCollider(int index, Component collider) { while (p.triggerColliders.Count <= index) p.triggerColliders.Add(null); p.triggerColliders[index] = collider; }
+        }
+        public struct CollisionModule
+        {
+            internal ParticleSystem p;
+            public MinMaxCurve bounce { get => p.bounce; set => p.bounce = value; }
+            public MinMaxCurve dampen { get => p.dampen; set => p.dampen = value; }
+        }
+
+        MinMaxCurve startSpeed = 5f, startLifetime = 5f, rateOverTime = 10f, rateOverDistance, bounce = 1f, dampen;
+        MinMaxGradient startColor = Color.white;
+        float simulationSpeed = 1f, duration = 5f, shapeRadius = 1f, startAt, pausedAt;
+        bool loop = true, emissionEnabled = true, playing, stopping;
+        Vector3 shapeRotation;
+        Transform customSpace;
+        List<Component> triggerColliders = new List<Component>();
+        List<float> born = new List<float>();
+
+        public MainModule main => new MainModule { p = this };
+        public EmissionModule emission => new EmissionModule { p = this };
+        public ShapeModule shape => new ShapeModule { p = this };
+        public TriggerModule trigger => new TriggerModule { p = this };
+        public CollisionModule collision => new CollisionModule { p = this };
+
+        public int particleCount
+        {
+            get
+            {
+                float life = startLifetime.constant / Mathf.Max(simulationSpeed, 1e-6f);
+                born.RemoveAll(t => Time.time - t >= life);
+                return born.Count;
+            }
+        }
+        public bool isPlaying => playing && (!stopping || particleCount > 0);
+        public bool isStopped => !isPlaying;
+        public float time
+        {
+            get
+            {
+                if (!playing) return pausedAt;
+                float e = (Time.time - startAt) * simulationSpeed;
+                return loop ? (duration > 0f ? e % duration : 0f) : Mathf.Min(e, duration);
+            }
+            set { startAt = Time.time - value / Mathf.Max(simulationSpeed, 1e-6f); pausedAt = value; }
+        }
+
+        public void Play(bool withChildren = true)
+        {
+            if (!playing || stopping) { startAt = Time.time; pausedAt = 0f; }
+            playing = true; stopping = false;
+        }
+        public void Stop(bool withChildren = true) { stopping = true; pausedAt = 0f; }
+        public void Clear(bool withChildren = true) => born.Clear();
+        public bool IsAlive(bool withChildren = true) => isPlaying || particleCount > 0;
+        public void Emit(int count) { for (int i = 0; i < count; i++) born.Add(Time.time); }
+    }
+}

@@ -1,0 +1,77 @@
+// Stand-in for the Unity engine: Rigidbody (velocity, gravity, forces and drag integrated each fixed step; no collision response).
+using System;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+
+    public class Rigidbody : Component
+    {
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        const float maxAngularVelocity = 7f;
+        public bool useGravity = true, isKinematic;
+        public RigidbodyConstraints constraints;
+        public CollisionDetectionMode collisionDetectionMode;
+        public Vector3 centerOfMass;
+        Vector3 vel, angVel, dv, dw;
+        bool sleeping;
+
+        public Vector3 velocity { get => vel; set { vel = value; sleeping = false; } }
+        public Vector3 angularVelocity { get => angVel; set { angVel = value; sleeping = false; } }
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        internal Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
+        float Inertia => Mathf.Max(mass * 0.1f, 1e-4f);
+
+        public void MovePosition(Vector3 position) => transform.position = position;
+        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
+        public void Sleep() { sleeping = true; vel = angVel = dv = dw = Vector3.zero; }
+        public void WakeUp() => sleeping = false;
+        internal Vector3 GetPointVelocity(Vector3 worldPoint) => vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass);
+
+        Vector3 Delta(Vector3 f, ForceMode mode, float m) => mode switch
+        {
+            ForceMode.Force => f / m * Time.fixedDeltaTime,
+            ForceMode.Acceleration => f * Time.fixedDeltaTime,
+            ForceMode.Impulse => f / m,
+            _ => f,
+        };
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { dv += Delta(force, mode, Mathf.Max(mass, 1e-7f)); sleeping = false; }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { dw += Delta(torque, mode, Inertia); sleeping = false; }
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+
+        internal void Step(float dt)
+        {
+            if (isKinematic) { dv = dw = Vector3.zero; return; }
+            if (sleeping) return;
+            vel += dv + (useGravity ? Physics.gravity * dt : Vector3.zero);
+            angVel += dw;
+            dv = dw = Vector3.zero;
+            vel *= Mathf.Clamp01(1f - drag * dt);
+            angVel *= Mathf.Clamp01(1f - angularDrag * dt);
+            if (angVel.magnitude > maxAngularVelocity) angVel = angVel.normalized * maxAngularVelocity;
+            var c = constraints;
+            if ((c & RigidbodyConstraints.FreezePositionX) != 0) vel.x = 0;
+            if ((c & RigidbodyConstraints.FreezePositionY) != 0) vel.y = 0;
+            if ((c & RigidbodyConstraints.FreezePositionZ) != 0) vel.z = 0;
+            if ((c & RigidbodyConstraints.FreezeRotationX) != 0) angVel.x = 0;
+            if ((c & RigidbodyConstraints.FreezeRotationY) != 0) angVel.y = 0;
+            if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) angVel.z = 0;
+            transform.position += vel * dt;
+            float w = angVel.magnitude;
+            if (w > 0f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angVel / w) * transform.rotation;
+            foreach (var wc in GetComponentsInChildren<WheelCollider>())
+                if (wc.enabled && wc.attachedRigidbody == this) wc.Step(dt);
+        }
+    }
+}
