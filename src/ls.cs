@@ -117,6 +117,11 @@ public class ls : MonoBehaviour
         foreach (languagetext t in texts.ToArray()) t.FStart();
         foreach (languagetext t in tmps.ToArray()) t.FStart();
         foreach (dropdownsetting d in dropdowns.ToArray()) d.Upd();
+        // Only word-list dropdowns register; the built ones (fullscreen mode, resolution) are rebuilt.
+        foreach (dropdownsetting d in FindObjectsOfType<dropdownsetting>())
+        {
+            if (d.dtype != dropdownsetting.dropdowntype.none) d.FStart();
+        }
         if (mainmenuscript.mainmenu != null) mainmenuscript.mainmenu.Refresh();
         if (mainscript.M != null)
         {

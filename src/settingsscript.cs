@@ -24,7 +24,7 @@ public class settingsscript : MonoBehaviour
     public bool waitingForInput;
     public int waitingInput;
     public bool forceChangeRes;
-    bool loaded;
+    bool loaded, noChange;
 
     [Serializable]
     public class setting
@@ -170,7 +170,6 @@ public class settingsscript : MonoBehaviour
 
     public static void SaveFile(string _file, object _o)
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(_file));
         using (Stream stream = new FileStream(_file, FileMode.Create))
         {
             new BinaryFormatter().Serialize(stream, _o);
@@ -218,14 +217,17 @@ public class settingsscript : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows S on the screen without raising the controls' events.
+    /// Shows S on the screen; noChange keeps the controls' events from taking the half-shown
+    /// screen back into S.
     /// </summary>
     public void RefreshMenu()
     {
-        Each<Toggle>((f, c) => c.SetIsOnWithoutNotify((bool)f.GetValue(S)));
-        Each<Slider>((f, c) => c.SetValueWithoutNotify((float)f.GetValue(S)));
-        Each<TMP_Dropdown>((f, c) => c.SetValueWithoutNotify((int)f.GetValue(S)));
-        Each<TMP_InputField>((f, c) => c.SetTextWithoutNotify((string)f.GetValue(S)));
+        noChange = true;
+        Each<Toggle>((f, c) => c.isOn = (bool)f.GetValue(S));
+        Each<Slider>((f, c) => c.value = (float)f.GetValue(S));
+        Each<TMP_Dropdown>((f, c) => c.value = (int)f.GetValue(S));
+        Each<TMP_InputField>((f, c) => c.text = (string)f.GetValue(S));
+        noChange = false;
         for (int i = 0; i < TInputs.Length && i < S.inputs.Length; i++)
         {
             if (TInputs[i] != null) TInputs[i].text = S.inputs[i].GetName();
@@ -237,6 +239,7 @@ public class settingsscript : MonoBehaviour
     /// </summary>
     public void OnChangedAnything()
     {
+        if (noChange) return;
         Each<Toggle>((f, c) => f.SetValue(S, c.isOn));
         Each<Slider>((f, c) => f.SetValue(S, c.value));
         Each<TMP_Dropdown>((f, c) => f.SetValue(S, c.value));

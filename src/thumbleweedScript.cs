@@ -6,13 +6,18 @@ using UnityEngine;
 /// </summary>
 public class thumbleweedScript : MonoBehaviour
 {
-    public Rigidbody RB;
     public float force;
+    Rigidbody rb;
+
+    void Start()
+    {
+        rb = GetComponent<Rigidbody>();
+    }
 
     void FixedUpdate()
     {
-        if (RB != null && thumbleweedMain.s != null && !CheckWalls())
-            RB.AddForce(thumbleweedMain.s.wind * force);
+        if (rb != null && thumbleweedMain.s != null && !CheckWalls())
+            rb.AddForce(thumbleweedMain.s.wind * force);
     }
 
     public bool CheckWalls()

@@ -1,0 +1,347 @@
+// "SceneNewRandom": the game world. Numbers are the scene's settings, chosen so that each job works.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Build;
+
+public static partial class Scenes
+{
+    public static void BuildGame()
+    {
+        RenderSettings.skybox = new Material((Shader)null);
+        GameObject canvas = Obj("Canvas");
+        canvas.AddComponent<Canvas>();
+        Obj("CustomSpace");
+        GameObject world = Obj("World"), roadWorld = Obj("RoadWorld");
+        var mainWorld = Root(world);
+        var mainRoadWorld = Root(roadWorld);
+
+        GameObject main = Obj("Main");
+        var M = main.Add<mainscript>("T C rt Head TCustomSpaceMain cam currentClip menuBackGroundSaveSprite Car");
+        M.main2 = main.Add<mainScript2>();
+        M.world = world.transform;
+        M.mainWorld = mainWorld;
+        M.mainRoadWorld = mainRoadWorld;
+        M.autoSaveInterval = 600f; M.canAutosaveTime = 5f; M.InventoryTime = 2f;
+        M.sleepTimeInGame = 480f; M.sleepRealTime = 10f; M.minTimeBeforeSleep = 60f;
+        M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
+        main.Add<displaySelectMain>();
+        var dc = canvas.Add<displaycameratestscript>();
+        dc.isCanvas = true; dc.canv = new[] { canvas.GetComponent<Canvas>() };
+        main.Add<soundMainScript>().clips = Sounds();
+        M.napszak = DayNight(main);
+
+        // the pause menu and HUD
+        var menu = Obj("Menu", canvas).Add<menuhandler>("Kaposztaleves DFMS");
+        M.menu = menu;
+        menu.language = main.Add<ls>();
+        menu.canv = canvas.GetComponent<Canvas>();
+        menu.Settings = SettingsScreen(canvas);
+        menu.SettingsObject = menu.Settings.gameObject;
+        menu.saveScreen = SaveScreen(canvas);
+        menu.SaveLoadObject = menu.saveScreen.gameObject;
+        menu.DFMSPrefab = DataFromMenuPrefab();
+        menu.menuOverlayBGs = new[] { (Sprite)Art(typeof(Sprite), "bg") };
+        menu.menuOverlayBGsKeret = new[] { (Sprite)Art(typeof(Sprite), "bgframe") };
+        for (int i = 0; i < 4; i++)
+            menu.inventory.Add(new menuhandler.InvImg { B = Obj("InvB" + i, canvas).AddComponent<Image>(), F = Obj("InvF" + i, canvas).AddComponent<Image>() });
+
+        var save = main.Add<savedatascript>();
+        save.saveScreen = menu.saveScreen;
+        main.Add<itemPlaceRemoveScript>("save");
+        M.itemPlaceRemove = main.GetComponent<itemPlaceRemoveScript>();
+        main.Add<itemdatabase>();
+        ItemTables(main.GetComponent<itemdatabase>());
+
+        fpscontroller p = M.player = Player();
+        Generation(M, menu, world, roadWorld, p);
+        Multiplayer();
+        End();
+    }
+
+    static visszarako Root(GameObject g)
+    {
+        var v = g.Add<visszarako>();
+        v.world = true;
+        v.dontlookUnderMap = true;
+        v.noWarp = true;
+        return v;
+    }
+
+    /// <summary>One blank clip for every sound kind (soundMainScript is indexed by soundenum).</summary>
+    static soundMainScript.audios[] Sounds()
+    {
+        int n = System.Enum.GetValues(typeof(soundenum)).Length;
+        var a = new soundMainScript.audios[n];
+        for (int i = 0; i < n; i++) a[i] = new soundMainScript.audios { clips = new[] { (AudioClip)Art(typeof(AudioClip), "sound" + i) } };
+        return a;
+    }
+
+    /// <summary>The day and night cycle: three biome entries for each per-biome table, a 20 minute day.</summary>
+    static napszakvaltakozas DayNight(GameObject main)
+    {
+        var n = Obj("DayNight", main).Add<napszakvaltakozas>();
+        n.minute = true;
+        n.daytime = 12f; n.nighttime = 4f; n.reggelTime = 2f; n.esteTime = 2f;
+        n.skyColors = n.daySkyGroundColors = n.nightSkyGroundColors = n.dayFogColors = n.nightFogColors = new[] { Color.gray, Color.gray, Color.gray };
+        n.fogDensityDays = n.fogDensityNights = new[] { 0.001f, 0.001f, 0.001f };
+        n.tempDays = new[] { 35f, 25f, 30f };
+        n.tempNights = new[] { 10f, -5f, 5f };
+        n.tempAddNoons = new[] { 10f, 5f, 5f };
+        n.DayAmbientSound = n.gameObject.Children<AudioSource>("DayAmbient", 3);
+        n.NightAmbientSound = n.gameObject.Children<AudioSource>("NightAmbient", 3);
+        n.dayAmbientSoundVolumeDay = n.dayAmbientSoundVolumeNight = n.nightAmbientSoundVolumeDay = n.nightAmbientSoundVolumeNight = new[] { 1f, 1f, 1f };
+        n.sunFlareReggel = n.sunFlareDay = n.sunFlareEsteledik = n.sunFlareNight = new[] { 1f, 1f, 1f };
+        n.dayIntensity = 1f; n.noonIntensity = 1.2f; n.nightIntensity = 0.1f;
+        return n;
+    }
+
+    /// <summary>The object named "Player": fpscontroller with its body, head, cameras, sensors and parts.</summary>
+    static fpscontroller Player()
+    {
+        GameObject g = Obj("Player");
+        g.tag = "Player";
+        g.transform.position = new Vector3(0f, 2f, 0f);
+        var p = g.Add<fpscontroller>("T G spawnedRagdol usingHand nearestHand nearestLeg targetParent currentTarget weaponIcon interiorRB"
+            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT TpickedUp parentRigidbody prefabRagdol"
+            + " S chted lookedAtDisplay lookedAtComputer toSeat lookedUsable lookedCap lookedFlashlight selectedCap carInterior currentInterior"
+            + " pickedUp Sinv pointedCap pushgrip currentTavcso Car M rotatings lastCar seat TLadder inHandP chelptext"
+            + " StartItem11 StartItem12 StartItem13 StartItem14 StartItem21 StartItem22 StartItem23 StartItem24 StartItem31 StartItem32 StartItem33 StartItem34");
+        p.RB = g.AddComponent<Rigidbody>();
+        p.RB.mass = 80f;
+        p.RB.constraints = RigidbodyConstraints.FreezeRotation;
+        p.CBody = g.AddComponent<CapsuleCollider>();
+        p.CBody.height = 1.8f; p.CBody.radius = 0.3f; p.CBody.center = new Vector3(0f, 0.9f, 0f);
+        p.Feet2 = g.AddComponent<SphereCollider>();
+        p.Feet2.radius = 0.3f; p.Feet2.center = new Vector3(0f, 0.3f, 0f);
+        p.C = new Collider[] { p.CBody, p.Feet2 };
+        p.survival = g.Add<survivalscript>();
+        p.mass = g.Add<massScript>();
+        p.input = g.Add<inputscript>();
+        g.Add<S3DCamsHandlerScript>("RL RR");
+        p.Tb = g.transform;
+        var v = g.Add<visszarako>();
+        v.rb = true; v.RB = p.RB; v.importantUnderMapLook = true;
+        p.inventory = new List<pickupable> { null, null, null, null };
+
+        // head: the stand, duck and prone points; Th follows THeadLean; the cameras hang under Th
+        p.TdefStandPos = At("TdefStandPos", g, 1.6f);
+        p.TStandHeadPos = At("TStandHeadPos", g, 1.6f);
+        p.TDuckHeadPos = At("TDuckHeadPos", g, 1.0f);
+        p.TProneHeadPos = At("TProneHeadPos", g, 0.4f);
+        p.THeadLean = At("THeadLean", p.TStandHeadPos.gameObject, 0f);
+        p.THeadBob = At("THeadBob", p.THeadLean.gameObject, 0f);
+        p.THeadDir = At("THeadDir", g, 1.6f);
+        p.Th = At("Th", g, 1.6f);
+        p.CamParent = At("CamParent", p.Th.gameObject, 0f);
+        GameObject cam = Obj("MainCamera", p.CamParent.gameObject);
+        cam.tag = "MainCamera";
+        p.Cam = p.mainCam = cam.AddComponent<Camera>();
+        cam.AddComponent<AudioListener>();
+        p.skyCamera = Obj("SkyCamera", g).AddComponent<Camera>();
+        p.farCamera = Obj("FarCamera", cam).AddComponent<Camera>();
+        p.hiddenCam = Obj("HiddenCamera", cam, false);
+        Displays(p.hiddenCam, false, p.hiddenCam.AddComponent<Camera>());
+        Displays(cam, true, p.mainCam, p.skyCamera, p.farCamera);
+
+        // sensors: trigger spheres under the feet and in front of the chest
+        p.grounded = Sensor("Grounded", g, new Vector3(0f, 0f, 0f));
+        p.canwalljump = Sensor("CanWallJump", g, new Vector3(0f, 1f, 0.4f));
+        p.canwalljump2 = Sensor("CanWallJump2", g, new Vector3(0f, 1.7f, 0.4f));
+        p.interiorsens = Obj("InteriorSens", g).Add<sens2>("T");
+        p.sensNum = 4;
+        p.sensPrefab = Prefab("StandSensor");
+        p.sensPrefab.AddComponent<SphereCollider>().isTrigger = true;
+        p.sensPrefab.Add<sens>();
+
+        // parts
+        p.anim = g.Child<playeranimationscript>("Animation");
+        p.stepScript = g.Child<stepSoundScript>("Steps");
+        p.playercamsub = cam.Add<setsubshaderplayercamscript>();
+        p.humStimul = g.Child<stimulscript>("HumStimul");
+        p.pointKefe = g.Child<drotkefescript>("PointKefe");
+        p.pointKefe.slide = p.pointKefe.gameObject.Add<objSlideOnColliderScript>();
+        p.meleeWeaponHandle = g.Child<weaponhandlingscript>("Melee");
+        p.outfit = g.Child<playermodeloutfitscript>("Outfit", "AddTo copyTo");
+        p.screenshot = cam.Add<screenshotscript>("psnext ps");
+        p.depthscreenshot = Obj("DepthCamera", cam).Add<screenshotscript>("psnext ps");
+        p.ShaderHeatHaze = cam.Add<postprocessingscript>("C");
+        p.ppc = cam.Add<postprocesscontrol>("h");
+        p.ppc.TemperatureValues = new[] { 0f, 0f, 0f };
+        p.wearedRenderer = g.Child<makeinvisible>("Wear");
+        GameObject bladder = Obj("Bladder", g);
+        p.bladder = bladder.Add<tankscript>("buildingid");
+        p.piss = Obj("Piss", bladder).Add<tankcapscript>("col player buildingid");
+        p.drink = Obj("Drink", bladder).Add<tankcapscript>("col player buildingid");
+        p.piss.Tank = p.drink.Tank = p.bladder;
+        p.ragdolPos = g.Child<ragdolPosScript>("RagdolPos");
+
+        p.humStartClips = p.humClips = new[] { (AudioClip)Art(typeof(AudioClip), "hum") };
+        p.humStimulValues = new[] { 1f };
+        p.FdefMaxSpeed = 4f; p.FrunM = 1.8f; p.FduckM = 0.5f; p.FProneM = 0.25f; p.ctrlDuckValue = 0.5f; p.FGripM = 0.5f;
+        p.FspeedM = 1f; p.FairM = 100f; p.FmaxFall = 60f; p.FjumpForce = 300f; p.FHeadLerp = 20f;
+        p.duckValue = 1f; p.deathVelocityChange = 25f; p.FrayRange = 2.5f; p.pointRange = 2.5f; p.CanGetOutDist = 2f;
+        p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
+        return p;
+    }
+
+    /// <summary>The display router of a set of cameras (the main view or the small drop camera).</summary>
+    static void Displays(GameObject g, bool main, params Camera[] cams)
+    {
+        var d = g.Add<displaycameratestscript>();
+        d.cam = cams; d.mainCam = main;
+    }
+
+    static Transform At(string name, GameObject parent, float y)
+    {
+        GameObject g = Obj(name, parent);
+        g.transform.localPosition = new Vector3(0f, y, 0f);
+        return g.transform;
+    }
+
+    static sens Sensor(string name, GameObject parent, Vector3 at)
+    {
+        GameObject g = Obj(name, parent);
+        g.transform.localPosition = at;
+        var c = g.AddComponent<SphereCollider>();
+        c.isTrigger = true; c.radius = 0.25f;
+        return g.Add<sens>();
+    }
+
+    /// <summary>itemdatabase's tables: one blank prefab of each kind the code spawns.</summary>
+    static void ItemTables(itemdatabase d)
+    {
+        d.items = new[] { Item("item0") };
+        d.buildings = new[] { Building("building0") };
+        GameObject storm = Prefab("sandstorm0");
+        storm.Add<sandstormscript>();
+        d.storms = new[] { storm };
+    }
+
+    static GameObject Item(string name)
+    {
+        GameObject g = Prefab(name);
+        g.AddComponent<BoxCollider>();
+        g.AddComponent<Rigidbody>();
+        g.Add<tosaveitemscript>();
+        g.Add<pickupable>();
+        g.Add<massScript>();
+        return g;
+    }
+
+    static GameObject Building(string name)
+    {
+        GameObject g = Prefab(name);
+        g.Add<terrainHeightAlignToBuildingScript>();
+        g.Add<buildingscript>();
+        g.Add<tosaveitemscript>();
+        return g;
+    }
+
+    /// <summary>The terrain, roads, road buildings, scattered objects, storms and tumbleweeds around the player.</summary>
+    static void Generation(mainscript M, menuhandler menu, GameObject world, GameObject roadWorld, fpscontroller p)
+    {
+        GameObject gen = Obj("Generation");
+        var s = gen.Add<TerrainGenerationSettings>();
+        M.terrainGenerationSettings = menu.terrainGenerationSettings = s;
+        s.GenerateTerrain = s.GenerateDistantTerrain = s.GenerateDistantTerrain2 = true;
+        s.randomSeed = true;
+        s.world = world.transform;
+        s.world2 = M.mainWorld;
+        s.importantObjs = new List<ImportantObj> { new ImportantObj { T = p.transform } };
+        s.edgeOfWorld = 1e6f; s.edgeOfWorldGradient = 1000f; s.edgeOfWorldWarpDist = 1e6f; s.edgeOfWorldWarpOffset = 100f;
+        s.defTerrainSize = 200f; s.defDistantTerrainSize = 1000f; s.defDistantTerrain2Size = 3000f;
+        s.Terrain = new TerrainSetting { resolution = 21, tileSize = 200 };
+        s.DistantTerrain = new TerrainSetting { resolution = 11, tileSize = 1000 };
+        s.DistantTerrain2 = new TerrainSetting { resolution = 9, tileSize = 3000 };
+        s.terranGenerator = gen.Add<TerrainGenerator>();
+        var tm = gen.Add<TerrainManager>();
+        M.terrainManager = tm;
+        s.terranGenerator.manager = tm; s.terranGenerator.settings = tm.settings = s; tm.generator = s.terranGenerator;
+
+        // the start area (moved onto the terrain with the player): the start cars, one per car type, the chosen one kept
+        GameObject start = Obj("StartArea", world);
+        s.StartObjs = new[] { start.transform, p.transform };
+        foreach (var f in typeof(TerrainGenerationSettings).GetFields())
+            if (f.Name.StartsWith("StartCar")) f.SetValue(s, Car(f.Name, start));
+
+        // the road, its buildings and the homesick homes
+        var road = Obj("Road", roadWorld).Add<roadGenScript>("parent doublePos");
+        s.roadGens = new List<roadGenScript> { road };
+        road.world = roadWorld.transform; road.world2 = M.mainRoadWorld; road.settings = s; road.terrainGenerator = s.terranGenerator;
+        road.parent = world.transform;
+        road.GenerateRoad = true;
+        road.length = 5000000f; road.roadSegmentLength = 100f; road.roadBoneLength = 20f; road.roadBoneNum = 5;
+        road.genAtStart = 50; road.genInOneFrame = 1; road.width = 1000f; road.scale = 1f;
+        road.XmaxAngle = 5f; road.YmaxAngle = 5f; road.roadAboveTerrain = 0.2f; road.startStraight = 10; road.straightModifier = 0.1f;
+        road.noises = new[] { new roadGenScript.noise { amplitude = 1f, frequency = 1f, octaves = 2, persistence = 0.5f, lacunarity = 2f } };
+        road.prefabs = new[] { RoadPiece("road0", 5), RoadPiece("road1", 5), RoadPiece("road2", 5), RoadPiece("road3", 5) };
+        var rb = Obj("RoadBuildings", gen).Add<roadBuildingScript>("parent");
+        s.roadBuildingGeneration = road.buildings = rb;
+        rb.settings = s; rb.road = road; rb.world = roadWorld.transform; rb.parent = world.transform; rb.generate = true;
+        rb.distModifier = 1f; rb.minStartDist = 500f; rb.maxStartDist = 1500f;
+        rb.defaultSides = new[] { new roadBuildingScript.randomside { minXpos = 20f, maxXpos = 40f }, new roadBuildingScript.randomside { minXpos = -40f, maxXpos = -20f } };
+        rb.groups = new[] { new roadBuildingScript.buildingGroup { minCount = 1, maxCount = 2, types = new[] { new roadBuildingScript.buildingType { minDist = 2000f, maxDist = 6000f } } } };
+        var home = Obj("Homesick", gen).Add<homesickscript>("tosave");
+        s.HomeSick = road.homesick = home;
+        home.Road = road; home.dist = 50000f;
+        home.FirstHome = Obj("FirstHome", start).transform;
+        home.FirstHome.gameObject.Add<tosaveitemscript>();
+
+        // scattered objects: mountains, small objects, desert towers and desert buildings
+        s.mountainGeneration = M.objCountMountain = Scatter("Mountains", gen, s, 800f, 0.3f, 1);
+        s.objGeneration = M.objCountObj = Scatter("Objects", gen, s, 60f, 0.3f, 2);
+        s.desertTowerGeneration = Scatter("DesertTowers", gen, s, 1500f, 0.1f, 3);
+        s.desertBuildingGeneration = M.objCountBuilding = Scatter("DesertBuildings", gen, s, 1000f, 0.1f, 4);
+        foreach (var o in new[] { s.mountainGeneration, s.objGeneration, s.desertTowerGeneration, s.desertBuildingGeneration }) o.parent = world.transform;
+
+        var storms = Obj("SandStorms", gen).Add<sandStormSpawnScript>();
+        M.sandStormSpawn = storms;
+        storms.minTime = 600f; storms.maxTime = 1800f; storms.radius = 1000f;
+        var weeds = Obj("Tumbleweeds", gen).Add<thumbleweedMain>();
+        weeds.prefab = Prefab("tumbleweed");
+        weeds.prefab.AddComponent<SphereCollider>();
+        weeds.prefab.AddComponent<Rigidbody>();
+        weeds.prefab.Add<thumbleweedScript>();
+        weeds.minTime = 20f; weeds.maxTime = 60f; weeds.radius = 80f; weeds.height = 1f; weeds.maxCount = 5;
+
+        var t = Obj("TemporaryTurnOffGeneration", gen).Add<temporaryTurnOffGeneration>();
+        t.menu = menu; t.Settings = s; t.RoadBuildings = rb; t.sandstormspawn = storms;
+        t.Mountains = s.mountainGeneration; t.Objects = s.objGeneration; t.DesertMiscBuildings = s.desertTowerGeneration; t.DesertBuildings = s.desertBuildingGeneration;
+        t.itemPlaceRemove = M.itemPlaceRemove;
+        t.AISPAWN = Obj("AISpawn", gen).Add<aispawn>();
+        t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
+    }
+
+    static ObjectGenerationScript Scatter(string name, GameObject parent, TerrainGenerationSettings s, float cell, float chance, int seedOffset)
+    {
+        var o = Obj(name, parent).Add<ObjectGenerationScript>("parent");
+        o.settings = s; o.generate = true; o.cellSize = cell; o.chance = chance; o.seedOffset = seedOffset;
+        GameObject prefab = Prefab(name + "0");
+        prefab.AddComponent<BoxCollider>();
+        o.prefabs = new[] { prefab };
+        return o;
+    }
+
+    static GameObject RoadPiece(string name, int bones)
+    {
+        GameObject g = Prefab(name);
+        var r = g.Add<roadscript>();
+        r.bones = new Transform[bones];
+        GameObject b = g;
+        for (int i = 0; i < bones; i++) { b = Obj("bone" + i, b); b.transform.localPosition = new Vector3(0f, 0f, i == 0 ? 0f : 20f); r.bones[i] = b.transform; }
+        r.meshCollider = g.AddComponent<MeshCollider>();
+        r.skinnedMeshRenderer = g.AddComponent<SkinnedMeshRenderer>();
+        r.rope = Obj("Rope", g).Add<ropeScript>();
+        r.koz = Obj("Lamp", g).Add<kozlampa>();
+        r.koz.electronics = r.koz.gameObject.Add<electronicsscript>();
+        return g;
+    }
+
+    static GameObject Car(string name, GameObject world)
+    {
+        GameObject g = Obj(name, world, false);
+        g.transform.position = new Vector3(5f, 1f, 5f);
+        return g;
+    }
+}

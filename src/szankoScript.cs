@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// A sled; setcenterofmass hands it the rebuilt Rigidbody after a pause.
+/// </summary>
+public class szankoScript : MonoBehaviour
+{
+    public Rigidbody rb;
+
+    void Start()
+    {
+        if (rb == null)
+            rb = GetComponent<Rigidbody>();
+    }
+}

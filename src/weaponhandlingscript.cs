@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// The player's swing of a held melee weapon: one swing on each fire press, at most one a
+/// swingTime, reaching along this object's forward axis.
+/// </summary>
+public class weaponhandlingscript : MonoBehaviour
+{
+    public float swingTime;
+    public float reach;
+    float lastSwing = float.MinValue;
+
+    public bool Swing()
+    {
+        if (!mainscript.M.player.input.lmbDown || Time.time - lastSwing < swingTime)
+            return false;
+        lastSwing = Time.time;
+        return true;
+    }
+}
