@@ -1,6 +1,7 @@
 // What a scene file's loading gives the objects: arrays and lists empty, strings "", [Serializable] fields created,
 // art as blank placeholders (an array of art holds one), and the references the scene would hold: an engine-typed field gets a child object
-// carrying that component, a game-typed field the scene's one object of that type. Names in a skip list stay null.
+// carrying that component, a game-typed field the prefab's own component of that type (in a prefab) or the scene's first one.
+// Names in a skip list stay null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -93,7 +94,11 @@ public static class Build
             else if ((n = Art(t, f.Name)) != null) { }
             else if (t == typeof(GameObject)) n = Obj(f.Name, owner);
             else if (typeof(Component).IsAssignableFrom(t) && IsEngine(t)) n = Part(owner, f.Name, t);
-            else if (typeof(Component).IsAssignableFrom(t)) { single.TryGetValue(t, out Component c); n = c; }
+            else if (typeof(Component).IsAssignableFrom(t))
+            {
+                if (IsPrefab(owner)) n = Array.Find(owner.transform.root.GetComponentsInChildren<Component>(true), t.IsInstanceOfType);
+                else if (single.TryGetValue(t, out Component c)) n = c;
+            }
             else if (Serial(t) && depth < 6) { n = Activator.CreateInstance(t, true); Fill(n, owner, "  ", depth + 1); }
             if (n != null) f.SetValue(o, n);
         }

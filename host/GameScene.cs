@@ -17,22 +17,27 @@ public static partial class Scenes
         var mainRoadWorld = Root(roadWorld);
 
         GameObject main = Obj("Main");
-        var M = main.Add<mainscript>("T C rt Head TCustomSpaceMain cam currentClip menuBackGroundSaveSprite Car");
+        var M = main.Add<mainscript>("T C rt Head TCustomSpaceMain cam currentClip menuBackGroundSaveSprite");
         M.main2 = main.Add<mainScript2>();
         M.world = world.transform;
         M.mainWorld = mainWorld;
         M.mainRoadWorld = mainRoadWorld;
         M.autoSaveInterval = 600f; M.canAutosaveTime = 5f; M.InventoryTime = 2f;
-        M.sleepTimeInGame = 480f; M.sleepRealTime = 10f; M.minTimeBeforeSleep = 60f;
+        M.sleepTimeInGame = 480f; M.sleepRealTime = 10f; M.minTimeBeforeSleep = 60f; M.sleepGain = 1f;
+        M.sleepCamRingMin = 5f; M.sleepCamRingMax = 10f; M.sleepCamHeightMin = 1f; M.sleepCamHeightMax = 3f;
+        M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1;
         M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();
         dc.isCanvas = true; dc.canv = new[] { canvas.GetComponent<Canvas>() };
         main.Add<soundMainScript>().clips = Sounds();
         M.napszak = DayNight(main);
+        M.Audio = Prefab("OneShotAudio");
+        M.Audio.AddComponent<AudioSource>();
+        M.Audio.Add<stimulscript>();
 
         // the pause menu and HUD
-        var menu = Obj("Menu", canvas).Add<menuhandler>("Kaposztaleves DFMS");
+        var menu = Obj("Menu", canvas).Add<menuhandler>();
         M.menu = menu;
         menu.language = main.Add<ls>();
         menu.canv = canvas.GetComponent<Canvas>();
@@ -43,6 +48,7 @@ public static partial class Scenes
         menu.DFMSPrefab = DataFromMenuPrefab();
         menu.menuOverlayBGs = new[] { (Sprite)Art(typeof(Sprite), "bg") };
         menu.menuOverlayBGsKeret = new[] { (Sprite)Art(typeof(Sprite), "bgframe") };
+        menu.GCPickups = Obj("GCPickups", canvas).Children<Image>("GCPickup", 2);
         for (int i = 0; i < 4; i++)
             menu.inventory.Add(new menuhandler.InvImg { B = Obj("InvB" + i, canvas).AddComponent<Image>(), F = Obj("InvF" + i, canvas).AddComponent<Image>() });
 
@@ -102,11 +108,8 @@ public static partial class Scenes
         GameObject g = Obj("Player");
         g.tag = "Player";
         g.transform.position = new Vector3(0f, 2f, 0f);
-        var p = g.Add<fpscontroller>("T G spawnedRagdol usingHand nearestHand nearestLeg targetParent currentTarget weaponIcon interiorRB"
-            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT TpickedUp parentRigidbody prefabRagdol"
-            + " S chted lookedAtDisplay lookedAtComputer toSeat lookedUsable lookedCap lookedFlashlight selectedCap carInterior currentInterior"
-            + " pickedUp Sinv pointedCap pushgrip currentTavcso Car M rotatings lastCar seat TLadder inHandP chelptext"
-            + " StartItem11 StartItem12 StartItem13 StartItem14 StartItem21 StartItem22 StartItem23 StartItem24 StartItem31 StartItem32 StartItem33 StartItem34");
+        var p = g.Add<fpscontroller>("T G spawnedRagdol usingHand nearestHand nearestLeg targetParent currentTarget weaponIcon interiorRB TpickedUp parentRigidbody"
+            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT prefabRagdol S M toSeat lookedCap selectedCap pointedCap");
         p.RB = g.AddComponent<Rigidbody>();
         p.RB.mass = 80f;
         p.RB.constraints = RigidbodyConstraints.FreezeRotation;
@@ -261,7 +264,7 @@ public static partial class Scenes
 
         // the start area (moved onto the terrain with the player): the start cars, one per car type, the chosen one kept
         GameObject start = Obj("StartArea", world);
-        s.StartObjs = new[] { start.transform, p.transform };
+        s.StartObjs = new[] { start.transform }; s.StartObjsDonTMoveOnLoad = new[] { p.transform };
         foreach (var f in typeof(TerrainGenerationSettings).GetFields())
             if (f.Name.StartsWith("StartCar")) f.SetValue(s, Car(f.Name, start));
 
@@ -286,7 +289,7 @@ public static partial class Scenes
         s.HomeSick = road.homesick = home;
         home.Road = road; home.dist = 50000f;
         home.FirstHome = Obj("FirstHome", start).transform;
-        home.FirstHome.gameObject.Add<tosaveitemscript>();
+        home.FirstHome.gameObject.Add<tosaveitemscript>("outfit slideOnCollider");
 
         // scattered objects: mountains, small objects, desert towers and desert buildings
         s.mountainGeneration = M.objCountMountain = Scatter("Mountains", gen, s, 800f, 0.3f, 1);
@@ -310,7 +313,16 @@ public static partial class Scenes
         t.Mountains = s.mountainGeneration; t.Objects = s.objGeneration; t.DesertMiscBuildings = s.desertTowerGeneration; t.DesertBuildings = s.desertBuildingGeneration;
         t.itemPlaceRemove = M.itemPlaceRemove;
         t.AISPAWN = Obj("AISpawn", gen).Add<aispawn>();
+        t.AISPAWN.prefab = Prefab("rabbit");
+        t.AISPAWN.prefab.AddComponent<SphereCollider>();
+        t.AISPAWN.prefab.AddComponent<Rigidbody>();
+        t.AISPAWN.prefab.Add<nyulscript>();
+        t.AISPAWN.prefab.Add<breakablescript>();
+        t.AISPAWN.prefab.Add<sensoryscript>();
+        t.AISPAWN.prefab.Add<aiscript>();
         t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
+        t.FEDOSPAWN.prefab = Prefab("fedo");
+        t.FEDOSPAWN.prefab.AddComponent<BoxCollider>();
     }
 
     static ObjectGenerationScript Scatter(string name, GameObject parent, TerrainGenerationSettings s, float cell, float chance, int seedOffset)

@@ -31,8 +31,7 @@ public class TerrainGenerator : MonoBehaviour
 
     Dictionary<(int, int), tile>[] tiles = { new Dictionary<(int, int), tile>(), new Dictionary<(int, int), tile>(), new Dictionary<(int, int), tile>() };
     HashSet<ImportantObj>[] known = { new HashSet<ImportantObj>(), new HashSet<ImportantObj>(), new HashSet<ImportantObj>() };
-    int[] lastNeeded = new int[3];
-    bool[] lastOn = new bool[3];
+    (int, int, int, bool)[] last = new (int, int, int, bool)[3];
     List<tile> dirty = new List<tile>();
     TerrainGenerationJob q;
     bool kept;
@@ -81,9 +80,9 @@ public class TerrainGenerator : MonoBehaviour
         {
             ref TerrainSetting T = ref Tier(d);
             bool on = d == 0 ? settings.GenerateTerrain : d == 1 ? settings.GenerateDistantTerrain : settings.GenerateDistantTerrain2;
-            bool reset = T.terrainNeeded != lastNeeded[d] || on != lastOn[d];
-            lastNeeded[d] = T.terrainNeeded;
-            lastOn[d] = on;
+            // New distances, tile sizes or a tier switched on: every object fills its tiles again.
+            bool reset = last[d] != (T.terrainNeeded, T.tileSize, T.resolution, on);
+            last[d] = (T.terrainNeeded, T.tileSize, T.resolution, on);
             int budget = perFrame;
             foreach (ImportantObj o in settings.importantObjs)
             {

@@ -39,6 +39,10 @@ public class itemPlaceRemoveScript : MonoBehaviour
         {
             if (mainscript.M.isServerOrNoMulti())
                 DoCheck();
+            // in multiplayer the host's items and the ones claimed here send their positions
+            if (mainscript.M.multi)
+                foreach (tosaveitemscript t in new List<tosaveitemscript>(save.toSaveStuff.Values))
+                    if (t != null) t.MultiUpd();
             yield return new WaitForSeconds(checkInterval);
         }
     }

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
+
 namespace Steamworks
 {
     public struct CSteamID : IEquatable<CSteamID>

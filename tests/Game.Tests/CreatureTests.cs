@@ -1,0 +1,236 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 11: the enemy, senses, rabbits and spawners. A small world without gravity (the stand-in has no
+// ground response): mainscript, sns and the player's body, as the game scene holds them.
+public class CreatureTests
+{
+    static T Add<T>(GameObject g) where T : Component
+    {
+        T c = g.AddComponent<T>();
+        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            if (f.GetValue(c) == null && f.FieldType.IsArray)
+                f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+            else if (f.GetValue(c) == null && typeof(IList).IsAssignableFrom(f.FieldType))
+                f.SetValue(c, Activator.CreateInstance(f.FieldType));
+        return c;
+    }
+
+    static Transform Child(GameObject g, string name, Vector3 at)
+    {
+        Transform t = new GameObject(name).transform;
+        t.SetParent(g.transform, false);
+        t.localPosition = at;
+        return t;
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Engine.Frame();
+    }
+
+    static fpscontroller World(int peaceful = 1)
+    {
+        Engine.Reset();
+        Physics.gravity = Vector3.zero;
+        GameObject g = new GameObject("main");
+        g.SetActive(false);
+        mainscript M = mainscript.M = Add<mainscript>(g);
+        M.GSettings = new gamemodesettingsscript.gamemodesettings { survival = 2, peacefulEnemies = peaceful };
+        M.Audio = Engine.Prefab("audio");
+        M.Audio.AddComponent<AudioSource>();
+        Add<stimulscript>(M.Audio);
+        sns.s = Add<sns>(g);
+        sns.s.lobby = Add<snl>(g);
+        GameObject p = new GameObject("Player");
+        BoxCollider body = p.AddComponent<BoxCollider>();
+        body.size = new Vector3(0.6f, 2f, 0.6f);
+        body.center = new Vector3(0f, 0.8f, 0f);
+        fpscontroller player = M.player = p.AddComponent<fpscontroller>();
+        player.enabled = false;
+        player.Th = Child(p, "Th", new Vector3(0f, 1.6f, 0f));
+        player.survival = Add<survivalscript>(p);
+        return player;
+    }
+
+    static newAiScript Enemy(Vector3 at)
+    {
+        GameObject g = new GameObject("Enemy");
+        g.transform.position = at;
+        g.transform.rotation = Quaternion.LookRotation(-at);
+        var ai = Add<newAiScript>(g);
+        ai.rb = g.AddComponent<Rigidbody>();
+        ai.head = Child(g, "head", new Vector3(0f, 1.5f, 0f));
+        ai.target = Child(g, "target", Vector3.zero);
+        ai.TVoice = Child(g, "voice", Vector3.zero);
+        ai.TVoiceClose = Child(g, "voiceClose", Vector3.zero);
+        ai.TVoiceOpen = Child(g, "voiceOpen", Vector3.zero);
+        ai.newParent = Child(g, "dead", Vector3.zero);
+        ai.SourceVoice = Child(g, "source", Vector3.zero).gameObject.AddComponent<AudioSource>();
+        AudioClip clip = AudioClip.Create("voice", 1, 1, 44100, false);
+        ai.Sound_Idle = ai.Sound_Chase = ai.Sound_Notice = ai.Sound_Death = ai.Sound_Attack = new[] { clip };
+        ai.sensU = ai.sensH = ai.sensD = ai.sensG = ai.sensCanGetUp = Add<sens>(Child(g, "sens", Vector3.zero).gameObject);
+        ai.anim = Add<newAiAnim>(g);
+        ai.col = g.AddComponent<CapsuleCollider>();
+        ai.colDuck = ai.colStand = Child(g, "colTemplate", Vector3.zero).gameObject.AddComponent<CapsuleCollider>();
+        ai.colDuck.enabled = false;
+        ai.ragdol = Add<ragdollactivatescript>(g);
+        GameObject bone = Child(g, "bone", new Vector3(0f, 1f, 0f)).gameObject;
+        Collider rc = bone.AddComponent<BoxCollider>();
+        rc.enabled = false;
+        bone.AddComponent<Rigidbody>().isKinematic = true;
+        ai.ragdol.ragdollColliders = new[] { rc };
+        ai.ragdol.animColliders = new Collider[] { ai.col };
+        foreach (Transform t in g.GetComponentsInChildren<Transform>()) t.gameObject.layer = 23;
+        ai.breakable = Add<breakablescript>(g);
+        ai.breakable.newAI = ai;
+        ai.breakable.health = 50f;
+        ai.breakable.noGib = ai.breakable.noDestroy = true;
+        ai.breakable.clips = new[] { clip };
+        ai.lm = ~0;
+        ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
+        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 0.8f; ai.velocityChange = 5f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
+        ai.duckDebounceSpeedUp = 5f; ai.duckDebounceSpeedDown = 1f; ai.damage = 20f; ai.headRotLimit = 60f;
+        ai.avoidRayX = ai.avoidRayY = 1; ai.avoidRayVertical = 2f; ai.avoidRayRange = 3f; ai.rayAttackDistRange = 2f;
+        ai.startPatrolTimeMin = ai.startPatrolTimeMax = 100f;
+        return ai;
+    }
+
+    [Fact]
+    public void EnemySeesChasesAndHurtsThePlayerUnlessPeacefulAndDiesIntoItsRagdoll()
+    {
+        fpscontroller p = World();
+        newAiScript ai = Enemy(new Vector3(0f, 0f, 3f));
+        Frames(100);
+        Assert.True(ai.isChasing);
+        Assert.InRange(ai.transform.position.z, 0f, 2.5f);
+        Assert.InRange(p.survival.hp, 1f, 99f);
+
+        ai.breakable.TryBreakShoot(60f, Vector3.back);
+        Assert.True(ai.died);
+        Assert.True(ai.ragdol.ragdollColliders[0].enabled && !ai.col.enabled);
+        Assert.False(ai.ragdol.ragdollColliders[0].GetComponent<Rigidbody>().isKinematic);
+
+        p = World(2);
+        ai = Enemy(new Vector3(0f, 0f, 1.5f));
+        Frames(100);
+        Assert.False(ai.isChasing);
+        Assert.Equal(100f, p.survival.hp);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ASoundIsHeardWithinRangeAndFieldOfViewAndNotWithoutEars()
+    {
+        World();
+        GameObject g = new GameObject("Rabbit");
+        sensorScript s = Add<sensorScript>(g);
+        s.isOn = s.ear = true; s.range = 10f; s.fov = 60f; s.rayCount = 1;
+        sensoryscript senses = Add<sensoryscript>(g);
+        senses.sensors = new[] { s };
+        AudioClip clip = AudioClip.Create("shot", 44100, 1, 44100, false);
+        mainscript.PlayClipAtPoint(clip, new Vector3(0f, 0f, 6f), 0.7f);
+        mainscript.PlayClipAtPoint(clip, new Vector3(0f, 0f, 30f), 1f);
+        mainscript.PlayClipAtPoint(clip, new Vector3(0f, 0f, -5f), 1f);
+        Frames(1);
+        s.Scan();
+        stimul heard = Assert.Single(s.stimuls);
+        Assert.Equal(stimulType.sound, heard.tipus);
+        Assert.Equal(0.7f, heard.strength);
+        Assert.Equal(6f, heard.pos.z);
+
+        senses.LooseEars();
+        s.Scan();
+        Assert.Empty(s.stimuls);
+        Assert.False(senses.hasEars);
+        Assert.Empty(Engine.Errors);
+    }
+
+    static nyulscript Rabbit()
+    {
+        GameObject g = new GameObject("Rabbit");
+        tosaveitemscript t = Add<tosaveitemscript>(g);
+        nyulscript n = t.nyul = Add<nyulscript>(g);
+        n.breakable = Add<breakablescript>(g);
+        n.breakable.shootDifferent = true;
+        n.senses = Add<sensoryscript>(g);
+        n.senses.sensors = new[] { Add<sensorScript>(g) };
+        n.AI = Add<aiscript>(g);
+        n.AI.senses = n.senses;
+        t.FStart();
+        return n;
+    }
+
+    [Fact]
+    public void ARabbitComesBackFromASaveAsItWas()
+    {
+        Engine.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(3);
+        nyulscript a = Rabbit();
+        Frames(1);
+        Assert.Equal(1, mainscript.M.nyulAlive);
+        a.SetBasedOnSize(1.25f);
+        a.SetHealth(7f);
+        a.senses.LooseEars();
+        a.breakable.TryBreakShoot(1f, Vector3.forward);
+        a.AI.Die(true);
+        var saved = new Dictionary<int, save_prefab>();
+        savedatascript.d.AddToStuff(a.GetComponent<tosaveitemscript>(), saved);
+
+        nyulscript b = Rabbit();
+        tosaveitemscript bt = b.GetComponent<tosaveitemscript>();
+        savedatascript.d.LoadStuff(bt, saved.Values.Single(), bt.idInSave);
+        Frames(1);
+        Assert.Equal(1.25f, b.size);
+        Assert.Equal(Vector3.one * 1.25f, b.transform.localScale);
+        Assert.Equal(6f, b.breakable.shootHealth);
+        Assert.False(b.senses.hasEars);
+        Assert.True(b.senses.hasEyes);
+        Assert.False(b.senses.alive);
+        Assert.Equal(0, mainscript.M.nyulAlive);
+        Assert.Equal(2, mainscript.M.nyulAll);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void SpawnersPutCreaturesNearThePlayerAndTimedSpawningStopsAndStarts()
+    {
+        fpscontroller p = World();
+        BoxCollider ground = new GameObject("Ground").AddComponent<BoxCollider>();
+        ground.size = new Vector3(1000f, 1f, 1000f);
+        ground.transform.position = new Vector3(0f, -0.5f, 0f);
+        GameObject gen = new GameObject("Generation");
+        aispawn a = gen.AddComponent<aispawn>();
+        a.prefab = Engine.Prefab("Rabbit");
+        a.minTime = a.maxTime = 1f;
+        fedospawnscript f = gen.AddComponent<fedospawnscript>();
+        f.prefab = Engine.Prefab("Fedo");
+        Func<string, GameObject[]> spawned = n => UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(o => o.name.StartsWith(n + "(Clone)")).ToArray();
+
+        a.STOP();
+        a.TrySpawn();
+        f.DoSpawn();
+        foreach (GameObject o in spawned("Rabbit").Concat(spawned("Fedo")))
+        {
+            Vector3 d = o.transform.position - p.transform.position;
+            Assert.InRange(new Vector2(d.x, d.z).magnitude, 20f, 80f);
+            Assert.InRange(o.transform.position.y, 0f, 1f);
+        }
+        Assert.Single(spawned("Fedo"));
+        Assert.Single(spawned("Rabbit"));
+        Frames(100);
+        Assert.Single(spawned("Rabbit"));
+        a.START();
+        Frames(60);
+        Assert.Equal(2, spawned("Rabbit").Length);
+        Assert.Empty(Engine.Errors);
+    }
+}

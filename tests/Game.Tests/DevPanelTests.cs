@@ -1,0 +1,317 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 14: developer panel, beacons, spawn helpers, screenshots, display modes and the serial gauge.
+public class DevPanelTests
+{
+    static GameObject Off(string n)
+    {
+        GameObject g = new GameObject(n);
+        g.SetActive(false);
+        return g;
+    }
+
+    static fpscontroller Player(mainscript m)
+    {
+        GameObject p = Off("player");
+        m.player = G9.Add<fpscontroller>(p);
+        m.player.survival = G9.Add<survivalscript>(p);
+        m.player.Cam = p.AddComponent<Camera>();
+        m.player.saveScreenshotCam = new GameObject("savecam").AddComponent<Camera>();
+        m.napszak = G9.Add<napszakvaltakozas>(Off("sky"));
+        m.player.ppc = G9.Add<postprocesscontrol>(new GameObject("post processing"));
+        m.player.ppc.TemperatureValues = new float[3];
+        m.player.ppc.PMain = new PostProcessProfile();
+        m.player.ppc.PMain.AddSettings<MotionBlur>();
+        m.player.ppc.PMain.AddSettings<ColorGrading>();
+        m.player.ppc.PMain.AddSettings<AmbientOcclusion>();
+        m.player.ppc.PDOF = new PostProcessProfile();
+        m.player.ppc.PDOF.AddSettings<DepthOfField>();
+        m.player.ppc.PTAVCSO = new PostProcessProfile();
+        m.player.ppc.PTAVCSO.AddSettings<ColorGrading>();
+        m.player.ppc.P = m.player.ppc.PMain;
+        return m.player;
+    }
+
+    [Fact]
+    public void PanelSpawnsAtTheLookPointWithConditionAndColourAndRemoveAllDeletesIt()
+    {
+        mainscript m = G9.Main();
+        Player(m).lookPoint = new Vector3(3f, 0f, 4f);
+        GameObject ui = Off("panel");
+        kaposztaleves panel = G9.Add<kaposztaleves>(ui);
+        foreach (var f in typeof(kaposztaleves).GetFields().Where(f => f.FieldType == typeof(Slider) || f.FieldType == typeof(Toggle) || f.FieldType == typeof(InputField)))
+            f.SetValue(panel, typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(f.FieldType).Invoke(ui, null));
+        GameObject prefab = Engine.Prefab("dev crate");
+        G9.Add<tosaveitemscript>(prefab);
+        G9.Add<partconditionscript>(prefab);
+        prefab.AddComponent<cheatedStuff>();
+        panel.carList = new[] { new kaposztaleves.ccar { full = prefab } };
+        panel.SRcolor.value = 1f;
+        panel.SFcolor.value = 0.5f;
+        panel.SWorn.maxValue = 4f;
+        panel.SWorn.value = 2f;
+        panel.SpawnFull();
+        Engine.Frame();
+        cheatedStuff spawned = Assert.Single(m.cheatedStuffs);
+        Assert.Equal(new Vector3(3f, 0.75f, 4f), spawned.transform.position);
+        partconditionscript pc = spawned.GetComponent<partconditionscript>();
+        Assert.Equal(2, pc.state);
+        Assert.Equal(Color.red, pc.color);
+        int id = spawned.GetComponent<tosaveitemscript>().idInSave;
+        Assert.True(savedatascript.d.toSaveStuff.ContainsKey(id));
+
+        panel.TogGod.isOn = true;
+        panel.ChGodMode();
+        float food = m.player.survival.food;
+        panel.PressedFoodCh(-10f);
+        Assert.True(m.godmode);
+        Assert.Equal(food - 1f, m.player.survival.food, 3);
+
+        panel.PressedRemoveAll();
+        Engine.Frame();
+        Assert.True(spawned == null);
+        Assert.Empty(m.cheatedStuffs);
+        Assert.False(savedatascript.d.toSaveStuff.ContainsKey(id));
+    }
+
+    [Fact]
+    public void DevBeaconsShowTheirLabelsInTheirColourAndSavedWeaponsGetOutlines()
+    {
+        mainscript m = G9.Main();
+        m.devBaconTextColors = new[] { Color.red, Color.blue };
+        m.devWeaponOutlineColor = Color.green;
+        m.devWeaponOutlineWidth = 3f;
+        m.itemPlaceRemove = G9.Add<itemPlaceRemoveScript>(Off("placer"));
+        m.itemPlaceRemove.save = savedatascript.d;
+        GameObject gun = Off("gun");
+        tosaveitemscript item = G9.Add<tosaveitemscript>(gun);
+        item.P = G9.Add<pickupable>(gun);
+        item.weapon = G9.Add<weaponscript>(gun);
+        savedatascript.d.toSaveStuff[1] = item;
+        developerBaconScript beacon = null;
+        Engine.Build(() =>
+        {
+            beacon = G9.Add<developerBaconScript>(new GameObject("tower"));
+            beacon.btype = developerBaconScript.baconType.tower;
+            beacon.textName = beacon.gameObject.AddComponent<TextMeshPro>();
+            beacon.g = new[] { new GameObject("label") };
+            beacon.g[0].transform.parent = beacon.transform;
+        });
+        Engine.Frame();
+        Assert.Equal(Color.blue, beacon.textName.color);
+        Assert.False(beacon.g[0].activeSelf);
+        m.DevBacons(true);
+        Assert.True(beacon.g[0].activeSelf);
+        Outline o = gun.GetComponent<Outline>();
+        Assert.True(o.enabled);
+        Assert.Equal(Color.green, o.OutlineColor);
+        Assert.Equal(3f, o.OutlineWidth);
+        m.DevBacons(false);
+        Assert.False(beacon.g[0].activeSelf || o.enabled);
+    }
+
+    [Fact]
+    public void SpawnPointsShowAndHideTheirPreviews()
+    {
+        G9.Main();
+        GameObject root = new GameObject("spawn points");
+        spawnitemeditmodescript all = root.AddComponent<spawnitemeditmodescript>();
+        spawnpointeditmodescript[] points = new spawnpointeditmodescript[2];
+        for (int i = 0; i < 2; i++)
+        {
+            points[i] = new GameObject("point").AddComponent<spawnpointeditmodescript>();
+            points[i].transform.parent = root.transform;
+            points[i].transform.position = new Vector3(i, 0f, 0f);
+            points[i].prefab = Engine.Prefab("barrel");
+        }
+        foreach (var p in points)
+            p.SpawnItem();
+        points[0].SpawnItem();
+        Assert.Equal(new[] { 0f, 1f }, points.Select(p => Assert.Single(p.transform.Cast<Transform>()).position.x));
+        foreach (var p in points)
+            p.DestroyItem();
+        Assert.All(points, p => Assert.Equal(0, p.transform.childCount));
+    }
+
+    static int PngWidth(byte[] b) => (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
+
+    [Fact]
+    public void ScreenshotsAndTheSaveThumbnailAreWrittenAtTheirSizes()
+    {
+        string home = Path.Combine(Path.GetTempPath(), "g9-home-" + Guid.NewGuid().ToString("N"));
+        string oldHome = Environment.GetEnvironmentVariable("HOME");
+        Directory.CreateDirectory(Path.Combine(home, "Documents"));
+        Environment.SetEnvironmentVariable("HOME", home);
+        try
+        {
+            mainscript m = G9.Main();
+            Player(m);
+            m.menu = G9.Add<menuhandler>(Off("menu"));
+            m.menu.menuBackGroundImage = m.menu.gameObject.AddComponent<Image>();
+            KeyCode key = settingsscript.s.S.inputs[(int)inputscript.IN.screenshot3D].keys[0].keyCode;
+            Engine.Build(() =>
+            {
+                new GameObject("input").AddComponent<inputscript>();
+                new GameObject("shot").AddComponent<screenshotscript>().ps = new GameObject("depth").AddComponent<postprocessingscript>();
+            });
+            Engine.Frame();
+            m.player.ppc.enabled = false;
+            Input.SetKey(key, true);
+            G9.Frames(6);
+            Input.SetKey(key, false);
+            string dir = pathscript.path() + "/Screenshots";
+            string[] pngs = Directory.GetFiles(dir, "TLDscrnsht_*.png").OrderBy(f => f.Length).ToArray();
+            Assert.Equal(2, pngs.Length);
+            Assert.EndsWith("_depth.png", pngs[1]);
+            Assert.All(pngs, f => Assert.Equal(Screen.width, PngWidth(File.ReadAllBytes(f))));
+
+            m.Make360Screenshot();
+            byte[] jpg = File.ReadAllBytes(Assert.Single(Directory.GetFiles(dir, "TLD360scrnsht_*.jpg")));
+            int sof = Enumerable.Range(0, jpg.Length - 1).First(i => jpg[i] == 0xFF && jpg[i + 1] == 0xC0);
+            Assert.Equal(4096, (jpg[sof + 7] << 8) | jpg[sof + 8]);
+
+            m.ActuallyTakeScreenShot();
+            Assert.Equal(320, m.menu.menuBackGroundImage.sprite.texture.width);
+            Assert.Equal(180, m.menu.menuBackGroundImage.sprite.texture.height);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", oldHome);
+            Directory.Delete(home, true);
+        }
+    }
+
+    [Fact]
+    public void StereoModesPostProcessingAndAntialiasing()
+    {
+        mainscript m = G9.Main();
+        fpscontroller player = Player(m);
+        m.menu = G9.Add<menuhandler>(Off("menu"));
+        m.menu.canv = m.menu.gameObject.AddComponent<Canvas>();
+        m.menu.TTankCap = m.menu.gameObject.AddComponent<Text>();
+        m.menu.TTankCapShadow = m.menu.gameObject.AddComponent<Shadow>();
+        m.menu.Menu = Off("menu page");
+        mainScript2.s = G9.Add<mainScript2>(Off("main2"));
+        mainScript2.s.VRCursor = new GameObject("cursor").transform;
+        m.napszak.CurrentColor = new Color(1f, 0f, 0f);
+        S3DCamsHandlerScript s3d = null;
+        camscript Cam(string n) { camscript c = G9.Add<camscript>(new GameObject(n)); c.cam = c.gameObject.AddComponent<Camera>(); return c; }
+        GameObject car = new GameObject("car");
+        Rigidbody rb = car.AddComponent<Rigidbody>();
+        rb.isKinematic = true;
+        postprocesscontrol pp = player.ppc;
+        Engine.Build(() =>
+        {
+            s3d = G9.Add<S3DCamsHandlerScript>(new GameObject("3d"));
+            s3d.cD.Add(Cam("eye"));
+            s3d.UICamL = Cam("uil");
+            s3d.UICamR = Cam("uir");
+            s3d.anaglyphCam = new GameObject("anaglyph").AddComponent<Camera>();
+            s3d.anaglyphMaterial = new Material((Shader)null);
+            s3d.LRect = new Rect(0f, 0f, 0.5f, 1f);
+            s3d.RRect = new Rect(0.5f, 0f, 0.5f, 1f);
+            s3d.IPD = 0.064f;
+            s3d.worldUI = new GameObject("world ui").AddComponent<RectTransform>();
+            pp.h = new GameObject("head").transform;
+            pp.h.parent = car.transform;
+            pp.LutC64 = new Texture2D(16, 16);
+            pp.TemperatureValues = new[] { 10f, 20f, 30f };
+            pp.minShutter = 0f;
+            pp.maxShutter = 270f;
+            pp.maxSpeed = 100f;
+            pp.shutterLerp = 1000f;
+        });
+        s3d.tip = S3DCamsHandlerScript.m3DType.sbsLR;
+        s3d.Upd();
+        Assert.Equal(s3d.LRect, s3d.cL[0].cam.rect);
+        Assert.Equal(s3d.RRect, s3d.cR[0].cam.rect);
+        Assert.Equal(0.032f, s3d.cR[0].transform.localPosition.x, 4);
+        Assert.False(player.Cam.enabled);
+        s3d.tip = S3DCamsHandlerScript.m3DType.disabled;
+        s3d.Upd();
+        Assert.True(player.Cam.enabled);
+        Assert.False(s3d.cL[0].gameObject.activeSelf || s3d.cR[0].gameObject.activeSelf);
+
+        settingsscript.s.S.ILUT = 1;
+        settingsscript.s.S.BDof = true;
+        rb.velocity = new Vector3(100f / 3.6f, 0f, 0f);
+        G9.Frames(60);
+        pp.PMain.TryGetSettings(out ColorGrading grading);
+        pp.PDOF.TryGetSettings(out DepthOfField dof);
+        pp.P.TryGetSettings(out MotionBlur blur);
+        Assert.Same(pp.LutC64, grading.ldrLut.value);
+        Assert.True(dof.enabled.value);
+        Assert.Equal(270f, blur.shutterAngle.value, 1);
+        Assert.Equal(10f, grading.temperature.value);
+
+        pplayermelle aa = player.Cam.gameObject.AddComponent<pplayermelle>();
+        aa.layer = player.Cam.gameObject.AddComponent<PostProcessLayer>();
+        m.AntialiasingSharpness = 0.4f;
+        aa.TurnOn(m.AntialiasingJitterSpread, m.AntialiasingStationaryBlending, m.AntialiasingMotionBlending, m.AntialiasingSharpness);
+        Assert.Equal(PostProcessLayer.Antialiasing.TemporalAntialiasing, aa.layer.antialiasingMode);
+        Assert.Equal(0.4f, aa.layer.temporalAntialiasing.sharpness);
+        aa.TurnOff();
+        Assert.Equal(PostProcessLayer.Antialiasing.None, aa.layer.antialiasingMode);
+    }
+    [Fact]
+    public void SpeedGaugeWritesAByteAFrameToThePortNamedInUsbTxt()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "g9-usb-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        // The gauge's end of a pseudo-terminal pair made by socat (installed by .ci/run).
+        Process socat = Process.Start("socat", $"pty,raw,echo=0,link={dir}/game pty,raw,echo=0,link={dir}/gauge");
+        try
+        {
+            mainscript m = G9.Main();
+            speedWriteScript off = new GameObject("no usb.txt").AddComponent<speedWriteScript>();
+            Engine.Frame();
+            Assert.False(off.enabled);
+
+            for (int i = 0; i < 100 && !File.Exists(dir + "/gauge"); i++)
+                Thread.Sleep(50);
+            File.WriteAllText(dir + "/usb.txt", dir + "/game\n");
+            GameObject car = new GameObject("car");
+            car.SetActive(false);
+            Rigidbody rb = car.AddComponent<Rigidbody>();
+            m.player = new GameObject("player").AddComponent<fpscontroller>();
+            m.player.transform.parent = car.transform;
+            speedWriteScript s = new GameObject("gauge").AddComponent<speedWriteScript>();
+            s.angleMultiplier = 2f;
+            s.maxWrite = 200f;
+            using FileStream gauge = new FileStream(dir + "/gauge", FileMode.Open, FileAccess.Read);
+            byte Next()
+            {
+                Engine.Frame();
+                var read = Task.Run(() => gauge.ReadByte());
+                Assert.True(read.Wait(5000));
+                return (byte)read.Result;
+            }
+            Assert.Equal(0, Next());
+            rb.velocity = new Vector3(25f, 0f, 0f);
+            Assert.Equal(100, Next());
+            rb.velocity = new Vector3(50f, 0f, 0f);
+            Assert.Equal(200, Next());
+            UnityEngine.Object.Destroy(s.gameObject);
+            Engine.Frame();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
+            socat.Kill();
+            socat.WaitForExit();
+            Directory.Delete(dir, true);
+        }
+    }
+}

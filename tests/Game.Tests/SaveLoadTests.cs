@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 4: main menu, new game, save and load, through the host's two scenes. Saves, settings and
+// PlayerPrefs go to a fresh temporary HOME (Documents/TheLongDrive) and data folder for each test.
+public class SaveLoadTests : IDisposable
+{
+    readonly string home = Path.Combine(Path.GetTempPath(), "g4-" + Guid.NewGuid().ToString("N"));
+    readonly string[] vars = { "HOME", "GAME_PERSISTENT_PATH", "GAME_DATA_PATH" };
+    readonly string[] old;
+
+    public SaveLoadTests()
+    {
+        old = vars.Select(Environment.GetEnvironmentVariable).ToArray();
+        Directory.CreateDirectory(Path.Combine(home, "Documents", "TheLongDrive"));
+        Directory.CreateDirectory(Path.Combine(home, "data"));
+        Environment.SetEnvironmentVariable("HOME", home);
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(home, "persistent"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(home, "data"));
+        Engine.Reset();
+        Scenes.Register();
+    }
+
+    public void Dispose()
+    {
+        for (int i = 0; i < vars.Length; i++)
+            Environment.SetEnvironmentVariable(vars[i], old[i]);
+        Directory.Delete(home, true);
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Frame();
+    }
+
+    static mainmenuscript Menu()
+    {
+        SceneManager.LoadScene("SceneMenu");
+        Frames(3);
+        return mainmenuscript.mainmenu;
+    }
+
+    static DataFromMenuScript DFMS() => GameObject.Find("DataFromMenu").GetComponent<DataFromMenuScript>();
+
+    static void Game()
+    {
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(30);
+        Assert.Equal("SceneNewRandom", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void MenuStartShowsSeedVersionDistanceContinueAndNews()
+    {
+        PlayerPrefs.SetFloat("DistanceDriven", 42f);
+        File.WriteAllText(Path.Combine(home, "data", "news.txt"), "road closed");
+        mainmenuscript mm = Menu();
+
+        Assert.Equal(mm.IFseedTMP.text, DFMS().seed.ToString());
+        Assert.Equal("v" + Application.version + " ", mm.TVersion.text);
+        Assert.Contains("42", mm.DistanceDriven.text);
+        Assert.False(mm.BContinue.activeSelf);
+        Assert.True(mm.newsButton.activeSelf);
+        Assert.Equal("road closed", mm.newsText.text);
+
+        // a readable last save brings Continue
+        using (Stream s = File.Create(pathscript.path() + "/last.tlds"))
+        {
+            var p = new saveproperties { seed = 7 };
+            new BinaryFormatter().Serialize(s, p);
+            new BinaryFormatter().Serialize(s, new savedata { properties = p });
+        }
+        mainscript.SetLastSavePath("last", Application.version);
+        mm.Refresh();
+        Assert.True(mm.BContinue.activeSelf);
+    }
+
+    [Fact]
+    public void SeedBiomeAndCarChoicesReachTheGame()
+    {
+        mainmenuscript mm = Menu();
+        mm.IFseedTMP.text = "12345";
+        mm.chSeed();
+        Assert.Equal(12345, DFMS().seed);
+        mm.IFseedTMP.text = "abc";
+        mm.chSeed();
+        Assert.Equal(int.MaxValue, DFMS().seed);
+        Assert.Equal(int.MaxValue.ToString(), mm.IFseedTMP.text);
+        mm.chBiome("desert");
+        mm.chCar((int)itemdatabase.CarType.car04);
+
+        mm.PressedLoadScene("SceneNewRandom");
+        Frames(3);
+        Assert.Equal(int.MaxValue, mainscript.M.seed);
+        Assert.Equal("desert", mainscript.M.biome);
+        Assert.Equal(itemdatabase.CarType.car04, mainscript.M.StartCar);
+        Assert.Equal(itemdatabase.CarType.car04, mainscript.M.player.currentCar);
+    }
+
+    [Fact]
+    public void NewGameLoadsTheGameSceneWithTheSeed()
+    {
+        mainmenuscript mm = Menu();
+        mm.IFseedTMP.text = "777";
+        mm.chSeed();
+        mm.PressedLoadScene("SceneNewRandom");
+        Frames(3);
+        Assert.Equal("SceneNewRandom", SceneManager.GetActiveScene().name);
+        Assert.False(DFMS().load);
+        Assert.False(mainscript.M.load);
+        Assert.Equal(777, mainscript.M.seed);
+        Assert.Equal(777, TerrainGenerationSettings.staticReference.seed);
+    }
+
+    // A running game with one placed item; returns the item's key.
+    static int GameWithItem(Vector3 at)
+    {
+        Game();
+        GameObject g = UnityEngine.Object.Instantiate(itemdatabase.d.items[0], at, Quaternion.identity);
+        tosaveitemscript t = g.GetComponent<tosaveitemscript>();
+        t.FStart();
+        return t.idInSave;
+    }
+
+    [Fact]
+    public void SaveWritesPropertiesAndItemsAndListsTheSave()
+    {
+        int key = GameWithItem(new Vector3(3f, 40f, 4f));
+        mainscript M = mainscript.M;
+        savedatascript.d.properties.driven = 12.5f;
+        Vector3 item = savedatascript.d.toSaveStuff[key].transform.position;
+        M.menu.saveScreen.Save(new Texture2D(320, 180), "test");
+        Assert.True(File.Exists(pathscript.path() + "/test.png"));
+        Assert.Equal("test", mainscript.GetLastSavePath());
+        Assert.Empty(savedatascript.d.data.nearStuff);
+
+        Assert.True(M.menu.saveScreen.ReadSave("test"));
+        saveproperties p = savedatascript.d.properties;
+        Assert.Equal(M.seed, p.seed);
+        Assert.Equal(Application.version, p.version);
+        Assert.Equal(DateTime.Now.ToString("yyyy.MM.dd."), p.date.Substring(0, 11));
+        Assert.Equal((int)M.StartCar, p.startCar);
+        Assert.Equal(12.5f, p.driven);
+        posrot pr = savedatascript.d.data.nearStuff[key].transform;
+        Assert.Equal(item.x - M.mainWorld.coord.x, pr.pos.x, 3);
+        Assert.Equal(item.z - M.mainWorld.coord.z, pr.pos.z, 3);
+
+        M.menu.saveScreen.Open(false);
+        Assert.StartsWith("test\t", M.menu.saveScreen.entries.Single().GetComponentInChildren<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void LoadAndContinueRestoreTheSave()
+    {
+        int key = GameWithItem(new Vector3(6f, 40f, 8f));
+        mainscript M = mainscript.M;
+        M.player.transform.position = new Vector3(11f, 60f, -13f);
+        M.player.survival.hp = 33f;
+        M.player.survival.food = 44f;
+        Vector3 item = savedatascript.d.toSaveStuff[key].transform.position;
+        M.menu.saveScreen.Save(new Texture2D(320, 180), "test");
+
+        for (int way = 0; way < 2; way++)
+        {
+            M.menu.PressedMainMenu();
+            Frames(3);
+            mainmenuscript mm = mainmenuscript.mainmenu;
+            // an unreadable save leaves the menu as it was
+            File.WriteAllText(pathscript.path() + "/bad.tlds", "not a save");
+            mm.saveScreen.Load("bad");
+            Frames(2);
+            Assert.Equal("SceneMenu", SceneManager.GetActiveScene().name);
+
+            if (way == 0) mm.PressedLoadGame("test"); else mm.PressedContinue();
+            Frames(3);
+            M = mainscript.M;
+            Assert.True(M.load && M.loaded);
+            Assert.Equal(new Vector3(11f, 60f, -13f), M.player.transform.position);
+            Assert.Equal(33f, M.player.survival.hp);
+            Assert.Equal(44f, M.player.survival.food);
+            Assert.Equal(item, savedatascript.d.toSaveStuff[key].transform.position);
+        }
+    }
+
+    [Fact]
+    public void GameModeSettingsAreKeptAndAForeignFileIsRefused()
+    {
+        gamemodesettingsscript gs = Menu().gsettings;
+        gs.TPeaceful.isOn = true;
+        gs.SetPeaceful();
+        string file = pathscript.path() + "/gamemodeSettings.tldc";
+        Assert.True(File.Exists(file));
+
+        Engine.Reset();
+        gs = Menu().gsettings;
+        Assert.Equal(2, gs.S.peacefulEnemies);
+        Assert.True(gs.TPeaceful.isOn);
+
+        using (Stream s = File.Create(file))
+            new BinaryFormatter().Serialize(s, new saveproperties { seed = 2 });
+        Engine.Reset();
+        gs = Menu().gsettings;
+        Assert.Equal(gs.defS.peacefulEnemies, gs.S.peacefulEnemies);
+        Assert.False(gs.TPeaceful.isOn);
+    }
+}
