@@ -55,7 +55,7 @@ public static class Build
     public static void End()
     {
         for (int i = 0; i < pending.Count; i++) Fill(pending[i].c, pending[i].c.gameObject, pending[i].skip, 0);
-        pending.Clear(); single.Clear();
+        pending.Clear(); single.Clear(); prefabs.Clear();
     }
 
     public static bool IsEngine(Type t) => t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
@@ -93,6 +93,7 @@ public static class Build
             else if (t == typeof(string)) n = "";
             else if ((n = Art(t, f.Name)) != null) { }
             else if (t == typeof(GameObject)) n = Obj(f.Name, owner);
+            else if (Body(t)) n = Array.Find(owner.GetComponents<Component>(), t.IsInstanceOfType);
             else if (typeof(Component).IsAssignableFrom(t) && IsEngine(t)) n = Part(owner, f.Name, t);
             else if (typeof(Component).IsAssignableFrom(t))
             {
@@ -103,6 +104,9 @@ public static class Build
             if (n != null) f.SetValue(o, n);
         }
     }
+
+    /// <summary>A field of a physics type refers to the object's own body, collider or joint.</summary>
+    static bool Body(Type t) => typeof(Rigidbody).IsAssignableFrom(t) || typeof(Collider).IsAssignableFrom(t) || typeof(Joint).IsAssignableFrom(t);
 
     static bool Serial(Type t) => t.IsClass && t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t) && !IsEngine(t)
         && !(t.Namespace ?? "").StartsWith("System") && !t.IsArray && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
@@ -131,15 +135,14 @@ public static class Build
 
     static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
     {
-        [typeof(Collider)] = typeof(BoxCollider), [typeof(Renderer)] = typeof(MeshRenderer), [typeof(Graphic)] = typeof(Image),
-        [typeof(TMP_Text)] = typeof(TextMeshProUGUI), [typeof(Selectable)] = typeof(Button), [typeof(Joint)] = typeof(FixedJoint),
-        [typeof(Behaviour)] = typeof(AudioSource), [typeof(Component)] = typeof(Transform),
+        [typeof(Renderer)] = typeof(MeshRenderer), [typeof(Graphic)] = typeof(Image), [typeof(TMP_Text)] = typeof(TextMeshProUGUI),
+        [typeof(Selectable)] = typeof(Button), [typeof(Behaviour)] = typeof(AudioSource), [typeof(Component)] = typeof(Transform),
     };
 
     static readonly MethodInfo addComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
     /// <summary>A child of owner named name carrying an engine component of type t.</summary>
-    public static Component Part(GameObject owner, string name, Type t)
+    static Component Part(GameObject owner, string name, Type t)
     {
         GameObject g = Obj(name, owner);
         if (t == typeof(Transform)) return g.transform;

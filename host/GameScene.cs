@@ -6,6 +6,8 @@ using static Build;
 
 public static partial class Scenes
 {
+    const int PlayerLayer = 8;
+
     public static void BuildGame()
     {
         RenderSettings.skybox = new Material((Shader)null);
@@ -26,6 +28,7 @@ public static partial class Scenes
         M.sleepTimeInGame = 480f; M.sleepRealTime = 10f; M.minTimeBeforeSleep = 60f; M.sleepGain = 1f;
         M.sleepCamRingMin = 5f; M.sleepCamRingMax = 10f; M.sleepCamHeightMin = 1f; M.sleepCamHeightMax = 3f;
         M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1;
+        M.showcrosshair2 = true;
         M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();
@@ -60,9 +63,27 @@ public static partial class Scenes
         ItemTables(main.GetComponent<itemdatabase>());
 
         fpscontroller p = M.player = Player();
+        menu.SHp = Bar("SHp", canvas, p.survival.maxHp); menu.SFood = Bar("SFood", canvas, p.survival.maxFood);
+        menu.SWater = Bar("SWater", canvas, p.survival.maxWater); menu.SShit = Bar("SShit", canvas, p.survival.maxShit);
+        menu.SPiss = Bar("SPiss", canvas, p.bladder.F.maxC);
         Generation(M, menu, world, roadWorld, p);
         Multiplayer();
         End();
+    }
+
+    /// <summary>A player model with its two characters.</summary>
+    static playermodeloutfitscript Outfit(GameObject g)
+    {
+        var o = g.Add<playermodeloutfitscript>("AddTo copyTo");
+        o.characters = g.Children<characterscript>("Character", 2);
+        return o;
+    }
+
+    static Slider Bar(string name, GameObject parent, float max)
+    {
+        var s = Obj(name, parent).AddComponent<Slider>();
+        s.maxValue = max;
+        return s;
     }
 
     static visszarako Root(GameObject g)
@@ -109,14 +130,15 @@ public static partial class Scenes
         g.tag = "Player";
         g.transform.position = new Vector3(0f, 2f, 0f);
         var p = g.Add<fpscontroller>("T G spawnedRagdol usingHand nearestHand nearestLeg targetParent currentTarget weaponIcon interiorRB TpickedUp parentRigidbody"
-            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT prefabRagdol S M toSeat lookedCap selectedCap pointedCap");
+            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT S M toSeat lookedCap selectedCap pointedCap");
         p.RB = g.AddComponent<Rigidbody>();
         p.RB.mass = 80f;
         p.RB.constraints = RigidbodyConstraints.FreezeRotation;
-        p.CBody = g.AddComponent<CapsuleCollider>();
-        p.CBody.height = 1.8f; p.CBody.radius = 0.3f; p.CBody.center = new Vector3(0f, 0.9f, 0f);
-        p.Feet2 = g.AddComponent<SphereCollider>();
+        p.CBody = Obj("Body", g).AddComponent<CapsuleCollider>();
+        p.CBody.height = 1.8f; p.CBody.radius = 0.3f;
+        p.Feet2 = Obj("Feet", g).AddComponent<SphereCollider>();
         p.Feet2.radius = 0.3f; p.Feet2.center = new Vector3(0f, 0.3f, 0f);
+        p.minBodyRadius = 0.2f; p.maxBodyRadius = 0.3f;
         p.C = new Collider[] { p.CBody, p.Feet2 };
         p.survival = g.Add<survivalscript>();
         p.mass = g.Add<massScript>();
@@ -126,6 +148,10 @@ public static partial class Scenes
         var v = g.Add<visszarako>();
         v.rb = true; v.RB = p.RB; v.importantUnderMapLook = true;
         p.inventory = new List<pickupable> { null, null, null, null };
+        p.LeftLegWalkWayPoints = Points("LeftLegWalk", g, 4);
+        p.RightLegWalkWayPoints = Points("RightLegWalk", g, 4);
+        p.LLSitPose = Points("LLSitPose", g, 4); p.RLSitPose = Points("RLSitPose", g, 4);
+        p.LHSitPose = Points("LHSitPose", g, 4); p.RHSitPose = Points("RHSitPose", g, 4);
 
         // head: the stand, duck and prone points; Th follows THeadLean; the cameras hang under Th
         p.TdefStandPos = At("TdefStandPos", g, 1.6f);
@@ -137,12 +163,18 @@ public static partial class Scenes
         p.THeadDir = At("THeadDir", g, 1.6f);
         p.Th = At("Th", g, 1.6f);
         p.CamParent = At("CamParent", p.Th.gameObject, 0f);
+        p.TWearablePos = Points("Wear", p.Th.gameObject, System.Enum.GetValues(typeof(EWearable)).Length);
         GameObject cam = Obj("MainCamera", p.CamParent.gameObject);
         cam.tag = "MainCamera";
         p.Cam = p.mainCam = cam.AddComponent<Camera>();
+        p.TpickedUpPos = At("TpickedUpPos", cam, 0f); p.TpickedUpPos.localPosition = new Vector3(0f, 0f, 1.2f);
+        p.RH = At("RH", cam, -0.3f); p.RH.localPosition = new Vector3(0.3f, -0.3f, 0.5f);
         cam.AddComponent<AudioListener>();
         p.skyCamera = Obj("SkyCamera", g).AddComponent<Camera>();
         p.farCamera = Obj("FarCamera", cam).AddComponent<Camera>();
+        var mouth = Obj("Mouth", cam).AddComponent<SphereCollider>();
+        mouth.isTrigger = true; mouth.radius = 0.1f;
+        p.drinkCol = mouth;
         p.hiddenCam = Obj("HiddenCamera", cam, false);
         Displays(p.hiddenCam, false, p.hiddenCam.AddComponent<Camera>());
         Displays(cam, true, p.mainCam, p.skyCamera, p.farCamera);
@@ -152,10 +184,11 @@ public static partial class Scenes
         p.canwalljump = Sensor("CanWallJump", g, new Vector3(0f, 1f, 0.4f));
         p.canwalljump2 = Sensor("CanWallJump2", g, new Vector3(0f, 1.7f, 0.4f));
         p.interiorsens = Obj("InteriorSens", g).Add<sens2>("T");
+        p.GTurd = Item("turd");
         p.sensNum = 4;
         p.sensPrefab = Prefab("StandSensor");
         p.sensPrefab.AddComponent<SphereCollider>().isTrigger = true;
-        p.sensPrefab.Add<sens>();
+        p.sensPrefab.Add<sens>("T");
 
         // parts
         p.anim = g.Child<playeranimationscript>("Animation");
@@ -165,7 +198,7 @@ public static partial class Scenes
         p.pointKefe = g.Child<drotkefescript>("PointKefe");
         p.pointKefe.slide = p.pointKefe.gameObject.Add<objSlideOnColliderScript>();
         p.meleeWeaponHandle = g.Child<weaponhandlingscript>("Melee");
-        p.outfit = g.Child<playermodeloutfitscript>("Outfit", "AddTo copyTo");
+        p.outfit = Outfit(Obj("Outfit", g));
         p.screenshot = cam.Add<screenshotscript>("psnext ps");
         p.depthscreenshot = Obj("DepthCamera", cam).Add<screenshotscript>("psnext ps");
         p.ShaderHeatHaze = cam.Add<postprocessingscript>("C");
@@ -174,17 +207,34 @@ public static partial class Scenes
         p.wearedRenderer = g.Child<makeinvisible>("Wear");
         GameObject bladder = Obj("Bladder", g);
         p.bladder = bladder.Add<tankscript>("buildingid");
+        p.bladder.F.maxC = 1f;
         p.piss = Obj("Piss", bladder).Add<tankcapscript>("col player buildingid");
         p.drink = Obj("Drink", bladder).Add<tankcapscript>("col player buildingid");
         p.piss.Tank = p.drink.Tank = p.bladder;
         p.ragdolPos = g.Child<ragdolPosScript>("RagdolPos");
+        p.prefabRagdol = Prefab("Ragdoll");
+        p.prefabRagdol.Add<ragdolPosScript>().head = Obj("Head", p.prefabRagdol).transform;
+        Outfit(p.prefabRagdol);
+        Saved(p.prefabRagdol);
+        GameObject pelvis = Obj("Pelvis", p.prefabRagdol);
+        pelvis.AddComponent<CapsuleCollider>();
+        pelvis.AddComponent<Rigidbody>();
+        pelvis.AddComponent<MeshRenderer>();
 
         p.humStartClips = p.humClips = new[] { (AudioClip)Art(typeof(AudioClip), "hum") };
         p.humStimulValues = new[] { 1f };
         p.FdefMaxSpeed = 4f; p.FrunM = 1.8f; p.FduckM = 0.5f; p.FProneM = 0.25f; p.ctrlDuckValue = 0.5f; p.FGripM = 0.5f;
         p.FspeedM = 1f; p.FairM = 100f; p.FmaxFall = 60f; p.FjumpForce = 300f; p.FHeadLerp = 20f;
-        p.duckValue = 1f; p.deathVelocityChange = 25f; p.FrayRange = 2.5f; p.pointRange = 2.5f; p.CanGetOutDist = 2f;
-        p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
+        p.duckSens = 1f; p.FduckLerp = 3f; p.FduckJumpM = 1f; p.FwallJumpM = 1f; p.FwallJumpM2 = 1f; p.FinverseDuck = 1f; p.FsensLean = 1f; p.FleanDist = 0.5f;
+        p.walkSpeedModifier = 1f; p.walkLerp = 10f; p.walkRotLerp = 10f; p.RightLegWalkOffset = 0.5f;
+        p.walkBobSpeed = 8f; p.walkBobSpeedRB = 1f; p.maxWalkBob = 0.05f; p.walkbobSoundF = 0.04f;
+        p.pickedUpLerp = 10f; p.maxPickupForce = 10f; p.maxPickupDist = 1.5f; p.pickupForceM = 10f; p.dropDist = 3f;
+        p.maxThrowForce = 1f; p.minThrowForce = 0.2f; p.throwForceM = 10f; p.throwForceGain = 1f;
+        p.duckValue = 1f; p.deathVelocityChange = 15f; p.FrayRange = 2.5f; p.pointRange = 2.5f; p.CanGetOutDist = 2f;
+        // the player's own colliders and sensors are on their own layer, which its rays leave out
+        foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;
+        p.useLayer = p.pickupLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer);
+        p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
         return p;
     }
 
@@ -193,6 +243,13 @@ public static partial class Scenes
     {
         var d = g.Add<displaycameratestscript>();
         d.cam = cams; d.mainCam = main;
+    }
+
+    static Transform[] Points(string name, GameObject parent, int n)
+    {
+        var r = new Transform[n];
+        for (int i = 0; i < n; i++) r[i] = Obj(name + i, parent).transform;
+        return r;
     }
 
     static Transform At(string name, GameObject parent, float y)
@@ -208,7 +265,7 @@ public static partial class Scenes
         g.transform.localPosition = at;
         var c = g.AddComponent<SphereCollider>();
         c.isTrigger = true; c.radius = 0.25f;
-        return g.Add<sens>();
+        return g.Add<sens>("T");
     }
 
     /// <summary>itemdatabase's tables: one blank prefab of each kind the code spawns.</summary>
@@ -226,18 +283,21 @@ public static partial class Scenes
         GameObject g = Prefab(name);
         g.AddComponent<BoxCollider>();
         g.AddComponent<Rigidbody>();
-        g.Add<tosaveitemscript>();
-        g.Add<pickupable>();
+        Saved(g);
+        g.Add<pickupable>("disableThisWhenStored parentBeforeMount").canInventory = true;
         g.Add<massScript>();
         return g;
     }
+
+    /// <summary>The save script of a saved object (its own transform measures distance; parts are found on the object).</summary>
+    static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
 
     static GameObject Building(string name)
     {
         GameObject g = Prefab(name);
         g.Add<terrainHeightAlignToBuildingScript>();
         g.Add<buildingscript>();
-        g.Add<tosaveitemscript>();
+        Saved(g);
         return g;
     }
 
@@ -251,6 +311,7 @@ public static partial class Scenes
         s.randomSeed = true;
         s.world = world.transform;
         s.world2 = M.mainWorld;
+        s.terrainParent = Obj("Terrain", world).transform;
         s.importantObjs = new List<ImportantObj> { new ImportantObj { T = p.transform } };
         s.edgeOfWorld = 1e6f; s.edgeOfWorldGradient = 1000f; s.edgeOfWorldWarpDist = 1e6f; s.edgeOfWorldWarpOffset = 100f;
         s.defTerrainSize = 200f; s.defDistantTerrainSize = 1000f; s.defDistantTerrain2Size = 3000f;
@@ -289,7 +350,7 @@ public static partial class Scenes
         s.HomeSick = road.homesick = home;
         home.Road = road; home.dist = 50000f;
         home.FirstHome = Obj("FirstHome", start).transform;
-        home.FirstHome.gameObject.Add<tosaveitemscript>("outfit slideOnCollider");
+        Saved(home.FirstHome.gameObject);
 
         // scattered objects: mountains, small objects, desert towers and desert buildings
         s.mountainGeneration = M.objCountMountain = Scatter("Mountains", gen, s, 800f, 0.3f, 1);
@@ -306,6 +367,7 @@ public static partial class Scenes
         weeds.prefab.AddComponent<SphereCollider>();
         weeds.prefab.AddComponent<Rigidbody>();
         weeds.prefab.Add<thumbleweedScript>();
+        Saved(weeds.prefab);
         weeds.minTime = 20f; weeds.maxTime = 60f; weeds.radius = 80f; weeds.height = 1f; weeds.maxCount = 5;
 
         var t = Obj("TemporaryTurnOffGeneration", gen).Add<temporaryTurnOffGeneration>();
@@ -317,6 +379,7 @@ public static partial class Scenes
         t.AISPAWN.prefab.AddComponent<SphereCollider>();
         t.AISPAWN.prefab.AddComponent<Rigidbody>();
         t.AISPAWN.prefab.Add<nyulscript>();
+        Saved(t.AISPAWN.prefab);
         t.AISPAWN.prefab.Add<breakablescript>();
         t.AISPAWN.prefab.Add<sensoryscript>();
         t.AISPAWN.prefab.Add<aiscript>();

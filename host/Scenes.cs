@@ -19,7 +19,7 @@ public static partial class Scenes
         canvas.AddComponent<Canvas>();
         GameObject main = Obj("MainMenu");
         main.Add<ls>();
-        var m2 = main.Add<mainScript2>();
+        main.Add<mainScript2>();
         var mm = main.Add<mainmenuscript>();
         mm.gsettings = GameModeSettings(main);
         mm.Settings = SettingsScreen(canvas);
@@ -85,8 +85,16 @@ public static partial class Scenes
         s.lobby.PrefabLobby = ListEntry("LobbyEntry");
         s.lobby.PrefabPlayer = ListEntry("PlayerEntry");
         GameObject avatar = Prefab("MPPlayer");
-        avatar.Add<playermodeloutfitscript>();
-        avatar.Add<mpplayerscript>();
+        Outfit(avatar);
+        avatar.Add<massScript>();
+        avatar.Child<playeranimationscript>("Animation");
+        var mp = avatar.Add<mpplayerscript>();
+        mp.CBody = Obj("Body", avatar).AddComponent<CapsuleCollider>();
+        mp.HeadCollider = At("HeadCollider", avatar, 1.6f);
+        mp.cols = new Collider[] { mp.CBody, mp.HeadCollider.gameObject.AddComponent<SphereCollider>() };
+        mp.THead = At("Head", avatar, 1.6f);
+        mp.TProneHeadPos = At("ProneHead", avatar, 0.4f);
+        mp.minBodyRadius = 0.2f; mp.maxBodyRadius = 0.3f;
         Obj("Name", avatar).Add<helptextscript>();
         s.syncplayer.playerPrefab = avatar;
     }

@@ -209,20 +209,22 @@ namespace UnityEngine
             }
             else o.destroyed = true;
         }
-        static void Ending(MonoBehaviour b, bool active)
+        // Sibling components stay usable until every OnDestroy on their object has run, as in the engine.
+        static void Ending(MonoBehaviour b, bool active, bool mark = true)
         {
             if (b.awoken && !b.destroyed)
             {
                 if (active && b.enabledField) Call(b, "OnDisable");
                 Call(b, "OnDestroy");
             }
-            b.destroyed = true;
+            if (mark) b.destroyed = true;
             foreach (Coroutine co in coroutines) if (co.owner == b) co.done = true;
         }
         static void Teardown(GameObject g, bool active)
         {
-            if (g.destroyed) return;
-            foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b) Ending(b, active);
+            if (g.destroyed || g.tearing) return;
+            g.tearing = true;
+            foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour b) Ending(b, active, false);
             foreach (Transform t in g.transform.children.ToArray()) Teardown(t.gameObject, active && t.gameObject.activeSelf);
             foreach (Component c in g.components) c.destroyed = true;
             g.destroyed = true;

@@ -47,7 +47,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool keep, asset, activeField = true;
+        internal bool keep, asset, activeField = true, tearing;
         public Transform transform { get; internal set; }
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";

@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issues 5 and 6: world generation and the running world, in the host's game scene entered from
+// the menu (its DataFromMenu object carries the seed).
+public class WorldTests
+{
+    static mainscript Game(int seed, int frames = 2)
+    {
+        Engine.Reset();
+        Scenes.Register();
+        DataFromMenuScript d = new GameObject("DataFromMenu").AddComponent<DataFromMenuScript>();
+        d.seed = seed;
+        d.startcar = itemdatabase.CarType.car01;
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(frames);
+        return mainscript.M;
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Frame();
+    }
+
+    /// <summary>Runs frames until the tiles around the player exist.</summary>
+    static void Ready()
+    {
+        Frames(1);
+        for (int i = 0; i < 300 && mainscript.M.terrainManager.wait; i++)
+            Engine.Frame();
+        Assert.False(mainscript.M.terrainManager.wait);
+    }
+
+    static TerrainGenerator TG => TerrainGenerator.TG;
+    static TerrainGenerationSettings S => TerrainGenerationSettings.staticReference;
+
+    static float Ground(Vector3 w) => (float)(mainscript.M.mainWorld.coord.y + TG.GetTerrainHeightWorld(new Vector2(w.x, w.z), true, true, true));
+
+    static void MovePlayer(Vector3 by)
+    {
+        mainscript.M.player.transform.position += by;
+        Ready();
+    }
+
+    static TerrainGenerator.tile Tile(Vector2 local) => TG.allterrains.FirstOrDefault(t => t.d == 0 && t.pos == local);
+
+    [Fact]
+    public void TilesAroundThePlayerHaveTheQueriedHeightsGoWhenFarAndFollowTheSeed()
+    {
+        Game(7);
+        Ready();
+        Assert.Equal(S.Terrain.terrainNeeded, TG.allterrains.Count(t => t.d == 0));
+        foreach (TerrainGenerator.tile t in TG.allterrains.Where(t => t.d == 0).Take(8))
+            foreach (Vector3 v in t.mesh.vertices)
+            {
+                Vector3 w = t.g.transform.TransformPoint(v);
+                Assert.True(Math.Abs(w.y - Ground(w)) < 0.01f, $"{w} {Ground(w)}");
+            }
+        Vector3[] first = Tile(Vector2.zero).mesh.vertices;
+
+        MovePlayer(new Vector3(2000f, 0f, 0f));
+        Assert.Null(Tile(Vector2.zero));
+        Assert.NotNull(Tile(new Vector2(2000f, 0f)));
+
+        Game(7);
+        Ready();
+        Assert.Equal(first, Tile(Vector2.zero).mesh.vertices);
+        Game(8);
+        Ready();
+        Assert.NotEqual(first.Select(v => v.y), Tile(Vector2.zero).mesh.vertices.Select(v => v.y));
+    }
+
+    [Fact]
+    public void TheRoadIsTheSameForASeedIsPlacedNearThePlayerAndFoundNearAPoint()
+    {
+        Game(7);
+        roadGenScript r = S.roadGens[0];
+        double[] path = r.roads.Take(r.calcNum).Select(c => c.posX + c.posZ * 7).ToArray();
+        Ready();
+        Frames(60);
+        Assert.True(r.placedRoadCount > 0);
+        Assert.All(r.EzekenVanUt, i => Assert.NotNull(r.roadList[i]));
+        roadclass seg = r.roads[5];
+        Vector2 at = new Vector2((float)(r.world2.coord.x + seg.posX - mainscript.M.mainWorld.coord.x), (float)(r.world2.coord.z + seg.posZ - mainscript.M.mainWorld.coord.z));
+        Assert.Contains(5, TG.GetNearRoads(at + Vector2.right * 5f, 100f, 0));
+        Assert.Empty(TG.GetNearRoads(at + Vector2.right * 5000f, 100f, 0));
+
+        MovePlayer(new Vector3(2000f, 0f, -2000f));
+        Frames(200);
+        Assert.Equal(0, r.placedRoadCount);
+
+        Game(8);
+        Assert.NotEqual(path, S.roadGens[0].roads.Take(path.Length).Select(c => c.posX + c.posZ * 7).ToArray());
+        Game(7);
+        Assert.Equal(path, S.roadGens[0].roads.Take(path.Length).Select(c => c.posX + c.posZ * 7).ToArray());
+    }
+
+    [Fact]
+    public void RoadBuildingsAreTheSameForASeedAndStandOnFlattenedGroundWithTheirStateSaved()
+    {
+        Game(7);
+        roadBuildingScript rb = S.roadBuildingGeneration;
+        var list = rb.buildings.Take(30).Select(b => (b.px, b.pz, b.ry, b.tipus)).ToList();
+        Game(7, 1);
+        terrainHeightAlignToBuildingScript flat = itemdatabase.d.buildings[0].GetComponent<terrainHeightAlignToBuildingScript>();
+        flat.flatRange = 15f;
+        flat.blendRange = 40f;
+        Ready();
+        rb = S.roadBuildingGeneration;
+        Assert.Equal(list, rb.buildings.Take(30).Select(b => (b.px, b.pz, b.ry, b.tipus)));
+
+        roadBuildingScript.buildinginmemory b0 = rb.buildings[0];
+        Vector3 at = new Vector3((float)(rb.road.world2.coord.x + b0.px), 0f, (float)(rb.road.world2.coord.z + b0.pz));
+        MovePlayer(at - mainscript.M.player.transform.position + Vector3.right * 60f);
+        Frames(20);
+        GameObject g = rb.placedBuildings[0];
+        Vector3 c = g.transform.position;
+        Assert.True(Math.Abs(Ground(c) - c.y) < 0.01f);
+        float size = S.Terrain.tileSize;
+        TerrainGenerator.tile t = Tile(new Vector2(Mathf.Round((c.x - (float)mainscript.M.mainWorld.coord.x) / size) * size, Mathf.Round((c.z - (float)mainscript.M.mainWorld.coord.z) / size) * size));
+        Vector3 v = t.mesh.vertices.Select(x => t.g.transform.TransformPoint(x)).OrderBy(x => new Vector2(x.x - c.x, x.z - c.z).sqrMagnitude).First();
+        Assert.Equal(c.y, v.y, 2);
+        Assert.True(savedatascript.d.data.BuildingsRoad.ContainsKey(g.GetComponent<buildingscript>().pos));
+    }
+
+    [Fact]
+    public void ObjectGeneratorsPlaceNearRemoveFarAndStopWhenOff()
+    {
+        Game(7);
+        Ready();
+        Frames(100);
+        ObjectGenerationScript og = S.objGeneration;
+        List<GameObject> placed = mainscript.M.world.GetComponentsInChildren<Transform>().Where(x => x.name.StartsWith("Objects0")).Select(x => x.gameObject).ToList();
+        Assert.True(og.objCount > 0);
+        Assert.Equal(og.objCount, placed.Count);
+        Assert.All(placed, p => Assert.True(Math.Abs(Ground(p.transform.position) - p.transform.position.y) < 0.01f));
+
+        MovePlayer(new Vector3(2000f, 0f, 0f));
+        Frames(100);
+        Assert.All(placed, p => Assert.True(p == null));
+        Assert.True(og.objCount > 0);
+
+        og.generate = false;
+        Frames(2);
+        Assert.Equal(0, og.objCount);
+        MovePlayer(new Vector3(0f, 0f, 1500f));
+        Frames(50);
+        Assert.Equal(0, og.objCount);
+    }
+
+    [Fact]
+    public void WorldStartPutsTheStartObjectsOnTheGroundAndKeepsOnlyTheChosenCar()
+    {
+        Game(7, 1);
+        GameObject fix = new GameObject("fix");
+        fix.transform.position = new Vector3(30f, 5f, 40f);
+        S.StartObjsFix = new[] { fix.transform };
+        Frames(2);
+        Assert.True(S.started);
+        Assert.Equal(Ground(fix.transform.position), fix.transform.position.y, 3);
+        Assert.Equal(Ground(S.StartObjs[0].position), S.StartObjs[0].position.y, 3);
+        Assert.True(S.StartCar01 != null && S.StartCar01.activeSelf);
+        Assert.True(S.StartCar02 == null && S.StartCar10k == null);
+    }
+
+    [Fact]
+    public void RecenteringShiftsTheWorldBackAndTheGeneratedWorldStaysTheSame()
+    {
+        Game(7);
+        mainscript.M.nemvissza = true;
+        MovePlayer(new Vector3(3000f, 0f, 0f));
+        Transform p = mainscript.M.player.transform;
+        Vector3 local = mainscript.M.world.InverseTransformPoint(p.position);
+        float ground = Ground(p.position) - mainscript.M.world.position.y;
+        List<TerrainGenerator.tile> tiles = TG.allterrains.ToList();
+        Vector3[] at = tiles.Select(t => t.g.transform.position - mainscript.M.world.position).ToArray();
+
+        mainscript.M.nemvissza = false;
+        Frames(150);
+        Assert.True(p.position.magnitude < 2500f);
+        Vector3 moved = mainscript.M.world.InverseTransformPoint(p.position) - local;
+        Assert.True(new Vector2(moved.x, moved.z).magnitude < 0.1f, moved.ToString());
+        Assert.Equal(ground, Ground(p.position) - mainscript.M.world.position.y, 2);
+        Assert.Equal(tiles, TG.allterrains);
+        for (int i = 0; i < tiles.Count; i++)
+            Assert.True((tiles[i].g.transform.position - mainscript.M.world.position - at[i]).magnitude < 0.01f);
+    }
+
+    /// <summary>Puts the day's clock at t seconds (the developer's time scrub) and runs a step.</summary>
+    static void Clock(napszakvaltakozas n, float t)
+    {
+        n.SetStartTime(t - Time.timeSinceLevelLoad + n.startTime);
+        Frames(2);
+    }
+
+    [Fact]
+    public void DayAndNightFollowTheClockLightTheLampsAtNightAndRunFasterAsleep()
+    {
+        mainscript m = Game(7);
+        Ready();
+        napszakvaltakozas n = m.napszak;
+        kozlampa lamp = S.roadGens[0].roadList[S.roadGens[0].EzekenVanUt[0]].koz;
+        lamp.electronics.output = 1f;
+        m.kozlampakOn = true;
+        float t0 = n.t;
+        Frames(50);
+        Assert.InRange(n.t - t0, 0.9f, 1.1f);
+
+        Clock(n, 60f);
+        Assert.True(n.reggeledik);
+        Clock(n, 400f);
+        Assert.True(n.nappal);
+        Assert.InRange(n.Sun.intensity, n.dayIntensity, n.noonIntensity);
+        Assert.Equal(n.dayAmbient, RenderSettings.ambientLight.r, 3);
+        Assert.Equal(n.fogDensityDays[0] * m.DDS.fogModifier, RenderSettings.fogDensity, 5);
+        Assert.False(lamp.GLight.activeSelf);
+        Clock(n, 700f);
+        Assert.True(n.esteledik);
+        Clock(n, 900f);
+        Assert.True(n.este);
+        Assert.Equal(n.nightIntensity, n.Sun.intensity, 3);
+        Assert.Equal(n.nightAmbient, RenderSettings.ambientLight.r, 3);
+        Assert.True(m.kozlampakSwitchedOn && lamp.GLight.activeSelf);
+
+        Clock(n, 100f);
+        t0 = n.t;
+        m.sleepEndTime = Time.time + 20f;
+        m.sleeping = true;
+        Frames(50);
+        Assert.True(n.t - t0 > 10f);
+    }
+
+    [Fact]
+    public void ASandstormComesAfterItsWaitFollowsTheGroundLivesByItsBiomeAndPushesBodies()
+    {
+        mainscript m = Game(7);
+        Ready();
+        sandstormscript prefab = itemdatabase.d.storms[0].GetComponent<sandstormscript>();
+        prefab.radius = 100f;
+        prefab.windForce = 500f;
+        prefab.windLm = ~0;
+        prefab.lifeGain = 0.5f;
+        prefab.lifeLossOnOtherBiome = 5f;
+        prefab.destroyDist = 5000f;
+        prefab.life = 0.5f;
+        m.sandStormSpawn.lastTime = Time.time;
+        m.sandStormSpawn.nextTime = 0.5f;
+        Frames(20);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<sandstormscript>());
+        Frames(10);
+        sandstormscript st = UnityEngine.Object.FindObjectOfType<sandstormscript>();
+        Vector3 d = st.transform.position - m.player.transform.position;
+        Assert.InRange(new Vector2(d.x, d.z).magnitude, 900f, 1100f);
+
+        GameObject box = new GameObject("box");
+        box.transform.position = m.player.transform.position + Vector3.right * 3f;
+        box.AddComponent<BoxCollider>();
+        Rigidbody rb = box.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+        st.transform.position = box.transform.position;
+        st.speed = 0f;
+        st.biome = TG.GetBiome(st.transform.position, true);
+        Frames(80);
+        Assert.Equal(m.world.position.y + TG.GetTerrainHeight(new Vector2(st.transform.position.x, st.transform.position.z), true, true, true), st.transform.position.y, 3);
+        Assert.True(st.life > 0.9f);
+        Assert.True(rb.velocity.magnitude > 0f);
+
+        st.biome = st.biome + 1;
+        Frames(5);
+        Assert.True(st.life < 0.9f);
+        Frames(30);
+        Assert.True(st == null);
+    }
+
+    [Fact]
+    public void ATumbleweedSpawnsNearThePlayerAndIsSavedOnlyInsideWalls()
+    {
+        mainscript m = Game(7);
+        Ready();
+        thumbleweedMain.s.Spawn(true);
+        thumbleweedMain.s.Spawn(true);
+        Frames(2);
+        thumbleweedScript[] w = UnityEngine.Object.FindObjectsOfType<thumbleweedScript>();
+        Assert.Equal(2, w.Length);
+        foreach (thumbleweedScript t in w)
+        {
+            Vector3 d = t.transform.position - m.player.transform.position;
+            Assert.Equal(thumbleweedMain.s.radius, new Vector2(d.x, d.z).magnitude, 1);
+        }
+        GameObject walls = new GameObject("walls");
+        walls.transform.position = w[1].transform.position;
+        BoxCollider c = walls.AddComponent<BoxCollider>();
+        c.size = Vector3.one * 10f;
+        m.interiorCols.Add(c);
+        int out0 = w[0].GetComponent<tosaveitemscript>().idInSave, in1 = w[1].GetComponent<tosaveitemscript>().idInSave;
+        UnityEngine.Object.Destroy(w[0].gameObject);
+        UnityEngine.Object.Destroy(w[1].gameObject);
+        Frames(1);
+        Assert.False(savedatascript.d.data.farStuff.ContainsKey(out0));
+        Assert.True(savedatascript.d.data.farStuff.ContainsKey(in1));
+    }
+
+    [Fact]
+    public void AmbientSoundsFollowTheDayAndAFlyerFliesWithinItsRange()
+    {
+        mainscript m = Game(7);
+        Ready();
+        GameObject g = new GameObject("ambience");
+        g.SetActive(false);
+        soundplayscript sp = g.AddComponent<soundplayscript>();
+        sp.SSource = g.AddComponent<AudioSource>();
+        sp.nap = m.napszak;
+        sp.chance = 1f; sp.minTime = sp.maxTime = 1000f; sp.minVolume = sp.maxVolume = 1f;
+        sp.nappal = sp.este = true;
+        sp.maxLerpNappal = sp.maxLerpEste = 1f;
+        AudioClip day = AudioClip.Create("day", 10, 1, 44100, false), night = AudioClip.Create("night", 10, 1, 44100, false);
+        sp.clipsNappal = new List<AudioClip> { day };
+        sp.clipsEste = new List<AudioClip> { night };
+        Clock(m.napszak, 400f);
+        g.SetActive(true);
+        Frames(2);
+        Assert.Same(day, sp.SSource.clip);
+        sp.SSource.Stop();
+        sp.lastTime = -1000f;
+        Clock(m.napszak, 900f);
+        Assert.Same(night, sp.SSource.clip);
+
+        GameObject f = new GameObject("flyer");
+        f.SetActive(false);
+        f.transform.position = m.player.transform.position + Vector3.up * 30f;
+        Rigidbody rb = f.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+        randomFlyer fl = f.AddComponent<randomFlyer>();
+        fl.minTime = 1f; fl.maxTime = 2f; fl.minRange = 5f; fl.maxRange = 20f; fl.maxRangeFromStart = 25f;
+        fl.minSpeed = fl.maxSpeed = 5f; fl.velocityLerp = fl.rotLerp = 5f; fl.soundMinTime = fl.soundMaxTime = 1000f;
+        Vector3 start = f.transform.position;
+        f.SetActive(true);
+        float moved = 0f;
+        for (int i = 0; i < 300; i++)
+        {
+            Engine.Frame();
+            moved = Mathf.Max(moved, (f.transform.position - start).magnitude);
+            Assert.True((f.transform.position - start).magnitude < 30f);
+        }
+        Assert.True(moved > 3f);
+    }
+}
