@@ -29,11 +29,14 @@ public static partial class Scenes
         M.sleepCamRingMin = 5f; M.sleepCamRingMax = 10f; M.sleepCamHeightMin = 1f; M.sleepCamHeightMax = 3f;
         M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1;
         M.showcrosshair2 = true;
-        M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
+        M.pourSpeed = 10f; M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();
         dc.isCanvas = true; dc.canv = new[] { canvas.GetComponent<Canvas>() };
         main.Add<soundMainScript>().clips = Sounds();
+        M.walkSounds = new List<mainscript.walkSound>();
+        foreach (var _ in System.Enum.GetValues(typeof(mainscript.walkSoundType)))
+            M.walkSounds.Add(new mainscript.walkSound { volume = 1f, clips = new List<AudioClip> { (AudioClip)Art(typeof(AudioClip), "step") } });
         M.napszak = DayNight(main);
         M.Audio = Prefab("OneShotAudio");
         M.Audio.AddComponent<AudioSource>();
@@ -129,6 +132,7 @@ public static partial class Scenes
         GameObject g = Obj("Player");
         g.tag = "Player";
         g.transform.position = new Vector3(0f, 2f, 0f);
+        var input = g.Add<inputscript>(); // reads the devices before the controller's Update
         var p = g.Add<fpscontroller>("T G spawnedRagdol usingHand nearestHand nearestLeg targetParent currentTarget weaponIcon interiorRB TpickedUp parentRigidbody"
             + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT S M toSeat lookedCap selectedCap pointedCap");
         p.RB = g.AddComponent<Rigidbody>();
@@ -142,7 +146,8 @@ public static partial class Scenes
         p.C = new Collider[] { p.CBody, p.Feet2 };
         p.survival = g.Add<survivalscript>();
         p.mass = g.Add<massScript>();
-        p.input = g.Add<inputscript>();
+        p.mass.mass = 80f;
+        p.input = input;
         g.Add<S3DCamsHandlerScript>("RL RR");
         p.Tb = g.transform;
         var v = g.Add<visszarako>();
@@ -211,6 +216,7 @@ public static partial class Scenes
         p.piss = Obj("Piss", bladder).Add<tankcapscript>("col player buildingid");
         p.drink = Obj("Drink", bladder).Add<tankcapscript>("col player buildingid");
         p.piss.Tank = p.drink.Tank = p.bladder;
+        p.drink.radius = 2f; p.drink.valve = 1f; p.drinkModifier = 1f;
         p.ragdolPos = g.Child<ragdolPosScript>("RagdolPos");
         p.prefabRagdol = Prefab("Ragdoll");
         p.prefabRagdol.Add<ragdolPosScript>().head = Obj("Head", p.prefabRagdol).transform;
@@ -224,12 +230,12 @@ public static partial class Scenes
         p.humStartClips = p.humClips = new[] { (AudioClip)Art(typeof(AudioClip), "hum") };
         p.humStimulValues = new[] { 1f };
         p.FdefMaxSpeed = 4f; p.FrunM = 1.8f; p.FduckM = 0.5f; p.FProneM = 0.25f; p.ctrlDuckValue = 0.5f; p.FGripM = 0.5f;
-        p.FspeedM = 1f; p.FairM = 100f; p.FmaxFall = 60f; p.FjumpForce = 300f; p.FHeadLerp = 20f;
+        p.FspeedM = 1f; p.FairM = 100f; p.FmaxFall = 60f; p.FjumpForce = 20000f; p.FHeadLerp = 20f;
         p.duckSens = 1f; p.FduckLerp = 3f; p.FduckJumpM = 1f; p.FwallJumpM = 1f; p.FwallJumpM2 = 1f; p.FinverseDuck = 1f; p.FsensLean = 1f; p.FleanDist = 0.5f;
         p.walkSpeedModifier = 1f; p.walkLerp = 10f; p.walkRotLerp = 10f; p.RightLegWalkOffset = 0.5f;
         p.walkBobSpeed = 8f; p.walkBobSpeedRB = 1f; p.maxWalkBob = 0.05f; p.walkbobSoundF = 0.04f;
         p.pickedUpLerp = 10f; p.maxPickupForce = 10f; p.maxPickupDist = 1.5f; p.pickupForceM = 10f; p.dropDist = 3f;
-        p.maxThrowForce = 1f; p.minThrowForce = 0.2f; p.throwForceM = 10f; p.throwForceGain = 1f;
+        p.maxThrowForce = 1f; p.minThrowForce = 0.2f; p.throwForceM = 500f; p.throwForceGain = 1.5f;
         p.duckValue = 1f; p.deathVelocityChange = 15f; p.FrayRange = 2.5f; p.pointRange = 2.5f; p.CanGetOutDist = 2f;
         // the player's own colliders and sensors are on their own layer, which its rays leave out
         foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;

@@ -83,6 +83,7 @@ public static partial class Scenes
         GameObject mpcanv = Obj("MPCanvas", g);
         s.lobby.mpcanv = mpcanv.AddComponent<Canvas>();
         s.lobby.PrefabLobby = ListEntry("LobbyEntry");
+        Obj("Lock", s.lobby.PrefabLobby, false);
         s.lobby.PrefabPlayer = ListEntry("PlayerEntry");
         GameObject avatar = Prefab("MPPlayer");
         Outfit(avatar);
@@ -95,7 +96,7 @@ public static partial class Scenes
         mp.THead = At("Head", avatar, 1.6f);
         mp.TProneHeadPos = At("ProneHead", avatar, 0.4f);
         mp.minBodyRadius = 0.2f; mp.maxBodyRadius = 0.3f;
-        Obj("Name", avatar).Add<helptextscript>();
+        Obj("Name", avatar).Add<helptextscript>().isFix = true;
         s.syncplayer.playerPrefab = avatar;
     }
 

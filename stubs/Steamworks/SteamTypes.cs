@@ -30,11 +30,11 @@ namespace Steamworks
     public enum EVoiceResult { k_EVoiceResultOK = 0, k_EVoiceResultNotInitialized = 1, k_EVoiceResultNotRecording = 2, k_EVoiceResultNoData = 3 }
 
     public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
-    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_rgfChatPermissions; public bool m_bLocked; public uint m_EChatRoomEnterResponse; }
+    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_EChatRoomEnterResponse; }
     public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
     public struct LobbyChatUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDUserChanged; public ulong m_ulSteamIDMakingChange; public uint m_rgfChatMemberStateChange; }
     public struct P2PSessionRequest_t { public CSteamID m_steamIDRemote; }
-    public struct P2PSessionConnectFail_t { public CSteamID m_steamIDRemote; public byte m_eP2PSessionError; }
+    public struct P2PSessionConnectFail_t { public byte m_eP2PSessionError; }
 
     // Handlers registered with Create get every posted T when SteamAPI.RunCallbacks runs; one whose target script was destroyed is dropped.
     public sealed class Callback<T>
@@ -44,7 +44,6 @@ namespace Steamworks
         DispatchDelegate func;
         public static Callback<T> Create(DispatchDelegate func) { var c = new Callback<T> { func = func }; all.Add(c); return c; }
         public void Unregister() => all.Remove(this);
-        public void Dispose() => Unregister();
         static Callback() { SteamAPI.OnShutdown += () => all.Clear(); }
         internal static void Post(T v)
         {

@@ -8,7 +8,6 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> pars = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { pars[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => pars.TryGetValue(name, out value);
     }
     public class AudioMixerGroup : Object { }
 }
@@ -72,7 +71,5 @@ namespace UnityEngine
         public void Play() { float t = paused ? pos : 0f; paused = false; playing = true; time = t; }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
         public void Stop() { playing = paused = false; pos = 0f; }
-        public void Pause() { if (playing && !paused) { pos = Elapsed; paused = true; } }
-        public void UnPause() { if (paused) { paused = false; time = pos; } }
     }
 }

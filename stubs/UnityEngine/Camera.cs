@@ -20,16 +20,6 @@ namespace UnityEngine
         public MonoOrStereoscopicEye stereoActiveEye = MonoOrStereoscopicEye.Mono;
         Matrix4x4? customProjection;
 
-        public static Camera main
-        {
-            get
-            {
-                foreach (var c in Object.FindObjectsOfType<Camera>())
-                    if (c != null && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera") return c;
-                return null;
-            }
-        }
-
         public int pixelWidth => Mathf.RoundToInt(rect.width * (targetTexture != null ? targetTexture.width : Screen.width));
         public int pixelHeight => Mathf.RoundToInt(rect.height * (targetTexture != null ? targetTexture.height : Screen.height));
         public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
@@ -68,13 +58,6 @@ namespace UnityEngine
             float x = l.x / (z * t * aspect), y = l.y / (z * t);
             return new Vector3(PixelX + (x + 1f) * 0.5f * pixelWidth, PixelY + (y + 1f) * 0.5f * pixelHeight, l.z);
         }
-        public Ray ViewportPointToRay(Vector3 pos)
-        {
-            float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            Vector3 d = transform.rotation * new Vector3((pos.x * 2f - 1f) * t * aspect, (pos.y * 2f - 1f) * t, 1f);
-            return new Ray(transform.position + d * nearClipPlane, d.normalized);
-        }
-        public Ray ScreenPointToRay(Vector3 pos) => ViewportPointToRay(new Vector3((pos.x - PixelX) / Mathf.Max(1, pixelWidth), (pos.y - PixelY) / Mathf.Max(1, pixelHeight), 0f));
 
         public void Render() { }
         public bool RenderToCubemap(RenderTexture cubemap) => true;

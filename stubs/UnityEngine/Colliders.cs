@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine: Collider and its kinds (box, sphere, capsule, mesh, wheel) with real shapes for the physics queries; Collision, ContactPoint, PhysicMaterial.
+// Stand-in for the Unity engine: Collider and its kinds (box, sphere, capsule, mesh, wheel) with real shapes for the physics queries, triggers and resting contact; Collision, ContactPoint, PhysicMaterial.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -20,6 +21,29 @@ namespace UnityEngine
         internal virtual Vector3 Closest(Vector3 p) => transform.position;
         internal virtual bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) { t = 0; n = default; return false; }
         internal virtual Vector3[] Extremes() => new[] { transform.position };
+        // The convex core of the solid (point, segment or box) grown by r; null for a mesh.
+        internal virtual Func<Vector3, Vector3> Core(out float r) { r = 0f; return null; }
+        // Signed distance of p to the surface (negative inside) and the outward normal; false when no surface is within reach.
+        internal virtual bool Surface(Vector3 p, float reach, out Vector3 n, out float sd)
+        {
+            n = Vector3.up; sd = 0f;
+            var core = Core(out float r);
+            if (core == null) return false;
+            Vector3 v = p - core(p);
+            float m = v.magnitude;
+            if (m > 1e-6f) n = v / m;
+            sd = m - r;
+            return true;
+        }
+        // Points (grown by r) that stand for this collider on a moving body when it meets `other`.
+        internal virtual Vector3[] Samples(Collider other, out float r) { r = 0f; return Extremes(); }
+        internal static bool Overlaps(Collider a, Collider b)
+        {
+            var core = a.Core(out float r);
+            if (core != null) return Distance(core, b, b.bounds.center) <= r + 1e-4f;
+            core = b.Core(out r);
+            return core != null ? Distance(core, a, a.bounds.center) <= r + 1e-4f : a.bounds.Intersects(b.bounds);
+        }
 
         public Vector3 ClosestPoint(Vector3 position) => Closest(position);
         public Bounds bounds
@@ -47,8 +71,10 @@ namespace UnityEngine
             Vector3 a = core(start), b = c.Closest(a);
             for (int i = 0; i < 24; i++)
             {
-                Vector3 a2 = core(b), b2 = c.Closest(a2);
-                bool done = (a2 - a).sqrMagnitude < 1e-10f && (b2 - b).sqrMagnitude < 1e-10f;
+                Vector3 a2 = core(b);
+                if ((a2 - a).sqrMagnitude < 1e-10f) break;
+                Vector3 b2 = c.Closest(a2);
+                bool done = (b2 - b).sqrMagnitude < 1e-10f;
                 a = a2; b = b2;
                 if (done) break;
             }
@@ -146,6 +172,22 @@ namespace UnityEngine
         internal override Vector3 Closest(Vector3 p) => BoxClosest(center, size, p);
         internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => BoxRay(center, size, o, d, max, out t, out n);
         internal override Vector3[] Extremes() => BoxCorners(center, size);
+        internal override Func<Vector3, Vector3> Core(out float r) { r = 0f; return Closest; }
+        internal override bool Surface(Vector3 p, float reach, out Vector3 n, out float sd)
+        {
+            Vector3 h = size * 0.5f, l = transform.InverseTransformPoint(p) - center, q = Vector3.Max(-h, Vector3.Min(h, l));
+            Vector3 w = p - transform.TransformPoint(center + q);
+            sd = w.magnitude;
+            if (sd > 1e-6f) { n = w / sd; return true; }
+            int k = 0;
+            for (int i = 1; i < 3; i++) if (h[i] - Mathf.Abs(l[i]) < h[k] - Mathf.Abs(l[k])) k = i;
+            Vector3 e = Vector3.zero;
+            e[k] = l[k] < 0f ? -1f : 1f;
+            q = l; q[k] = e[k] * h[k];
+            n = transform.rotation * e;
+            sd = -(p - transform.TransformPoint(center + q)).magnitude;
+            return true;
+        }
     }
 
     public class SphereCollider : Collider
@@ -162,6 +204,8 @@ namespace UnityEngine
         }
         internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => RaySphere(o, d, WorldCenter, WorldRadius, max, out t, out n);
         internal override Vector3[] Extremes() { Vector3 c = WorldCenter, r = Vector3.one * WorldRadius; return new[] { c - r, c + r }; }
+        internal override Func<Vector3, Vector3> Core(out float r) { Vector3 c = WorldCenter; r = WorldRadius; return _ => c; }
+        internal override Vector3[] Samples(Collider other, out float r) { r = WorldRadius; return new[] { WorldCenter }; }
     }
 
     public class CapsuleCollider : Collider
@@ -169,7 +213,7 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f, height = 2f;
         public int direction = 1;
-        void Seg(out Vector3 a, out Vector3 b, out float r)
+        internal void Seg(out Vector3 a, out Vector3 b, out float r)
         {
             Vector3 s = LossyScale(transform), ax = Vector3.zero;
             ax[direction] = 1f;
@@ -197,26 +241,148 @@ namespace UnityEngine
             Vector3 e = Vector3.one * r;
             return new[] { a - e, a + e, b - e, b + e };
         }
+        internal override Func<Vector3, Vector3> Core(out float r) { Seg(out var a, out var b, out r); return p => OnSegment(a, b, p); }
+        internal override Vector3[] Samples(Collider other, out float r)
+        {
+            Seg(out var a, out var b, out r);
+            return new[] { a, (a + b) * 0.5f, b };
+        }
     }
 
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh;
-        internal override Vector3 Closest(Vector3 p) => sharedMesh == null ? new Vector3(float.MaxValue, float.MaxValue, float.MaxValue) : BoxClosest(sharedMesh.bounds.center, sharedMesh.bounds.size, p);
+        Mesh mesh;
+        // As in the engine, the collider keeps the mesh data it was given (read on first use after each assignment).
+        public Mesh sharedMesh { get => mesh; set { mesh = value; if (value != null) Baked.table.Remove(value); } }
+        Baked B => mesh == null ? null : Baked.table.GetValue(mesh, m => new Baked(m));
+        static readonly Vector3 far = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+
+        // The triangles in a grid over the mesh's local x-z plane.
+        sealed class Baked
+        {
+            internal static readonly ConditionalWeakTable<Mesh, Baked> table = new ConditionalWeakTable<Mesh, Baked>();
+            internal readonly Vector3[] v;
+            internal readonly int[] t;
+            internal Vector3 lo, hi;
+            readonly int n;
+            readonly float cx, cz;
+            readonly List<int>[] cells;
+            readonly int[] seen;
+            int stamp;
+            internal Baked(Mesh m)
+            {
+                v = m.vertices; t = m.triangles;
+                if (v.Length == 0) return;
+                lo = hi = v[0];
+                foreach (var p in v) { lo = Vector3.Min(lo, p); hi = Vector3.Max(hi, p); }
+                int tc = t.Length / 3;
+                n = Mathf.Clamp((int)Mathf.Sqrt(tc * 0.5f) + 1, 1, 256);
+                cx = Mathf.Max(hi.x - lo.x, 1e-4f) / n; cz = Mathf.Max(hi.z - lo.z, 1e-4f) / n;
+                cells = new List<int>[n * n]; seen = new int[tc];
+                for (int i = 0; i < tc; i++)
+                {
+                    Vector3 a = v[t[3 * i]], b = v[t[3 * i + 1]], c = v[t[3 * i + 2]];
+                    Range(Vector3.Min(a, Vector3.Min(b, c)), Vector3.Max(a, Vector3.Max(b, c)), out int x0, out int x1, out int z0, out int z1);
+                    for (int x = x0; x <= x1; x++) for (int z = z0; z <= z1; z++) (cells[x * n + z] ??= new List<int>()).Add(i);
+                }
+            }
+            void Range(Vector3 a, Vector3 b, out int x0, out int x1, out int z0, out int z1)
+            {
+                a = Vector3.Max(a, lo); b = Vector3.Min(b, hi);
+                x0 = Mathf.Clamp((int)((a.x - lo.x) / cx), 0, n - 1); x1 = Mathf.Clamp((int)((b.x - lo.x) / cx), 0, n - 1);
+                z0 = Mathf.Clamp((int)((a.z - lo.z) / cz), 0, n - 1); z1 = Mathf.Clamp((int)((b.z - lo.z) / cz), 0, n - 1);
+            }
+            // Triangles in the cells that the local box a..b meets in x and z.
+            static readonly List<int> r = new List<int>();
+            internal List<int> Near(Vector3 a, Vector3 b)
+            {
+                r.Clear();
+                if (cells == null || a.x > hi.x || b.x < lo.x || a.z > hi.z || b.z < lo.z) return r;
+                Range(a, b, out int x0, out int x1, out int z0, out int z1);
+                stamp++;
+                for (int x = x0; x <= x1; x++)
+                    for (int z = z0; z <= z1; z++)
+                        if (cells[x * n + z] is List<int> l)
+                            foreach (int i in l) if (seen[i] != stamp) { seen[i] = stamp; r.Add(i); }
+                return r;
+            }
+        }
+
+        static Vector3 OnTriangle(Vector3 p, Vector3 a, Vector3 b, Vector3 c, Vector3 n)
+        {
+            Vector3 q = p - n * Vector3.Dot(p - a, n);
+            if (Vector3.Dot(Vector3.Cross(b - a, q - a), n) >= 0f && Vector3.Dot(Vector3.Cross(c - b, q - b), n) >= 0f && Vector3.Dot(Vector3.Cross(a - c, q - c), n) >= 0f) return q;
+            Vector3 e0 = OnSegment(a, b, p), e1 = OnSegment(b, c, p), e2 = OnSegment(c, a, p);
+            float d0 = (p - e0).sqrMagnitude, d1 = (p - e1).sqrMagnitude, d2 = (p - e2).sqrMagnitude;
+            return d0 <= d1 && d0 <= d2 ? e0 : d1 <= d2 ? e1 : e2;
+        }
+        // The nearest point of the triangles to p within world distance R, with that triangle's face normal.
+        bool Nearest(Baked k, Vector3 p, float R, out Vector3 q, out Vector3 fn, out float d)
+        {
+            q = fn = Vector3.up; d = float.MaxValue;
+            Vector3 s = LossyScale(transform), l = transform.InverseTransformPoint(p), o = transform.position;
+            Vector3 e = Vector3.one * (R / Mathf.Max(Mathf.Min(Mathf.Abs(s.x), Mathf.Min(Mathf.Abs(s.y), Mathf.Abs(s.z))), 1e-6f));
+            Quaternion rot = transform.rotation;
+            foreach (int i in k.Near(l - e, l + e))
+            {
+                Vector3 a = o + rot * Vector3.Scale(s, k.v[k.t[3 * i]]), b = o + rot * Vector3.Scale(s, k.v[k.t[3 * i + 1]]), c = o + rot * Vector3.Scale(s, k.v[k.t[3 * i + 2]]);
+                Vector3 tn = Vector3.Cross(b - a, c - a);
+                float len = tn.magnitude;
+                if (len < 1e-12f) continue;
+                tn /= len;
+                Vector3 x = OnTriangle(p, a, b, c, tn);
+                float dd = (p - x).magnitude;
+                if (dd < d) { d = dd; q = x; fn = tn; }
+            }
+            return d <= R;
+        }
+        // The nearest point of the mesh's surface (only the bounds box for a mesh without triangles).
+        internal override Vector3 Closest(Vector3 p)
+        {
+            var k = B;
+            if (k == null || k.v.Length == 0) return far;
+            if (k.t.Length < 3) return BoxClosest((k.lo + k.hi) * 0.5f, k.hi - k.lo, p);
+            Bounds wb = bounds;
+            float span = Mathf.Sqrt(wb.SqrDistance(p)) + wb.size.magnitude;
+            for (float R = Mathf.Max(Mathf.Sqrt(wb.SqrDistance(p)), 0.5f); ; R *= 2f)
+                if (Nearest(k, p, R, out Vector3 q, out _, out float d) || R > span) return d < float.MaxValue ? q : far;
+        }
+        internal override bool Surface(Vector3 p, float reach, out Vector3 n, out float sd)
+        {
+            n = Vector3.up; sd = 0f;
+            var k = B;
+            if (k == null || k.t.Length < 3) return false;
+            if (!Nearest(k, p, reach, out Vector3 q, out Vector3 fn, out float d)) return false;
+            Vector3 v = p - q;
+            if (Vector3.Dot(v, fn) < 0f) { n = fn; sd = -d; }
+            else { n = d > 1e-6f ? v / d : fn; sd = d; }
+            return true;
+        }
         // Front faces of the mesh's triangles (the bounds box for a mesh without triangles).
         internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n)
         {
             t = 0; n = default;
-            if (sharedMesh == null) return false;
-            Bounds bb = sharedMesh.bounds;
-            int[] tri = sharedMesh.triangles;
-            Vector3[] v = sharedMesh.vertices;
-            if (tri.Length == 0) return BoxRay(bb.center, bb.size, o, d, max, out t, out n);
-            if (!BoxRay(bb.center, bb.size + Vector3.one * 1e-3f, o, d, max, out _, out _, true)) return false;
+            var k = B;
+            if (k == null || k.v.Length == 0) return false;
+            Vector3 bc = (k.lo + k.hi) * 0.5f, bs = k.hi - k.lo;
+            if (k.t.Length < 3) return BoxRay(bc, bs, o, d, max, out t, out n);
             Vector3 lo = transform.InverseTransformPoint(o), ld = transform.InverseTransformPoint(o + d) - lo;
-            int best = -1; float bt = max;
-            for (int i = 0; i + 2 < tri.Length; i += 3)
+            float t0 = 0f, t1 = max;
+            for (int i = 0; i < 3; i++)
             {
+                float a = k.lo[i] - 1e-3f, b = k.hi[i] + 1e-3f;
+                if (Mathf.Abs(ld[i]) < 1e-12f) { if (lo[i] < a || lo[i] > b) return false; continue; }
+                float ta = (a - lo[i]) / ld[i], tb = (b - lo[i]) / ld[i];
+                t0 = Mathf.Max(t0, Mathf.Min(ta, tb)); t1 = Mathf.Min(t1, Mathf.Max(ta, tb));
+                if (t0 > t1) return false;
+            }
+            Vector3 p0 = lo + ld * t0, p1 = lo + ld * t1;
+            Vector3[] v = k.v;
+            int[] tri = k.t;
+            int best = -1; float bt = max;
+            foreach (int j in k.Near(Vector3.Min(p0, p1), Vector3.Max(p0, p1)))
+            {
+                int i = 3 * j;
                 Vector3 a = v[tri[i]], e1 = v[tri[i + 1]] - a, e2 = v[tri[i + 2]] - a;
                 Vector3 p = Vector3.Cross(ld, e2);
                 float det = Vector3.Dot(e1, p);
@@ -236,7 +402,11 @@ namespace UnityEngine
             n = Vector3.Cross(transform.TransformPoint(v[tri[best + 1]]) - w0, transform.TransformPoint(v[tri[best + 2]]) - w0).normalized;
             return true;
         }
-        internal override Vector3[] Extremes() => sharedMesh == null ? base.Extremes() : BoxCorners(sharedMesh.bounds.center, sharedMesh.bounds.size);
+        internal override Vector3[] Extremes()
+        {
+            var k = B;
+            return k == null || k.v.Length == 0 ? base.Extremes() : BoxCorners((k.lo + k.hi) * 0.5f, k.hi - k.lo);
+        }
     }
 
     public struct JointSpring { public float spring, damper, targetPosition; }
@@ -289,6 +459,8 @@ namespace UnityEngine
         }
         internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => RaySphere(o, d, WorldCenter, WorldRadius, max, out t, out n);
         internal override Vector3[] Extremes() { Vector3 c = WorldCenter, r = Vector3.one * WorldRadius; return new[] { c - r, c + r }; }
+        internal override Func<Vector3, Vector3> Core(out float r) { Vector3 c = WorldCenter; r = WorldRadius; return _ => c; }
+        internal override Vector3[] Samples(Collider other, out float r) { r = WorldRadius; return new[] { WorldCenter }; }
         internal void Step(float dt)
         {
             Rigidbody rb = attachedRigidbody;

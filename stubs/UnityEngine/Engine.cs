@@ -79,7 +79,7 @@ namespace UnityEngine
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear(); scripts.Clear(); coroutines.Clear(); destroyQueue.Clear(); Errors.Clear();
-            deferred = null; unloading = false; QuitRequested = false; version++;
+            deferred = null; unloading = false; QuitRequested = false; Application.isPlaying = true; version++;
             Time.frames = 0; Time.t = Time.unscaled = Time.fixedT = Time.levelLoad = 0; Time.frameDelta = 0; Time.inFixed = false;
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f; FrameTime = 0.02f;
             Input.Reset(); PlayerPrefs.Load(); SceneManager.Reset(); Physics.Reset(); Steamworks.SteamAPI.Shutdown();

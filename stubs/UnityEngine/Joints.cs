@@ -1,12 +1,12 @@
-// Stand-in for the Unity engine: joints (Joint, ConfigurableJoint, CharacterJoint, FixedJoint) and their limit/drive structs, held as data.
+// Stand-in for the Unity engine: joints (Joint, ConfigurableJoint, CharacterJoint) and their limit/drive structs, held as data.
 namespace UnityEngine
 {
     public enum ConfigurableJointMotion { Locked, Limited, Free }
     public enum JointProjectionMode { None, PositionAndRotation }
     public enum RotationDriveMode { XYAndZ, Slerp }
-    public struct SoftJointLimit { public float limit, bounciness, contactDistance; }
-    public struct SoftJointLimitSpring { public float spring, damper; }
-    public struct JointDrive { public float positionSpring, positionDamper, maximumForce; }
+    public struct SoftJointLimit { public float limit; }
+    public struct SoftJointLimitSpring { }
+    public struct JointDrive { }
 
     public class Joint : Component
     {
@@ -15,8 +15,6 @@ namespace UnityEngine
         public bool autoConfigureConnectedAnchor = true, enableCollision, enablePreprocessing = true;
         public float breakForce = Mathf.Infinity, breakTorque = Mathf.Infinity, massScale = 1f, connectedMassScale = 1f;
     }
-
-    public class FixedJoint : Joint { }
 
     public class CharacterJoint : Joint
     {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
-
     public struct ParticleCollisionEvent
     {
         public Vector3 intersection;
@@ -99,7 +97,6 @@ namespace UnityEngine
                 float e = (Time.time - startAt) * simulationSpeed;
                 return loop ? (duration > 0f ? e % duration : 0f) : Mathf.Min(e, duration);
             }
-            set { startAt = Time.time - value / Mathf.Max(simulationSpeed, 1e-6f); pausedAt = value; }
         }
 
         public void Play(bool withChildren = true)

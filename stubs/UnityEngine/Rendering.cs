@@ -29,7 +29,6 @@ namespace UnityEngine
         }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetColor(string name, Color value) => cols[name] = value;
         public Color GetColor(string name) => cols.TryGetValue(name, out var v) ? v : Color.white;
         public void SetTexture(string name, Texture value) => texs[name] = value;
@@ -57,25 +56,11 @@ namespace UnityEngine
                 mats = m;
                 return (Material[])m.Clone();
             }
-            set { sharedMaterials = value; }
         }
         public Material material
         {
             get { if (mats.Length == 0) return null; return materials[0]; }
             set { sharedMaterial = value; }
-        }
-        public Bounds bounds
-        {
-            get
-            {
-                var mf = GetComponent<MeshFilter>();
-                Mesh m = mf != null ? mf.sharedMesh : (this is SkinnedMeshRenderer s ? s.sharedMesh : null);
-                if (m == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds lb = m.bounds, b = new Bounds(transform.TransformPoint(lb.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(lb.center + Vector3.Scale(lb.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
-                return b;
-            }
         }
     }
 
@@ -122,7 +107,6 @@ namespace UnityEngine
 
     public class LODGroup : Component
     {
-        public bool enabled { get; set; } = true;
         internal int forcedLod = -1;
         public void ForceLOD(int index) => forcedLod = index;
     }

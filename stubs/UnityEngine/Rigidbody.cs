@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Rigidbody (velocity, gravity, forces and drag integrated each fixed step; no collision response).
+// Stand-in for the Unity engine: Rigidbody (velocity, gravity, forces and drag integrated each fixed step; resting contact is Physics.StepBodies').
 using System;
 
 namespace UnityEngine
@@ -33,6 +33,7 @@ namespace UnityEngine
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         public void Sleep() { sleeping = true; vel = angVel = dv = dw = Vector3.zero; }
         public void WakeUp() => sleeping = false;
+        internal bool Sleeping => sleeping;
         internal Vector3 GetPointVelocity(Vector3 worldPoint) => vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass);
 
         Vector3 Delta(Vector3 f, ForceMode mode, float m) => mode switch

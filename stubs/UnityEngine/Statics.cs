@@ -78,7 +78,8 @@ namespace UnityEngine
     {
         public static string version => "1.0";
         public static bool isEditor => false;
-        public static bool isPlaying => true;
+        // Play mode; the editor's edit mode (false) is a test's own setting.
+        public static bool isPlaying { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static void Quit() => Engine.QuitRequested = true;
         public static string dataPath

@@ -11,7 +11,6 @@ namespace TMPro
     public class TMP_Text : Graphic
     {
         public string text = "";
-        public float fontSize = 36f;
         public bool enableKerning = true;
     }
     public class TextMeshProUGUI : TMP_Text { }

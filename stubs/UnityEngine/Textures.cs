@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Texture, Texture2D (pixels held; PNG/JPG encoding written here), RenderTexture, Sprite and ScreenCapture (blank images of the screen's size).
+// Stand-in for the Unity engine: Texture, Texture2D (pixels held; PNG encoding written here), RenderTexture, Sprite and ScreenCapture (blank images of the screen's size).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -22,7 +22,6 @@ namespace UnityEngine
         Color[] Px => px ??= new Color[width * height];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Px[y * width + x] = color; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         // Nothing is rendered, so the pixels read from the screen or RenderTexture.active are opaque black.
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -30,7 +29,6 @@ namespace UnityEngine
                 for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, new Color(0f, 0f, 0f, 1f));
         }
         public byte[] EncodeToPNG() => ImageFiles.Png(width, height, px);
-        public byte[] EncodeToJPG(int quality = 75) => ImageFiles.Jpg(width, height, px);
     }
 
     public class RenderTexture : Texture
@@ -38,7 +36,6 @@ namespace UnityEngine
         public static RenderTexture active;
         public int depth;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public bool Create() => true;
         public void Release() { }
         public void ConvertToEquirect(RenderTexture equirect, Camera.MonoOrStereoscopicEye eye = Camera.MonoOrStereoscopicEye.Mono) { }
     }
@@ -108,53 +105,6 @@ namespace UnityEngine
             }
             Chunk(o, "IDAT", z.ToArray());
             Chunk(o, "IEND", new byte[0]);
-            return o.ToArray();
-        }
-
-        public static byte[] Jpg(int w, int h, Color[] px)
-        {
-            var o = new MemoryStream();
-            void W(params int[] b) { foreach (int v in b) o.WriteByte((byte)v); }
-            W(0xFF, 0xD8, 0xFF, 0xE0, 0, 16, 'J', 'F', 'I', 'F', 0, 1, 1, 0, 0, 1, 0, 1, 0, 0);
-            W(0xFF, 0xDB, 0, 67, 0); for (int i = 0; i < 64; i++) W(8);
-            W(0xFF, 0xC0, 0, 11, 8, h >> 8, h & 255, w >> 8, w & 255, 1, 1, 0x11, 0);
-            int[] bits = { 0, 1, 5, 1, 1, 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 0 };
-            W(0xFF, 0xC4, 0, 31, 0x00); W(bits); for (int i = 0; i < 12; i++) W(i);
-            W(0xFF, 0xC4, 0, 20, 0x10, 1); for (int i = 0; i < 15; i++) W(0); W(0);
-            W(0xFF, 0xDA, 0, 8, 1, 1, 0, 0, 63, 0);
-            // Canonical DC codes from the bit counts; the AC table's only code is end-of-block, "0".
-            int[] code = new int[12], len = new int[12];
-            for (int l = 1, k = 0, c = 0; l <= 16; l++, c <<= 1) for (int j = 0; j < bits[l - 1]; j++, k++, c++) { code[k] = c; len[k] = l; }
-            int acc = 0, nb = 0, prev = 0;
-            void Put(int v, int n)
-            {
-                for (int i = n - 1; i >= 0; i--)
-                {
-                    acc = (acc << 1) | ((v >> i) & 1);
-                    if (++nb == 8) { o.WriteByte((byte)acc); if (acc == 0xFF) o.WriteByte(0); acc = 0; nb = 0; }
-                }
-            }
-            for (int by = 0; by < (h + 7) / 8; by++)
-                for (int bx = 0; bx < (w + 7) / 8; bx++)
-                {
-                    float sum = 0f;
-                    for (int y = 0; y < 8; y++)
-                        for (int x = 0; x < 8; x++)
-                        {
-                            if (px == null) continue;
-                            int ix = Math.Min(bx * 8 + x, w - 1), iy = h - 1 - Math.Min(by * 8 + y, h - 1);
-                            Color c = px[iy * w + ix];
-                            sum += 0.299f * c.r + 0.587f * c.g + 0.114f * c.b;
-                        }
-                    int dc = Mathf.Clamp(Mathf.RoundToInt(sum / 64f * 255f), 0, 255) - 128, diff = dc - prev, s = 0;
-                    prev = dc;
-                    for (int a = Math.Abs(diff); a > 0; a >>= 1) s++;
-                    Put(code[s], len[s]);
-                    if (s > 0) Put(diff < 0 ? diff + (1 << s) - 1 : diff, s);
-                    Put(0, 1);
-                }
-            if (nb > 0) Put(0x7F, 8 - nb);
-            W(0xFF, 0xD9);
             return o.ToArray();
         }
     }

@@ -1,7 +1,6 @@
 // Stand-in for the engine's UI: Canvas, RenderMode, RectTransform (UnityEngine) and UnityEngine.UI's controls, which hold
 // their values and raise onValueChanged when a value is set (SetXWithoutNotify does not), Button.onClick, and the effects.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -52,7 +51,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
         public float value
         {
@@ -63,16 +61,8 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        [Serializable] public class OptionData { public string text; public OptionData() { } public OptionData(string text) { this.text = text; } }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        public List<OptionData> options = new List<OptionData>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
         [SerializeField] int m_Value;
-        public int value
-        {
-            get => m_Value;
-            set { if (value == m_Value || options.Count == 0) return; m_Value = Mathf.Clamp(value, 0, options.Count - 1); onValueChanged.Invoke(m_Value); }
-        }
+        public int value => m_Value;
     }
 
     // Focus is taken by ActivateInputField and lost when the field is disabled or inactive.

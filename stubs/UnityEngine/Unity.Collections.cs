@@ -13,13 +13,10 @@ namespace Unity.Collections
         T[] items;
         public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory) { items = new T[length]; }
         public NativeArray(T[] array, Allocator allocator) { items = (T[])array.Clone(); }
-        internal NativeArray(T[] shared) { items = shared; }
         public bool IsCreated => items != null;
         public int Length => items.Length;
         public T this[int i] { get => items[i]; set => items[i] = value; }
         public T[] ToArray() => (T[])items.Clone();
-        public void CopyFrom(T[] array) => Array.Copy(array, items, items.Length);
-        public void CopyTo(T[] array) => Array.Copy(items, array, items.Length);
         public void Dispose() { items = null; }
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -29,16 +26,10 @@ namespace Unity.Collections
     {
         List<T> items;
         public NativeList(Allocator allocator) { items = new List<T>(); }
-        public NativeList(int initialCapacity, Allocator allocator) { items = new List<T>(initialCapacity); }
         public bool IsCreated => items != null;
         public int Length => items.Count;
-        public T this[int i] { get => items[i]; set => items[i] = value; }
+        public T this[int i] => items[i];
         public void Add(T value) => items.Add(value);
-        public void AddRange(NativeArray<T> array) => items.AddRange(array);
-        public void RemoveAt(int i) => items.RemoveAt(i);
-        public void Clear() => items.Clear();
-        public T[] ToArray() => items.ToArray();
-        public NativeArray<T> AsArray() => new NativeArray<T>(items.ToArray());
         public void Dispose() { items = null; }
         public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -134,12 +134,18 @@ public class DevPanelTests
             points[i].transform.position = new Vector3(i, 0f, 0f);
             points[i].prefab = Engine.Prefab("barrel");
         }
-        foreach (var p in points)
-            p.SpawnItem();
-        points[0].SpawnItem();
+        // The boxes are ticked in the editor's edit mode.
+        Application.isPlaying = false;
+        all.showAll = true;
+        Engine.Frame();
+        points[0].showObjs = true;
+        Engine.Frame();
         Assert.Equal(new[] { 0f, 1f }, points.Select(p => Assert.Single(p.transform.Cast<Transform>()).position.x));
-        foreach (var p in points)
-            p.DestroyItem();
+        points[1].hideObjs = true;
+        Engine.Frame();
+        Assert.Equal(0, points[1].transform.childCount);
+        all.hideAll = true;
+        Engine.Frame();
         Assert.All(points, p => Assert.Equal(0, p.transform.childCount));
     }
 

@@ -1,0 +1,272 @@
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 7: the player in the game scene, driven through the bound keys as a player presses them.
+public class PlayerTests
+{
+    public PlayerTests()
+    {
+        Engine.Reset();
+        Scenes.Register();
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Engine.Frame();
+    }
+
+    static fpscontroller Game()
+    {
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(2);
+        fpscontroller p = mainscript.M.player;
+        for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
+        Frames(25);
+        return p;
+    }
+
+    static void Key(inputscript.IN k, bool held)
+    {
+        settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
+        if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
+        else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
+    }
+
+    static void Press(inputscript.IN k, int frames = 1)
+    {
+        Key(k, true);
+        Frames(frames);
+        Key(k, false);
+        Frames(1);
+    }
+
+    static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
+
+    // An item of the item table, put in front of the player's eyes.
+    static pickupable InFront(fpscontroller p, GameObject prefab = null)
+    {
+        Transform c = p.Cam.transform;
+        GameObject g = Object.Instantiate(prefab ?? itemdatabase.d.items[0], c.position + c.forward * 1.5f, Quaternion.identity);
+        g.GetComponent<tosaveitemscript>().FStart();
+        Frames(1);
+        return g.GetComponent<pickupable>();
+    }
+
+    [Fact]
+    public void WalkRunJumpAndCrouch()
+    {
+        fpscontroller p = Game();
+        Vector3 a = p.transform.position;
+        Key(inputscript.IN.forward, true);
+        Frames(50);
+        float walk = Flat(p.transform.position, a);
+        Assert.True(Vector3.Dot(p.transform.position - a, p.transform.forward) > 1f);
+        Key(inputscript.IN.run, true);
+        a = p.transform.position;
+        Frames(50);
+        Assert.True(Flat(p.transform.position, a) > walk * 1.3f);
+        Key(inputscript.IN.run, false);
+        Key(inputscript.IN.forward, false);
+        Frames(20);
+
+        Press(inputscript.IN.jump);
+        Assert.True(p.RB.velocity.y > 1f);
+        Frames(60);
+        float head = p.Th.position.y - p.transform.position.y;
+        Key(inputscript.IN.duck, true);
+        Frames(30);
+        Assert.True(p.duckValue <= p.ctrlDuckValue);
+        Assert.True(p.Th.position.y - p.transform.position.y < head - 0.2f);
+    }
+
+    [Fact]
+    public void MouseTurnsTheBodyAndTiltsTheHeadUpToItsLimit()
+    {
+        fpscontroller p = Game();
+        float yaw = p.transform.eulerAngles.y;
+        settingsscript.key lookX = settingsscript.s.S.inputs[(int)inputscript.IN.lookX].keys[0];
+        settingsscript.key lookY = settingsscript.s.S.inputs[(int)inputscript.IN.lookY].keys[0];
+        Input.SetAxis(lookX.inputAxis, 2f);
+        Frames(5);
+        Input.SetAxis(lookX.inputAxis, 0f);
+        Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, p.transform.eulerAngles.y)) > 5f);
+        Input.SetAxis(lookY.inputAxis, 50f);
+        Frames(30);
+        Input.SetAxis(lookY.inputAxis, 0f);
+        Assert.Equal(89f, Mathf.Abs(p.FyRot), 3);
+        Assert.Equal(89f, Mathf.Abs(Mathf.DeltaAngle(0f, p.Th.localEulerAngles.x)), 1);
+    }
+
+    [Fact]
+    public void PickUpCarryThrowStoreAndTakeOut()
+    {
+        fpscontroller p = Game();
+        pickupable item = InFront(p);
+        Key(inputscript.IN.pickup, true);
+        Frames(3);
+        Assert.Same(item, p.pickedUp);
+        Assert.Same(item, p.inventory[p.selectedInv]);
+        Frames(20);
+        Assert.True((item.transform.position - p.TpickedUpParent.position).magnitude < 0.5f);
+        Key(inputscript.IN.pickup, false);
+        Frames(1);
+        Press(inputscript.IN.i2);
+        Assert.Null(p.pickedUp);
+        Assert.False(item.gameObject.activeInHierarchy);
+        Press(inputscript.IN.i1);
+        Assert.Same(item, p.pickedUp);
+        Assert.True(item.gameObject.activeInHierarchy);
+
+        // a longer hold throws harder
+        float[] speed = new float[2];
+        for (int n = 0; n < 2; n++)
+        {
+            if (p.pickedUp == null) { item = InFront(p); Key(inputscript.IN.pickup, true); Frames(3); Key(inputscript.IN.pickup, false); Frames(2); }
+            Key(inputscript.IN.pickup, true);
+            Frames(n == 0 ? 8 : 25);
+            Key(inputscript.IN.pickup, false);
+            Frames(2);
+            Assert.Null(p.pickedUp);
+            speed[n] = item.RB.velocity.magnitude;
+            Object.Destroy(item.gameObject);
+        }
+        Assert.True(speed[1] > speed[0]);
+    }
+
+    [Fact]
+    public void GlassesGoToTheirSlotAndTakingThemOffClearsTheEffect()
+    {
+        fpscontroller p = Game();
+        GameObject prefab = Object.Instantiate(itemdatabase.d.items[0]);
+        wearable w = prefab.AddComponent<wearable>();
+        w.tipus = EWearable.Glasses;
+        w.profile = new PostProcessProfile();
+        prefab.GetComponent<tosaveitemscript>().wear = w;
+        pickupable glasses = prefab.GetComponent<pickupable>();
+        glasses.wear = w;
+        prefab.transform.position = p.Cam.transform.position + p.Cam.transform.forward * 1.5f;
+        prefab.GetComponent<tosaveitemscript>().FStart();
+        Frames(1);
+        Key(inputscript.IN.pickup, true);
+        Frames(3);
+        Key(inputscript.IN.pickup, false);
+        Frames(2);
+        Assert.Same(glasses, p.pickedUp);
+        Press(inputscript.IN.recenter);
+        Assert.Same(glasses, p.weared[(int)EWearable.Glasses]);
+        Assert.Same(p.TWearablePos[(int)EWearable.Glasses], glasses.transform.parent);
+        Assert.Same(w.profile, mainscript.M.PPVSunGlasses.profile);
+        Assert.Equal(p.playerIndex + 1, w.player);
+
+        Press(inputscript.IN.removesunglasses);
+        Assert.Null(p.weared[(int)EWearable.Glasses]);
+        Assert.Null(mainscript.M.PPVSunGlasses.profile);
+        Assert.Equal(0, w.player);
+        Assert.Same(glasses, p.pickedUp);
+    }
+
+    [Fact]
+    public void EatingDrinkingAndTheBodysSounds()
+    {
+        fpscontroller p = Game();
+        survivalscript s = p.survival;
+        s.food = 50f; s.water = 50f;
+        GameObject prefab = Object.Instantiate(itemdatabase.d.items[0]);
+        ediblescript e = prefab.AddComponent<ediblescript>();
+        e.foodValue = 20f;
+        e.parts = new[] { new GameObject("Bite") };
+        prefab.GetComponent<pickupable>().edible = e;
+        prefab.transform.position = p.Cam.transform.position + p.Cam.transform.forward * 1.5f;
+        prefab.GetComponent<tosaveitemscript>().FStart();
+        Frames(1);
+        Key(inputscript.IN.pickup, true);
+        Frames(3);
+        Key(inputscript.IN.pickup, false);
+        Press(inputscript.IN.lmb);
+        Frames(250);
+        Assert.True(s.food > 65f);
+        Assert.Equal(1, e.index);
+
+        tankscript tank = new GameObject("Canister").AddComponent<tankscript>();
+        tank.F.maxC = 10f;
+        tank.F.fluids.Add(new mainscript.fluid(mainscript.fluidenum.water, 5f));
+        Key(inputscript.IN.lmb, true);
+        for (int i = 0; i < 50; i++) { p.DrinkFill(tank, p.drink, true); Engine.Frame(); }
+        Key(inputscript.IN.lmb, false);
+        Frames(100);
+        Assert.True(s.water > 50f);
+        Assert.True(tank.F.GetAmount() < 5f);
+
+        p.fartBurpRatio = 0f;
+        Press(inputscript.IN.burp);
+        Assert.True(p.SBurp.isPlaying);
+        p.fartBurpRatio = 1f; p.fartShitRatio = 0f;
+        s.shit = s.maxShit * 0.5f;
+        Press(inputscript.IN.burp);
+        Assert.True(p.SFart.isPlaying);
+        Assert.Equal(s.maxShit * 0.2f, s.shit, 2);
+    }
+
+    [Fact]
+    public void DamageKillsTheSinglePlayerAndReturnsToTheMenuAndAHardLandingHurts()
+    {
+        fpscontroller p = Game();
+        p.survival.DamageInstant(30f, true);
+        Assert.Equal(70f, p.survival.hp);
+        p.survival.Damage(20f, true);
+        Frames(250);
+        Assert.Equal(50f, p.survival.hp, 1);
+
+        p.transform.position += Vector3.up * 30f;
+        for (int i = 0; i < 200 && !p.died; i++) Engine.Frame();
+        Assert.True(p.died);
+        p.Revive();
+        Frames(5);
+        Assert.False(p.died);
+        Assert.Equal(p.survival.maxHp, p.survival.hp);
+
+        p.survival.DamageInstant(150f, true);
+        Assert.True(p.died && mainscript.M.died);
+        Frames(50 * 15);
+        Assert.Equal("SceneMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void HoldingSleepPutsThePlayerToSleepTimeRunsFasterAndThePlayerWakes()
+    {
+        fpscontroller p = Game();
+        mainscript M = mainscript.M;
+        Engine.FrameTime = 1f;
+        Frames(65);
+        Engine.FrameTime = 0.02f;
+        Key(inputscript.IN.sleep, true);
+        for (int i = 0; i < 500 && !M.sleeping; i++) Engine.Frame();
+        Key(inputscript.IN.sleep, false);
+        Assert.True(M.sleeping);
+        Frames(2);
+        Assert.Equal(2f, Time.timeScale);
+        for (int i = 0; i < 2000 && M.sleeping; i++) Engine.Frame();
+        Assert.False(M.sleeping);
+        Frames(2);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void TheHudShowsTheSurvivalValuesAndTheBoundKeys()
+    {
+        fpscontroller p = Game();
+        p.survival.hp = 61f; p.survival.food = 42f; p.survival.water = 33f; p.survival.shit = 12f;
+        Frames(1);
+        menuhandler menu = mainscript.M.menu;
+        Assert.Equal(p.survival.hp, menu.SHp.value);
+        Assert.Equal(p.survival.food, menu.SFood.value);
+        Assert.Equal(p.survival.water, menu.SWater.value);
+        Assert.Equal(p.survival.shit, menu.SShit.value);
+        InFront(p);
+        Frames(2);
+        Assert.True(menu.GPickup.activeSelf);
+        Assert.StartsWith(" [" + settingsscript.s.S.inputs[(int)inputscript.IN.pickup].GetName() + "]: ", menu.TextPickup.text);
+    }
+}
