@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // Issue 4: main menu, new game, save and load, through the host's two scenes. Saves, settings and
-// PlayerPrefs go to a fresh temporary HOME (Documents/TheLongDrive) and data folder for each test.
+// PlayerPrefs go to a fresh temporary HOME (the game's folder in its Documents) and data folder for each test.
 public class SaveLoadTests : IDisposable
 {
     readonly string home = Path.Combine(Path.GetTempPath(), "g4-" + Guid.NewGuid().ToString("N"));
@@ -17,9 +17,10 @@ public class SaveLoadTests : IDisposable
     public SaveLoadTests()
     {
         old = vars.Select(Environment.GetEnvironmentVariable).ToArray();
-        Directory.CreateDirectory(Path.Combine(home, "Documents", "TheLongDrive"));
+        Directory.CreateDirectory(Path.Combine(home, "Documents"));
         Directory.CreateDirectory(Path.Combine(home, "data"));
         Environment.SetEnvironmentVariable("HOME", home);
+        Directory.CreateDirectory(pathscript.path());
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(home, "persistent"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(home, "data"));
         Engine.Reset();
