@@ -190,12 +190,11 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
+    /// <summary>The shape a sphere and a wheel share: a ball around a world centre.</summary>
+    public abstract class RoundCollider : Collider
     {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal Vector3 WorldCenter => transform.TransformPoint(center);
-        internal float WorldRadius => radius * MaxAbs(LossyScale(transform));
+        internal abstract Vector3 WorldCenter { get; }
+        internal abstract float WorldRadius { get; }
         internal override Vector3 Closest(Vector3 p)
         {
             Vector3 c = WorldCenter, v = p - c;
@@ -206,6 +205,14 @@ namespace UnityEngine
         internal override Vector3[] Extremes() { Vector3 c = WorldCenter, r = Vector3.one * WorldRadius; return new[] { c - r, c + r }; }
         internal override Func<Vector3, Vector3> Core(out float r) { Vector3 c = WorldCenter; r = WorldRadius; return _ => c; }
         internal override Vector3[] Samples(Collider other, out float r) { r = WorldRadius; return new[] { WorldCenter }; }
+    }
+
+    public class SphereCollider : RoundCollider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Vector3 WorldCenter => transform.TransformPoint(center);
+        internal override float WorldRadius => radius * MaxAbs(LossyScale(transform));
     }
 
     public class CapsuleCollider : Collider
@@ -417,7 +424,7 @@ namespace UnityEngine
     }
 
     // Motor, brake and steer are held as data; ground contact is a ray down the suspension; rpm follows the body's speed.
-    public class WheelCollider : Collider
+    public class WheelCollider : RoundCollider
     {
         public Vector3 center;
         public float radius = 0.5f, suspensionDistance = 0.3f;
@@ -425,8 +432,8 @@ namespace UnityEngine
         public JointSpring suspensionSpring = new JointSpring { spring = 35000f, damper = 4500f, targetPosition = 0.5f };
         public float rpm { get; internal set; }
         float spin;
-        internal Vector3 WorldCenter => transform.TransformPoint(center);
-        internal float WorldRadius => radius * Mathf.Abs(LossyScale(transform).y);
+        internal override Vector3 WorldCenter => transform.TransformPoint(center);
+        internal override float WorldRadius => radius * Mathf.Abs(LossyScale(transform).y);
         public bool isGrounded => GetGroundHit(out _);
 
         public bool GetGroundHit(out WheelHit hit)
@@ -451,16 +458,6 @@ namespace UnityEngine
             pos = WorldCenter - up * travel;
             quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Quaternion.Euler(spin, 0f, 0f);
         }
-        internal override Vector3 Closest(Vector3 p)
-        {
-            Vector3 c = WorldCenter, v = p - c;
-            float r = WorldRadius;
-            return v.sqrMagnitude <= r * r ? p : c + v.normalized * r;
-        }
-        internal override bool RayTest(Vector3 o, Vector3 d, float max, out float t, out Vector3 n) => RaySphere(o, d, WorldCenter, WorldRadius, max, out t, out n);
-        internal override Vector3[] Extremes() { Vector3 c = WorldCenter, r = Vector3.one * WorldRadius; return new[] { c - r, c + r }; }
-        internal override Func<Vector3, Vector3> Core(out float r) { Vector3 c = WorldCenter; r = WorldRadius; return _ => c; }
-        internal override Vector3[] Samples(Collider other, out float r) { r = WorldRadius; return new[] { WorldCenter }; }
         internal void Step(float dt)
         {
             Rigidbody rb = attachedRigidbody;

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -42,46 +43,169 @@ public class DevPanelTests
         return m.player;
     }
 
+    // The host's game scene with the developer panel as a scene holds it: under the generation switches'
+    // object (it finds them in a parent), set as menu.Kaposztaleves, with a crate prefab to spawn.
+    static kaposztaleves panel;
+
+    static fpscontroller DevGame()
+    {
+        Engine.Reset();
+        new GameObject("DataFromMenu").AddComponent<DataFromMenuScript>().seed = 7;
+        SceneManager.RegisterBuilder("SceneNewRandom", () =>
+        {
+            Scenes.BuildGame();
+            temporaryTurnOffGeneration t = UnityEngine.Object.FindObjectOfType<temporaryTurnOffGeneration>();
+            t.RoadGens.AddRange(t.Settings.roadGens);
+            t.DesertBuildings.chance = t.DesertMiscBuildings.chance = 1f;
+            panel = Build.Obj("Kaposztaleves", t.gameObject, false).Add<kaposztaleves>("lastSpawnedG");
+            UnityEngine.Object.FindObjectOfType<menuhandler>().Kaposztaleves = panel;
+            GameObject crate = Build.Prefab("DevCrate");
+            crate.AddComponent<BoxCollider>();
+            crate.AddComponent<Rigidbody>();
+            crate.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
+            crate.Add<partconditionscript>();
+            crate.Add<cheatedStuff>();
+            panel.carList = new[] { new kaposztaleves.ccar { full = crate } };
+            Build.End();
+        });
+        try
+        {
+            SceneManager.LoadScene("SceneNewRandom");
+            G9.Frames(2);
+        }
+        finally { Scenes.Register(); }
+        fpscontroller p = mainscript.M.player;
+        for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
+        G9.Frames(25);
+        return p;
+    }
+
+    static void Press(KeyCode k)
+    {
+        Input.SetKey(k, true);
+        Engine.Frame();
+        Input.SetKey(k, false);
+        Engine.Frame();
+    }
+
+    // A panel toggle switched as the player clicks it: its value changes, then its handler runs.
+    static void Tog(Toggle t, bool on, Action handler)
+    {
+        t.isOn = on;
+        handler();
+    }
+
     [Fact]
     public void PanelSpawnsAtTheLookPointWithConditionAndColourAndRemoveAllDeletesIt()
     {
-        mainscript m = G9.Main();
-        Player(m).lookPoint = new Vector3(3f, 0f, 4f);
-        GameObject ui = Off("panel");
-        kaposztaleves panel = G9.Add<kaposztaleves>(ui);
-        foreach (var f in typeof(kaposztaleves).GetFields().Where(f => f.FieldType == typeof(Slider) || f.FieldType == typeof(Toggle) || f.FieldType == typeof(InputField)))
-            f.SetValue(panel, typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(f.FieldType).Invoke(ui, null));
-        GameObject prefab = Engine.Prefab("dev crate");
-        G9.Add<tosaveitemscript>(prefab);
-        G9.Add<partconditionscript>(prefab);
-        prefab.AddComponent<cheatedStuff>();
-        panel.carList = new[] { new kaposztaleves.ccar { full = prefab } };
+        fpscontroller p = DevGame();
+        mainscript m = mainscript.M;
+        menuhandler menu = m.menu;
+        Press(KeyCode.Escape);
+        Assert.False(m.rizseshusi || panel.gameObject.activeSelf);
+        menu.TBabfozelek.isOn = true;
+        G9.Frames(2);
+        Assert.True(m.rizseshusi && panel.gameObject.activeSelf);
+
         panel.SRcolor.value = 1f;
         panel.SFcolor.value = 0.5f;
         panel.SWorn.maxValue = 4f;
         panel.SWorn.value = 2f;
+        Vector3 look = p.lookPoint;
+        Assert.True(Vector3.Dot(look - p.Cam.transform.position, p.Cam.transform.forward) > 1f);
         panel.SpawnFull();
         Engine.Frame();
         cheatedStuff spawned = Assert.Single(m.cheatedStuffs);
-        Assert.Equal(new Vector3(3f, 0.75f, 4f), spawned.transform.position);
+        Assert.Equal(look + Vector3.up * 0.75f, spawned.transform.position);
         partconditionscript pc = spawned.GetComponent<partconditionscript>();
         Assert.Equal(2, pc.state);
         Assert.Equal(Color.red, pc.color);
         int id = spawned.GetComponent<tosaveitemscript>().idInSave;
         Assert.True(savedatascript.d.toSaveStuff.ContainsKey(id));
 
-        panel.TogGod.isOn = true;
-        panel.ChGodMode();
-        float food = m.player.survival.food;
-        panel.PressedFoodCh(-10f);
-        Assert.True(m.godmode);
-        Assert.Equal(food - 1f, m.player.survival.food, 3);
+        survivalscript s = p.survival;
+        m.GSettings.survival = 2; // the hp button heals in a survival game
+        s.food = s.water = 50f;
+        panel.PressedFoodCh(10f);
+        panel.PressedWaterCh(10f);
+        Assert.Equal(51f, s.food, 3);
+        Assert.Equal(53f, s.water, 3);
+        Tog(panel.TogGod, true, panel.ChGodMode);
+        s.DamageInstant(150f, true);
+        Assert.False(p.died);
+        panel.PressedHpCh(20f);
+        Assert.Equal(10f, s.hp, 3);
+        Tog(panel.TogGod, false, panel.ChGodMode);
+
+        // the temperature buttons act on the engine of the car the player drove last
+        GameObject car = new GameObject("LastCar");
+        car.SetActive(false);
+        p.lastCar = car.AddComponent<carscript>();
+        p.lastCar.Engine = car.AddComponent<enginescript>();
+        p.lastCar.Engine.temp = 20f;
+        panel.PressedTempInc();
+        panel.PressedTempInc();
+        panel.PressedTempDec();
+        Assert.Equal(30f, p.lastCar.Engine.temp);
+
+        // time speed: flying (a CapsLock tap) goes 50 m/s times the two sliders' product
+        panel.SlidSpeed.value = 1f;
+        panel.SlidSpeed2.value = 0.5f;
+        panel.ChTSpeed();
+        Press(KeyCode.Escape);
+        Press(KeyCode.CapsLock);
+        Assert.True(m.fly);
+        Vector3 a = p.transform.position;
+        Input.SetAxis("forward", 1f);
+        G9.Frames(10);
+        Input.SetAxis("forward", 0f);
+        Assert.Equal(50f * 0.5f * 10 * Engine.FrameTime, Vector3.Dot(p.transform.position - a, p.transform.forward), 1);
 
         panel.PressedRemoveAll();
         Engine.Frame();
         Assert.True(spawned == null);
         Assert.Empty(m.cheatedStuffs);
         Assert.False(savedatascript.d.toSaveStuff.ContainsKey(id));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void GenerationSwitchesStopAndRestartTerrainObjectsBuildingsAndRoads()
+    {
+        DevGame();
+        Press(KeyCode.Escape);
+        mainscript.M.menu.TBabfozelek.isOn = true;
+        G9.Frames(2);
+        temporaryTurnOffGeneration t = panel.GetComponentInParent<temporaryTurnOffGeneration>();
+        roadGenScript road = t.RoadGens[0];
+        // tiles of the three terrain tiers, mountains, objects, desert towers and buildings, roads
+        int[] Counts() => new[] { TerrainGenerator.TG.allterrains.Count(x => x.d == 0), TerrainGenerator.TG.allterrains.Count(x => x.d == 1),
+            TerrainGenerator.TG.allterrains.Count(x => x.d == 2), t.Mountains.objCount, t.Objects.objCount, t.DesertMiscBuildings.objCount,
+            t.DesertBuildings.objCount, road.placedRoadCount };
+        void All(bool on)
+        {
+            Tog(panel.TTerrainHighRes, on, panel.ChTerrainHighRes);
+            Tog(panel.TTerrainLowRes, on, panel.ChTerrainLowRes);
+            Tog(panel.TTerrainLowestRes, on, panel.ChTerrainLowestRes);
+            Tog(panel.TMountainGeneration, on, panel.ChMountain);
+            Tog(panel.TObjectGeneration, on, panel.ChObjects);
+            Tog(panel.TDesertMiscBuildingGeneration, on, panel.ChDesertMiscBuildings);
+            Tog(panel.TDesertBuildingGeneration, on, panel.ChDesertBuildings);
+            Tog(panel.TRoadBuildingGeneration, on, panel.ChRoadBuildings);
+            Tog(panel.TRoadGeneration, on, panel.ChRoads);
+            G9.Frames(300);
+        }
+        All(true);
+        int[] first = Counts();
+        Assert.All(first, n => Assert.True(n > 0));
+        Assert.Equal(first[4] + " ", panel.SObject.text);
+        All(false);
+        Assert.All(Counts(), n => Assert.Equal(0, n));
+        Assert.False(t.RoadBuildings.ready);
+        All(true);
+        Assert.Equal(first, Counts());
+        Assert.True(t.RoadBuildings.ready);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -23,6 +24,19 @@ public class SettingsTests : IDisposable
     {
         Environment.SetEnvironmentVariable("HOME", oldHome);
         Directory.Delete(home, true);
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Engine.Frame();
+    }
+
+    static void Press(KeyCode k)
+    {
+        Input.SetKey(k, true);
+        Engine.Frame();
+        Input.SetKey(k, false);
+        Engine.Frame();
     }
 
     static GameObject Inactive(string _name)
@@ -94,25 +108,40 @@ public class SettingsTests : IDisposable
     [Fact]
     public void ForwardFollowsItsBindingAndRebinding()
     {
-        settingsscript settings = new GameObject("Settings").AddComponent<settingsscript>();
-        settings.FStart();
-        new GameObject("input").AddComponent<inputscript>();
-        Input.SetKey(KeyCode.W, true);
-        Engine.Frame();
-        Engine.Frame();
-        Assert.Equal(1f, inputscript.i.forward);
-        Input.SetKey(KeyCode.W, false);
+        Scenes.Register();
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(2);
+        fpscontroller p = mainscript.M.player;
+        for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
+        Frames(25);
+        // how far the player walks forward while k is held, with inputscript's forward while held
+        (float, float) Walk(KeyCode k)
+        {
+            Vector3 a = p.transform.position;
+            Input.SetKey(k, true);
+            Frames(30);
+            float f = inputscript.i.forward;
+            Input.SetKey(k, false);
+            Frames(50);
+            return (f, Vector3.Dot(p.transform.position - a, p.transform.forward));
+        }
+        KeyCode bound = settingsscript.s.S.inputs[(int)inputscript.IN.forward].keys[0].keyCode;
+        var (f, d) = Walk(bound);
+        Assert.True(f == 1f && d > 1f);
 
-        settings.PressedInput((int)inputscript.IN.forward);
-        Input.SetKey(KeyCode.UpArrow, true);
-        Engine.Frame();
-        Engine.Frame();
-        Assert.False(settings.waitingForInput);
-        Assert.Equal(1f, inputscript.i.forward);
-        Input.SetKey(KeyCode.UpArrow, false);
-        Input.SetKey(KeyCode.W, true);
-        Engine.Frame();
-        Assert.Equal(0f, inputscript.i.forward);
+        // rebound on the settings screen of the pause menu
+        menuhandler menu = mainscript.M.menu;
+        Press(KeyCode.Escape);
+        menu.PressedSettings();
+        menu.Settings.PressedInput((int)inputscript.IN.forward);
+        Press(KeyCode.UpArrow);
+        Assert.False(menu.Settings.waitingForInput);
+        menu.Settings.PBack();
+        Press(KeyCode.Escape);
+        (f, d) = Walk(KeyCode.UpArrow);
+        Assert.True(f == 1f && d > 1f);
+        (f, d) = Walk(bound);
+        Assert.True(f == 0f && Math.Abs(d) < 0.2f);
 
         settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
         fresh.FStart();
