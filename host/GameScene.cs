@@ -148,7 +148,7 @@ public static partial class Scenes
         p.mass = g.Add<massScript>();
         p.mass.mass = 80f;
         p.input = input;
-        g.Add<S3DCamsHandlerScript>("RL RR");
+        var s3d = g.Add<S3DCamsHandlerScript>("RL RR");
         p.Tb = g.transform;
         var v = g.Add<visszarako>();
         v.rb = true; v.RB = p.RB; v.importantUnderMapLook = true;
@@ -180,6 +180,8 @@ public static partial class Scenes
         var mouth = Obj("Mouth", cam).AddComponent<SphereCollider>();
         mouth.isTrigger = true; mouth.radius = 0.1f;
         p.drinkCol = mouth;
+        s3d.cD = new List<camscript> { Eye("EyeCamera", cam, true) };
+        s3d.UICamL = Eye("UICamL", g, false); s3d.UICamR = Eye("UICamR", g, false);
         p.hiddenCam = Obj("HiddenCamera", cam, false);
         Displays(p.hiddenCam, false, p.hiddenCam.AddComponent<Camera>());
         Displays(cam, true, p.mainCam, p.skyCamera, p.farCamera);
@@ -249,6 +251,15 @@ public static partial class Scenes
     {
         var d = g.Add<displaycameratestscript>();
         d.cam = cams; d.mainCam = main;
+    }
+
+    /// <summary>A camera for the 3D modes: an eye the handler clones per side, or a UI camera.</summary>
+    static camscript Eye(string name, GameObject parent, bool active)
+    {
+        GameObject g = Obj(name, parent, active);
+        var c = g.Add<camscript>("pcam depth heathaze");
+        c.cam = g.AddComponent<Camera>();
+        return c;
     }
 
     static Transform[] Points(string name, GameObject parent, int n)
@@ -379,7 +390,7 @@ public static partial class Scenes
         var t = Obj("TemporaryTurnOffGeneration", gen).Add<temporaryTurnOffGeneration>();
         t.menu = menu; t.Settings = s; t.RoadBuildings = rb; t.sandstormspawn = storms;
         t.Mountains = s.mountainGeneration; t.Objects = s.objGeneration; t.DesertMiscBuildings = s.desertTowerGeneration; t.DesertBuildings = s.desertBuildingGeneration;
-        t.itemPlaceRemove = M.itemPlaceRemove;
+        t.itemPlaceRemove = M.itemPlaceRemove; t.RoadGens = new List<roadGenScript>(s.roadGens);
         t.AISPAWN = Obj("AISpawn", gen).Add<aispawn>();
         t.AISPAWN.prefab = Prefab("rabbit");
         t.AISPAWN.prefab.AddComponent<SphereCollider>();
@@ -392,6 +403,16 @@ public static partial class Scenes
         t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
         t.FEDOSPAWN.prefab = Prefab("fedo");
         t.FEDOSPAWN.prefab.AddComponent<BoxCollider>();
+
+        // the developer panel (shown by the pause menu's switch) under the switches it drives, with a crate to spawn
+        var dev = menu.Kaposztaleves = Obj("Kaposztaleves", t.gameObject, false).Add<kaposztaleves>("lastSpawnedG");
+        GameObject crate = Prefab("devcrate");
+        crate.AddComponent<BoxCollider>();
+        crate.AddComponent<Rigidbody>();
+        Saved(crate);
+        crate.Add<partconditionscript>();
+        crate.Add<cheatedStuff>();
+        dev.carList = new[] { new kaposztaleves.ccar { full = crate } };
     }
 
     static ObjectGenerationScript Scatter(string name, GameObject parent, TerrainGenerationSettings s, float cell, float chance, int seedOffset)

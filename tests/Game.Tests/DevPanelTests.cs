@@ -43,37 +43,20 @@ public class DevPanelTests
         return m.player;
     }
 
-    // The host's game scene with the developer panel as a scene holds it: under the generation switches'
-    // object (it finds them in a parent), set as menu.Kaposztaleves, with a crate prefab to spawn.
+    // The host's game scene; its developer panel hangs under the generation switches' object, as menu.Kaposztaleves.
     static kaposztaleves panel;
 
     static fpscontroller DevGame()
     {
         Engine.Reset();
+        Scenes.Register();
         new GameObject("DataFromMenu").AddComponent<DataFromMenuScript>().seed = 7;
-        SceneManager.RegisterBuilder("SceneNewRandom", () =>
-        {
-            Scenes.BuildGame();
-            temporaryTurnOffGeneration t = UnityEngine.Object.FindObjectOfType<temporaryTurnOffGeneration>();
-            t.RoadGens.AddRange(t.Settings.roadGens);
-            t.DesertBuildings.chance = t.DesertMiscBuildings.chance = 1f;
-            panel = Build.Obj("Kaposztaleves", t.gameObject, false).Add<kaposztaleves>("lastSpawnedG");
-            UnityEngine.Object.FindObjectOfType<menuhandler>().Kaposztaleves = panel;
-            GameObject crate = Build.Prefab("DevCrate");
-            crate.AddComponent<BoxCollider>();
-            crate.AddComponent<Rigidbody>();
-            crate.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
-            crate.Add<partconditionscript>();
-            crate.Add<cheatedStuff>();
-            panel.carList = new[] { new kaposztaleves.ccar { full = crate } };
-            Build.End();
-        });
-        try
-        {
-            SceneManager.LoadScene("SceneNewRandom");
-            G9.Frames(2);
-        }
-        finally { Scenes.Register(); }
+        SceneManager.LoadScene("SceneNewRandom");
+        Engine.Frame();
+        temporaryTurnOffGeneration t = UnityEngine.Object.FindObjectOfType<temporaryTurnOffGeneration>();
+        t.DesertBuildings.chance = t.DesertMiscBuildings.chance = 1f; // a desert tower and building in every cell
+        Engine.Frame();
+        panel = mainscript.M.menu.Kaposztaleves;
         fpscontroller p = mainscript.M.player;
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         G9.Frames(25);

@@ -146,5 +146,6 @@ public class SettingsTests : IDisposable
         settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
         fresh.FStart();
         Assert.Equal(KeyCode.UpArrow, fresh.S.inputs[(int)inputscript.IN.forward].keys[0].keyCode);
+        Assert.Empty(Engine.Errors);
     }
 }
