@@ -16,7 +16,6 @@ public class aiscript : MonoBehaviour
     public float[] reactions = new float[] { -1f, -0.5f, -1f, 0.5f };
     public float overRideTime = 5f;
     public stimul overRideStimul;
-    public stimul current;
     public AudioClip[] deathClips = new AudioClip[0];
     stimul lastOverRide;
     float overRideSet;
@@ -25,7 +24,7 @@ public class aiscript : MonoBehaviour
     {
         if (!senses.alive || mainscript.M.AIDisable)
             return;
-        current = Pick();
+        stimul current = Pick();
         Vector3 dir = Vector3.zero;
         if (current != null)
             dir = Vector3.ProjectOnPlane(current.pos - transform.position, Vector3.up).normalized * Mathf.Clamp(reactions[(int)current.tipus], -1f, 1f);
@@ -79,7 +78,6 @@ public class aiscript : MonoBehaviour
         if (!senses.alive)
             return;
         senses.alive = false;
-        current = null;
         foreach (sensorScript s in senses.sensors)
             s.isOn = false;
         if (ragdol != null)

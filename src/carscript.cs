@@ -43,7 +43,6 @@ public class carscript : MonoBehaviour
     public List<kerek> wheels = new List<kerek>();
     public gearData[] gears = new gearData[0];
     public int gear;
-    public float finalRatio = 1f;
     public float steerAngle, steerSpeed = 3f;
     public float steer, gas, brake, clutch, horn, handbrake, prevHandBrake;
     public bool BhandBrake;
@@ -289,7 +288,7 @@ public class carscript : MonoBehaviour
                 Engine.rpm = 0f;
             else
             {
-                float ratio = gears[gear + 1].ratio * finalRatio;
+                float ratio = gears[gear + 1].ratio;
                 float engage = ratio == 0f ? 0f : 1f - clutch;
                 float rpm = Mathf.MoveTowards(Engine.rpm, Mathf.Lerp(Engine.idleRpm, Engine.maxRpm, gas), mainscript.rpmChange * Time.deltaTime);
                 if (engage > 0.5f)

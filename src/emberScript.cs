@@ -1,20 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// The glowing tip of a smoked item: lit by each puff (Up), gone for good when it burns out (End).
+/// The glowing tip of a smoked item: lit by each puff (Up), out when it burns out (End).
 /// </summary>
 public class emberScript : MonoBehaviour
 {
-    bool ended;
-
     public void Up()
     {
-        if (!ended)
-            gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
     public void End()
     {
-        ended = true;
         gameObject.SetActive(false);
     }
 }

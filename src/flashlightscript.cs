@@ -14,8 +14,6 @@ public class flashlightscript : MonoBehaviour
         public bool broken;
         public breakablescript breakable;
         public Light L;
-        public Renderer R;
-        public Material MOn, MOff;
     }
 
     public bool ON;
@@ -53,13 +51,8 @@ public class flashlightscript : MonoBehaviour
     public void Refresh(bool multisync)
     {
         foreach (Lamp l in Lamps)
-        {
-            bool lit = ON && !l.broken;
             if (l.L != null)
-                l.L.enabled = lit;
-            if (l.R != null)
-                l.R.material = lit ? l.MOn : l.MOff;
-        }
+                l.L.enabled = ON && !l.broken;
         if (multisync && mainscript.M.multi)
             SendMulti();
     }

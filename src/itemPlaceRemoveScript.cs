@@ -15,7 +15,6 @@ public class itemPlaceRemoveScript : MonoBehaviour
     public float removeMultiplier = 1.5f;
     // Items checked in the last pass.
     public int db;
-    public bool started;
 
     public void FStart()
     {
@@ -29,7 +28,6 @@ public class itemPlaceRemoveScript : MonoBehaviour
                     save.LoadStuff(save.InitAfterSpawn(save.SpawnItem(save.data.nearStuff[key], key), key), save.data.nearStuff[key], key);
             save.data.nearStuff.Clear();
         }
-        started = true;
         StartCoroutine(Check());
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using TMPro;
 
 /// <summary>
 /// Language: reads the words of one language file from pathscript.languagePath(), one "word=text"
@@ -15,9 +14,7 @@ public class ls : MonoBehaviour
     public List<languagetext> texts = new List<languagetext>();
     public List<languagetext> tmps = new List<languagetext>();
     public List<dropdownsetting> dropdowns = new List<dropdownsetting>();
-    public List<string> languages = new List<string>();
     public string language = "English";
-    public TMP_Dropdown DLanguage;
     string[] words = new string[0];
     public enum w
     {
@@ -45,27 +42,8 @@ public class ls : MonoBehaviour
     public void FStart()
     {
         l = this;
-        languages.Clear();
-        if (Directory.Exists(pathscript.languagePath()))
-        {
-            foreach (string f in Directory.GetFiles(pathscript.languagePath(), "*.txt"))
-            {
-                languages.Add(Path.GetFileNameWithoutExtension(f));
-            }
-            languages.Sort();
-        }
         language = PlayerPrefs.GetString("language", language);
-        if (!languages.Contains(language) && languages.Count > 0)
-        {
-            language = languages.Contains("English") ? "English" : languages[0];
-        }
         Load(language);
-        if (DLanguage != null)
-        {
-            DLanguage.ClearOptions();
-            DLanguage.AddOptions(languages);
-            DLanguage.SetValueWithoutNotify(languages.IndexOf(language));
-        }
     }
 
     /// <summary>
@@ -98,13 +76,8 @@ public class ls : MonoBehaviour
     }
 
     /// <summary>
-    /// Called by the language dropdown: loads the chosen language, keeps it, re-labels everything.
+    /// Loads the chosen language, keeps it, re-labels everything.
     /// </summary>
-    public void Change()
-    {
-        Change(languages[DLanguage.value]);
-    }
-
     public void Change(string _language)
     {
         PlayerPrefs.SetString("language", _language);

@@ -9,8 +9,6 @@ public class meleeweaponscript : MonoBehaviour
 {
     public weaponhandlingscript handling;
     public float force;
-    public AudioClip[] hitSounds;
-    public float volume;
 
     void Update()
     {
@@ -28,10 +26,6 @@ public class meleeweaponscript : MonoBehaviour
                 bc.TryBreak(force);
             else if (b != null)
                 b.TryBreak(force);
-            if (hit.collider.attachedRigidbody != null)
-                hit.collider.attachedRigidbody.AddForceAtPosition(t.forward * force, hit.point, ForceMode.Impulse);
-            if (hitSounds.Length > 0)
-                mainscript.PlayClipAtPoint(hitSounds[Random.Range(0, hitSounds.Length)], hit.point, volume, true);
             return;
         }
     }

@@ -14,8 +14,7 @@ public class menuIkScript : MonoBehaviour
 
     public void FStart()
     {
-        if (defaultTarget != null)
-            v = defaultTarget.position;
+        v = defaultTarget.position;
         started = true;
     }
 

@@ -20,7 +20,6 @@ public class newSaveScreenScript : MonoBehaviour
     public int lastRandomCantSaveText = -1;
     public string[] cantSaveTexts;
     public bool selected;
-    public bool onlyLoad;
 
     public InputField IFName;
     public Transform listParent;
@@ -109,24 +108,16 @@ public class newSaveScreenScript : MonoBehaviour
         savedatascript d = savedatascript.d;
         d.RefreshProperties();
         d.RefreshData();
-        try
+        using (Stream stream = new FileStream(SavePath(_name), FileMode.Create))
         {
-            Directory.CreateDirectory(pathscript.path());
-            using (Stream stream = new FileStream(SavePath(_name), FileMode.Create))
-            {
-                IFormatter formatter = new BinaryFormatter();
-                formatter.Serialize(stream, d.data.properties);
-                formatter.Serialize(stream, d.data);
-            }
-            File.WriteAllBytes(pathscript.path() + "/" + _name + ".png", _thumbnail.EncodeToPNG());
-            mainscript.SetLastSavePath(_name, Application.version);
-            mainscript.SetLastSaveName(_name);
-            Debug.Log("CLOG Saved: " + SavePath(_name));
+            IFormatter formatter = new BinaryFormatter();
+            formatter.Serialize(stream, d.data.properties);
+            formatter.Serialize(stream, d.data);
         }
-        catch (Exception e)
-        {
-            Debug.Log("CLOG Save failed: " + SavePath(_name) + " " + e.Message);
-        }
+        File.WriteAllBytes(pathscript.path() + "/" + _name + ".png", _thumbnail.EncodeToPNG());
+        mainscript.SetLastSavePath(_name, Application.version);
+        mainscript.SetLastSaveName(_name);
+        Debug.Log("CLOG Saved: " + SavePath(_name));
         d.PostSave();
     }
 
@@ -181,12 +172,7 @@ public class newSaveScreenScript : MonoBehaviour
     {
         if (string.IsNullOrEmpty(_name) || !ReadFile(_name, true, out _, out _))
             return;
-        if (mainmenuscript.mainmenu != null)
-        {
-            mainmenuscript.mainmenu.PressedLoadGame(_name);
-            return;
-        }
-        DataFromMenuScript D = mainscript.M.menu.DFMS;
+        DataFromMenuScript D = mainmenuscript.mainmenu != null ? mainmenuscript.mainmenu.DFMS : mainscript.M.menu.DFMS;
         D.load = true;
         D.multi = false;
         D.savefilename = _name;
@@ -198,12 +184,11 @@ public class newSaveScreenScript : MonoBehaviour
     /// </summary>
     public void Open(bool _onlyLoad)
     {
-        onlyLoad = _onlyLoad;
         gameObject.SetActive(true);
-        bool canSave = !onlyLoad && CanSave();
+        bool canSave = !_onlyLoad && CanSave();
         BSave.SetActive(canSave);
-        GCantSave.SetActive(!onlyLoad && !canSave);
-        if (!onlyLoad && !canSave && cantSaveTexts.Length > 0)
+        GCantSave.SetActive(!_onlyLoad && !canSave);
+        if (!_onlyLoad && !canSave && cantSaveTexts.Length > 0)
         {
             // One text is drawn per menu visit; menuhandler.PressedContinue clears it.
             if (lastRandomCantSaveText == -1)

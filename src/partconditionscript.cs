@@ -121,7 +121,7 @@ public class partconditionscript : MonoBehaviour
     /// </summary>
     public bool CanRepair(int _type)
     {
-        return _type >= 0 && _type < 3 && GetState(_type) > 0;
+        return GetState(_type) > 0;
     }
     /// <summary>
     /// Gathers work; each full unit of it is one step and lowers that state by one if it can.
@@ -129,8 +129,6 @@ public class partconditionscript : MonoBehaviour
     /// </summary>
     public bool Repair(int _type, float _value)
     {
-        if (_type < 0 || _type > 2)
-            return false;
         repairProgress[_type] += _value;
         if (repairProgress[_type] < 1f)
             return false;

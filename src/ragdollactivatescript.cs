@@ -9,11 +9,9 @@ public class ragdollactivatescript : MonoBehaviour
     public Collider[] ragdollColliders = new Collider[0];
     public Collider[] animColliders = new Collider[0];
     public Animator anim;
-    public bool ragdoll;
 
     public void SetRagdol(bool _on)
     {
-        ragdoll = _on;
         foreach (Collider c in ragdollColliders)
         {
             c.enabled = _on;

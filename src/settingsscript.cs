@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The settings screen and the settings file (pathscript.path()/settings.tldc). The screen's
 /// controls are found by name: a Toggle, Slider, TMP_Dropdown or TMP_InputField named as a field of
-/// setting shows and edits that field. TInputs[n] labels the button that rebinds inputs[n].
+/// setting shows and edits that field.
 /// </summary>
 public class settingsscript : MonoBehaviour
 {
@@ -20,7 +20,6 @@ public class settingsscript : MonoBehaviour
     public setting S;
     public settingsplayercustomscript player;
     public settingsplayercustomscript playerOutfitSettings { get { return player; } }
-    public TextMeshProUGUI[] TInputs = new TextMeshProUGUI[0];
     public bool waitingForInput;
     public int waitingInput;
     public bool forceChangeRes;
@@ -228,10 +227,6 @@ public class settingsscript : MonoBehaviour
         Each<TMP_Dropdown>((f, c) => c.value = (int)f.GetValue(S));
         Each<TMP_InputField>((f, c) => c.text = (string)f.GetValue(S));
         noChange = false;
-        for (int i = 0; i < TInputs.Length && i < S.inputs.Length; i++)
-        {
-            if (TInputs[i] != null) TInputs[i].text = S.inputs[i].GetName();
-        }
     }
 
     /// <summary>
@@ -302,7 +297,6 @@ public class settingsscript : MonoBehaviour
     {
         waitingForInput = true;
         waitingInput = _input;
-        if (_input < TInputs.Length && TInputs[_input] != null) TInputs[_input].text = "...";
     }
 
     public void ButtonsDeselect()

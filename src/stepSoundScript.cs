@@ -7,11 +7,10 @@ using UnityEngine;
 public class stepSoundScript : MonoBehaviour
 {
     public float rayLength = 2f;
-    public mainscript.walkSoundType tipus;
 
     public void Step(float _loudness)
     {
-        tipus = Ground();
+        mainscript.walkSoundType tipus = Ground();
         mainscript.PlayClipAtPoint(mainscript.GetWalkClip(tipus), transform.position, mainscript.GetWalkVolume(tipus) * _loudness, true);
     }
 

@@ -6,10 +6,4 @@ using UnityEngine;
 public class szankoScript : MonoBehaviour
 {
     public Rigidbody rb;
-
-    void Start()
-    {
-        if (rb == null)
-            rb = GetComponent<Rigidbody>();
-    }
 }

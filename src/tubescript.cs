@@ -7,7 +7,6 @@ using UnityEngine;
 public class tubescript : MonoBehaviour
 {
     tankcapscript cap;
-    int stored;
 
     public void TryAttach(tankcapscript _cap)
     {
@@ -26,22 +25,20 @@ public class tubescript : MonoBehaviour
     }
     public bool CanDrain()
     {
-        return stored == 0 && cap != null && cap.valve > 0f && cap.Tank.F.GetAmount() > 0f && transform.position.y < cap.transform.position.y;
+        return cap != null && cap.valve > 0f && cap.Tank.F.GetAmount() > 0f && transform.position.y < cap.transform.position.y;
     }
     public void JustDrain(float _value)
     {
-        if (_value <= 0f || !CanDrain())
+        if (_value <= 0f)
             return;
         cap.Tank.F.ChangeWithoutMix(-mainscript.M.pourSpeed * cap.flowA * cap.valve * _value * Time.deltaTime);
         cap.Tank.Upd(false);
     }
     public void Store(int _slot)
     {
-        stored = _slot;
         CoilingUp();
     }
     public void UnStore()
     {
-        stored = 0;
     }
 }

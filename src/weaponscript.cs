@@ -20,12 +20,10 @@ public class weaponscript : MonoBehaviour
     public Color weaponCrossHairColor;
     public Color weaponCrossHairColorEmpty;
     public float force;
-    public float autoFireTime;
     public AudioClip[] shotSounds;
     public AudioClip[] emptySounds;
     public float volume;
     bool pulled, triggerHeld, opened;
-    float lastShot;
     int shotCount;
 
     void Awake()
@@ -53,12 +51,11 @@ public class weaponscript : MonoBehaviour
         return bbgun == null || bbgun.HasPower();
     }
 
-    /// <summary>One shot a pull, or one each autoFireTime while held when that is set.</summary>
+    /// <summary>One shot a pull.</summary>
     public void PullTrigger()
     {
-        if (CanShoot() && (!(triggerHeld || pulled) || (autoFireTime > 0f && Time.time - lastShot >= autoFireTime)))
+        if (CanShoot() && !(triggerHeld || pulled))
         {
-            lastShot = Time.time;
             int s = Random.Range(0, Mathf.Max(shotSounds.Length, emptySounds.Length));
             bool shot = Shot(s, true);
             Sound(shot ? 0 : 1, s);
@@ -95,7 +92,7 @@ public class weaponscript : MonoBehaviour
 
     /// <summary>
     /// The nearest collider along the shot that is not the gun's or its holder's takes it:
-    /// breakables (creatures too) through breakablescript, food, other players and loose bodies.
+    /// breakables (creatures too) through breakablescript, food and other players.
     /// </summary>
     void Hit()
     {
@@ -119,8 +116,6 @@ public class weaponscript : MonoBehaviour
         mpplayerscript mp = c.GetComponentInParent<mpplayerscript>();
         if (mp != null)
             sns.s.SDmgPlayer(mp, force);
-        if (c.attachedRigidbody != null)
-            c.attachedRigidbody.AddForceAtPosition(dir * force, hit.point, ForceMode.Impulse);
         int d = mainscript.GetDecal(c);
         if (d < mainscript.M.ShootDecals.Length && mainscript.M.ShootDecals[d] != null)
             Instantiate(mainscript.M.ShootDecals[d], hit.point + hit.normal * 0.01f, Quaternion.LookRotation(-hit.normal), c.transform);
