@@ -58,6 +58,7 @@ public static partial class Scenes
         for (int i = 0; i < 4; i++)
             menu.inventory.Add(new menuhandler.InvImg { B = Obj("InvB" + i, canvas).AddComponent<Image>(), F = Obj("InvF" + i, canvas).AddComponent<Image>() });
 
+        GameModeSettings(main);
         var save = main.Add<savedatascript>();
         save.saveScreen = menu.saveScreen;
         main.Add<itemPlaceRemoveScript>("save");

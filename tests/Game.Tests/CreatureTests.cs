@@ -233,4 +233,97 @@ public class CreatureTests
         Assert.Equal(2, spawned("Rabbit").Length);
         Assert.Empty(Engine.Errors);
     }
+
+    // A creature that senses everything around it within 50 m, and a source of one stimulus.
+    static aiscript Creature()
+    {
+        GameObject g = new GameObject("Creature");
+        sensorScript s = Add<sensorScript>(g);
+        s.isOn = s.eye = s.ear = s.nose = true; s.range = 50f; s.fov = 181f; s.rayCount = 1;
+        aiscript ai = Add<aiscript>(g);
+        ai.senses = Add<sensoryscript>(g);
+        ai.senses.sensors = new[] { s };
+        return ai;
+    }
+
+    static stimul Source(Vector3 at, stimulType t, float strength)
+    {
+        GameObject g = new GameObject("Source");
+        g.transform.position = at;
+        stimulscript st = Add<stimulscript>(g);
+        st.visible = st.smell = true;
+        st.stimuls.Add(new stimul(at, t, strength));
+        return st.stimuls[0];
+    }
+
+    [Fact]
+    public void ACreatureFleesAThreatGoesTowardWhatItLikesFollowsTheStrongerAndStopsWhenDead()
+    {
+        World();
+        aiscript ai = Creature();
+        Source(new Vector3(0f, 0f, 10f), stimulType.threat, 1f);
+        stimul food = Source(new Vector3(10f, 0f, 0f), stimulType.smell, 1.5f);
+        Frames(25);
+        Vector3 a = ai.transform.position;
+        Assert.True(a.z < -1.5f && Mathf.Abs(a.x) < 0.01f, a.ToString());
+        food.strength = 3f;
+        Frames(25);
+        Assert.True(ai.transform.position.x - a.x > 0.8f, ai.transform.position.ToString());
+
+        ai.Die(false);
+        a = ai.transform.position;
+        Frames(10);
+        Assert.Equal(a, ai.transform.position);
+        Assert.False(ai.senses.alive || ai.senses.sensors[0].isOn);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AnOverrideLeadsForItsTimeFromWhenItIsSetThenTheSensesLeadAgain()
+    {
+        World();
+        aiscript ai = Creature();
+        ai.overRideTime = 1f;
+        Source(new Vector3(0f, 0f, 10f), stimulType.threat, 1f);
+        Frames(100);
+        Vector3 a = ai.transform.position;
+        ai.overRideStimul = new stimul(a + Vector3.right * 10f, stimulType.smell, 0.1f);
+        Frames(25);
+        Assert.True(ai.transform.position.x - a.x > 0.8f, ai.transform.position.ToString());
+        Frames(30);
+        Assert.Null(ai.overRideStimul);
+        a = ai.transform.position;
+        Frames(10);
+        Assert.True(ai.transform.position.z < a.z - 0.5f && ai.transform.position.x - a.x < 0.2f, ai.transform.position.ToString());
+    }
+
+    [Fact]
+    public void WithoutEyesNothingIsSeenButSoundsAreAndASilencedSourceIsNotHeard()
+    {
+        World();
+        GameObject g = new GameObject("Rabbit");
+        sensorScript s = Add<sensorScript>(g);
+        s.isOn = s.eye = s.ear = true; s.range = 20f; s.fov = 60f; s.rayCount = 1;
+        sensoryscript senses = Add<sensoryscript>(g);
+        senses.sensors = new[] { s };
+        stimul seen = Source(new Vector3(0f, 0f, 5f), stimulType.sight, 1f);
+        stimulscript radio = Add<stimulscript>(new GameObject("Radio"));
+        radio.transform.position = new Vector3(1f, 0f, 6f);
+        radio.SetAudioValue(0.7f);
+        Frames(1);
+        s.Scan();
+        Assert.Equal(2, s.stimuls.Count);
+
+        senses.LooseEyes();
+        s.Scan();
+        Assert.Equal(stimulType.sound, Assert.Single(s.stimuls).tipus);
+        Assert.True(senses.hasEars && !senses.hasEyes);
+        radio.SetAudioValue(0f);
+        s.Scan();
+        Assert.Empty(s.stimuls);
+        radio.SetAudioValue(0.4f);
+        s.Scan();
+        Assert.Equal(0.4f, Assert.Single(s.stimuls).strength);
+        Assert.Empty(Engine.Errors);
+    }
 }

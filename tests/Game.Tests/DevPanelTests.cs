@@ -427,4 +427,78 @@ public class DevPanelTests
             Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public void XDeletesTheSpawnedThingLookedAtAndRemoveAllTakesTheRest()
+    {
+        fpscontroller p = DevGame();
+        mainscript m = mainscript.M;
+        Press(KeyCode.Escape);
+        m.menu.TBabfozelek.isOn = true;
+        G9.Frames(2);
+        Press(KeyCode.Escape);
+        panel.SpawnFull();
+        panel.SpawnFull();
+        Engine.Frame();
+        Assert.Equal(2, m.cheatedStuffs.Count);
+        cheatedStuff looked = m.cheatedStuffs[0], other = m.cheatedStuffs[1];
+        looked.GetComponent<Rigidbody>().isKinematic = true;
+        looked.transform.position = p.Cam.transform.position + p.Cam.transform.forward * 1.5f;
+        int id = looked.GetComponent<tosaveitemscript>().idInSave;
+        Engine.Frame();
+        Press(KeyCode.X);
+        Assert.True(looked == null);
+        Assert.Same(other, Assert.Single(m.cheatedStuffs));
+        Assert.False(savedatascript.d.toSaveStuff.ContainsKey(id));
+
+        panel.PressedRemoveAll();
+        Engine.Frame();
+        Assert.True(other == null);
+        Assert.Empty(m.cheatedStuffs);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ItemMirrorsGetTheirOwnTexturesShowOnlyNearAndLeaveWithTheirItem()
+    {
+        mainscript m = G9.Main();
+        Player(m);
+        m.defMirrorTexture = new RenderTexture(256, 128, 16);
+        m.defMirrorMaterial = new Material((Shader)null);
+        m.noMirrorMaterial = new Material((Shader)null);
+        m.minFov = 30f; m.maxFov = 60f; m.minDist = 1f; m.maxDist = 20f;
+        m.crsrLocked = true;
+        mainscript.mirror Mirror(Vector3 at, out GameObject item)
+        {
+            item = new GameObject("item");
+            tosaveitemscript t = G9.Add<tosaveitemscript>(item);
+            GameObject glass = new GameObject("mirror");
+            glass.transform.SetParent(item.transform, false);
+            glass.transform.position = at;
+            glass.transform.rotation = Quaternion.FromToRotation(Vector3.up, Vector3.back);
+            Camera c = new GameObject("cam").AddComponent<Camera>();
+            c.transform.parent = glass.transform;
+            mirrorscript ms = glass.AddComponent<mirrorscript>();
+            ms.mirror = new mainscript.mirror { R = glass.AddComponent<MeshRenderer>(), T = glass.transform, C = c, CT = c.transform };
+            t.mirrorsStart.Add(ms);
+            t.FStart();
+            return ms.mirror;
+        }
+        mainscript.mirror a = Mirror(new Vector3(0f, 1f, 3f), out GameObject itemA), b = Mirror(new Vector3(0f, 1f, 100f), out _);
+        Assert.Equal(2, m.Mirrors.Count);
+        Assert.NotSame(a.rt, b.rt);
+        Assert.NotSame(a.mat, b.mat);
+        Assert.Equal((256, 128), (a.rt.width, a.rt.height));
+        Assert.Same(a.rt, a.C.targetTexture);
+
+        m.MirrorsUpdate(new Vector3(0f, 1.6f, 0f));
+        Assert.Same(a.mat, a.R.sharedMaterial);
+        Assert.Same(m.noMirrorMaterial, b.R.sharedMaterial);
+
+        UnityEngine.Object.Destroy(itemA);
+        Engine.Frame();
+        Assert.Same(b, Assert.Single(m.Mirrors));
+        m.MirrorsUpdate(new Vector3(0f, 1.6f, 0f));
+        Assert.Empty(Engine.Errors);
+    }
 }

@@ -130,6 +130,90 @@ public class ItemTests
     }
 
     [Fact]
+    public void SlotNeedsASharedMainTypeAndAFreeCoverScanSkipsSlotsItCannotUseAndFallingPartsDrop()
+    {
+        M.scanLayer = ~0;
+        M.defScanRadius = 2f;
+        pickupable car = Item(new GameObject("car"), Vector3.zero, 100f);
+        partslotscript slot = Slot(car, "wheel");
+        slot.maintipus = new[] { "truck" };
+        partscript wheel = Part("wheel", new Vector3(1.5f, 0f, 0f));
+        Slot(wheel.GetComponent<pickupable>(), "wheel");
+        Frames(3);
+
+        Assert.Same(slot, wheel.Scan());
+        wheel.maintipus = new[] { "bike" };
+        Assert.False(slot.CanCraft(wheel));
+        wheel.maintipus = new[] { "bike", "truck" };
+        wheel.tipus = new[] { "tyre", "wheel" };
+        Assert.True(slot.CanCraft(wheel));
+        partslotscript cover = Slot(car, "cover");
+        partscript lid = cover.part = Part("cover", Vector3.down);
+        wheel.cover_CantCraftIfCovered = cover;
+        Assert.False(slot.CanCraft(wheel));
+        cover.part = null;
+
+        // A slot that takes nothing, the part's own slot and a slot on a held item are passed over.
+        slot.cantCraft = true;
+        Assert.Null(wheel.Scan());
+        slot.cantCraft = false;
+        slot.pick = car;
+        car.pickedUp = true;
+        Assert.Null(wheel.Scan());
+
+        // A part falling off ignores its cover, drops at the drop point and gets its colliders back.
+        slot.disableCollidersOnCraft = true;
+        slot.DT = new GameObject("drop").transform;
+        slot.DT.position = new Vector3(0f, 0f, 3f);
+        slot.Craft(wheel);
+        Collider col = wheel.GetComponent<Collider>();
+        Assert.False(col.enabled);
+        cover.part = lid;
+        Assert.True(slot.UnCraft(true));
+        Assert.True(wheel.p.dontMountTillPickup && col.enabled);
+        Assert.Equal(new Vector3(0f, 0f, 3f), wheel.transform.position);
+    }
+
+    [Fact]
+    public void ConditionKeepsSavedStateRollsFreshOnesAndRepairsAStepPerUnitOfWork()
+    {
+        Material Mat(string n) => new Material((Shader)null) { name = n };
+        M.conditionmaterials.Add(new mainscript.conditionmaterial
+        {
+            tipus = "metal", colors = new List<Color> { Color.red },
+            New = Mat("new"), Used = Mat("used"), Middle = Mat("middle"), Old = Mat("old"), Rusty = Mat("rusty")
+        });
+        partconditionscript saved = Panel(Vector3.zero, 2), fresh = Panel(Vector3.right, 0);
+        saved.R = new Renderer[] { saved.gameObject.AddComponent<MeshRenderer>() };
+        saved.loaded = saved.randomStart = true;
+        saved.color = Color.green;
+        fresh.randomStart = true;
+        fresh.setRandom = false;
+        fresh.randomMin = fresh.randomMax = 3;
+        Frames(1);
+
+        Assert.Equal(2, saved.state);
+        Assert.Equal("middle (Instance)", saved.R[0].sharedMaterial.name);
+        Assert.Equal(Color.green, saved.R[0].sharedMaterial.color);
+        Assert.Equal(new[] { 3, 3, 3 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        Assert.Equal(Color.red, fresh.color);
+
+        // The spawn menu's overrides bound state2 and state3; state is the one asked for.
+        fresh.enableOverrideMin = fresh.enableOverrideMax = true;
+        fresh.overRideMin = fresh.overRideMax = 1;
+        fresh.StartRandom3(4);
+        Assert.Equal(new[] { 4, 1, 1 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+
+        // Work gathers to whole steps; a clean part still takes a step, which wears the tool.
+        Assert.False(fresh.Repair(1, 0.6f));
+        Assert.Equal(1, fresh.state2);
+        Assert.True(fresh.Repair(1, 0.6f));
+        Assert.Equal(new[] { 4, 0, 1 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        Assert.True(fresh.Repair(1, 1f));
+        Assert.Equal(0, fresh.state2);
+    }
+
+    [Fact]
     public void StorageLocksItemOnSecondScanAndFreesItOnPickup()
     {
         M.mountLayerMask = ~0;
@@ -327,6 +411,46 @@ public class ItemTests
     }
 
     [Fact]
+    public void HoseTakesOnlyAFreeCapAndDrainsOnlyHangingBelowAnOpenOne()
+    {
+        tankcapscript Cap(string n)
+        {
+            GameObject tg = new GameObject(n);
+            tg.SetActive(false);
+            tg.transform.position = Vector3.up;
+            tankscript tank = tg.AddComponent<tankscript>();
+            tank.F.maxC = 10f;
+            tank.F.ChangeOne(5f, mainscript.fluidenum.water);
+            tankcapscript cap = tg.AddComponent<tankcapscript>();
+            cap.Tank = tank;
+            cap.valve = 1f;
+            return cap;
+        }
+        tankcapscript a = Cap("a"), b = Cap("b");
+        tubescript hose = new GameObject("hose").AddComponent<tubescript>(), other = new GameObject("hose2").AddComponent<tubescript>();
+        b.canttube = true;
+        hose.TryAttach(b);
+        Assert.False(b.tube || hose.CanDrain());
+        hose.TryAttach(a);
+        other.TryAttach(a);
+        Assert.False(other.CanDrain());
+
+        // Moving the hose to another cap frees the first.
+        b.canttube = false;
+        hose.TryAttach(b);
+        Assert.False(a.tube);
+        Assert.True(b.tube && hose.CanDrain());
+        hose.transform.position = Vector3.up * 2f;
+        Assert.False(hose.CanDrain());
+        hose.transform.position = Vector3.zero;
+        b.valve = 0f;
+        Assert.False(hose.CanDrain());
+        b.valve = 1f;
+        b.Tank.F.fluids.Clear();
+        Assert.False(hose.CanDrain());
+    }
+
+    [Fact]
     public void UsableMovesWithinLimitsPlaysEndSoundAndFeedsInput()
     {
         M.rotSens = 1f;
@@ -394,6 +518,49 @@ public class ItemTests
         Assert.Single(savedatascript.d.toSaveStuff);
         box.Opened();
         Assert.Equal(2, savedatascript.d.toSaveStuff.Count);
+    }
+
+    [Fact]
+    public void LootSkipsZeroChanceItemsAndUnknownCategoriesAndFillsTanksAsTheEntryAsks()
+    {
+        GameObject can = Engine.Prefab("can"), canister = Engine.Prefab("canister");
+        Item(can, Vector3.zero, 1f);
+        Item(canister, Vector3.zero, 2f);
+        tankscript tank = canister.AddComponent<tankscript>();
+        tank.F.maxC = 20f;
+        tank.emptyChance = 1f;
+        canister.GetComponent<tosaveitemscript>().tanks = new[] { tank };
+        itemdatabase.d = new GameObject("db").AddComponent<itemdatabase>();
+        itemdatabase.d.items = new[] { can, canister };
+        newRandomStuffSpawnScript.categories.Add(new newRandomStuffSpawnScript.category
+        {
+            name = "fuel",
+            items =
+            {
+                new newRandomStuffSpawnScript.item { id = 0, chance = 0f },
+                new newRandomStuffSpawnScript.item { id = 1, chance = 1f, overrideFluidAmount = true, minFluid = 0.5f, maxFluid = 0.5f,
+                    overrideFluidType = true, fluids = { mainscript.fluidenum.diesel }, noMixedFluids = true }
+            }
+        });
+
+        Assert.Equal(-1, newRandomStuffSpawnScript.SelectItem("none", false));
+        Assert.Equal(-1, newRandomStuffSpawnScript.SelectItem("none", true));
+        newRandomStuffSpawnScript spot = new GameObject("spot").AddComponent<newRandomStuffSpawnScript>();
+        spot.chanceToSpawn = 1f;
+        spot.itemCategory = "none";
+        spot.Spawn();
+        Assert.Empty(savedatascript.d.toSaveStuff);
+        spot.itemCategory = "fuel";
+        for (int i = 0; i < 5; i++)
+            spot.Spawn();
+        Frames(1);
+        Assert.Equal(5, savedatascript.d.toSaveStuff.Count);
+        foreach (tosaveitemscript t in savedatascript.d.toSaveStuff.Values)
+        {
+            mainscript.fluid f = Assert.Single(t.tanks[0].F.fluids);
+            Assert.Equal(mainscript.fluidenum.diesel, f.type);
+            Assert.Equal(10f, f.amount, 4);
+        }
     }
 
     [Fact]

@@ -324,4 +324,76 @@ public class MultiplayerTests : IDisposable
         Assert.False(L.TShowNames.isOn);
         NoErrors();
     }
+
+    [Fact]
+    public void HostPassesAMembersPacketsOnToTheOthersOnlyAndTakesNothingFromStrangersOrMeantForClients()
+    {
+        Hosting(21);
+        using Peer third = new Peer("Third"), stranger = new Peer("Stranger");
+        peer.Join(L.lobbyID.m_SteamID);
+        third.Join(L.lobbyID.m_SteamID);
+        Frames(2);
+        peer.Send(PlayerPos(12, 2, 12));
+        stranger.Send(Packet(sns.msgType.playerPosUpd, BitConverter.GetBytes(stranger.id), PlayerPos(14, 2, 14)[9..]));
+        float t = mainscript.M.napszak.t;
+        peer.Send(Packet(sns.msgType.spawnPos, new byte[] { 1 }, Doubles(300, 6, -200)));
+        peer.Send(Packet(sns.msgType.time, Id, Floats(t + 100f)));
+        Frames(2);
+        Assert.Equal(peer.id, Assert.Single(sns.s.syncplayer.players).ID.m_SteamID);
+        Assert.Contains(third.Read(sns.msgType.playerPosUpd), p => BitConverter.ToUInt64(p, 1) == peer.id);
+        Assert.DoesNotContain(peer.Read(sns.msgType.playerPosUpd), p => BitConverter.ToUInt64(p, 1) == peer.id);
+        Assert.True(Vector3.Distance(mainscript.M.player.transform.position - Coord, new Vector3(300, 6, -200)) > 100f);
+        Assert.True(mainscript.M.napszak.t < t + 50f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void JoinerTakesTheFirstSpawnPositionOnlyUnlessForcedAndOnlyTheDamageMeantForItAndCannotSave()
+    {
+        Joined(9);
+        mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "client");
+        Assert.False(File.Exists(pathscript.path() + "/client.tlds"));
+        float Spawned(byte force, double x)
+        {
+            peer.Send(Packet(sns.msgType.spawnPos, new[] { force }, Doubles(x, 6, -20)));
+            Frames(1);
+            return mainscript.M.player.transform.position.x - Coord.x;
+        }
+        Assert.Equal(30f, Spawned(0, 30), 0.01f);
+        Assert.Equal(30f, Spawned(0, 50), 0.5f);
+        Assert.Equal(70f, Spawned(1, 70), 0.01f);
+
+        survivalscript me = mainscript.M.player.survival;
+        float hp = me.hp + me.toHp;
+        peer.Send(Packet(sns.msgType.dmgPlayer, Id, BitConverter.GetBytes(peer.id + 1), Floats(10)));
+        Frames(1);
+        Assert.Equal(hp, me.hp + me.toHp, 0.5f);
+        peer.Send(Packet(sns.msgType.dmgPlayer, Id, BitConverter.GetBytes(Me), Floats(10)));
+        Frames(1);
+        Assert.Equal(hp - 10f, me.hp + me.toHp, 0.5f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheLookThisInstanceSendsDressesTheOthersAvatarAlikeWhenItComesBack()
+    {
+        Hosting(13);
+        var seg = new characterscript.segment { BEnabled = false, Ccolor = new Color(0.2f, 0.4f, 0.6f) };
+        mainscript.M.player.outfit.characters[1].ch.segments = new[] { seg };
+        sns.s.syncplayer.playerPrefab.GetComponent<playermodeloutfitscript>().characters[1].ch.segments = new[] { new characterscript.segment { disableAble = true } };
+        settingsscript.s.player.outfitToSave.selectedCharacter = 1;
+        peer.Join(L.lobbyID.m_SteamID);
+        peer.Send(PlayerPos(12, 2, 12));
+        peer.Send(Packet(sns.msgType.askPlayerLook, Id));
+        Assert.True(Until(() => peer.Read(sns.msgType.playerLook).Count > 0, 20));
+        byte[] look = peer.Read(sns.msgType.playerLook).Last();
+        Id.CopyTo(look, 1);
+        peer.Send(look);
+        Frames(2);
+        playermodeloutfitscript other = sns.s.syncplayer.PlayerOutfit((CSteamID)peer.id);
+        Assert.Equal(1, other.selectedCharacter);
+        Assert.False(other.characters[1].ch.segments[0].BEnabled);
+        Assert.Equal(seg.Ccolor, other.characters[1].ch.segments[0].Ccolor);
+        NoErrors();
+    }
 }

@@ -257,6 +257,7 @@ public class PlayerTests
     public void TheHudShowsTheSurvivalValuesAndTheBoundKeys()
     {
         fpscontroller p = Game();
+        mainscript.M.GSettings.survival = 1; // the needs hold still while read (the kept game mode file may say on)
         p.survival.hp = 61f; p.survival.food = 42f; p.survival.water = 33f; p.survival.shit = 12f;
         Frames(1);
         menuhandler menu = mainscript.M.menu;
@@ -268,5 +269,120 @@ public class PlayerTests
         Frames(2);
         Assert.True(menu.GPickup.activeSelf);
         Assert.StartsWith(" [" + settingsscript.s.S.inputs[(int)inputscript.IN.pickup].GetName() + "]: ", menu.TextPickup.text);
+    }
+
+    [Fact]
+    public void PendingAmountsArriveAtTheDigestSpeedAndStopAtTheirMaximum()
+    {
+        fpscontroller p = Game();
+        survivalscript s = p.survival;
+        mainscript.M.GSettings.survival = 1;
+        s.food = 90f; s.hp = 80f;
+        float bladder = p.bladder.F.GetAmount();
+        s.Eat(30f, 0f, 0f, 0f);
+        s.Drink(0.4f);
+        Frames(50);
+        Assert.Equal(95f, s.food, 1);
+        Assert.Equal(bladder + 0.4f * s.waterToPiss, p.bladder.F.GetAmount(), 3);
+        Frames(250);
+        Assert.Equal(s.maxFood, s.food, 1);
+        Assert.Equal(0f, s.toEat, 3);
+
+        s.HealInstant(50f, true);
+        Assert.Equal(s.maxHp, s.hp);
+        s.hp = 80f;
+        s.Heal(50f, true);
+        Frames(500);
+        Assert.Equal(s.maxHp, s.hp);
+        Assert.Equal(0f, s.toHp, 3);
+    }
+
+    [Fact]
+    public void SurvivalOffKeepsTheNeedsAndSkipsUnforcedChangesAndOnTheyRunDownAndStarvingHurts()
+    {
+        fpscontroller p = Game();
+        survivalscript s = p.survival;
+        mainscript.M.GSettings.survival = 1;
+        s.food = 50f; s.water = 50f; s.hp = 50f;
+        s.Damage(10f, false); s.DamageInstant(10f, false); s.Heal(10f, false); s.HealInstant(10f, false);
+        Frames(100);
+        Assert.Equal((50f, 50f, 50f), (s.food, s.water, s.hp));
+        s.DamageInstant(10f, true);
+        s.Heal(5f, true);
+        Frames(100);
+        Assert.Equal(45f, s.hp, 3);
+
+        mainscript.M.GSettings.survival = 2;
+        s.food = 0f;
+        Frames(100);
+        Assert.Equal(0f, s.food);
+        Assert.Equal(50f - 2f * s.waterLoss, s.water, 2);
+        Assert.Equal(45f - 2f * s.starveDamage, s.hp, 2);
+    }
+
+    [Fact]
+    public void HpReachingZeroKillsOnceAndTheDeadNeedNothing()
+    {
+        fpscontroller p = Game();
+        survivalscript s = p.survival;
+        s.DamageInstant(100f, true);
+        Assert.True(p.died);
+        p.Revive();
+        for (int i = 0; i < 100 && p.godModeTillGrounded; i++) Engine.Frame();
+        s.digestSpeed = 100f;
+        s.Damage(150f, true);
+        Frames(60);
+        Assert.True(p.died);
+        Assert.Equal(0f, s.hp);
+
+        float died = mainscript.M.deathTime, food = s.food;
+        Frames(50);
+        s.DamageInstant(10f, true);
+        Assert.Equal(died, mainscript.M.deathTime);
+        Assert.Equal((0f, food), (s.hp, s.food));
+    }
+
+    [Fact]
+    public void MassAddsWhatHangsInItWithoutABodyAndAHeldItemWeighsOneTillDropped()
+    {
+        fpscontroller p = Game();
+        pickupable item = InFront(p);
+        item.mass.mass = 5f;
+        massScript Hang(string n, float mass, Transform parent, bool body = false)
+        {
+            GameObject g = new GameObject(n);
+            g.transform.SetParent(parent, false);
+            if (body) g.AddComponent<Rigidbody>();
+            massScript m = g.AddComponent<massScript>();
+            m.mass = mass;
+            return m;
+        }
+        massScript mounted = Hang("mounted", 2f, item.transform);
+        Transform box = new GameObject("box").transform;
+        box.SetParent(item.transform, false);
+        Hang("stored", 3f, box);
+        Hang("loose", 100f, item.transform, true);
+        mounted.Upd();
+        Assert.Equal(10f, item.RB.mass);
+
+        Key(inputscript.IN.pickup, true);
+        Frames(3);
+        Key(inputscript.IN.pickup, false);
+        Frames(2);
+        Assert.Same(item, p.pickedUp);
+        mounted.Upd();
+        Assert.Equal(1f, item.RB.mass);
+        Press(inputscript.IN.pickup, 8);
+        Assert.Null(p.pickedUp);
+        Assert.Equal(10f, item.RB.mass);
+
+        Assert.True(mounted.AddRB());
+        Assert.Equal(2f, mounted.RB.mass);
+        Assert.False(mounted.AddRB());
+        Assert.Equal(8f, item.mass.Mass());
+        mounted.RemoveRB();
+        Frames(1);
+        Assert.Null(mounted.GetComponent<Rigidbody>());
+        Assert.Equal(10f, item.mass.Mass());
     }
 }

@@ -19,6 +19,33 @@ public class RadioTests
         return ch;
     }
 
+    static radioscript CarRadio()
+    {
+        new GameObject("language").AddComponent<ls>();
+        radioscript r = null;
+        Engine.Build(() =>
+        {
+            GameObject knobs = new GameObject("knobs");
+            knobs.SetActive(false);
+            GameObject g = new GameObject("radio");
+            r = G9.Add<radioscript>(g);
+            r.Bvolume = G9.Add<usablescript>(knobs);
+            r.Btune = G9.Add<usablescript>(knobs);
+            r.BChangeAMFM = G9.Add<usablescript>(knobs);
+            r.SS = g.AddComponent<AudioSource>();
+            r.SC = g.AddComponent<AudioSource>();
+            r.SC2 = g.AddComponent<AudioSource>();
+            r.Cturned = Clip("click");
+            r.ST1 = r.ST2 = r.TMutato = g.transform;
+            r.RS = r.RMutato = g.AddComponent<MeshRenderer>();
+            r.electronics = G9.Add<electronicsscript>(knobs);
+            r.electronics.output = 1f;
+            r.FMmin = 87.5f; r.FMmax = 108f; r.FMStep = 0.1f; r.vSpeed = 0.5f;
+            r.AMmin = 530f; r.AMmax = 1610f; r.AMStep = 10f;
+        });
+        return r;
+    }
+
     [Fact]
     public void StationsAlternateWithoutRepeatsAndHolidayTracksOnlyOnTheirDates()
     {
@@ -55,27 +82,8 @@ public class RadioTests
         m.radioChs = new List<mainscript.radioCH> { Station(90f, 1, 0), Station(95f, 1, 0) };
         m.radioChs.ForEach(c => c.AdvanceRadio());
         m.FRTFM = 2f;
-        new GameObject("language").AddComponent<ls>();
-        radioscript r = null;
-        Engine.Build(() =>
-        {
-            GameObject knobs = new GameObject("knobs");
-            knobs.SetActive(false);
-            GameObject g = new GameObject("radio");
-            r = G9.Add<radioscript>(g);
-            r.Bvolume = G9.Add<usablescript>(knobs);
-            r.Btune = G9.Add<usablescript>(knobs);
-            r.SS = g.AddComponent<AudioSource>();
-            r.SC = g.AddComponent<AudioSource>();
-            r.SC2 = g.AddComponent<AudioSource>();
-            r.Cturned = Clip("click");
-            r.ST1 = r.ST2 = r.TMutato = g.transform;
-            r.RS = r.RMutato = g.AddComponent<MeshRenderer>();
-            r.electronics = G9.Add<electronicsscript>(knobs);
-            r.electronics.output = 1f;
-            r.FMmin = 87.5f; r.FMmax = 108f; r.FMStep = 0.1f; r.vSpeed = 0.5f;
-            r.currentTeker = 24f / 205f;
-        });
+        radioscript r = CarRadio();
+        r.currentTeker = 24f / 205f;
         Engine.Frame();
         r.Bvolume.tunedUp = true;
         Engine.Frame();
@@ -94,6 +102,70 @@ public class RadioTests
         r.Bvolume.tunedDown = true;
         Engine.Frame();
         Assert.False(r.ON || r.SS.isPlaying);
+    }
+
+    [Fact]
+    public void OneListStationsRepeatItVolumesDefaultToFullAndTheClipIndexReachesAnotherPlayer()
+    {
+        G9.Main();
+        mainscript.radioCH music = Station(90f, 2, 0), talk = Station(95f, 0, 2), none = Station(99f, 0, 0), both = Station(100f, 2, 3);
+        music.musicVolume.AddRange(new[] { 0f, 0.4f });
+        for (int i = 0; i < 4; i++)
+        {
+            music.AdvanceRadio();
+            talk.AdvanceRadio();
+            Assert.True(music.Bmusic && !talk.Bmusic);
+            Assert.Equal(music.currentClip == music.music[1] ? 0.4f : 1f, music.currentVolume);
+            Assert.Equal(1f, talk.currentVolume);
+        }
+        none.AdvanceRadio();
+        Assert.Null(none.currentClip);
+        Assert.Equal(-1, none.GetCurrentIndex());
+
+        both.AdvanceRadio();
+        int index = both.GetCurrentIndex();
+        Assert.Equal(3 + both.music.IndexOf(both.currentClip), index);
+        mainscript.radioCH client = Station(100f, 0, 0);
+        client.music = both.music;
+        client.talk = both.talk;
+        client.UpdFromMulti(0, new[] { index }, new[] { 1f });
+        Assert.Same(both.currentClip, client.currentClip);
+    }
+
+    [Fact]
+    public void CarRadioIsSilentWithoutPowerAndTheBandSwitchTunesTheAMStationsWithinTheBand()
+    {
+        mainscript m = G9.Main();
+        m.FRTAM = 20f;
+        m.radioChs = new List<mainscript.radioCH> { Station(90f, 1, 0) };
+        mainscript.radioCH custom = Station(600f, 0, 0);
+        custom.custom = true;
+        custom.currentClip = Clip("own");
+        custom.currentVolume = 1f;
+        m.radioChsAM = new List<mainscript.radioCH> { custom };
+        radioscript r = CarRadio();
+        r.electronics.output = 0.1f;
+        Engine.Frame();
+        r.Bvolume.tunedUp = true;
+        Engine.Frame();
+        Assert.True(r.ON);
+        Assert.False(r.SS.isPlaying || r.SC.isPlaying);
+
+        r.electronics.output = 1f;
+        r.currentTeker = 70f / 1080f;
+        r.BChangeAMFM.turned = true;
+        Engine.Frame();
+        Assert.True(r.amfm);
+        Assert.Equal(600f, r.FR, 3);
+        Assert.EndsWith(" 600", r.Btune.tuneValue);
+        Assert.Same(custom.currentClip, r.SC.clip);
+        Assert.Equal(0.25f, r.SC.volume, 3);
+
+        r.currentTeker = 0f;
+        r.Btune.tunedDown = true;
+        Engine.Frame();
+        Assert.Equal(0f, r.currentTeker);
+        Assert.Equal(530f, r.FR, 3);
     }
 
     [Fact]
@@ -122,6 +194,41 @@ public class RadioTests
         float[] data = new float[c.samples * c.channels];
         c.GetData(data, 0);
         Assert.All(data, v => Assert.Equal(0.25f, v, 4));
+    }
+
+    [Fact]
+    public void CustomStationLoadsNothingWhenOffOrWithoutAudioAndReadsAiffFiles()
+    {
+        mainscript m = G9.Main();
+        string dir = Path.Combine(Path.GetTempPath(), "g9-radio-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "notes.txt"), "not audio");
+        settingsscript.s.S.SCustomRadioPath = dir;
+        m.customRadio = new GameObject("custom").AddComponent<custommusicscript>();
+        mainscript.radioCH custom = Station(110f, 0, 0);
+        custom.custom = true;
+        m.radioChs = new List<mainscript.radioCH> { custom };
+        m.radioChsAM = new List<mainscript.radioCH>();
+        try
+        {
+            custom.AdvanceRadio();
+            settingsscript.s.S.BCustomRadio = true;
+            custom.AdvanceRadio();
+            Assert.Null(custom.currentClip);
+
+            using (var w = new AiffFileWriter(Path.Combine(dir, "c.AIFF"), new WaveFormat(8000, 16, 1)))
+                w.WriteSamples(Enumerable.Repeat(0.25f, 4000).ToArray(), 0, 4000);
+            custom.AdvanceRadio();
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+        Assert.Equal("c", custom.currentClip.name);
+        Assert.Equal(0.5f, custom.cMaxTime, 3);
+        float[] data = new float[4000];
+        custom.currentClip.GetData(data, 0);
+        Assert.All(data, v => Assert.Equal(0.25f, v, 3));
     }
 
     [Fact]

@@ -210,4 +210,87 @@ public class SaveLoadTests : IDisposable
         Assert.Equal(gs.defS.peacefulEnemies, gs.S.peacefulEnemies);
         Assert.False(gs.TPeaceful.isOn);
     }
+
+    [Serializable]
+    public class Foreign : saveproperties { }
+
+    static void WriteSave(string name, saveproperties p, savedata data, DateTime at)
+    {
+        string file = pathscript.path() + "/" + name + ".tlds";
+        using (Stream s = File.Create(file))
+        {
+            new BinaryFormatter().Serialize(s, p);
+            new BinaryFormatter().Serialize(s, data);
+        }
+        File.SetLastWriteTime(file, at);
+    }
+
+    [Fact]
+    public void TheListShowsReadableSavesNewestFirstAndASaveHoldingAForeignTypeIsRefused()
+    {
+        WriteSave("old", new saveproperties { seed = 1 }, new savedata(), DateTime.Now.AddHours(-2));
+        WriteSave("new", new saveproperties { seed = 2 }, new savedata(), DateTime.Now.AddHours(-1));
+        WriteSave("foreign", new Foreign { seed = 3 }, new savedata(), DateTime.Now);
+        mainscript.SetLastSavePath("foreign", Application.version);
+        mainmenuscript mm = Menu();
+        Assert.False(mm.BContinue.activeSelf);
+        mm.saveScreen.Open(true);
+        Assert.Equal(new[] { "new", "old" }, mm.saveScreen.entries.Select(e => e.GetComponentInChildren<UnityEngine.UI.Text>().text.Split('\t')[0]));
+        mm.saveScreen.Load("foreign");
+        Frames(2);
+        Assert.Equal("SceneMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void BuildingAndChunkKeysMatchByValueAndASaveOfAnotherVersionHasItsBuildingKeysSnapped()
+    {
+        Game();
+        static doublecoord K(double x, double z) => new doublecoord { x = x, z = z };
+        static save_building B(bool spawned) => new save_building { itemsSpawned = spawned, buttons = new save_flashlightscrip[0],
+            doors = new save_usablescript[0], valves = new save_tankcapscript[0], tanks = new save_tankscript[0], paintings = new save_painting[0] };
+        // the item chunk at the origin spans both sides of it
+        savedatascript.d.AddToChunk(30000d, -24000d, 1);
+        savedatascript.d.AddToChunk(26000d, 24000d, 2);
+        Assert.Equal(new[] { 1, 2 }, savedatascript.d.itemChunks[new doublecoord2 { x = 25000 }]);
+
+        savedatascript.d.data.BuildingsRoad[K(1009.7, 50000.4)] = B(true);
+        newSaveScreenScript screen = mainscript.M.menu.saveScreen;
+        screen.Save(new Texture2D(320, 180), "test");
+        Assert.True(screen.ReadFile("test", true, out saveproperties p, out savedata data));
+        Assert.True(data.BuildingsRoad[K(1009.7, 50000.4)].itemsSpawned);
+
+        // written by another version: keys go to the nearest 20; of two that meet, the later stays
+        data.BuildingsRoad[K(1001, 60000)] = B(false);
+        data.BuildingsRoad[K(999, 59999)] = B(true);
+        p.version = data.properties.version = "0.0";
+        WriteSave("test", p, data, DateTime.Now);
+        mainscript.M.menu.PressedMainMenu();
+        Frames(3);
+        mainmenuscript.mainmenu.PressedLoadGame("test");
+        Frames(3);
+        var b = savedatascript.d.data.BuildingsRoad;
+        Assert.True(b[K(1000, 50000)].itemsSpawned && b[K(1000, 60000)].itemsSpawned);
+        Assert.False(b.ContainsKey(K(1009.7, 50000.4)));
+    }
+
+    [Fact]
+    public void TheGameModeChosenInTheMenuReachesTheGameAndAValueOutOfRangeResetsAll()
+    {
+        gamemodesettingsscript gs = Menu().gsettings;
+        gs.TPeaceful.isOn = true;
+        gs.SetPeaceful();
+        gs.TSurvival.isOn = false;
+        gs.SetSurvival();
+        mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
+        Frames(3);
+        Assert.Equal(2, mainscript.M.GSettings.peacefulEnemies);
+        Assert.Equal(1, mainscript.M.GSettings.survival);
+
+        using (Stream s = File.Create(pathscript.path() + "/gamemodeSettings.tldc"))
+            new BinaryFormatter().Serialize(s, new gamemodesettingsscript.gamemodesettings { peacefulEnemies = 3, survival = 1 });
+        Engine.Reset();
+        gs = Menu().gsettings;
+        Assert.Equal(1, gs.S.peacefulEnemies);
+        Assert.Equal(2, gs.S.survival);
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -147,5 +148,109 @@ public class SettingsTests : IDisposable
         fresh.FStart();
         Assert.Equal(KeyCode.UpArrow, fresh.S.inputs[(int)inputscript.IN.forward].keys[0].keyCode);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheChosenLanguageIsKeptForTheNextStartAndAMissingFileShowsWordNames()
+    {
+        string test = pathscript.languagePath() + "TestLang.txt";
+        File.WriteAllText(test, "forward=Elore = most\nnot a line\nnoword=x\n");
+        try
+        {
+            new GameObject("language").AddComponent<ls>().Change("TestLang");
+            ls next = new GameObject("language2").AddComponent<ls>();
+            Assert.Equal("TestLang", next.language);
+            Assert.Equal("Elore = most", ls.l.g(ls.w.forward));
+            Assert.Equal("jump", ls.l.g(ls.w.jump));
+            next.Change("NoSuchLanguage");
+            Assert.Equal("forward", ls.l.g(ls.w.forward));
+        }
+        finally
+        {
+            File.Delete(test);
+            PlayerPrefs.SetString("language", "English");
+        }
+    }
+
+    [Serializable]
+    public class Foreign : settingsscript.setting { }
+
+    [Fact]
+    public void ClosedScreenControlsShowAndTakeBackTheirFieldsAndAForeignTypeInTheFileGivesDefaults()
+    {
+        settingsscript s = Inactive("Settings").AddComponent<settingsscript>();
+        Toggle help = new GameObject("BHelp").AddComponent<Toggle>();
+        Slider sound = new GameObject("FSound").AddComponent<Slider>();
+        help.transform.parent = s.transform;
+        sound.transform.parent = s.transform;
+        s.FStart();
+        Assert.True(help.isOn);
+        Assert.Equal(1f, sound.value);
+        help.isOn = false;
+        sound.value = 0.4f;
+        s.OnChangedAnything();
+        settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
+        fresh.FStart();
+        Assert.False(fresh.S.BHelp);
+        Assert.Equal(0.4f, fresh.S.FSound);
+
+        using (Stream f = File.Create(pathscript.path() + "/settings.tldc"))
+            new BinaryFormatter().Serialize(f, new Foreign { FSound = 0.2f });
+        settingsscript third = new GameObject("Settings3").AddComponent<settingsscript>();
+        third.FStart();
+        Assert.IsType<settingsscript.setting>(third.S);
+        Assert.Equal(1f, third.S.FSound);
+    }
+
+    [Fact]
+    public void BindingsGiveDownAndUpForOneFrameAnySlotActsAndContinueWaitsForRelease()
+    {
+        new GameObject("Settings").AddComponent<settingsscript>().FStart();
+        inputscript inp = new GameObject("input").AddComponent<inputscript>();
+        Input.SetKey(KeyCode.LeftControl, true);
+        Engine.Frame();
+        Assert.True(inp.duck && inp.duckDown && !inp.duckUp);
+        Engine.Frame();
+        Assert.True(inp.duck && !inp.duckDown);
+        Input.SetKey(KeyCode.LeftControl, false);
+        Engine.Frame();
+        Assert.True(!inp.duck && inp.duckUp);
+        Engine.Frame();
+        Assert.False(inp.duckUp);
+        // zoom's second slot
+        Input.SetKey(KeyCode.Y, true);
+        Engine.Frame();
+        Assert.True(inp.zoom);
+        Input.SetKey(KeyCode.Y, false);
+
+        // the key held when the menu closed reads as released until it is let go; an axis does not hold that up
+        Input.SetKey(KeyCode.W, true);
+        Input.SetAxis("Mouse X", 0.5f);
+        Engine.Frame();
+        inp.PressedContinue();
+        Engine.Frame();
+        Assert.True(inp.forward == 0f && inp.lookX == 0f && !inp.zoom);
+        Input.SetKey(KeyCode.W, false);
+        Engine.Frame();
+        Input.SetKey(KeyCode.W, true);
+        Engine.Frame();
+        Assert.True(inp.forward == 1f && inp.lookX == 0.5f);
+    }
+
+    [Fact]
+    public void RebindingPassesOverEscapeAndTakesAMouseButtonAndTheBindingActs()
+    {
+        settingsscript s = new GameObject("Settings").AddComponent<settingsscript>();
+        s.FStart();
+        inputscript inp = new GameObject("input").AddComponent<inputscript>();
+        s.PressedInput((int)inputscript.IN.jump);
+        Press(KeyCode.Escape);
+        Assert.True(s.waitingForInput);
+        Input.SetMouseButton(1, true);
+        Engine.Frame();
+        Assert.False(s.waitingForInput);
+        Assert.Equal(KeyCode.Mouse1, s.S.inputs[(int)inputscript.IN.jump].keys[0].keyCode);
+        Engine.Frame();
+        Assert.True(inp.jump);
     }
 }

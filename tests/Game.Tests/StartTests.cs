@@ -80,4 +80,42 @@ public class StartTests
         Assert.NotEmpty(TerrainGenerator.TG.allterrains);
         Assert.Empty(Engine.Errors);
     }
+
+    static void NewWorld(string seed)
+    {
+        mainmenuscript.mainmenu.IFseedTMP.text = seed;
+        mainmenuscript.mainmenu.chSeed();
+        mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
+        Frames(2);
+        for (int i = 0; i < 300 && mainscript.M.player.RB.isKinematic; i++) Engine.Frame();
+    }
+
+    [Fact]
+    public void ASecondTripFromTheMenuBuildsAFreshWorldFromTheNewSeed()
+    {
+        SceneManager.LoadScene("SceneMenu");
+        Frames(3);
+        NewWorld("4242");
+        mainscript.M.menu.PressedMainMenu();
+        Frames(3);
+        NewWorld("777");
+        fpscontroller p = mainscript.M.player;
+        Assert.False(p.RB.isKinematic);
+        Assert.Equal(777, TerrainGenerationSettings.staticReference.seed);
+        Assert.Single(Object.FindObjectsOfType<DataFromMenuScript>());
+        Assert.Single(Object.FindObjectsOfType<sns>());
+        Assert.All(TerrainGenerator.TG.allterrains, t => Assert.True(t.g != null));
+        Assert.Contains(TerrainGenerator.TG.allterrains, t => new Vector2(t.g.transform.position.x - p.transform.position.x, t.g.transform.position.z - p.transform.position.z).magnitude < 150f);
+        Assert.InRange(p.transform.position.y - Ground(p.transform), -0.5f, 3f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheStartRunsTheSceneNamedOnTheCommandLineForTheFramesGiven()
+    {
+        Assert.Equal(0, Program.Main(new[] { "SceneNewRandom", "40" }));
+        Assert.Equal("SceneNewRandom", SceneManager.GetActiveScene().name);
+        Assert.Equal(40 * Engine.FrameTime, Time.time, 3);
+        Assert.NotEmpty(TerrainGenerator.TG.allterrains);
+    }
 }

@@ -177,29 +177,30 @@ public class VehicleTests : IDisposable
         Assert.Equal(0f, car.Engine.rpm);
     }
 
+    static tankcapscript Cap(float amount, F type)
+    {
+        tankscript t = new GameObject("tank").AddComponent<tankscript>();
+        t.F.maxC = 40f;
+        t.F.fluids.Add(new mainscript.fluid(type, amount));
+        tankcapscript c = Child<tankcapscript>(t, "cap");
+        c.Tank = t;
+        c.ps = c.gameObject.AddComponent<ParticleSystem>();
+        c.sps = Child<ParticleSystem>(c, "sps");
+        c.SSource = c.gameObject.AddComponent<AudioSource>();
+        c.GOpen = new List<GameObject>();
+        c.GClosed = new List<GameObject>();
+        c.radius = 2f;
+        c.defPourAngle = 30f;
+        c.valve = 1f;
+        return c;
+    }
+
     [Fact]
     public void OpenCapTiltedPastPourAngleFillsAnotherOpenCap()
     {
         ls lang = new GameObject("language").AddComponent<ls>();
         lang.Load("English");
         new GameObject("CustomSpace");
-        tankcapscript Cap(float amount, F type)
-        {
-            tankscript t = new GameObject("tank").AddComponent<tankscript>();
-            t.F.maxC = 40f;
-            t.F.fluids.Add(new mainscript.fluid(type, amount));
-            tankcapscript c = Child<tankcapscript>(t, "cap");
-            c.Tank = t;
-            c.ps = c.gameObject.AddComponent<ParticleSystem>();
-            c.sps = Child<ParticleSystem>(c, "sps");
-            c.SSource = c.gameObject.AddComponent<AudioSource>();
-            c.GOpen = new List<GameObject>();
-            c.GClosed = new List<GameObject>();
-            c.radius = 2f;
-            c.defPourAngle = 30f;
-            c.valve = 1f;
-            return c;
-        }
         tankcapscript from = Cap(12f, F.gas), to = Cap(4f, F.water);
         Assert.Equal("12 / 40 liter", from.GetCapString().Split('\n')[0]);
         from.valve = 0f;
@@ -214,6 +215,107 @@ public class VehicleTests : IDisposable
         from.GetComponent<tankcapparticledetectionscript>().Tankolas(to, 1);
         Assert.Equal(4f + from.poured, to.Tank.F.GetAmount(), 4);
         Assert.True(to.Tank.F.GetPercent(F.gas) > 0f && to.Tank.F.GetPercent(F.water) > 0.9f);
+    }
+
+    [Fact]
+    public void StreamFillsOnlyAnOpenTankUpToItsSizeAndADirectPourTakesOnlyWhatFits()
+    {
+        new GameObject("CustomSpace");
+        tankcapscript from = Cap(12f, F.gas), to = Cap(38f, F.water);
+        from.noPour = to.noPour = true;
+        Engine.Frame();
+        tankcapparticledetectionscript stream = from.gameObject.AddComponent<tankcapparticledetectionscript>();
+        stream.T = from;
+        from.poured = 4f;
+        to.valve = 0f;
+        stream.Tankolas(to, 1);
+        Assert.Equal(38f, to.Tank.F.GetAmount());
+        to.valve = 1f;
+        stream.Tankolas(to, 1);
+        Assert.Equal(40f, to.Tank.F.GetAmount(), 4);
+        Assert.Equal(0.05f, to.Tank.F.GetPercent(F.gas), 4);
+
+        // The player's pour: what does not fit stays in the source.
+        to.Tank.F.fluids[0].amount = 37f;
+        to.Tank.F.pour(from.Tank.F, 4f, true);
+        Assert.Equal(40f, to.Tank.F.GetAmount(), 4);
+        Assert.Equal(11f, from.Tank.F.GetAmount(), 4);
+    }
+
+    [Fact]
+    public void ManualGearsShiftOnlyWithClutchAndNeutralOrClutchCarriesNoTorque()
+    {
+        carscript car = Car(out seatscript seat);
+        seat.GetIn();
+        Engine.Frame();
+        Press(KeyCode.I);
+        Press(KeyCode.Alpha1);
+        Assert.Equal(0, car.gear);
+        Input.SetKey(KeyCode.W, true);
+        Frames(3);
+        Assert.True(car.Engine.rpm > car.Engine.idleRpm);
+        Assert.Equal(0f, car.wheels[0].W.motorTorque);
+
+        Input.SetKey(KeyCode.LeftControl, true);
+        Press(KeyCode.Alpha4);
+        Assert.Equal(2, car.gear);
+        Assert.Equal(0f, car.wheels[0].W.motorTorque);
+        Press(KeyCode.R);
+        Assert.Equal(-1, car.gear);
+        Input.SetKey(KeyCode.LeftControl, false);
+        Frames(2);
+        Assert.True(car.wheels[0].W.motorTorque < 0f);
+    }
+
+    [Fact]
+    public void AutoShiftTakesFirstOnThrottleFollowsTheRevsAndBrakeAtAStopBacksUp()
+    {
+        settingsscript.s.S.BAutoShift = true;
+        M.autoShiftStopSpeed = 1f;
+        carscript car = Car(out seatscript seat);
+        seat.GetIn();
+        Engine.Frame();
+        Press(KeyCode.I);
+        Input.SetKey(KeyCode.W, true);
+        Frames(2);
+        Assert.Equal(1, car.gear);
+        car.Engine.rpm = 5900f;
+        Engine.Frame();
+        Assert.Equal(2, car.gear);
+        Input.SetKey(KeyCode.W, false);
+        car.Engine.rpm = 1000f;
+        Frames(2);
+        Assert.Equal(1, car.gear);
+
+        // In reverse the brake pedal drives and nothing brakes.
+        Input.SetKey(KeyCode.S, true);
+        Frames(2);
+        Assert.Equal(-1, car.gear);
+        Assert.True(car.wheels[0].W.motorTorque < 0f);
+        Assert.Equal(0f, car.wheels[0].W.brakeTorque);
+    }
+
+    [Fact]
+    public void KeyStartsOnlyOnTheEnginesFuelAndWaterInTheTankCutsTheTorque()
+    {
+        carscript car = Car(out seatscript seat);
+        car.Tank.F.fluids[0].type = F.water;
+        seat.GetIn();
+        Engine.Frame();
+        Press(KeyCode.I);
+        Assert.True(car.ignition);
+        Assert.Equal(0f, car.Engine.rpm);
+
+        Press(KeyCode.I);
+        car.Tank.F.ChangeOne(12f, F.gas);
+        Press(KeyCode.I);
+        Assert.Equal(car.Engine.idleRpm, car.Engine.rpm);
+        Input.SetKey(KeyCode.LeftControl, true);
+        Press(KeyCode.Alpha1);
+        Input.SetKey(KeyCode.LeftControl, false);
+        Input.SetKey(KeyCode.W, true);
+        Frames(2);
+        Assert.Equal(0.5f * car.Engine.maxNm * 3f, car.wheels[0].W.motorTorque, 0);
     }
 
     [Fact]
@@ -253,6 +355,8 @@ public class VehicleTests : IDisposable
         Assert.True(f.Lamps[1].L.enabled);
         f.TURN();
         Assert.False(f.ON || f.Lamps[1].L.enabled);
+        f.TURN();
+        Assert.True(f.Lamps[1].L.enabled && !f.Lamps[0].L.enabled);
     }
 
     [Fact]

@@ -178,6 +178,97 @@ public class WeaponTests
     }
 
     [Fact]
+    public void BreakActionLoadsOnlyFullyOpenFiresOnlyClosedAndPumpsOnlyAfterAFullOpen()
+    {
+        G9.Main();
+        weaponscript air = null;
+        ammoscript box = null;
+        Engine.Build(() =>
+        {
+            air = Gun(mainscript.ammoType.bbgun, 1);
+            air.letorhetocso = true;
+            air.bbgun = G9.Add<bbgunscript>(air.gameObject);
+            air.bbgun.w = air;
+            air.bbgun.powerGain = 3;
+            air.bbgun.maxPower = 4;
+            air.bbgun.ammoGain = 1;
+            box = G9.Add<ammoscript>(new GameObject("pellets"));
+            box.tipus = mainscript.ammoType.bbgun;
+            box.max = 100;
+            box.SetIntAmmo(10);
+        });
+        air.Csoletores(20f, 0f);
+        Assert.False(air.CanShoot() || air.CanReload(box));
+        air.Csoletores(0f, 20f);
+        Assert.Equal(0, air.bbgun.power);
+
+        air.Csoletores(45f, 0f);
+        air.Reload(box);
+        air.PullTrigger();
+        Assert.Equal(1f, air.ammo.GetAmmo());
+        air.Csoletores(0f, 45f);
+        air.Csoletores(45f, 0f);
+        air.Csoletores(0f, 45f);
+        Assert.Equal(4, air.bbgun.power);
+        air.Csoletores(10f, 10f);
+        Assert.True(air.CanShoot());
+
+        // Each pull spends a pump charge; an empty gun spends it too and fires nothing.
+        G9.Frames(2);
+        air.PullTrigger();
+        Assert.Equal(0f, air.ammo.GetAmmo());
+        Assert.Equal(3, air.bbgun.power);
+        G9.Frames(2);
+        air.PullTrigger();
+        Assert.Equal(0f, air.ammo.GetAmmo());
+        Assert.Equal(2, air.bbgun.power);
+    }
+
+    [Fact]
+    public void ReloadRefusesItselfAndEmptySourcesAndMagazineGunsTradeOnlyWholeMagazines()
+    {
+        G9.Main();
+        weaponscript pistol = null, smg = null;
+        ammoscript box = null;
+        Engine.Build(() =>
+        {
+            pistol = Gun(mainscript.ammoType.geppityu, 6);
+            smg = Gun(mainscript.ammoType.geppityu, 30);
+            smg.geppityu = G9.Add<geppityuscript>(smg.gameObject);
+            smg.geppityu.w = smg;
+            smg.geppityu.mag = new GameObject("mag");
+            smg.hasMag = true;
+            smg.ammo.SetIntAmmo(10);
+            box = G9.Add<ammoscript>(new GameObject("rounds"));
+            box.tipus = mainscript.ammoType.geppityu;
+            box.max = 50;
+            box.SetIntAmmo(20);
+        });
+        Assert.False(pistol.CanReload(pistol.ammo));
+        Assert.False(smg.CanReload(box));
+        Assert.False(box.CanReload(smg.ammo));
+        Assert.False(smg.CanUnload(box));
+
+        pistol.Reload(box);
+        Assert.Equal(6f, pistol.ammo.GetAmmo());
+        Assert.Equal(14f, box.GetAmmo());
+        pistol.PullTrigger();
+        Assert.Equal(5f, pistol.ammo.GetAmmo());
+        box.Decrease(30f, true);
+        Assert.Equal(0f, box.GetAmmo());
+        Assert.False(pistol.CanReload(box));
+
+        // Unloaded into the box, the pistol then only clicks.
+        Assert.True(pistol.CanUnload(box) && box.CanReload(pistol.ammo));
+        pistol.Reload(box, true);
+        Assert.Equal(0f, pistol.ammo.GetAmmo());
+        Assert.Equal(5f, box.GetAmmo());
+        G9.Frames(2);
+        pistol.PullTrigger();
+        Assert.Equal(0f, pistol.ammo.GetAmmo());
+    }
+
+    [Fact]
     public void HardHitBreaksIntoReducedGibsRemovedFromSaveAndDebrisExpires()
     {
         G9.Main();

@@ -349,4 +349,111 @@ public class WorldTests
         }
         Assert.True(moved > 3f);
     }
+
+    static Vector3 Vertex(TerrainGenerator.tile t, Vector3 near) => t.mesh.vertices.Select(x => t.g.transform.TransformPoint(x))
+        .OrderBy(x => new Vector2(x.x - near.x, x.z - near.z).sqrMagnitude).First();
+
+    [Fact]
+    public void TileColoursAreTheQueriedColoursAndAFixedBiomeHoldsEverywhere()
+    {
+        mainscript m = Game(7);
+        Ready();
+        // the near tile whose colours vary most (the colour noise is coarse)
+        TerrainGenerator.tile t = TG.allterrains.Where(x => x.d == 0).OrderBy(x => x.mesh.colors.Min(c => c.a)).First();
+        Assert.True(t.mesh.colors.Min(c => c.a) < 0.98f);
+        Vector3[] v = t.mesh.vertices;
+        for (int i = 0; i < v.Length; i++)
+        {
+            Color a = t.mesh.colors[i], q = TG.GetTerrainColor(t.g.transform.TransformPoint(v[i]), true);
+            Assert.True(Mathf.Abs(a.r - q.r) + Mathf.Abs(a.g - q.g) + Mathf.Abs(a.b - q.b) + Mathf.Abs(a.a - q.a) < 0.002f, $"{a} {q}");
+        }
+        // desert (1) is red, winter (2) blue, grass (3) neither; GetBiome answers 0, 1, 2
+        Vector3 p = m.player.transform.position;
+        for (int b = 1; b <= 3; b++)
+        {
+            m.GSettings.biome = b;
+            Assert.Equal(b - 1, TG.GetBiome(p, true));
+            Assert.Equal(b - 1, TG.GetBiome(p + new Vector3(3000f, 0f, -5000f), true));
+        }
+        m.GSettings.biome = 2;
+        MovePlayer(new Vector3(2000f, 0f, 0f));
+        Assert.All(Tile(new Vector2(2000f, 0f)).mesh.colors, c => Assert.Equal(1f, c.b));
+    }
+
+    [Fact]
+    public void ABuildingBaseFlattensTheGroundWithinItsRangeBlendsToItsEdgeAndGoesWithIt()
+    {
+        Game(7);
+        Ready();
+        TerrainGenerator.tile t = Tile(Vector2.zero);
+        Vector3 at = Vertex(t, mainscript.M.player.transform.position + new Vector3(30f, 0f, 30f));
+        Vector3 mid = at + Vector3.right * 20f, far = at + Vector3.right * 50f;
+        float g0 = at.y, gMid = Ground(mid), gFar = Ground(far);
+        GameObject b = new GameObject("base");
+        b.transform.position = at + Vector3.up * 7f;
+        terrainHeightAlignToBuildingScript flat = b.AddComponent<terrainHeightAlignToBuildingScript>();
+        flat.flatRange = 10f;
+        flat.blendRange = 30f;
+        flat.yOffset = 1f;
+        flat.FStart(false);
+        Frames(2);
+        float top = g0 + 8f;
+        Assert.Equal(top, Ground(at + Vector3.forward * 8f), 2);
+        Assert.Equal(top, Vertex(t, at).y, 2);
+        Assert.InRange(Ground(mid), Mathf.Min(gMid, top) + 0.01f, Mathf.Max(gMid, top) - 0.01f);
+        Assert.Equal(gFar, Ground(far), 3);
+        Assert.Equal(gFar, Vertex(t, far).y, 2);
+
+        UnityEngine.Object.Destroy(b);
+        Frames(2);
+        Assert.Equal(g0, Ground(at), 3);
+        Assert.Equal(g0, Vertex(t, at).y, 2);
+    }
+
+    static List<Vector3> Objects() => mainscript.M.world.GetComponentsInChildren<Transform>().Where(x => x.name.StartsWith("Objects0"))
+        .Select(x => mainscript.M.world.InverseTransformPoint(x.position)).OrderBy(x => x.x).ThenBy(x => x.z).ToList();
+
+    /// <summary>Distance from a local point to the nearest point of the calculated road.</summary>
+    static double RoadDist(Vector3 l)
+    {
+        roadGenScript r = S.roadGens[0];
+        double best = double.MaxValue;
+        for (int k = 0; k < r.calcNum; k++)
+        {
+            roadclass s = r.roads[k];
+            double ox = r.world2.coord.x + s.posX - mainscript.M.mainWorld.coord.x - l.x, oz = r.world2.coord.z + s.posZ - mainscript.M.mainWorld.coord.z - l.z;
+            best = Math.Min(best, ox * ox + oz * oz);
+            foreach (coord c in s.coords)
+                best = Math.Min(best, (ox + c.x) * (ox + c.x) + (oz + c.z) * (oz + c.z));
+        }
+        return Math.Sqrt(best);
+    }
+
+    [Fact]
+    public void ObjectsLieWhereTheSeedSaysComeBackWithThePlayerAndKeepOffTheRoad()
+    {
+        Game(7);
+        Ready();
+        Frames(100);
+        List<Vector3> a = Objects();
+        Assert.NotEmpty(a);
+        MovePlayer(new Vector3(2000f, 0f, 0f));
+        Frames(100);
+        MovePlayer(new Vector3(-2000f, 0f, 0f));
+        Frames(100);
+        Assert.Equal(a, Objects());
+
+        Game(8);
+        Ready();
+        Frames(100);
+        Assert.NotEqual(a, Objects());
+
+        Game(7, 1);
+        S.objGeneration.roadFreeDist = 40f;
+        Ready();
+        Frames(100);
+        List<Vector3> off = a.Where(x => RoadDist(x) >= 40).ToList();
+        Assert.True(off.Count < a.Count && off.Count > 0);
+        Assert.Equal(off, Objects());
+    }
 }
