@@ -380,11 +380,10 @@ public class ItemTests
         Assert.Equal(new Vector3(0.5f, 0.5f, 0f), lamp.transform.parent.position);
     }
 
-    [Fact]
-    public void HoseOnOpenCapDrainsTank()
+    // An open cap on an inactive tank holding 5 of 10 units of water, a unit above the ground.
+    static tankcapscript Cap(string n)
     {
-        M.pourSpeed = 1f;
-        GameObject tg = new GameObject("canister");
+        GameObject tg = new GameObject(n);
         tg.SetActive(false);
         tg.transform.position = Vector3.up;
         tankscript tank = tg.AddComponent<tankscript>();
@@ -393,6 +392,15 @@ public class ItemTests
         tankcapscript cap = tg.AddComponent<tankcapscript>();
         cap.Tank = tank;
         cap.valve = 1f;
+        return cap;
+    }
+
+    [Fact]
+    public void HoseOnOpenCapDrainsTank()
+    {
+        M.pourSpeed = 1f;
+        tankcapscript cap = Cap("canister");
+        tankscript tank = cap.Tank;
         cap.flowA = 1f;
         tubescript hose = new GameObject("hose").AddComponent<tubescript>();
         Frames(1);
@@ -413,19 +421,6 @@ public class ItemTests
     [Fact]
     public void HoseTakesOnlyAFreeCapAndDrainsOnlyHangingBelowAnOpenOne()
     {
-        tankcapscript Cap(string n)
-        {
-            GameObject tg = new GameObject(n);
-            tg.SetActive(false);
-            tg.transform.position = Vector3.up;
-            tankscript tank = tg.AddComponent<tankscript>();
-            tank.F.maxC = 10f;
-            tank.F.ChangeOne(5f, mainscript.fluidenum.water);
-            tankcapscript cap = tg.AddComponent<tankcapscript>();
-            cap.Tank = tank;
-            cap.valve = 1f;
-            return cap;
-        }
         tankcapscript a = Cap("a"), b = Cap("b");
         tubescript hose = new GameObject("hose").AddComponent<tubescript>(), other = new GameObject("hose2").AddComponent<tubescript>();
         b.canttube = true;

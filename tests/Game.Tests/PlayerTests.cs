@@ -54,6 +54,18 @@ public class PlayerTests
         return g.GetComponent<pickupable>();
     }
 
+    // An item made by the test, put in front of the player's eyes and picked up.
+    static void PickUp(fpscontroller p, GameObject g)
+    {
+        Transform c = p.Cam.transform;
+        g.transform.position = c.position + c.forward * 1.5f;
+        g.GetComponent<tosaveitemscript>().FStart();
+        Frames(1);
+        Key(inputscript.IN.pickup, true);
+        Frames(3);
+        Key(inputscript.IN.pickup, false);
+    }
+
     [Fact]
     public void WalkRunJumpAndCrouch()
     {
@@ -146,12 +158,7 @@ public class PlayerTests
         prefab.GetComponent<tosaveitemscript>().wear = w;
         pickupable glasses = prefab.GetComponent<pickupable>();
         glasses.wear = w;
-        prefab.transform.position = p.Cam.transform.position + p.Cam.transform.forward * 1.5f;
-        prefab.GetComponent<tosaveitemscript>().FStart();
-        Frames(1);
-        Key(inputscript.IN.pickup, true);
-        Frames(3);
-        Key(inputscript.IN.pickup, false);
+        PickUp(p, prefab);
         Frames(2);
         Assert.Same(glasses, p.pickedUp);
         Press(inputscript.IN.recenter);
@@ -178,12 +185,7 @@ public class PlayerTests
         e.foodValue = 20f;
         e.parts = new[] { new GameObject("Bite") };
         prefab.GetComponent<pickupable>().edible = e;
-        prefab.transform.position = p.Cam.transform.position + p.Cam.transform.forward * 1.5f;
-        prefab.GetComponent<tosaveitemscript>().FStart();
-        Frames(1);
-        Key(inputscript.IN.pickup, true);
-        Frames(3);
-        Key(inputscript.IN.pickup, false);
+        PickUp(p, prefab);
         Press(inputscript.IN.lmb);
         Frames(250);
         Assert.True(s.food > 65f);

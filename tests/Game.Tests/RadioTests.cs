@@ -19,6 +19,18 @@ public class RadioTests
         return ch;
     }
 
+    // The only station: the player's own music from the folder dir.
+    static mainscript.radioCH CustomStation(mainscript m, string dir)
+    {
+        settingsscript.s.S.SCustomRadioPath = dir;
+        m.customRadio = new GameObject("custom").AddComponent<custommusicscript>();
+        mainscript.radioCH custom = Station(110f, 0, 0);
+        custom.custom = true;
+        m.radioChs = new List<mainscript.radioCH> { custom };
+        m.radioChsAM = new List<mainscript.radioCH>();
+        return custom;
+    }
+
     static radioscript CarRadio()
     {
         new GameObject("language").AddComponent<ls>();
@@ -179,12 +191,7 @@ public class RadioTests
                 w.WriteSamples(Enumerable.Repeat(0.25f, rate * ch / 2).ToArray(), 0, rate * ch / 2);
         File.WriteAllText(Path.Combine(dir, "notes.txt"), "not audio");
         settingsscript.s.S.BCustomRadio = true;
-        settingsscript.s.S.SCustomRadioPath = dir;
-        m.customRadio = new GameObject("custom").AddComponent<custommusicscript>();
-        mainscript.radioCH custom = Station(110f, 0, 0);
-        custom.custom = true;
-        m.radioChs = new List<mainscript.radioCH> { custom };
-        m.radioChsAM = new List<mainscript.radioCH>();
+        mainscript.radioCH custom = CustomStation(m, dir);
         custom.AdvanceRadio();
         Directory.Delete(dir, true);
         AudioClip c = custom.currentClip;
@@ -203,12 +210,7 @@ public class RadioTests
         string dir = Path.Combine(Path.GetTempPath(), "g9-radio-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "notes.txt"), "not audio");
-        settingsscript.s.S.SCustomRadioPath = dir;
-        m.customRadio = new GameObject("custom").AddComponent<custommusicscript>();
-        mainscript.radioCH custom = Station(110f, 0, 0);
-        custom.custom = true;
-        m.radioChs = new List<mainscript.radioCH> { custom };
-        m.radioChsAM = new List<mainscript.radioCH>();
+        mainscript.radioCH custom = CustomStation(m, dir);
         try
         {
             custom.AdvanceRadio();

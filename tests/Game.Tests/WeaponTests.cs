@@ -63,6 +63,23 @@ public class WeaponTests
         return w;
     }
 
+    // A break-action air gun and a box of ten pellets for it.
+    static weaponscript AirGun(int powerGain, out ammoscript box)
+    {
+        weaponscript air = Gun(mainscript.ammoType.bbgun, 1);
+        air.letorhetocso = true;
+        air.bbgun = G9.Add<bbgunscript>(air.gameObject);
+        air.bbgun.w = air;
+        air.bbgun.powerGain = powerGain;
+        air.bbgun.maxPower = 4;
+        air.bbgun.ammoGain = 1;
+        box = G9.Add<ammoscript>(new GameObject("pellets"));
+        box.tipus = mainscript.ammoType.bbgun;
+        box.max = 100;
+        box.SetIntAmmo(10);
+        return air;
+    }
+
     [Fact]
     public void LoadedGunShootsTheBreakableInItsLineAndAnEmptyOneDoesNot()
     {
@@ -110,17 +127,7 @@ public class WeaponTests
         ammoscript box = null, mag = null, paint = null, can = null;
         Engine.Build(() =>
         {
-            air = Gun(mainscript.ammoType.bbgun, 1);
-            air.letorhetocso = true;
-            air.bbgun = G9.Add<bbgunscript>(air.gameObject);
-            air.bbgun.w = air;
-            air.bbgun.powerGain = 2;
-            air.bbgun.maxPower = 4;
-            air.bbgun.ammoGain = 1;
-            box = G9.Add<ammoscript>(new GameObject("pellets"));
-            box.tipus = mainscript.ammoType.bbgun;
-            box.max = 100;
-            box.SetIntAmmo(10);
+            air = AirGun(2, out box);
 
             smg = Gun(mainscript.ammoType.geppityu, 30);
             smg.ammo.isMag = true;
@@ -185,17 +192,7 @@ public class WeaponTests
         ammoscript box = null;
         Engine.Build(() =>
         {
-            air = Gun(mainscript.ammoType.bbgun, 1);
-            air.letorhetocso = true;
-            air.bbgun = G9.Add<bbgunscript>(air.gameObject);
-            air.bbgun.w = air;
-            air.bbgun.powerGain = 3;
-            air.bbgun.maxPower = 4;
-            air.bbgun.ammoGain = 1;
-            box = G9.Add<ammoscript>(new GameObject("pellets"));
-            box.tipus = mainscript.ammoType.bbgun;
-            box.max = 100;
-            box.SetIntAmmo(10);
+            air = AirGun(3, out box);
         });
         air.Csoletores(20f, 0f);
         Assert.False(air.CanShoot() || air.CanReload(box));
