@@ -71,6 +71,8 @@ public static partial class Scenes
         menu.SWater = Bar("SWater", canvas, p.survival.maxWater); menu.SShit = Bar("SShit", canvas, p.survival.maxShit);
         menu.SPiss = Bar("SPiss", canvas, p.bladder.F.maxC);
         Generation(M, menu, world, roadWorld, p);
+        Radio(M, main);
+        Extras(M, main, p);
         Multiplayer();
         End();
     }
@@ -286,29 +288,16 @@ public static partial class Scenes
         return g.Add<sens>("T");
     }
 
-    /// <summary>itemdatabase's tables: one blank prefab of each kind the code spawns.</summary>
-    static void ItemTables(itemdatabase d)
-    {
-        d.items = new[] { Item("item0") };
-        d.buildings = new[] { Building("building0") };
-        GameObject storm = Prefab("sandstorm0");
-        storm.Add<sandstormscript>();
-        d.storms = new[] { storm };
-    }
-
-    static GameObject Item(string name)
-    {
-        GameObject g = Prefab(name);
-        g.AddComponent<BoxCollider>();
-        g.AddComponent<Rigidbody>();
-        Saved(g);
-        g.Add<pickupable>("disableThisWhenStored parentBeforeMount").canInventory = true;
-        g.Add<massScript>();
-        return g;
-    }
-
     /// <summary>The save script of a saved object (its own transform measures distance; parts are found on the object).</summary>
     static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
+
+    /// <summary>The sandstorm prefab.</summary>
+    static GameObject Storm()
+    {
+        GameObject storm = Prefab("sandstorm0");
+        storm.Add<sandstormscript>();
+        return storm;
+    }
 
     static GameObject Building(string name)
     {
@@ -392,28 +381,11 @@ public static partial class Scenes
         t.menu = menu; t.Settings = s; t.RoadBuildings = rb; t.sandstormspawn = storms;
         t.Mountains = s.mountainGeneration; t.Objects = s.objGeneration; t.DesertMiscBuildings = s.desertTowerGeneration; t.DesertBuildings = s.desertBuildingGeneration;
         t.itemPlaceRemove = M.itemPlaceRemove; t.RoadGens = new List<roadGenScript>(s.roadGens);
-        t.AISPAWN = Obj("AISpawn", gen).Add<aispawn>();
-        t.AISPAWN.prefab = Prefab("rabbit");
-        t.AISPAWN.prefab.AddComponent<SphereCollider>();
-        t.AISPAWN.prefab.AddComponent<Rigidbody>();
-        t.AISPAWN.prefab.Add<nyulscript>();
-        Saved(t.AISPAWN.prefab);
-        t.AISPAWN.prefab.Add<breakablescript>();
-        t.AISPAWN.prefab.Add<sensoryscript>();
-        t.AISPAWN.prefab.Add<aiscript>();
-        t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
-        t.FEDOSPAWN.prefab = Prefab("fedo");
-        t.FEDOSPAWN.prefab.AddComponent<BoxCollider>();
+        Spawners(t, gen);
 
         // the developer panel (shown by the pause menu's switch) under the switches it drives, with a crate to spawn
         var dev = menu.Kaposztaleves = Obj("Kaposztaleves", t.gameObject, false).Add<kaposztaleves>("lastSpawnedG");
-        GameObject crate = Prefab("devcrate");
-        crate.AddComponent<BoxCollider>();
-        crate.AddComponent<Rigidbody>();
-        Saved(crate);
-        crate.Add<partconditionscript>();
-        crate.Add<cheatedStuff>();
-        dev.carList = new[] { new kaposztaleves.ccar { full = crate } };
+        DevCrate(dev);
     }
 
     static ObjectGenerationScript Scatter(string name, GameObject parent, TerrainGenerationSettings s, float cell, float chance, int seedOffset)
@@ -438,13 +410,6 @@ public static partial class Scenes
         r.rope = Obj("Rope", g).Add<ropeScript>();
         r.koz = Obj("Lamp", g).Add<kozlampa>();
         r.koz.electronics = r.koz.gameObject.Add<electronicsscript>();
-        return g;
-    }
-
-    static GameObject Car(string name, GameObject world)
-    {
-        GameObject g = Obj(name, world, false);
-        g.transform.position = new Vector3(5f, 1f, 5f);
         return g;
     }
 }
