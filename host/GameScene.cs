@@ -110,10 +110,10 @@ public static partial class Scenes
         return a;
     }
 
-    /// <summary>The day and night cycle: three biome entries for each per-biome table, a 20 minute day.</summary>
+    /// <summary>The day and night cycle (on mainscript's own object, where soundplayscript looks): three biome entries for each per-biome table, a 20 minute day.</summary>
     static napszakvaltakozas DayNight(GameObject main)
     {
-        var n = Obj("DayNight", main).Add<napszakvaltakozas>();
+        var n = main.Add<napszakvaltakozas>();
         n.minute = true;
         n.daytime = 12f; n.nighttime = 4f; n.reggelTime = 2f; n.esteTime = 2f;
         n.skyColors = n.daySkyGroundColors = n.nightSkyGroundColors = n.dayFogColors = n.nightFogColors = new[] { Color.gray, Color.gray, Color.gray };
