@@ -1,56 +1,338 @@
-// "SceneNewRandom": the item database's tables, the creatures' prefabs and the developer panel's crate.
+// "SceneNewRandom": the item database's tables, the loot table, the creatures' prefabs and the developer panel's crate.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using static Build;
 
 public static partial class Scenes
 {
-    /// <summary>itemdatabase's tables: one blank prefab of each kind the code spawns.</summary>
+    static itemdatabase db;
+
+    /// <summary>itemdatabase's tables: one blank prefab of each kind the code spawns, and the loot spot's table.</summary>
     static void ItemTables(itemdatabase d)
     {
-        d.items = new[] { Item("item0"), MusicBox() };
+        db = d;
+        d.items = new GameObject[0];
+        foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
+            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate() })
+            Register(g);
         d.buildings = new[] { Building("building0") };
+        d.buildings[0].GetComponent<tosaveitemscript>().category = 1;
+        var loot = Obj("lootspot", d.buildings[0]).Add<newRandomStuffSpawnScript>();
+        loot.transform.localPosition = new Vector3(0f, 1f, 0f);
+        loot.itemCategory = "loot"; loot.chanceToSpawn = 1f;
         d.storms = new[] { Storm() };
+        var items = new List<newRandomStuffSpawnScript.item>();
+        foreach (var (name, chance) in new[] { ("cannedfood", 4f), ("spraycan", 2f), ("glasses", 1f), ("ammobox", 1f), ("canister", 2f) })
+            items.Add(new newRandomStuffSpawnScript.item { id = System.Array.FindIndex(d.items, g => g.name == name), chance = chance, ir2 = 3 });
+        newRandomStuffSpawnScript.categories = new List<newRandomStuffSpawnScript.category> { new newRandomStuffSpawnScript.category { name = "loot", items = items } };
     }
 
-    static GameObject Item(string name)
+    /// <summary>Puts a saved prefab in the item table: its id is its place there, category 0.</summary>
+    static void Register(GameObject g)
+    {
+        var t = g.GetComponent<tosaveitemscript>();
+        t.category = 0; t.id = db.items.Length;
+        System.Array.Resize(ref db.items, t.id + 1);
+        db.items[t.id] = g;
+    }
+
+    /// <summary>A loose item; it keeps its world place when the world recenters.</summary>
+    static GameObject Item(string name, float mass = 1f)
     {
         GameObject g = Prefab(name);
         g.AddComponent<BoxCollider>();
         g.AddComponent<Rigidbody>();
         Saved(g);
         g.Add<pickupable>("disableThisWhenStored parentBeforeMount").canInventory = true;
-        g.Add<massScript>();
+        g.Add<massScript>().mass = mass;
+        g.Add<visszarako>().rb = true;
         return g;
     }
 
-    /// <summary>The creature spawners' prefabs: the rabbit and the enemy.</summary>
+    static tosaveitemscript T(GameObject g) => g.GetComponent<tosaveitemscript>();
+
+    /// <summary>A part of type "part", mounted into the slot crate's slot.</summary>
+    static GameObject Part()
+    {
+        GameObject g = Item("part", 10f);
+        var p = g.Add<partscript>("slot cover_CantCraftIfCovered");
+        p.tipus = new[] { "part" };
+        var c = g.Add<partconditionscript>();
+        c.tipus = new[] { "metal" };
+        T(g).partconditions = new[] { c };
+        return g;
+    }
+
+    /// <summary>A crate with a slot taking "part" and a storage volume above it.</summary>
+    static GameObject SlotCrate()
+    {
+        GameObject g = Item("slotcrate", 20f);
+        g.GetComponent<BoxCollider>().size = new Vector3(1f, 0.5f, 1f);
+        var slot = Obj("slot", g).Add<partslotscript>("part InstalledG T DT randomTypeToStart");
+        slot.transform.localPosition = new Vector3(0.8f, 0f, 0f);
+        slot.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        slot.tipus = new[] { "part" };
+        GameObject zone = Obj("storage", g);
+        zone.transform.localPosition = new Vector3(0f, 1f, 0f);
+        var col = zone.AddComponent<BoxCollider>();
+        col.size = new Vector3(1f, 1f, 1f); col.isTrigger = true;
+        var store = zone.Add<mountStuff>("visual Pick");
+        store.col = col; store.sType = mountStuff.storageType.basket;
+        T(g).partslotscripts = new[] { slot };
+        T(g).physlocks = new[] { store };
+        return g;
+    }
+
+    /// <summary>A spray can: a litre of paint and its colour.</summary>
+    static GameObject SprayCan()
+    {
+        GameObject g = Item("spraycan");
+        var s = g.Add<sprayscript>();
+        var a = s.ammo = g.Add<ammoscript>("w");
+        a.floatOrInt = true; a.max = a.ammoRmin = a.ammoRmax = 1f; a.tipus = mainscript.ammoType.paint;
+        a.SetFloatAmmo(1f);
+        var c = s.color = g.Add<colorscript>();
+        c.color = Color.blue; c.set = true;
+        T(g).colors = new[] { c };
+        s.hole = g.transform;
+        s.distance = 10f; s.lm = ~(1 << PlayerLayer); s.colorLerp = 10f; s.paintLoss = 1f; s.valveSpeed = 50f; s.rate = 10f; s.maxVolume = 1f;
+        return g;
+    }
+
+    /// <summary>A wire brush that wears as it cleans.</summary>
+    static GameObject WireBrush()
+    {
+        GameObject g = Item("wirebrush");
+        var b = g.Add<drotkefescript>();
+        b.slide = g.Add<objSlideOnColliderScript>();
+        b.slide.LM = ~(1 << PlayerLayer); b.slide.distance = 2.5f;
+        b.ownCondition = g.Add<partconditionscript>();
+        b.ownCondition.tipus = new[] { "metal" };
+        T(g).partconditions = new[] { b.ownCondition };
+        b.canRuin = true; b.minForce = -1f; b.repairModifier = 60f;
+        return g;
+    }
+
+    /// <summary>A sign that attaches to the hook.</summary>
+    static GameObject Sign()
+    {
+        GameObject g = Item("sign");
+        g.Add<attachablescript>("targetTosave").C.Add(g.GetComponent<Collider>());
+        return g;
+    }
+
+    /// <summary>A post with a hook target on top.</summary>
+    static GameObject Hook()
+    {
+        GameObject g = Item("hook", 20f);
+        GameObject h = Obj("target", g);
+        h.transform.localPosition = new Vector3(0f, 1f, 0f);
+        h.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+        var t = h.Add<attachTargetscript>();
+        t.target = h.transform;
+        T(g).attachTargets = new[] { t };
+        return g;
+    }
+
+    /// <summary>A water canister of 10 units with its cap.</summary>
+    static GameObject Canister()
+    {
+        GameObject g = Item("canister", 2f);
+        var tank = g.Add<tankscript>("buildingid");
+        tank.F.maxC = 10f; tank.minFluid = 0.5f; tank.maxFluid = 1f;
+        tank.F.ChangeOne(10f, mainscript.fluidenum.water);
+        var cap = Obj("cap", g).Add<tankcapscript>("player buildingid");
+        cap.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+        cap.col = cap.gameObject.AddComponent<SphereCollider>();
+        cap.col.isTrigger = true;
+        cap.Tank = tank;
+        cap.valve = 0f; cap.canToggle = true; cap.flowA = 1f; cap.radius = 0.05f; cap.maxRate = 10f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
+        T(g).tanks = new[] { tank };
+        T(g).tankcapscripts = new[] { cap };
+        return g;
+    }
+
+    static GameObject Hose()
+    {
+        GameObject g = Item("hose");
+        g.Add<tubescript>();
+        return g;
+    }
+
+    /// <summary>A lever turned by the mouse between 0 and 90 degrees, feeding an input.</summary>
+    static GameObject Lever()
+    {
+        GameObject g = Item("lever", 5f);
+        var u = g.Add<usablescript>("childGetValue anim building");
+        u.rotateAble = true; u.Xto1Y = true; u.maxX = 90f; u.maxTurnState = 2;
+        u.RT1 = u.RT2 = Obj("handle", g).transform;
+        u.RotInputConnectX = new[] { Obj("input", g).Add<inputconnect>() };
+        u.turnedEvent = new UnityEvent();
+        T(g).usables = new[] { u };
+        return g;
+    }
+
+    static GameObject Computer()
+    {
+        GameObject g = Item("computer", 5f);
+        g.Add<computerscript>();
+        return g;
+    }
+
+    static GameObject Display()
+    {
+        GameObject g = Item("display", 3f);
+        var d = g.Add<displayscript>("computer input material");
+        d.R = g.AddComponent<MeshRenderer>();
+        return g;
+    }
+
+    /// <summary>A box that spawns loot when opened.</summary>
+    static GameObject LootBox()
+    {
+        GameObject g = Item("lootbox", 3f);
+        g.Add<spawnInBoxScript>("mount spawnObj").spawn = new[] { new spawnInBoxScript.boxspawnclass { category = "loot", chance = 1f } };
+        return g;
+    }
+
+    /// <summary>Canned food in three portions of 10 food.</summary>
+    static GameObject CannedFood()
+    {
+        GameObject g = Item("cannedfood");
+        var e = g.Add<ediblescript>("ember");
+        e.foodValue = 10f; e.waterValue = 2f; e.eatSpeed = 1f;
+        e.parts = new[] { Obj("portion0", g), Obj("portion1", g), Obj("portion2", g) };
+        return g;
+    }
+
+    static GameObject Glasses()
+    {
+        GameObject g = Item("glasses");
+        var w = g.Add<wearable>("CenterObj");
+        w.tipus = EWearable.Glasses;
+        return g;
+    }
+
+    /// <summary>A magazine gun holding 30 rounds, loaded with 10.</summary>
+    static GameObject Gun()
+    {
+        GameObject g = Item("gun", 3f);
+        var w = g.Add<weaponscript>("bbgun revolver");
+        var a = w.ammo = g.Add<ammoscript>();
+        a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
+        a.SetIntAmmo(10);
+        w.geppityu = g.Add<geppityuscript>();
+        w.geppityu.magPos = At("magpos", g, -0.3f);
+        w.hasMag = true; w.force = 20f; w.volume = 1f;
+        w.weaponCrossHairColor = Color.white; w.weaponCrossHairColorEmpty = Color.red;
+        return g;
+    }
+
+    static GameObject Magazine()
+    {
+        GameObject g = Item("magazine");
+        var a = g.Add<ammoscript>("w");
+        a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.isMag = true;
+        return g;
+    }
+
+    static GameObject AmmoBox()
+    {
+        GameObject g = Item("ammobox");
+        var a = g.Add<ammoscript>("w");
+        a.tipus = mainscript.ammoType.geppityu; a.max = 100f; a.ammoRmin = a.ammoRmax = 60f;
+        a.SetIntAmmo(60);
+        return g;
+    }
+
+    /// <summary>A crate that a shot or a hard hit breaks into gibs.</summary>
+    static GameObject BreakableCrate()
+    {
+        GameObject g = Item("breakablecrate", 10f);
+        var b = g.Add<breakablescript>("AI newAI lamp");
+        b.health = 15f; b.massModifier = 1f;
+        b.Gib = b.reducedGib = Prefab("gib");
+        b.Gib.AddComponent<BoxCollider>();
+        b.Gib.AddComponent<Rigidbody>();
+        b.Gib.Add<gibscript>().life = 30f;
+        return g;
+    }
+
+    /// <summary>The creature spawners' prefabs: the rabbit and the enemy, and the tumbleweed, all in the item table.</summary>
     static void Spawners(temporaryTurnOffGeneration t, GameObject gen)
     {
         t.AISPAWN = Obj("AISpawn", gen).Add<aispawn>();
-        t.AISPAWN.prefab = Prefab("rabbit");
-        t.AISPAWN.prefab.AddComponent<SphereCollider>();
-        t.AISPAWN.prefab.AddComponent<Rigidbody>();
-        t.AISPAWN.prefab.Add<nyulscript>();
-        Saved(t.AISPAWN.prefab);
-        t.AISPAWN.prefab.Add<breakablescript>();
-        t.AISPAWN.prefab.Add<sensoryscript>();
-        t.AISPAWN.prefab.Add<aiscript>();
+        GameObject r = t.AISPAWN.prefab = Prefab("rabbit");
+        r.AddComponent<SphereCollider>().radius = 0.2f;
+        r.AddComponent<Rigidbody>();
+        var n = r.Add<nyulscript>();
+        Saved(r);
+        r.Add<visszarako>().rb = true;
+        n.breakable = r.Add<breakablescript>("newAI lamp");
+        n.breakable.shootDifferent = true; n.breakable.health = 30f;
+        n.senses = r.Add<sensoryscript>();
+        var s = r.Add<sensorScript>();
+        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 120f; s.rayCount = 1; s.eyeLayer = ~0;
+        n.senses.sensors = new[] { s };
+        r.Add<aiscript>();
+        Register(r);
         t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
-        t.FEDOSPAWN.prefab = Prefab("fedo");
-        t.FEDOSPAWN.prefab.AddComponent<BoxCollider>();
+        Register(t.FEDOSPAWN.prefab = Fedo());
+        var weeds = gen.GetComponentInChildren<thumbleweedMain>(true);
+        if (weeds != null && weeds.prefab != null) Register(weeds.prefab);
     }
 
-    /// <summary>The crate the developer panel spawns.</summary>
+    /// <summary>The enemy: a newAiScript creature with its head, senses, ragdoll and breakable.</summary>
+    static GameObject Fedo()
+    {
+        GameObject g = Prefab("fedo");
+        var ai = g.Add<newAiScript>("target");
+        ai.rb = g.AddComponent<Rigidbody>();
+        ai.col = g.AddComponent<CapsuleCollider>();
+        ai.col.height = 1.8f; ai.col.radius = 0.3f; ai.col.center = new Vector3(0f, 0.9f, 0f);
+        Saved(g);
+        g.Add<visszarako>().rb = true;
+        ai.head = At("head", g, 1.5f);
+        ai.target = At("target", g, 0f);
+        ai.sensU = ai.sensH = ai.sensD = ai.sensG = ai.sensCanGetUp = Obj("sens", g).Add<sens>("T");
+        ai.anim = g.Add<newAiAnim>();
+        ai.colDuck = ai.colStand = Obj("colTemplate", g).AddComponent<CapsuleCollider>();
+        ai.colDuck.height = 1.8f; ai.colDuck.radius = 0.3f; ai.colDuck.center = ai.col.center;
+        ai.colDuck.enabled = false;
+        ai.ragdol = g.Add<ragdollactivatescript>();
+        GameObject bone = Obj("bone", g);
+        bone.transform.localPosition = new Vector3(0f, 1f, 0f);
+        var rc = bone.AddComponent<BoxCollider>();
+        rc.enabled = false;
+        bone.AddComponent<Rigidbody>().isKinematic = true;
+        ai.ragdol.ragdollColliders = new Collider[] { rc };
+        ai.ragdol.animColliders = new Collider[] { ai.col };
+        ai.breakable = g.Add<breakablescript>("AI lamp");
+        ai.breakable.health = 50f; ai.breakable.noGib = ai.breakable.noDestroy = true;
+        foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23;
+        ai.lm = ~0;
+        ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
+        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 0.8f; ai.velocityChange = 5f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
+        ai.duckDebounceSpeedUp = 5f; ai.duckDebounceSpeedDown = 1f; ai.damage = 20f; ai.headRotLimit = 60f;
+        ai.avoidRayX = ai.avoidRayY = 1; ai.avoidRayVertical = 2f; ai.avoidRayRange = 3f; ai.rayAttackDistRange = 2f;
+        ai.startPatrolTimeMin = ai.startPatrolTimeMax = 100f;
+        return g;
+    }
+
+    /// <summary>The crate the developer panel spawns, in the item table.</summary>
     static void DevCrate(kaposztaleves dev)
     {
         GameObject crate = Prefab("devcrate");
         crate.AddComponent<BoxCollider>();
         crate.AddComponent<Rigidbody>();
         Saved(crate);
+        crate.Add<visszarako>().rb = true;
         crate.Add<partconditionscript>();
         crate.Add<cheatedStuff>();
+        Register(crate);
         dev.carList = new[] { new kaposztaleves.ccar { full = crate } };
     }
 }
