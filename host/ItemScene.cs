@@ -40,10 +40,10 @@ public static partial class Scenes
     }
 
     /// <summary>A loose item; it keeps its world place when the world recenters.</summary>
-    static GameObject Item(string name, float mass = 1f)
+    static GameObject Item(string name, float mass = 1f, float size = 1f)
     {
         GameObject g = Prefab(name);
-        g.AddComponent<BoxCollider>();
+        g.AddComponent<BoxCollider>().size = Vector3.one * size;
         g.AddComponent<Rigidbody>();
         Saved(g);
         g.Add<pickupable>("disableThisWhenStored parentBeforeMount").canInventory = true;
@@ -57,8 +57,8 @@ public static partial class Scenes
     /// <summary>A part of type "part", mounted into the slot crate's slot.</summary>
     static GameObject Part()
     {
-        GameObject g = Item("part", 10f);
-        var p = g.Add<partscript>("slot cover_CantCraftIfCovered");
+        GameObject g = Item("part", 10f, 0.3f);
+        var p = g.Add<partscript>("T slot cover_CantCraftIfCovered");
         p.tipus = new[] { "part" };
         var c = g.Add<partconditionscript>();
         c.tipus = new[] { "metal" };
@@ -66,17 +66,17 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A crate with a slot taking "part" and a storage volume above it.</summary>
+    /// <summary>A crate (a flat base) with a slot taking "part" and a storage volume above the base.</summary>
     static GameObject SlotCrate()
     {
         GameObject g = Item("slotcrate", 20f);
-        g.GetComponent<BoxCollider>().size = new Vector3(1f, 0.5f, 1f);
+        g.GetComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
         var slot = Obj("slot", g).Add<partslotscript>("part InstalledG T DT randomTypeToStart");
-        slot.transform.localPosition = new Vector3(0.8f, 0f, 0f);
+        slot.transform.localPosition = new Vector3(0.8f, 0.2f, 0f);
         slot.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
-        slot.tipus = new[] { "part" };
+        slot.tipus = new[] { "part" }; slot.disableCollidersOnCraft = true;
         GameObject zone = Obj("storage", g);
-        zone.transform.localPosition = new Vector3(0f, 1f, 0f);
+        zone.transform.localPosition = new Vector3(0f, 0.5f, 0f);
         var col = zone.AddComponent<BoxCollider>();
         col.size = new Vector3(1f, 1f, 1f); col.isTrigger = true;
         var store = zone.Add<mountStuff>("visual Pick");
@@ -89,7 +89,7 @@ public static partial class Scenes
     /// <summary>A spray can: a litre of paint and its colour.</summary>
     static GameObject SprayCan()
     {
-        GameObject g = Item("spraycan");
+        GameObject g = Item("spraycan", 1f, 0.3f);
         var s = g.Add<sprayscript>();
         var a = s.ammo = g.Add<ammoscript>("w");
         a.floatOrInt = true; a.max = a.ammoRmin = a.ammoRmax = 1f; a.tipus = mainscript.ammoType.paint;
@@ -105,7 +105,7 @@ public static partial class Scenes
     /// <summary>A wire brush that wears as it cleans.</summary>
     static GameObject WireBrush()
     {
-        GameObject g = Item("wirebrush");
+        GameObject g = Item("wirebrush", 1f, 0.3f);
         var b = g.Add<drotkefescript>();
         b.slide = g.Add<objSlideOnColliderScript>();
         b.slide.LM = ~(1 << PlayerLayer); b.slide.distance = 2.5f;
@@ -119,7 +119,7 @@ public static partial class Scenes
     /// <summary>A sign that attaches to the hook.</summary>
     static GameObject Sign()
     {
-        GameObject g = Item("sign");
+        GameObject g = Item("sign", 1f, 0.3f);
         g.Add<attachablescript>("targetTosave").C.Add(g.GetComponent<Collider>());
         return g;
     }
@@ -140,7 +140,7 @@ public static partial class Scenes
     /// <summary>A water canister of 10 units with its cap.</summary>
     static GameObject Canister()
     {
-        GameObject g = Item("canister", 2f);
+        GameObject g = Item("canister", 2f, 0.5f);
         var tank = g.Add<tankscript>("buildingid");
         tank.F.maxC = 10f; tank.minFluid = 0.5f; tank.maxFluid = 1f;
         tank.F.ChangeOne(10f, mainscript.fluidenum.water);
@@ -157,7 +157,7 @@ public static partial class Scenes
 
     static GameObject Hose()
     {
-        GameObject g = Item("hose");
+        GameObject g = Item("hose", 1f, 0.3f);
         g.Add<tubescript>();
         return g;
     }
@@ -165,7 +165,7 @@ public static partial class Scenes
     /// <summary>A lever turned by the mouse between 0 and 90 degrees, feeding an input.</summary>
     static GameObject Lever()
     {
-        GameObject g = Item("lever", 5f);
+        GameObject g = Item("lever", 5f, 0.5f);
         var u = g.Add<usablescript>("childGetValue anim building");
         u.rotateAble = true; u.Xto1Y = true; u.maxX = 90f; u.maxTurnState = 2;
         u.RT1 = u.RT2 = Obj("handle", g).transform;
@@ -177,14 +177,14 @@ public static partial class Scenes
 
     static GameObject Computer()
     {
-        GameObject g = Item("computer", 5f);
+        GameObject g = Item("computer", 5f, 0.5f);
         g.Add<computerscript>();
         return g;
     }
 
     static GameObject Display()
     {
-        GameObject g = Item("display", 3f);
+        GameObject g = Item("display", 3f, 0.5f);
         var d = g.Add<displayscript>("computer input material");
         d.R = g.AddComponent<MeshRenderer>();
         return g;
@@ -193,7 +193,7 @@ public static partial class Scenes
     /// <summary>A box that spawns loot when opened.</summary>
     static GameObject LootBox()
     {
-        GameObject g = Item("lootbox", 3f);
+        GameObject g = Item("lootbox", 3f, 0.6f);
         g.Add<spawnInBoxScript>("mount spawnObj").spawn = new[] { new spawnInBoxScript.boxspawnclass { category = "loot", chance = 1f } };
         return g;
     }
@@ -201,7 +201,7 @@ public static partial class Scenes
     /// <summary>Canned food in three portions of 10 food.</summary>
     static GameObject CannedFood()
     {
-        GameObject g = Item("cannedfood");
+        GameObject g = Item("cannedfood", 1f, 0.3f);
         var e = g.Add<ediblescript>("ember");
         e.foodValue = 10f; e.waterValue = 2f; e.eatSpeed = 1f;
         e.parts = new[] { Obj("portion0", g), Obj("portion1", g), Obj("portion2", g) };
@@ -210,7 +210,7 @@ public static partial class Scenes
 
     static GameObject Glasses()
     {
-        GameObject g = Item("glasses");
+        GameObject g = Item("glasses", 1f, 0.3f);
         var w = g.Add<wearable>("CenterObj");
         w.tipus = EWearable.Glasses;
         return g;
@@ -219,7 +219,7 @@ public static partial class Scenes
     /// <summary>A magazine gun holding 30 rounds, loaded with 10.</summary>
     static GameObject Gun()
     {
-        GameObject g = Item("gun", 3f);
+        GameObject g = Item("gun", 3f, 0.4f);
         var w = g.Add<weaponscript>("bbgun revolver");
         var a = w.ammo = g.Add<ammoscript>();
         a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
@@ -233,7 +233,7 @@ public static partial class Scenes
 
     static GameObject Magazine()
     {
-        GameObject g = Item("magazine");
+        GameObject g = Item("magazine", 1f, 0.3f);
         var a = g.Add<ammoscript>("w");
         a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.isMag = true;
         return g;
@@ -241,7 +241,7 @@ public static partial class Scenes
 
     static GameObject AmmoBox()
     {
-        GameObject g = Item("ammobox");
+        GameObject g = Item("ammobox", 1f, 0.3f);
         var a = g.Add<ammoscript>("w");
         a.tipus = mainscript.ammoType.geppityu; a.max = 100f; a.ammoRmin = a.ammoRmax = 60f;
         a.SetIntAmmo(60);
