@@ -14,6 +14,7 @@ public static partial class Scenes
     static void ItemTables(itemdatabase d)
     {
         db = d;
+        d.GetComponent<mainscript>().repairValueIncrease = 1f; // the brush's repair rate
         d.items = new GameObject[0];
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
             Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate() })
@@ -90,15 +91,17 @@ public static partial class Scenes
     static GameObject SprayCan()
     {
         GameObject g = Item("spraycan", 1f, 0.3f);
+        var hold = g.GetComponent<pickupable>();
+        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.4f);
         var s = g.Add<sprayscript>();
         var a = s.ammo = g.Add<ammoscript>("w");
         a.floatOrInt = true; a.max = a.ammoRmin = a.ammoRmax = 1f; a.tipus = mainscript.ammoType.paint;
-        a.SetFloatAmmo(1f);
         var c = s.color = g.Add<colorscript>();
         c.color = Color.blue; c.set = true;
         T(g).colors = new[] { c };
-        s.hole = g.transform;
-        s.distance = 10f; s.lm = ~(1 << PlayerLayer); s.colorLerp = 10f; s.paintLoss = 1f; s.valveSpeed = 50f; s.rate = 10f; s.maxVolume = 1f;
+        s.hole = At("hole", g, 0f);
+        s.hole.localPosition = new Vector3(0f, 0f, 0.2f);
+        s.distance = 10f; s.lm = ~(1 << PlayerLayer); s.colorLerp = 10f; s.paintLoss = 0.1f; s.valveSpeed = 50f; s.rate = 10f; s.maxVolume = 1f;
         return g;
     }
 
@@ -223,7 +226,6 @@ public static partial class Scenes
         var w = g.Add<weaponscript>("bbgun revolver");
         var a = w.ammo = g.Add<ammoscript>();
         a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
-        a.SetIntAmmo(10);
         w.geppityu = g.Add<geppityuscript>();
         w.geppityu.magPos = At("magpos", g, -0.3f);
         w.hasMag = true; w.force = 20f; w.volume = 1f;
@@ -244,7 +246,6 @@ public static partial class Scenes
         GameObject g = Item("ammobox", 1f, 0.3f);
         var a = g.Add<ammoscript>("w");
         a.tipus = mainscript.ammoType.geppityu; a.max = 100f; a.ammoRmin = a.ammoRmax = 60f;
-        a.SetIntAmmo(60);
         return g;
     }
 

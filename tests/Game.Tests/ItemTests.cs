@@ -99,4 +99,27 @@ public class ItemTests
         Assert.False(food.isPhyslocked);
         Assert.Null(food.transform.parent);
     }
+
+    [Fact]
+    public void SprayingAPartTurnsItToThePaintsColourAndUsesPaintAndTheBrushLowersItsWear()
+    {
+        partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
+        Frames(50);
+        sprayscript spray = Hold<sprayscript>("spraycan");
+        spray.ammo.SetFloatAmmo(1f); // a full can: the count is not kept on a prefab
+        Press(inputscript.IN.recenter);
+        Look(part.transform.position);
+        Key(inputscript.IN.lmb, true);
+        Frames(30);
+        Key(inputscript.IN.lmb, false);
+        Assert.True(part.color.b > 0.9f && part.color.r < 0.1f);
+        Assert.InRange(spray.ammo.GetAmmo(), 0.01f, 0.99f);
+
+        part.state = 4;
+        drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
+        // used with the camera as its head: the player's ghostHead (fpscontroller passes it) stays at the feet
+        for (int i = 0; i < 10; i++) { brush.Use(p.Cam.transform, p.Th, p.Cam.transform); Frames(1); }
+        Assert.InRange(part.state, 0, 3);
+        Assert.True(brush.ownCondition.state > 0);
+    }
 }
