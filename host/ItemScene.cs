@@ -47,7 +47,9 @@ public static partial class Scenes
         g.AddComponent<BoxCollider>().size = Vector3.one * size;
         g.AddComponent<Rigidbody>();
         Saved(g);
-        g.Add<pickupable>("disableThisWhenStored parentBeforeMount").canInventory = true;
+        var p = g.Add<pickupable>("disableThisWhenStored parentBeforeMount");
+        p.canInventory = true;
+        p.cols = new[] { g.Add<layerScript>() };
         g.Add<massScript>().mass = mass;
         g.Add<visszarako>().rb = true;
         return g;
@@ -150,7 +152,7 @@ public static partial class Scenes
         var cap = Obj("cap", g).Add<tankcapscript>("player buildingid");
         cap.transform.localPosition = new Vector3(0f, 0.3f, 0f);
         cap.col = cap.gameObject.AddComponent<SphereCollider>();
-        cap.col.isTrigger = true;
+        cap.col.isTrigger = true; ((SphereCollider)cap.col).radius = 0.1f;
         cap.Tank = tank;
         cap.valve = 0f; cap.canToggle = true; cap.flowA = 1f; cap.radius = 0.05f; cap.maxRate = 10f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
         T(g).tanks = new[] { tank };

@@ -14,6 +14,9 @@ public class ItemTests
         Scenes.Register();
         SceneManager.LoadScene("SceneNewRandom");
         Frames(2);
+        mainscript.M.fluids = new mainscript.fluidtype[20].Select(_ => new mainscript.fluidtype()).ToArray(); // TODO i18
+        mainscript.M.mountLayerMask = ~0; // TODO i18
+        mainscript.M.player.useLayer &= ~(1 << 20); // TODO i18
         p = mainscript.M.player;
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         Frames(25);
@@ -75,7 +78,6 @@ public class ItemTests
     public void PartGoesIntoTheCratesSlotWithTheMountKeyAndOutAgainAndStorageLocksAnItemTillPickedUp()
     {
         settingsscript.s.S.IPhysicsLock = 1;
-        mainscript.M.mountLayerMask = ~0; // TODO i18
         GameObject crate = Spawn("slotcrate", Ahead(2f));
         GameObject can = Spawn("cannedfood", crate.transform.position + Vector3.up);
         Frames(100);
@@ -121,5 +123,35 @@ public class ItemTests
         for (int i = 0; i < 10; i++) { brush.Use(p.Cam.transform, p.Th, p.Cam.transform); Frames(1); }
         Assert.InRange(part.state, 0, 3);
         Assert.True(brush.ownCondition.state > 0);
+    }
+
+    [Fact]
+    public void SignHangsOnTheHookAndComesOffAndTheHoseOnTheCanistersOpenCapDrainsIt()
+    {
+        attachTargetscript hook = Spawn("hook", Ahead(2f)).GetComponentInChildren<attachTargetscript>();
+        tankcapscript cap = Spawn("canister", Ahead(1.5f) + p.transform.right).GetComponentInChildren<tankcapscript>();
+        Frames(50);
+        attachablescript sign = Hold<attachablescript>("sign");
+        Look(hook.transform.position);
+        Press(inputscript.IN.mount);
+        Assert.True(sign.attached);
+        Assert.Contains(sign, hook.attachs);
+        Press(inputscript.IN.mount);
+        Assert.False(sign.attached);
+        Assert.Same(sign.GetComponent<pickupable>(), p.pickedUp);
+        Press(inputscript.IN.pickup);
+
+        Look(cap.transform.position);
+        Press(inputscript.IN.use);
+        Assert.True(cap.valve > 0f);
+        tubescript hose = Hold<tubescript>("hose");
+        Look(cap.transform.position);
+        Press(inputscript.IN.mount);
+        Assert.True(cap.tube);
+        Frames(20);
+        float full = cap.Tank.F.GetAmount();
+        for (int i = 0; i < 10; i++) { hose.JustDrain(1f); Frames(1); } // as the held hose does with the left button
+        Assert.True(hose.CanDrain());
+        Assert.True(cap.Tank.F.GetAmount() < full);
     }
 }
