@@ -14,7 +14,8 @@ public static partial class Scenes
     static void ItemTables(itemdatabase d)
     {
         db = d;
-        d.GetComponent<mainscript>().repairValueIncrease = 1f; // the brush's repair rate
+        var M = d.GetComponent<mainscript>();
+        M.repairValueIncrease = 1f; M.rotSens = 1f; // the brush's repair rate, the lever's mouse sensitivity
         d.items = new GameObject[0];
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
             Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate() })

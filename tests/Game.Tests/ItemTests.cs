@@ -17,6 +17,7 @@ public class ItemTests
         mainscript.M.fluids = new mainscript.fluidtype[20].Select(_ => new mainscript.fluidtype()).ToArray(); // TODO i18
         mainscript.M.mountLayerMask = ~0; // TODO i18
         mainscript.M.player.useLayer &= ~(1 << 20); // TODO i18
+        foreach (sens x in Object.FindObjectsOfType<sens>()) if (x.name.StartsWith("StandSensor")) x.gameObject.layer = 8; // TODO i18
         p = mainscript.M.player;
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         Frames(25);
@@ -153,5 +154,35 @@ public class ItemTests
         for (int i = 0; i < 10; i++) { hose.JustDrain(1f); Frames(1); } // as the held hose does with the left button
         Assert.True(hose.CanDrain());
         Assert.True(cap.Tank.F.GetAmount() < full);
+    }
+
+    [Fact]
+    public void LeverMovesWithTheMouseWithinItsLimitsAndTheComputerConnectedToTheDisplayAndTurnedOnLightsIt()
+    {
+        usablescript lever = Spawn("lever", Ahead(1.5f)).GetComponent<usablescript>();
+        displayscript display = Spawn("display", Ahead(1.5f) + p.transform.right).GetComponent<displayscript>();
+        Frames(50);
+        Look(lever.transform.position);
+        Key(inputscript.IN.use, true);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)inputscript.IN.lookX].keys[0].inputAxis, -1f);
+        Frames(5);
+        float turned = lever.xRot;
+        Frames(200);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)inputscript.IN.lookX].keys[0].inputAxis, 0f);
+        Key(inputscript.IN.use, false);
+        Assert.InRange(turned, 1f, 89f);
+        Assert.Equal(90f, lever.xRot);
+        Assert.Equal(90f, lever.RT1.localEulerAngles.y, 1);
+
+        computerscript pc = Hold<computerscript>("computer");
+        Look(display.transform.position);
+        Press(inputscript.IN.use);
+        Assert.True(pc.connected);
+        Press(inputscript.IN.pickup);
+        Frames(30);
+        Look(pc.transform.position);
+        Press(inputscript.IN.reload);
+        Assert.True(pc.ON && display.ON);
+        Assert.Same(display.material, display.R.sharedMaterial);
     }
 }
