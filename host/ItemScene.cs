@@ -204,12 +204,12 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>Canned food in three portions of 10 food.</summary>
+    /// <summary>Canned food in three portions of 10 food (the values are the whole can's).</summary>
     static GameObject CannedFood()
     {
         GameObject g = Item("cannedfood", 1f, 0.3f);
         var e = g.Add<ediblescript>("ember");
-        e.foodValue = 10f; e.waterValue = 2f; e.eatSpeed = 1f;
+        e.foodValue = 30f; e.waterValue = 6f; e.eatSpeed = 1f;
         e.parts = new[] { Obj("portion0", g), Obj("portion1", g), Obj("portion2", g) };
         return g;
     }

@@ -62,10 +62,11 @@ public class ItemTests
         Frames(1);
     }
 
-    /// <summary>An item of the table put in front of the eyes and picked up with the key.</summary>
+    /// <summary>An item of the table dropped in front of the player and picked up with the key.</summary>
     T Hold<T>(string name) where T : Component
     {
         GameObject g = Spawn(name, Ahead());
+        Frames(40);
         Look(g.transform.position);
         Key(inputscript.IN.pickup, true);
         Frames(3);
@@ -184,5 +185,53 @@ public class ItemTests
         Press(inputscript.IN.reload);
         Assert.True(pc.ON && display.ON);
         Assert.Same(display.material, display.R.sharedMaterial);
+    }
+
+    [Fact]
+    public void TheBuildingsLootSpotAndOpenedLootBoxesSpawnItemsOfTheLootTableByTheirChances()
+    {
+        string[] loot = { "cannedfood(Clone)", "spraycan(Clone)", "glasses(Clone)", "ammobox(Clone)", "canister(Clone)" };
+        int n = savedatascript.d.toSaveStuff.Count;
+        GameObject house = Object.Instantiate(itemdatabase.d.buildings[0], Ahead(20f), Quaternion.identity);
+        Frames(5);
+        Vector3 spot = house.GetComponentInChildren<newRandomStuffSpawnScript>().transform.position;
+        tosaveitemscript found = Assert.Single(savedatascript.d.toSaveStuff.Values.Skip(n));
+        Assert.Contains(found.name, loot);
+        Assert.True(Vector3.Distance(spot, found.transform.position) < 1f);
+
+        var names = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 40; i++)
+        {
+            spawnInBoxScript box = Spawn("lootbox", Ahead(3f)).GetComponent<spawnInBoxScript>();
+            n = savedatascript.d.toSaveStuff.Count;
+            box.Opened();
+            box.Opened();
+            names.AddRange(savedatascript.d.toSaveStuff.Values.Skip(n).Select(t => t.name));
+        }
+        Assert.All(names, x => Assert.Contains(x, loot));
+        Assert.Equal("cannedfood(Clone)", names.GroupBy(x => x).OrderByDescending(g => g.Count()).First().Key);
+        Assert.Equal(5, names.Distinct().Count());
+    }
+
+    [Fact]
+    public void EatingTheCannedFoodRaisesFoodByAPortionAndTheGlassesGoToTheirSlotAndOff()
+    {
+        survivalscript s = p.survival;
+        s.food = 50f;
+        ediblescript can = Hold<ediblescript>("cannedfood");
+        Press(inputscript.IN.lmb);
+        Frames(250);
+        Assert.Equal(60f, s.food, 1f);
+        Assert.Equal(1, can.index);
+        Assert.False(can.parts[0].activeSelf);
+
+        Press(inputscript.IN.pickup);
+        wearable glasses = Hold<wearable>("glasses");
+        Press(inputscript.IN.recenter);
+        Assert.Same(glasses.GetComponent<pickupable>(), p.weared[(int)EWearable.Glasses]);
+        Assert.Same(p.TWearablePos[(int)EWearable.Glasses], glasses.transform.parent);
+        Press(inputscript.IN.removesunglasses);
+        Assert.Null(p.weared[(int)EWearable.Glasses]);
+        Assert.Same(glasses.GetComponent<pickupable>(), p.pickedUp);
     }
 }
