@@ -18,7 +18,8 @@ public static partial class Scenes
         M.repairValueIncrease = 1f; M.rotSens = 1f; // the brush's repair rate, the lever's mouse sensitivity
         d.items = new GameObject[0];
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
-            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate() })
+            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate(),
+            Pistol(), AirGun(), Pellets() })
             Register(g);
         d.buildings = new[] { Building("building0") };
         d.buildings[0].GetComponent<tosaveitemscript>().category = 1;
@@ -93,9 +94,9 @@ public static partial class Scenes
     /// <summary>A spray can: a litre of paint and its colour.</summary>
     static GameObject SprayCan()
     {
-        GameObject g = Item("spraycan", 1f, 0.3f);
+        GameObject g = Item("spraycan", 1f, 0.2f);
         var hold = g.GetComponent<pickupable>();
-        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.4f);
+        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.6f);
         var s = g.Add<sprayscript>();
         var a = s.ammo = g.Add<ammoscript>("w");
         a.floatOrInt = true; a.max = a.ammoRmin = a.ammoRmax = 1f; a.tipus = mainscript.ammoType.paint;
@@ -225,7 +226,9 @@ public static partial class Scenes
     /// <summary>A magazine gun holding 30 rounds, loaded with 10.</summary>
     static GameObject Gun()
     {
-        GameObject g = Item("gun", 3f, 0.4f);
+        GameObject g = Item("gun", 3f, 0.2f);
+        var hold = g.GetComponent<pickupable>();
+        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.6f);
         var w = g.Add<weaponscript>("bbgun revolver");
         var a = w.ammo = g.Add<ammoscript>();
         a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
@@ -249,6 +252,38 @@ public static partial class Scenes
         GameObject g = Item("ammobox", 1f, 0.3f);
         var a = g.Add<ammoscript>("w");
         a.tipus = mainscript.ammoType.geppityu; a.max = 100f; a.ammoRmin = a.ammoRmax = 60f;
+        return g;
+    }
+
+    /// <summary>A six-round pistol taking the ammo box's rounds.</summary>
+    static GameObject Pistol()
+    {
+        GameObject g = Item("pistol", 1f, 0.3f);
+        var w = g.Add<weaponscript>("bbgun revolver geppityu");
+        var a = w.ammo = g.Add<ammoscript>();
+        a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 6f;
+        w.force = 10f; w.volume = 1f;
+        return g;
+    }
+
+    /// <summary>A break-action air gun taking one pellet, pumped by opening and closing it.</summary>
+    static GameObject AirGun()
+    {
+        GameObject g = Item("airgun", 2f, 0.4f);
+        var w = g.Add<weaponscript>("revolver geppityu");
+        var a = w.ammo = g.Add<ammoscript>();
+        a.w = w; a.tipus = mainscript.ammoType.bbgun; a.max = 1f;
+        w.letorhetocso = true; w.force = 2f; w.volume = 1f;
+        w.bbgun = g.Add<bbgunscript>();
+        w.bbgun.powerGain = 2; w.bbgun.maxPower = 4; w.bbgun.ammoGain = 1;
+        return g;
+    }
+
+    static GameObject Pellets()
+    {
+        GameObject g = Item("pellets", 0.2f, 0.2f);
+        var a = g.Add<ammoscript>("w");
+        a.tipus = mainscript.ammoType.bbgun; a.max = 100f; a.ammoRmin = a.ammoRmax = 50f;
         return g;
     }
 

@@ -2,13 +2,15 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 
-// Issue 20: the item table's items in a new game, used through the bound keys and the game's own calls.
-public class ItemTests
+// The game scene played as a player plays it: the bound keys, the look, the items of the item table.
+public static class Play
 {
-    readonly fpscontroller p;
+    static fpscontroller p => mainscript.M.player;
 
-    public ItemTests()
+    /// <summary>A new game, with the player standing on the ground.</summary>
+    public static fpscontroller Game()
     {
         Engine.Reset();
         Scenes.Register();
@@ -18,24 +20,24 @@ public class ItemTests
         mainscript.M.mountLayerMask = ~0; // TODO i18
         mainscript.M.player.useLayer &= ~(1 << 20); // TODO i18
         foreach (sens x in Object.FindObjectsOfType<sens>()) if (x.name.StartsWith("StandSensor")) x.gameObject.layer = 8; // TODO i18
-        p = mainscript.M.player;
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         Frames(25);
+        return p;
     }
 
-    static void Frames(int n)
+    public static void Frames(int n)
     {
         for (int i = 0; i < n; i++) Engine.Frame();
     }
 
-    static void Key(inputscript.IN k, bool held)
+    public static void Key(inputscript.IN k, bool held)
     {
         settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
         if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
         else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
     }
 
-    static void Press(inputscript.IN k, int frames = 1)
+    public static void Press(inputscript.IN k, int frames = 1)
     {
         Key(k, true);
         Frames(frames);
@@ -51,10 +53,10 @@ public class ItemTests
         return g;
     }
 
-    Vector3 Ahead(float d = 1.5f) => p.Cam.transform.position + p.Cam.transform.forward * d;
+    public static Vector3 Ahead(float d = 1.5f) => p.Cam.transform.position + p.Cam.transform.forward * d;
 
     /// <summary>Turns the body and tilts the head toward a point, as the mouse does.</summary>
-    void Look(Vector3 at)
+    public static void Look(Vector3 at)
     {
         Vector3 d = at - p.Cam.transform.position;
         p.transform.rotation = Quaternion.LookRotation(new Vector3(d.x, 0f, d.z));
@@ -63,9 +65,11 @@ public class ItemTests
     }
 
     /// <summary>An item of the table dropped in front of the player and picked up with the key.</summary>
-    T Hold<T>(string name) where T : Component
+    public static T Hold<T>(string name) where T : Component => Take<T>(Spawn(name, Ahead()));
+
+    /// <summary>An item looked at and picked up with the key, once it has come to rest.</summary>
+    public static T Take<T>(GameObject g) where T : Component
     {
-        GameObject g = Spawn(name, Ahead());
         Frames(40);
         Look(g.transform.position);
         Key(inputscript.IN.pickup, true);
@@ -75,6 +79,12 @@ public class ItemTests
         Assert.Same(g.GetComponent<pickupable>(), p.pickedUp);
         return g.GetComponent<T>();
     }
+}
+
+// Issue 20: the item table's items in a new game, used through the bound keys and the game's own calls.
+public class ItemTests
+{
+    readonly fpscontroller p = Game();
 
     [Fact]
     public void PartGoesIntoTheCratesSlotWithTheMountKeyAndOutAgainAndStorageLocksAnItemTillPickedUp()
