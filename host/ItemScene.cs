@@ -336,7 +336,10 @@ public static partial class Scenes
         g.Add<visszarako>().rb = true;
         ai.head = At("head", g, 1.5f);
         ai.target = At("target", g, 0f);
-        ai.sensU = ai.sensH = ai.sensD = ai.sensG = ai.sensCanGetUp = Obj("sens", g).Add<sens>("T");
+        ai.sensH = ai.sensG = ai.sensCanGetUp = Obj("sens", g).Add<sens>("T");
+        ai.sensU = ai.sensD = At("reach", g, 1f).gameObject.Add<sens>("T");
+        var reach = ai.sensU.gameObject.AddComponent<SphereCollider>();
+        reach.isTrigger = true; reach.radius = 0.5f; reach.center = new Vector3(0f, 0f, 0.4f);
         ai.anim = g.Add<newAiAnim>();
         ai.colDuck = ai.colStand = Obj("colTemplate", g).AddComponent<CapsuleCollider>();
         ai.colDuck.height = 1.8f; ai.colDuck.radius = 0.3f; ai.colDuck.center = ai.col.center;
@@ -354,7 +357,7 @@ public static partial class Scenes
         foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23;
         ai.lm = ~0;
         ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
-        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 0.8f; ai.velocityChange = 5f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
+        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
         ai.duckDebounceSpeedUp = 5f; ai.duckDebounceSpeedDown = 1f; ai.damage = 20f; ai.headRotLimit = 60f;
         ai.avoidRayX = ai.avoidRayY = 1; ai.avoidRayVertical = 2f; ai.avoidRayRange = 3f; ai.rayAttackDistRange = 2f;
         ai.startPatrolTimeMin = ai.startPatrolTimeMax = 100f;

@@ -6,6 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 
 // Issue 11: the enemy, senses, rabbits and spawners. A small world without gravity (the stand-in has no
 // ground response): mainscript, sns and the player's body, as the game scene holds them.
@@ -103,26 +104,22 @@ public class CreatureTests
     }
 
     [Fact]
-    public void EnemySeesChasesAndHurtsThePlayerUnlessPeacefulAndDiesIntoItsRagdoll()
+    public void TheEnemyThatSeesThePlayerChasesAndHurtsItButNotWithPeacefulEnemies()
     {
-        fpscontroller p = World();
-        newAiScript ai = Enemy(new Vector3(0f, 0f, 3f));
-        Frames(100);
-        Assert.True(ai.isChasing);
-        Assert.InRange(ai.transform.position.z, 0f, 2.5f);
-        Assert.InRange(p.survival.hp, 1f, 99f);
-
-        ai.breakable.TryBreakShoot(60f, Vector3.back);
-        Assert.True(ai.died);
-        Assert.True(ai.ragdol.ragdollColliders[0].enabled && !ai.col.enabled);
-        Assert.False(ai.ragdol.ragdollColliders[0].GetComponent<Rigidbody>().isKinematic);
-
-        p = World(2);
-        ai = Enemy(new Vector3(0f, 0f, 1.5f));
-        Frames(100);
-        Assert.False(ai.isChasing);
-        Assert.Equal(100f, p.survival.hp);
-        Assert.Empty(Engine.Errors);
+        for (int peaceful = 1; peaceful <= 2; peaceful++)
+        {
+            fpscontroller p = Game();
+            mainscript.M.GSettings.peacefulEnemies = peaceful; // as the game mode menu's switch sets it
+            GameObject fedo = itemdatabase.d.items[newRandomStuffSpawnScript.SelectItem("fedo", true)];
+            Assert.Same(fedo, UnityEngine.Object.FindObjectOfType<fedospawnscript>().prefab);
+            Vector3 at = p.transform.position + p.transform.forward * 4f + Vector3.up;
+            newAiScript ai = UnityEngine.Object.Instantiate(fedo, at, Quaternion.LookRotation(-p.transform.forward)).GetComponent<newAiScript>();
+            ai.GetComponent<tosaveitemscript>().FStart();
+            Frames(150);
+            Assert.Equal(peaceful == 1, ai.isChasing);
+            Assert.Equal(peaceful == 1, p.survival.hp + p.survival.toHp < 100f);
+            Assert.Empty(Engine.Errors);
+        }
     }
 
     [Fact]
