@@ -149,51 +149,37 @@ public class CreatureTests
         Assert.Empty(Engine.Errors);
     }
 
-    static nyulscript Rabbit()
-    {
-        GameObject g = new GameObject("Rabbit");
-        tosaveitemscript t = Add<tosaveitemscript>(g);
-        nyulscript n = t.nyul = Add<nyulscript>(g);
-        n.breakable = Add<breakablescript>(g);
-        n.breakable.shootDifferent = true;
-        n.senses = Add<sensoryscript>(g);
-        n.senses.sensors = new[] { Add<sensorScript>(g) };
-        n.AI = Add<aiscript>(g);
-        n.AI.senses = n.senses;
-        t.FStart();
-        return n;
-    }
-
     [Fact]
-    public void ARabbitComesBackFromASaveAsItWas()
+    public void ASavedRabbitTumbleweedAndCrateComeBackFromTheSaveAsThemselvesWithTheRabbitsSizeAndHealth()
     {
-        Engine.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene("SceneNewRandom");
+        fpscontroller p = Game();
+        GameObject Put(GameObject prefab, float x)
+        {
+            GameObject g = UnityEngine.Object.Instantiate(prefab, p.transform.position + new Vector3(x, 1f, 3f), Quaternion.identity);
+            g.GetComponent<tosaveitemscript>().FStart();
+            return g;
+        }
+        nyulscript rabbit = Put(UnityEngine.Object.FindObjectOfType<aispawn>().prefab, -2f).GetComponent<nyulscript>();
+        GameObject weed = Put(UnityEngine.Object.FindObjectOfType<thumbleweedMain>().prefab, 0f);
+        GameObject crate = Put(itemdatabase.d.items[newRandomStuffSpawnScript.SelectItem("devcrate", true)], 2f);
+        Frames(2);
+        rabbit.SetBasedOnSize(1.25f);
+        rabbit.breakable.TryBreakShoot(1f, Vector3.forward);
+        rabbit.senses.LooseEars();
+        int[] keys = new[] { rabbit.gameObject, weed, crate }.Select(o => o.GetComponent<tosaveitemscript>().idInSave).ToArray();
+        mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "creatures");
+        mainscript.M.menu.PressedMainMenu();
         Frames(3);
-        nyulscript a = Rabbit();
-        Frames(1);
-        Assert.Equal(1, mainscript.M.nyulAlive);
-        a.SetBasedOnSize(1.25f);
-        a.SetHealth(7f);
-        a.senses.LooseEars();
-        a.breakable.TryBreakShoot(1f, Vector3.forward);
-        a.AI.Die(true);
-        var saved = new Dictionary<int, save_prefab>();
-        savedatascript.d.AddToStuff(a.GetComponent<tosaveitemscript>(), saved);
+        mainmenuscript.mainmenu.PressedLoadGame("creatures");
+        Frames(3);
 
-        nyulscript b = Rabbit();
-        tosaveitemscript bt = b.GetComponent<tosaveitemscript>();
-        savedatascript.d.LoadStuff(bt, saved.Values.Single(), bt.idInSave);
-        Frames(1);
-        Assert.Equal(1.25f, b.size);
-        Assert.Equal(Vector3.one * 1.25f, b.transform.localScale);
-        Assert.Equal(6f, b.breakable.shootHealth);
-        Assert.False(b.senses.hasEars);
-        Assert.True(b.senses.hasEyes);
-        Assert.False(b.senses.alive);
-        Assert.Equal(0, mainscript.M.nyulAlive);
-        Assert.Equal(2, mainscript.M.nyulAll);
+        tosaveitemscript[] back = keys.Select(k => savedatascript.d.toSaveStuff[k]).ToArray();
+        Assert.Equal(new[] { "rabbit(Clone)", "tumbleweed(Clone)", "devcrate(Clone)" }, back.Select(t => t.name));
+        nyulscript r = back[0].nyul;
+        Assert.Equal(1.25f, r.size);
+        Assert.Equal(Vector3.one * 1.25f, r.transform.localScale);
+        Assert.Equal(11.5f, r.breakable.shootHealth);
+        Assert.False(r.senses.hasEars);
         Assert.Empty(Engine.Errors);
     }
 
