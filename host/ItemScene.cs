@@ -364,14 +364,10 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>The crate the developer panel spawns, in the item table.</summary>
+    /// <summary>The crate the developer panel spawns, a loose item in the item table.</summary>
     static void DevCrate(kaposztaleves dev)
     {
-        GameObject crate = Prefab("devcrate");
-        crate.AddComponent<BoxCollider>();
-        crate.AddComponent<Rigidbody>();
-        Saved(crate);
-        crate.Add<visszarako>().rb = true;
+        GameObject crate = Item("devcrate", 20f);
         crate.Add<partconditionscript>();
         crate.Add<cheatedStuff>();
         Register(crate);

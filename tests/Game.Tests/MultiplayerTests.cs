@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static Build;
 
 // Issue 13: multiplayer between two instances on this machine. The game runs here as one instance; the test plays
 // the other one: a Steam user of its own in the stand-in's registry, sending and reading UDP packets.
@@ -240,24 +239,10 @@ public class MultiplayerTests : IDisposable
         NoErrors();
     }
 
-    /// <summary>A loose item prefab for itemdatabase: the item itself is what moves.</summary>
-    static GameObject ItemPrefab()
-    {
-        GameObject g = Prefab("Can");
-        g.AddComponent<BoxCollider>();
-        g.AddComponent<Rigidbody>().useGravity = false;
-        g.Add<tosaveitemscript>("useThisForDistance");
-        g.Add<pickupable>("parentBeforeMount");
-        g.Add<massScript>();
-        End();
-        return g;
-    }
-
     [Fact]
-    public void ItemsMoveAreClaimedAndTakenIntoTheHandAcrossInstances()
+    public void TheJoinerMovesAndPicksUpTheHostsSpawnedCrateAndAnUnknownItemIsSpawnedFromTheTable()
     {
         Hosting(11, "pw");
-        itemdatabase.d.items = new[] { ItemPrefab() };
         peer.Join(L.lobbyID.m_SteamID);
         peer.Send(Packet(sns.msgType.password, Text("nope")));
         peer.Send(PlayerPos(12, 2, 12));
@@ -271,28 +256,34 @@ public class MultiplayerTests : IDisposable
         Vector3 host = mainscript.M.player.transform.position - Coord;
         Assert.Equal(host.x, BitConverter.ToDouble(peer.Read(sns.msgType.spawnPos)[0], 2), 0.01);
 
-        byte[] Item(double x) => Packet(sns.msgType.itemPosUpd, Id, Ints(0, 0, 5001), Doubles(x, 2, 10), Floats(0, 0, 0));
-        peer.Send(Item(10));
+        // the developer panel's crate, spawned by the host
+        mainscript.M.menu.Kaposztaleves.SpawnFull();
         Frames(2);
-        tosaveitemscript item = savedatascript.d.toSaveStuff[5001];
-        Assert.Equal(5001, BitConverter.ToInt32(Assert.Single(peer.Read(sns.msgType.requestData)), 1));
-        peer.Send(Item(14));
-        Frames(2);
-        Assert.Equal(14f, item.transform.position.x - Coord.x, 0.01f);
-
+        tosaveitemscript crate = savedatascript.d.toSaveStuff.Values.Single(t => t.name == "devcrate(Clone)");
+        int key = crate.idInSave;
+        byte[] Item(int k, double x) => Packet(sns.msgType.itemPosUpd, Id, Ints(crate.category, crate.id, k), Doubles(x, 2, 10), Floats(0, 0, 0));
         peer.Send(PlayerPos(12, 2, 12));
-        peer.Send(Packet(sns.msgType.claim, Id, Ints(5001), new byte[] { 1 }));
-        peer.Send(Packet(sns.msgType.inventory, Id, Ints(5001), new byte[] { 0, 0, 1 }));
+        peer.Send(Item(key, 14));
         Frames(2);
-        Assert.True(item.otherClaimed && item.mppickedup);
-        Assert.Equal(sns.s.syncplayer.players[0].mpscript.handParent, item.transform.parent);
+        Assert.Equal(14f, crate.transform.position.x - Coord.x, 0.01f);
+        peer.Send(Packet(sns.msgType.claim, Id, Ints(key), new byte[] { 1 }));
+        peer.Send(Packet(sns.msgType.inventory, Id, Ints(key), new byte[] { 0, 0, 1 }));
+        Frames(2);
+        Assert.True(crate.otherClaimed && crate.mppickedup);
+        Assert.Equal(sns.s.syncplayer.players[0].mpscript.handParent, crate.transform.parent);
 
-        peer.Send(Packet(sns.msgType.claim, Id, Ints(5001), new byte[] { 0 }));
-        peer.Send(Packet(sns.msgType.inventory, Id, Ints(5001), new byte[] { 0, 0, 0 }));
+        peer.Send(Packet(sns.msgType.claim, Id, Ints(key), new byte[] { 0 }));
+        peer.Send(Packet(sns.msgType.inventory, Id, Ints(key), new byte[] { 0, 0, 0 }));
         Frames(2);
-        Assert.Null(item.transform.parent);
-        item.transform.position = Coord + new Vector3(20, 2, 10);
-        Assert.True(Until(() => peer.Read(sns.msgType.itemPosUpd).Any(p => BitConverter.ToInt32(p, 17) == 5001 && Math.Abs(BitConverter.ToDouble(p, 21) - 20) < 0.01), 60));
+        Assert.Null(crate.transform.parent);
+        crate.transform.position = Coord + new Vector3(20, 2, 10);
+        Assert.True(Until(() => peer.Read(sns.msgType.itemPosUpd).Any(p => BitConverter.ToInt32(p, 17) == key && Math.Abs(BitConverter.ToDouble(p, 21) - 20) < 0.01), 60));
+
+        // an item the host does not know is spawned from the table by its category and id, and its data asked for
+        peer.Send(Item(5001, 10));
+        Frames(2);
+        Assert.Equal("devcrate(Clone)", savedatascript.d.toSaveStuff[5001].name);
+        Assert.Equal(5001, BitConverter.ToInt32(Assert.Single(peer.Read(sns.msgType.requestData)), 1));
         NoErrors();
     }
 
