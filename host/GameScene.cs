@@ -30,6 +30,11 @@ public static partial class Scenes
         M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1;
         M.showcrosshair2 = true;
         M.pourSpeed = 10f; M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
+        M.fluids = Fluids();
+        M.conditionmaterials = new List<mainscript.conditionmaterial> { new mainscript.conditionmaterial { tipus = "paint", colors = new List<Color> { Color.white, Color.red, Color.blue } } };
+        M.scanLayer = M.mountLayerMask = ~(1 << PlayerLayer); M.defScanRadius = 0.5f;
+        M.defConsumption = 0.002f; M.slowOilModifier = 1f; M.FRTFM = 0.5f; M.FRTAM = 20f; M.rotSens = 2f; M.slideSens = 0.01f;
+        M.kozlampakOn = true;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();
         dc.isCanvas = true; dc.canv = new[] { canvas.GetComponent<Canvas>() };
@@ -110,14 +115,26 @@ public static partial class Scenes
         return a;
     }
 
+    /// <summary>One entry per fluid kind (fluidcontainer.GetColor indexes it by the kind), with its colour.</summary>
+    static mainscript.fluidtype[] Fluids()
+    {
+        var c = new[] { new Color(0.9f, 0.8f, 0.3f, 0.5f), new Color(0.2f, 0.15f, 0.05f, 0.9f), new Color(1f, 1f, 1f, 0.3f), new Color(0.6f, 0.8f, 1f, 0.3f), new Color(0.6f, 0f, 0f, 1f), new Color(0.8f, 0.7f, 0.2f, 0.6f) };
+        var f = new mainscript.fluidtype[c.Length];
+        for (int i = 0; i < c.Length; i++) f[i] = new mainscript.fluidtype { name = ((mainscript.fluidenum)i).ToString(), type = (mainscript.fluidenum)i, color = c[i], burnColor = c[i] };
+        return f;
+    }
+
     /// <summary>The day and night cycle (on mainscript's own object, where soundplayscript looks): three biome entries for each per-biome table, a 20 minute day.</summary>
     static napszakvaltakozas DayNight(GameObject main)
     {
         var n = main.Add<napszakvaltakozas>();
         n.minute = true;
         n.daytime = 12f; n.nighttime = 4f; n.reggelTime = 2f; n.esteTime = 2f;
-        n.skyColors = n.daySkyGroundColors = n.nightSkyGroundColors = n.dayFogColors = n.nightFogColors = new[] { Color.gray, Color.gray, Color.gray };
-        n.fogDensityDays = n.fogDensityNights = new[] { 0.001f, 0.001f, 0.001f };
+        n.skyColors = n.daySkyGroundColors = new[] { Color.gray, Color.gray, Color.gray };
+        n.dayFogColors = new[] { new Color(0.8f, 0.7f, 0.5f), new Color(0.8f, 0.85f, 0.9f), new Color(0.7f, 0.8f, 0.9f) };
+        n.nightSkyGroundColors = n.nightFogColors = new[] { new Color(0.05f, 0.05f, 0.1f), new Color(0.1f, 0.1f, 0.15f), new Color(0.05f, 0.07f, 0.1f) };
+        n.fogDensityDays = new[] { 0.001f, 0.002f, 0.001f };
+        n.fogDensityNights = new[] { 0.003f, 0.004f, 0.003f };
         n.tempDays = new[] { 35f, 25f, 30f };
         n.tempNights = new[] { 10f, -5f, 5f };
         n.tempAddNoons = new[] { 10f, 5f, 5f };
@@ -126,6 +143,10 @@ public static partial class Scenes
         n.dayAmbientSoundVolumeDay = n.dayAmbientSoundVolumeNight = n.nightAmbientSoundVolumeDay = n.nightAmbientSoundVolumeNight = new[] { 1f, 1f, 1f };
         n.sunFlareReggel = n.sunFlareDay = n.sunFlareEsteledik = n.sunFlareNight = new[] { 1f, 1f, 1f };
         n.dayIntensity = 1f; n.noonIntensity = 1.2f; n.nightIntensity = 0.1f;
+        n.dayAmbient = 1f; n.nightAmbient = 0.15f; n.minReflection = 0.2f; n.maxReflection = 1f; n.minExposure = 0.3f; n.maxExposure = 1.3f;
+        // the sun rises from below the horizon to 10 degrees, crosses to 170 and sets; the moon crosses the night sky
+        n.midnightAngleR = -10f; n.dayAngleMin = 10f; n.dayAngleMax = 170f; n.midnightAngleE = 190f; n.minMoonAngle = 20f; n.maxMoonAngle = 160f;
+        n.tekeresSpeed = 0.1f; // the developer's arrow keys move a tenth of the current phase a second
         return n;
     }
 
@@ -165,7 +186,7 @@ public static partial class Scenes
         p.TdefStandPos = At("TdefStandPos", g, 1.6f);
         p.TStandHeadPos = At("TStandHeadPos", g, 1.6f);
         p.TDuckHeadPos = At("TDuckHeadPos", g, 1.0f);
-        p.TProneHeadPos = At("TProneHeadPos", g, 0.4f);
+        p.TProneHeadPos = At("TProneHeadPos", g, 0f);
         p.THeadLean = At("THeadLean", p.TStandHeadPos.gameObject, 0f);
         p.THeadBob = At("THeadBob", p.THeadLean.gameObject, 0f);
         p.THeadDir = At("THeadDir", g, 1.6f);
@@ -199,6 +220,7 @@ public static partial class Scenes
         p.sensPrefab = Prefab("StandSensor");
         p.sensPrefab.AddComponent<SphereCollider>().isTrigger = true;
         p.sensPrefab.Add<sens>("T");
+        p.sensPrefab.layer = PlayerLayer;
 
         // parts
         p.anim = g.Child<playeranimationscript>("Animation");
@@ -209,8 +231,12 @@ public static partial class Scenes
         p.pointKefe.slide = p.pointKefe.gameObject.Add<objSlideOnColliderScript>();
         p.meleeWeaponHandle = g.Child<weaponhandlingscript>("Melee");
         p.outfit = Outfit(Obj("Outfit", g));
-        p.screenshot = cam.Add<screenshotscript>("psnext ps");
-        p.depthscreenshot = Obj("DepthCamera", cam).Add<screenshotscript>("psnext ps");
+        // the 3D screenshot's depth pass: off but while a screenshot takes its depth image
+        var depth = cam.Add<postprocessingscript>("C");
+        depth.depthText = true; depth.enabled = false;
+        p.screenshot = cam.Add<screenshotscript>("psnext");
+        p.depthscreenshot = Obj("DepthCamera", cam).Add<screenshotscript>("psnext");
+        p.screenshot.ps = p.depthscreenshot.ps = depth;
         p.ShaderHeatHaze = cam.Add<postprocessingscript>("C");
         p.ppc = cam.Add<postprocesscontrol>("h");
         p.ppc.TemperatureValues = new[] { 0f, 0f, 0f };
@@ -221,7 +247,7 @@ public static partial class Scenes
         p.piss = Obj("Piss", bladder).Add<tankcapscript>("col player buildingid");
         p.drink = Obj("Drink", bladder).Add<tankcapscript>("col player buildingid");
         p.piss.Tank = p.drink.Tank = p.bladder;
-        p.drink.radius = 2f; p.drink.valve = 1f; p.drinkModifier = 1f;
+        p.drink.radius = 2f; p.drink.valve = 1f; p.drink.noPour = true; p.drinkModifier = 1f; // the mouth takes in, it pours nothing out
         p.ragdolPos = g.Child<ragdolPosScript>("RagdolPos");
         p.prefabRagdol = Prefab("Ragdoll");
         p.prefabRagdol.Add<ragdolPosScript>().head = Obj("Head", p.prefabRagdol).transform;
@@ -246,6 +272,14 @@ public static partial class Scenes
         foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;
         p.useLayer = p.pickupLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer);
         p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
+        // getting out: places tried 0.25 m apart ahead of the head up to CanGetOutDist, each 0.1 m higher up to three times
+        p.GetOutStepH = 0.25f; p.GetOutStepTimesH = 8; p.GetOutStepV = 0.1f; p.GetOutStepTimesV = 3;
+        // the body key: half the presses go below, a third of those (a full bowel) are farts, the rest shit
+        p.fartBurpRatio = 0.5f; p.fartShitRatio = 0.35f;
+        p.minBurpVolume = 0.6f; p.maxBurpVolume = 1f; p.minBurpPitch = 0.8f; p.maxBurpPitch = 1.2f;
+        p.minFartVolume = 0.6f; p.maxFartVolume = 1f; p.minFartPitch = 0.8f; p.maxFartPitch = 1.2f;
+        p.humLerp = 5f; p.maxHumVolume = 1f; p.humVolumeSens = 0.01f; p.humPitchSens = 0.05f; p.minHumNote = -12f; p.maxHumNote = 12f;
+        p.PedalingRpm = 200f; p.PedalingNm = 40f;
         return p;
     }
 
@@ -291,20 +325,28 @@ public static partial class Scenes
     /// <summary>The save script of a saved object (its own transform measures distance; parts are found on the object).</summary>
     static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
 
-    /// <summary>The sandstorm prefab.</summary>
+    /// <summary>The sandstorm prefab: a desert storm that starts weak, grows to full in 20 s in the desert, fades in 10 s elsewhere
+    /// or 3 km from the player, and pushes every body within its radius while the player is near.</summary>
     static GameObject Storm()
     {
         GameObject storm = Prefab("sandstorm0");
-        storm.Add<sandstormscript>();
+        var s = storm.Add<sandstormscript>();
+        s.life = 0.2f; s.lifeGain = 0.05f; s.lifeLossOnOtherBiome = 0.02f; s.destroyDist = 3000f; s.radius = 150f;
+        s.windForce = 2000f; s.windLm = ~0;
+        s.fogDensity = 0.02f; s.fogColor = s.skyGroundColor = s.skyColor = s.CloudColor = new Color(0.8f, 0.6f, 0.4f);
+        s.atmosphereThickness = 2f; s.intensityMultipler = 0.4f; s.ambientMultipler = 0.6f; s.volume = 1f; s.ambientDecrease = 0.5f;
+        storm.Add<visszarako>();
         return storm;
     }
 
+    /// <summary>A road building: the ground is flat within 15 m of its base and blends back to the terrain by 40 m.
+    /// Its place in the road buildings' table keeps its state, so it carries no save script.</summary>
     static GameObject Building(string name)
     {
         GameObject g = Prefab(name);
-        g.Add<terrainHeightAlignToBuildingScript>();
+        var t = g.Add<terrainHeightAlignToBuildingScript>();
+        t.flatRange = 15f; t.blendRange = 40f;
         g.Add<buildingscript>();
-        Saved(g);
         return g;
     }
 
@@ -345,6 +387,7 @@ public static partial class Scenes
         road.length = 5000000f; road.roadSegmentLength = 100f; road.roadBoneLength = 20f; road.roadBoneNum = 5;
         road.genAtStart = 50; road.genInOneFrame = 1; road.width = 1000f; road.scale = 1f;
         road.XmaxAngle = 5f; road.YmaxAngle = 5f; road.roadAboveTerrain = 0.2f; road.startStraight = 10; road.straightModifier = 0.1f;
+        road.defPointRange = 20f; // the terrain follows the road within 10 m of it and blends back by 20 m
         road.noises = new[] { new roadGenScript.noise { amplitude = 1f, frequency = 1f, octaves = 2, persistence = 0.5f, lacunarity = 2f } };
         road.prefabs = new[] { RoadPiece("road0", 5), RoadPiece("road1", 5), RoadPiece("road2", 5), RoadPiece("road3", 5) };
         var rb = Obj("RoadBuildings", gen).Add<roadBuildingScript>("parent");
@@ -360,10 +403,10 @@ public static partial class Scenes
         Saved(home.FirstHome.gameObject);
 
         // scattered objects: mountains, small objects, desert towers and desert buildings
-        s.mountainGeneration = M.objCountMountain = Scatter("Mountains", gen, s, 800f, 0.3f, 1);
-        s.objGeneration = M.objCountObj = Scatter("Objects", gen, s, 60f, 0.3f, 2);
-        s.desertTowerGeneration = Scatter("DesertTowers", gen, s, 1500f, 0.1f, 3);
-        s.desertBuildingGeneration = M.objCountBuilding = Scatter("DesertBuildings", gen, s, 1000f, 0.1f, 4);
+        s.mountainGeneration = M.objCountMountain = Scatter("Mountains", gen, s, 800f, 0.3f, 1, 200f);
+        s.objGeneration = M.objCountObj = Scatter("Objects", gen, s, 60f, 0.3f, 2, 40f);
+        s.desertTowerGeneration = Scatter("DesertTowers", gen, s, 1500f, 0.1f, 3, 60f);
+        s.desertBuildingGeneration = M.objCountBuilding = Scatter("DesertBuildings", gen, s, 1000f, 0.1f, 4, 60f);
         foreach (var o in new[] { s.mountainGeneration, s.objGeneration, s.desertTowerGeneration, s.desertBuildingGeneration }) o.parent = world.transform;
 
         var storms = Obj("SandStorms", gen).Add<sandStormSpawnScript>();
@@ -373,7 +416,8 @@ public static partial class Scenes
         weeds.prefab = Prefab("tumbleweed");
         weeds.prefab.AddComponent<SphereCollider>();
         weeds.prefab.AddComponent<Rigidbody>();
-        weeds.prefab.Add<thumbleweedScript>();
+        weeds.prefab.Add<thumbleweedScript>().force = 15f;
+        weeds.prefab.Add<visszarako>();
         Saved(weeds.prefab);
         weeds.minTime = 20f; weeds.maxTime = 60f; weeds.radius = 80f; weeds.height = 1f; weeds.maxCount = 5;
 
@@ -388,10 +432,11 @@ public static partial class Scenes
         DevCrate(dev);
     }
 
-    static ObjectGenerationScript Scatter(string name, GameObject parent, TerrainGenerationSettings s, float cell, float chance, int seedOffset)
+    /// <summary>An object generator: one chance per cell, none within roadFree m of a road.</summary>
+    static ObjectGenerationScript Scatter(string name, GameObject parent, TerrainGenerationSettings s, float cell, float chance, int seedOffset, float roadFree)
     {
         var o = Obj(name, parent).Add<ObjectGenerationScript>("parent");
-        o.settings = s; o.generate = true; o.cellSize = cell; o.chance = chance; o.seedOffset = seedOffset;
+        o.settings = s; o.generate = true; o.cellSize = cell; o.chance = chance; o.seedOffset = seedOffset; o.roadFreeDist = roadFree;
         GameObject prefab = Prefab(name + "0");
         prefab.AddComponent<BoxCollider>();
         o.prefabs = new[] { prefab };
@@ -410,6 +455,7 @@ public static partial class Scenes
         r.rope = Obj("Rope", g).Add<ropeScript>();
         r.koz = Obj("Lamp", g).Add<kozlampa>();
         r.koz.electronics = r.koz.gameObject.Add<electronicsscript>();
+        r.koz.electronics.output = 1f; // the street lamps' power
         return g;
     }
 }
