@@ -91,6 +91,12 @@ public class PlayerTests
         Frames(30);
         Assert.True(p.duckValue <= p.ctrlDuckValue);
         Assert.True(p.Th.position.y - p.transform.position.y < head - 0.2f);
+        // crouched, the body still stands on the ground and walks
+        a = p.transform.position;
+        Key(inputscript.IN.forward, true);
+        Frames(50);
+        Assert.True(p.grounded.sensed);
+        Assert.True(Flat(p.transform.position, a) > 1f);
     }
 
     [Fact]
@@ -175,14 +181,14 @@ public class PlayerTests
     }
 
     [Fact]
-    public void EatingDrinkingAndTheBodysSounds()
+    public void EatingWateryFoodAndDrinkingFillTheNeedsAndTheBladderWithNoError()
     {
         fpscontroller p = Game();
         survivalscript s = p.survival;
         s.food = 50f; s.water = 50f;
         GameObject prefab = Object.Instantiate(itemdatabase.d.items[0]);
         ediblescript e = prefab.AddComponent<ediblescript>();
-        e.foodValue = 20f;
+        e.foodValue = 20f; e.waterValue = 0.5f;
         e.parts = new[] { new GameObject("Bite") };
         prefab.GetComponent<pickupable>().edible = e;
         PickUp(p, prefab);
@@ -190,6 +196,7 @@ public class PlayerTests
         Frames(250);
         Assert.True(s.food > 65f);
         Assert.Equal(1, e.index);
+        Assert.True(p.bladder.F.GetAmount() > 0f);
 
         tankscript tank = new GameObject("Canister").AddComponent<tankscript>();
         tank.F.maxC = 10f;
@@ -200,15 +207,39 @@ public class PlayerTests
         Frames(100);
         Assert.True(s.water > 50f);
         Assert.True(tank.F.GetAmount() < 5f);
+        Assert.NotEmpty(p.drink.GetCapString());
+        Assert.Empty(Engine.Errors);
+    }
 
-        p.fartBurpRatio = 0f;
-        Press(inputscript.IN.burp);
-        Assert.True(p.SBurp.isPlaying);
-        p.fartBurpRatio = 1f; p.fartShitRatio = 0f;
-        s.shit = s.maxShit * 0.5f;
-        Press(inputscript.IN.burp);
-        Assert.True(p.SFart.isPlaying);
-        Assert.Equal(s.maxShit * 0.2f, s.shit, 2);
+    [Fact]
+    public void TheBodyKeyBurpsFartsAndShitsByItsRatiosAndEachSoundEnds()
+    {
+        fpscontroller p = Game();
+        survivalscript s = p.survival;
+        AudioClip none = AudioClip.Create("none", 1, 1, 44100, false);
+        int burps = 0, farts = 0, shits = 0;
+        for (int i = 0; i < 40; i++)
+        {
+            s.shit = s.maxShit;
+            p.SBurp.clip = p.SFart.clip = none;
+            Press(inputscript.IN.burp);
+            Assert.False(p.SBurp.isPlaying || p.SFart.isPlaying);
+            if (s.shit < s.maxShit) shits++;
+            else if (p.SFart.clip != none) farts++;
+            else if (p.SBurp.clip != none) burps++;
+        }
+        Assert.InRange(burps, 12, 28);
+        Assert.True(farts > 0 && shits > farts && burps + farts + shits == 40);
+    }
+
+    [Fact]
+    public void TheScreenshot3DKeyWritesTheImageAndItsDepthImage()
+    {
+        fpscontroller p = Game();
+        Press(inputscript.IN.screenshot3D, 5);
+        string shot = pathscript.path() + "/Screenshots/TLDscrnsht_" + p.screenshot.sdate;
+        Assert.True(System.IO.File.Exists(shot + ".png") && System.IO.File.Exists(shot + "_depth.png"));
+        Assert.False(p.screenshot.ps.enabled);
     }
 
     [Fact]

@@ -47,6 +47,8 @@ public class WorldTests
         Ready();
     }
 
+    static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
+
     static TerrainGenerator.tile Tile(Vector2 local) => TG.allterrains.FirstOrDefault(t => t.d == 0 && t.pos == local);
 
     [Fact]
@@ -106,10 +108,7 @@ public class WorldTests
         Game(7);
         roadBuildingScript rb = S.roadBuildingGeneration;
         var list = rb.buildings.Take(30).Select(b => (b.px, b.pz, b.ry, b.tipus)).ToList();
-        Game(7, 1);
-        terrainHeightAlignToBuildingScript flat = itemdatabase.d.buildings[0].GetComponent<terrainHeightAlignToBuildingScript>();
-        flat.flatRange = 15f;
-        flat.blendRange = 40f;
+        Game(7);
         Ready();
         rb = S.roadBuildingGeneration;
         Assert.Equal(list, rb.buildings.Take(30).Select(b => (b.px, b.pz, b.ry, b.tipus)));
@@ -120,7 +119,9 @@ public class WorldTests
         Frames(20);
         GameObject g = rb.placedBuildings[0];
         Vector3 c = g.transform.position;
-        Assert.True(Math.Abs(Ground(c) - c.y) < 0.01f);
+        float flat = g.GetComponent<terrainHeightAlignToBuildingScript>().flatRange;
+        foreach (Vector3 o in new[] { Vector3.zero, Vector3.right, -Vector3.right, Vector3.forward, -Vector3.forward })
+            Assert.True(Math.Abs(Ground(c + o * flat * 0.9f) - c.y) < 0.01f);
         float size = S.Terrain.tileSize;
         TerrainGenerator.tile t = Tile(new Vector2(Mathf.Round((c.x - (float)mainscript.M.mainWorld.coord.x) / size) * size, Mathf.Round((c.z - (float)mainscript.M.mainWorld.coord.z) / size) * size));
         Vector3 v = t.mesh.vertices.Select(x => t.g.transform.TransformPoint(x)).OrderBy(x => new Vector2(x.x - c.x, x.z - c.z).sqrMagnitude).First();
@@ -179,10 +180,18 @@ public class WorldTests
         float ground = Ground(p.position) - mainscript.M.world.position.y;
         List<TerrainGenerator.tile> tiles = TG.allterrains.ToList();
         Vector3[] at = tiles.Select(t => t.g.transform.position - mainscript.M.world.position).ToArray();
+        thumbleweedMain.s.Spawn(true);
+        Transform weed = thumbleweedMain.s.weeds.Last().transform;
 
         mainscript.M.nemvissza = false;
-        Frames(150);
+        Vector3 weedAt = default;
+        for (int i = 0; i < 150 && p.position.magnitude > 2500f; i++)
+        {
+            weedAt = mainscript.M.world.InverseTransformPoint(weed.position);
+            Engine.Frame();
+        }
         Assert.True(p.position.magnitude < 2500f);
+        Assert.True((mainscript.M.world.InverseTransformPoint(weed.position) - weedAt).magnitude < 1f);
         Vector3 moved = mainscript.M.world.InverseTransformPoint(p.position) - local;
         Assert.True(new Vector2(moved.x, moved.z).magnitude < 0.1f, moved.ToString());
         Assert.Equal(ground, Ground(p.position) - mainscript.M.world.position.y, 2);
@@ -205,8 +214,6 @@ public class WorldTests
         Ready();
         napszakvaltakozas n = m.napszak;
         kozlampa lamp = S.roadGens[0].roadList[S.roadGens[0].EzekenVanUt[0]].koz;
-        lamp.electronics.output = 1f;
-        m.kozlampakOn = true;
         float t0 = n.t;
         Frames(50);
         Assert.InRange(n.t - t0, 0.9f, 1.1f);
@@ -217,7 +224,8 @@ public class WorldTests
         Assert.True(n.nappal);
         Assert.InRange(n.Sun.intensity, n.dayIntensity, n.noonIntensity);
         Assert.Equal(n.dayAmbient, RenderSettings.ambientLight.r, 3);
-        Assert.Equal(n.fogDensityDays[0] * m.DDS.fogModifier, RenderSettings.fogDensity, 5);
+        Assert.Equal(n.LerpFloat(n.fogDensityDays) * m.DDS.fogModifier, RenderSettings.fogDensity, 5);
+        (Color fog, float density, float ambient) day = (RenderSettings.fogColor, RenderSettings.fogDensity, RenderSettings.ambientLight.r);
         Assert.False(lamp.GLight.activeSelf);
         Clock(n, 700f);
         Assert.True(n.esteledik);
@@ -226,6 +234,20 @@ public class WorldTests
         Assert.Equal(n.nightIntensity, n.Sun.intensity, 3);
         Assert.Equal(n.nightAmbient, RenderSettings.ambientLight.r, 3);
         Assert.True(m.kozlampakSwitchedOn && lamp.GLight.activeSelf);
+        Assert.True(day.fog.r > RenderSettings.fogColor.r && day.density < RenderSettings.fogDensity && day.ambient > RenderSettings.ambientLight.r);
+
+        // the developer's time scrub: the right arrow winds the clock on, the left one back
+        m.menu.TBabfozelek.isOn = true;
+        t0 = n.t;
+        Input.SetKey(KeyCode.RightArrow, true);
+        Frames(50);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Assert.True(n.t - t0 > 10f);
+        t0 = n.t;
+        Input.SetKey(KeyCode.LeftArrow, true);
+        Frames(50);
+        Input.SetKey(KeyCode.LeftArrow, false);
+        Assert.True(n.t < t0 - 10f);
 
         Clock(n, 100f);
         t0 = n.t;
@@ -236,18 +258,11 @@ public class WorldTests
     }
 
     [Fact]
-    public void ASandstormComesAfterItsWaitFollowsTheGroundLivesByItsBiomeAndPushesBodies()
+    public void ASandstormComesAfterItsWaitFollowsTheGroundGrowsInItsBiomeAndPushesACrate()
     {
         mainscript m = Game(7);
         Ready();
-        sandstormscript prefab = itemdatabase.d.storms[0].GetComponent<sandstormscript>();
-        prefab.radius = 100f;
-        prefab.windForce = 500f;
-        prefab.windLm = ~0;
-        prefab.lifeGain = 0.5f;
-        prefab.lifeLossOnOtherBiome = 5f;
-        prefab.destroyDist = 5000f;
-        prefab.life = 0.5f;
+        m.GSettings.biome = 1; // desert everywhere, the storm's own biome
         m.sandStormSpawn.lastTime = Time.time;
         m.sandStormSpawn.nextTime = 0.5f;
         Frames(20);
@@ -257,24 +272,22 @@ public class WorldTests
         Vector3 d = st.transform.position - m.player.transform.position;
         Assert.InRange(new Vector2(d.x, d.z).magnitude, 900f, 1100f);
 
-        GameObject box = new GameObject("box");
-        box.transform.position = m.player.transform.position + Vector3.right * 3f;
-        box.AddComponent<BoxCollider>();
-        Rigidbody rb = box.AddComponent<Rigidbody>();
-        rb.useGravity = false;
-        st.transform.position = box.transform.position;
+        Rigidbody crate = UnityEngine.Object.Instantiate(itemdatabase.d.items[0], m.player.transform.position + new Vector3(3f, 0.5f, 0f), Quaternion.identity).GetComponent<Rigidbody>();
+        crate.GetComponent<tosaveitemscript>().FStart();
+        Frames(20);
+        Vector3 at = crate.position;
+        float life = st.life;
+        st.transform.position = at;
         st.speed = 0f;
-        st.biome = TG.GetBiome(st.transform.position, true);
-        Frames(80);
+        Frames(150);
         Assert.Equal(m.world.position.y + TG.GetTerrainHeight(new Vector2(st.transform.position.x, st.transform.position.z), true, true, true), st.transform.position.y, 3);
-        Assert.True(st.life > 0.9f);
-        Assert.True(rb.velocity.magnitude > 0f);
+        Assert.True(st.life > life + 0.1f);
+        Assert.True(Flat(crate.position, at) > 0.5f);
 
-        st.biome = st.biome + 1;
+        m.GSettings.biome = 2;
+        life = st.life;
         Frames(5);
-        Assert.True(st.life < 0.9f);
-        Frames(30);
-        Assert.True(st == null);
+        Assert.True(st.life < life);
     }
 
     [Fact]
@@ -292,6 +305,9 @@ public class WorldTests
             Vector3 d = t.transform.position - m.player.transform.position;
             Assert.Equal(thumbleweedMain.s.radius, new Vector2(d.x, d.z).magnitude, 1);
         }
+        Vector3 from = w[0].transform.position;
+        Frames(50);
+        Assert.True(Vector3.Dot(w[0].transform.position - from, thumbleweedMain.s.wind) > 0.5f); // it rolls with the wind
         GameObject walls = new GameObject("walls");
         walls.transform.position = w[1].transform.position;
         BoxCollider c = walls.AddComponent<BoxCollider>();
@@ -437,6 +453,7 @@ public class WorldTests
         Frames(100);
         List<Vector3> a = Objects();
         Assert.NotEmpty(a);
+        Assert.All(a, x => Assert.True(RoadDist(x) >= 40)); // seed 7 would put some within 40 m of the road
         MovePlayer(new Vector3(2000f, 0f, 0f));
         Frames(100);
         MovePlayer(new Vector3(-2000f, 0f, 0f));
@@ -447,13 +464,5 @@ public class WorldTests
         Ready();
         Frames(100);
         Assert.NotEqual(a, Objects());
-
-        Game(7, 1);
-        S.objGeneration.roadFreeDist = 40f;
-        Ready();
-        Frames(100);
-        List<Vector3> off = a.Where(x => RoadDist(x) >= 40).ToList();
-        Assert.True(off.Count < a.Count && off.Count > 0);
-        Assert.Equal(off, Objects());
     }
 }
