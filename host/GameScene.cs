@@ -186,7 +186,7 @@ public static partial class Scenes
         p.TdefStandPos = At("TdefStandPos", g, 1.6f);
         p.TStandHeadPos = At("TStandHeadPos", g, 1.6f);
         p.TDuckHeadPos = At("TDuckHeadPos", g, 1.0f);
-        p.TProneHeadPos = At("TProneHeadPos", g, 0f);
+        p.TProneHeadPos = At("TProneHeadPos", g, 0f); // the body's lower end: crouched, it still stands on its feet
         p.THeadLean = At("THeadLean", p.TStandHeadPos.gameObject, 0f);
         p.THeadBob = At("THeadBob", p.THeadLean.gameObject, 0f);
         p.THeadDir = At("THeadDir", g, 1.6f);
@@ -274,7 +274,7 @@ public static partial class Scenes
         p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
         // getting out: places tried 0.25 m apart ahead of the head up to CanGetOutDist, each 0.1 m higher up to three times
         p.GetOutStepH = 0.25f; p.GetOutStepTimesH = 8; p.GetOutStepV = 0.1f; p.GetOutStepTimesV = 3;
-        // the body key: half the presses go below, a third of those (a full bowel) are farts, the rest shit
+        // the body key: half the presses burp; of the rest, with a full bowel, about a third fart and the others shit
         p.fartBurpRatio = 0.5f; p.fartShitRatio = 0.35f;
         p.minBurpVolume = 0.6f; p.maxBurpVolume = 1f; p.minBurpPitch = 0.8f; p.maxBurpPitch = 1.2f;
         p.minFartVolume = 0.6f; p.maxFartVolume = 1f; p.minFartPitch = 0.8f; p.maxFartPitch = 1.2f;
@@ -325,8 +325,8 @@ public static partial class Scenes
     /// <summary>The save script of a saved object (its own transform measures distance; parts are found on the object).</summary>
     static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
 
-    /// <summary>The sandstorm prefab: a desert storm that starts weak, grows to full in 20 s in the desert, fades in 10 s elsewhere
-    /// or 3 km from the player, and pushes every body within its radius while the player is near.</summary>
+    /// <summary>The sandstorm prefab: a desert (biome 0) storm that starts weak, grows to full in 20 s in the desert, loses a fiftieth
+    /// of its life a second elsewhere or 3 km from the player, and pushes every body within its radius while the player is near.</summary>
     static GameObject Storm()
     {
         GameObject storm = Prefab("sandstorm0");

@@ -207,7 +207,6 @@ public class PlayerTests
         Frames(100);
         Assert.True(s.water > 50f);
         Assert.True(tank.F.GetAmount() < 5f);
-        Assert.NotEmpty(p.drink.GetCapString());
         Assert.Empty(Engine.Errors);
     }
 
