@@ -31,7 +31,7 @@ public static partial class Scenes
         M.showcrosshair2 = true;
         M.pourSpeed = 10f; M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
         M.fluids = Fluids();
-        M.conditionmaterials = new List<mainscript.conditionmaterial> { new mainscript.conditionmaterial { tipus = "paint", colors = new List<Color> { Color.white, Color.red, Color.blue } } };
+        M.conditionmaterials = new List<mainscript.conditionmaterial> { new mainscript.conditionmaterial { tipus = "metal", colors = new List<Color> { Color.white, Color.red, Color.blue } } };
         M.scanLayer = M.mountLayerMask = ~(1 << PlayerLayer); M.defScanRadius = 0.5f;
         M.defConsumption = 0.002f; M.slowOilModifier = 1f; M.FRTFM = 0.5f; M.FRTAM = 20f; M.rotSens = 2f; M.slideSens = 0.01f;
         M.kozlampakOn = true;
