@@ -22,7 +22,6 @@ public static partial class Scenes
             Pistol(), AirGun(), Pellets() })
             Register(g);
         d.buildings = new[] { Building("building0") };
-        d.buildings[0].GetComponent<tosaveitemscript>().category = 1;
         var loot = Obj("lootspot", d.buildings[0]).Add<newRandomStuffSpawnScript>();
         loot.transform.localPosition = new Vector3(0f, 1f, 0f);
         loot.itemCategory = "loot"; loot.chanceToSpawn = 1f;

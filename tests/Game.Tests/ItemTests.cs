@@ -16,10 +16,7 @@ public static class Play
         Scenes.Register();
         SceneManager.LoadScene("SceneNewRandom");
         Frames(2);
-        mainscript.M.fluids = new mainscript.fluidtype[20].Select(_ => new mainscript.fluidtype()).ToArray(); // TODO i18
-        mainscript.M.mountLayerMask = ~0; // TODO i18
-        mainscript.M.player.useLayer &= ~(1 << 20); // TODO i18
-        foreach (sens x in Object.FindObjectsOfType<sens>()) if (x.name.StartsWith("StandSensor")) x.gameObject.layer = 8; // TODO i18
+        mainscript.M.player.useLayer &= ~(1 << mainscript.pickedUpLayer); // TODO: the scene's use ray should leave out the held item's layer
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         Frames(25);
         return p;
@@ -203,6 +200,7 @@ public class ItemTests
         string[] loot = { "cannedfood(Clone)", "spraycan(Clone)", "glasses(Clone)", "ammobox(Clone)", "canister(Clone)" };
         int n = savedatascript.d.toSaveStuff.Count;
         GameObject house = Object.Instantiate(itemdatabase.d.buildings[0], Ahead(20f), Quaternion.identity);
+        house.GetComponent<buildingscript>().FStart(0); // as the road's building generation starts it
         Frames(5);
         Vector3 spot = house.GetComponentInChildren<newRandomStuffSpawnScript>().transform.position;
         tosaveitemscript found = Assert.Single(savedatascript.d.toSaveStuff.Values.Skip(n));
