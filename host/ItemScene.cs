@@ -66,6 +66,7 @@ public static partial class Scenes
         p.tipus = new[] { "part" };
         var c = g.Add<partconditionscript>();
         c.tipus = new[] { "metal" };
+        c.R = new Renderer[] { g.AddComponent<MeshRenderer>() };
         T(g).partconditions = new[] { c };
         return g;
     }

@@ -242,4 +242,106 @@ public class ItemTests
         Assert.Null(p.weared[(int)EWearable.Glasses]);
         Assert.Same(glasses.GetComponent<pickupable>(), p.pickedUp);
     }
+
+    [Fact]
+    public void ASlotTakesOnlyAFittingPartOfASharedMainTypeACoverKeepsItInAndAFallingPartDropsWithItsColliders()
+    {
+        GameObject crate = Spawn("slotcrate", Ahead(3f));
+        partslotscript slot = crate.GetComponentInChildren<partslotscript>();
+        partscript part = Spawn("part", slot.transform.position + Vector3.right * 0.3f).GetComponent<partscript>();
+        partslotscript cover = Spawn("slotcrate", Ahead(3f) + Vector3.right * 3f).GetComponentInChildren<partslotscript>();
+        partscript lid = Spawn("part", cover.transform.position).GetComponent<partscript>();
+        Frames(2);
+        Assert.Same(slot, part.Scan());
+        slot.maintipus = new[] { "truck" };
+        part.maintipus = new[] { "bike" };
+        Assert.False(slot.CanCraft(part));
+        part.maintipus = new[] { "bike", "truck" };
+        Assert.True(slot.CanCraft(part));
+        slot.cantCraft = true;
+        Assert.Null(part.Scan());
+        slot.cantCraft = false;
+        slot.pick.pickedUp = true;
+        Assert.Null(part.Scan());
+        slot.pick.pickedUp = false;
+
+        // a part whose cover slot holds a part cannot go in nor come out; falling off it ignores the cover
+        cover.Craft(lid);
+        part.cover_CantCraftIfCovered = cover;
+        Assert.False(slot.CanCraft(part));
+        cover.part = null;
+        slot.Craft(part);
+        Frames(1);
+        Assert.Same(slot.transform, part.transform.parent);
+        Assert.Null(part.GetComponent<Rigidbody>());
+        Assert.False(part.GetComponent<Collider>().enabled);
+        Assert.Equal(30f, crate.GetComponent<massScript>().Mass());
+        cover.part = lid;
+        Assert.False(slot.UnCraft());
+        slot.DT = cover.transform;
+        Assert.True(slot.UnCraft(true));
+        Assert.True(part.p.dontMountTillPickup && part.GetComponent<Collider>().enabled);
+        Assert.Equal(cover.transform.position, part.transform.position);
+        Assert.NotNull(part.GetComponent<Rigidbody>());
+        Assert.Equal(20f, crate.GetComponent<massScript>().Mass());
+    }
+
+    [Fact]
+    public void ConditionKeepsASavedStateRollsAFreshOneAndRepairsAStepPerUnitOfWork()
+    {
+        partconditionscript saved = Spawn("part", Ahead(3f)).GetComponent<partconditionscript>();
+        partconditionscript fresh = Object.Instantiate(itemdatabase.d.items[newRandomStuffSpawnScript.SelectItem("part", true)]).GetComponent<partconditionscript>();
+        saved.state = 2;
+        saved.loaded = saved.randomStart = true;
+        saved.color = Color.green;
+        fresh.randomStart = true;
+        fresh.randomMin = fresh.randomMax = 3;
+        Frames(1);
+        Assert.Equal(2, saved.state);
+        Assert.Equal("Middle (Instance)", saved.R[0].sharedMaterial.name);
+        Assert.Equal(Color.green, saved.R[0].sharedMaterial.color);
+        Assert.Equal(new[] { 3, 3, 3 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        Assert.Contains(fresh.color, mainscript.M.conditionmaterials[0].colors);
+
+        // the spawn menu's overrides bound state2 and state3; state is the one asked for
+        fresh.enableOverrideMin = fresh.enableOverrideMax = true;
+        fresh.overRideMin = fresh.overRideMax = 1;
+        fresh.StartRandom3(4);
+        Assert.Equal(new[] { 4, 1, 1 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        // work gathers to whole steps; a clean part still takes a step, which wears the tool
+        Assert.False(fresh.Repair(1, 0.6f));
+        Assert.Equal(1, fresh.state2);
+        Assert.True(fresh.Repair(1, 0.6f));
+        Assert.Equal(new[] { 4, 0, 1 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        Assert.True(fresh.Repair(1, 1f));
+        Assert.Equal(0, fresh.state2);
+    }
+
+    [Fact]
+    public void TheBrushWearsAStepPerRepairAndWornOutRepairsNoMoreAndARagRubsALamp()
+    {
+        partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
+        drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
+        Frames(50);
+        Look(part.transform.position);
+        Transform eye = p.Cam.transform;
+        part.state = 4;
+        for (int i = 0; i < 4; i++) { brush.Use(eye, eye, eye); Frames(1); }
+        Assert.Equal(0, part.state);
+        Assert.Equal(4, brush.ownCondition.state);
+        part.state = 4;
+        brush.Use(eye, eye, eye);
+        Assert.Equal(3, part.state);
+        Assert.Equal(5, brush.ownCondition.state);
+        Assert.True(brush.slide.disabled);
+        brush.Use(eye, eye, eye);
+        Assert.Equal(3, part.state);
+
+        washtriggerscript lamp = new GameObject("lamp").AddComponent<washtriggerscript>();
+        lamp.gameObject.AddComponent<BoxCollider>().center = eye.position + eye.forward;
+        drotkefescript rag = Spawn("wirebrush", p.transform.position - Vector3.right * 3f).GetComponent<drotkefescript>();
+        rag.Use(eye, eye, eye);
+        Assert.True(lamp.repairValue > 0f);
+        Assert.True(rag.slide.doingWork);
+    }
 }
