@@ -125,6 +125,10 @@ public class ItemTests
         Key(inputscript.IN.lmb, false);
         Assert.True(part.color.b > 0.9f && part.color.r < 0.1f);
         Assert.InRange(spray.ammo.GetAmmo(), 0.01f, 0.99f);
+        spray.ammo.SetFloatAmmo(0f);
+        Color painted = part.color;
+        Press(inputscript.IN.lmb, 10);
+        Assert.Equal(painted, part.color);
 
         part.state = 4;
         drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
@@ -192,6 +196,9 @@ public class ItemTests
         Press(inputscript.IN.reload);
         Assert.True(pc.ON && display.ON);
         Assert.Same(display.material, display.R.sharedMaterial);
+        Press(inputscript.IN.reload);
+        Assert.False(display.ON);
+        Assert.Same(display.OffMaterial, display.R.sharedMaterial);
     }
 
     [Fact]
@@ -343,5 +350,126 @@ public class ItemTests
         rag.Use(eye, eye, eye);
         Assert.True(lamp.repairValue > 0f);
         Assert.True(rag.slide.doingWork);
+    }
+
+    [Fact]
+    public void ASignTakesAFreeTargetOnlyAndGluedOnASurfaceComesBackFromItsSavedPoint()
+    {
+        GameObject post = Spawn("hook", Ahead(3f));
+        attachTargetscript hook = post.GetComponentInChildren<attachTargetscript>();
+        attachablescript a = Spawn("sign", Ahead(3f) + Vector3.right * 2f).GetComponent<attachablescript>();
+        attachablescript b = Spawn("sign", Ahead(3f) - Vector3.right * 2f).GetComponent<attachablescript>();
+        Frames(40);
+        Assert.True(hook.CanAttach(a));
+        a.Attach(hook);
+        Frames(1);
+        Assert.True(Vector3.Distance(hook.transform.position, a.transform.position) < 0.01f);
+        Assert.Null(a.GetComponent<Rigidbody>());
+        Assert.False(hook.CanAttach(b));
+        a.Detach();
+        Assert.False(a.attached);
+        Assert.Null(a.transform.parent);
+        Assert.Empty(hook.attachs);
+        Assert.NotNull(a.GetComponent<Rigidbody>());
+        Frames(1);
+
+        Transform point = new GameObject("attachPoint").transform;
+        point.parent = post.transform;
+        point.localPosition = new Vector3(0.5f, 0.2f, 0f);
+        a.Attach(point, new RaycastHit());
+        Assert.True(a.hasColliderOrTarget && !a.colliderOrTarget);
+        Assert.Same(post.GetComponent<tosaveitemscript>(), a.targetTosave);
+        Vector3 saved = a.pointLocalPos;
+        a.Detach();
+        a.Load(saved);
+        Assert.True(a.attached);
+        Assert.Same(post.transform, a.transform.parent.parent);
+        Assert.True(Vector3.Distance(new Vector3(0.5f, 0.2f, 0f), a.transform.parent.localPosition) < 0.001f);
+    }
+
+    [Fact]
+    public void AHoseTakesOnlyAFreeCapMovesBetweenCapsAndDrainsOnlyHangingBelowAnOpenCapOfATankWithFluid()
+    {
+        tankcapscript a = Spawn("canister", Ahead(3f)).GetComponentInChildren<tankcapscript>();
+        tankcapscript b = Spawn("canister", Ahead(3f) + Vector3.right * 2f).GetComponentInChildren<tankcapscript>();
+        tubescript hose = Spawn("hose", Ahead(3f) - Vector3.right * 2f).GetComponent<tubescript>();
+        tubescript other = Spawn("hose", Ahead(3f) - Vector3.right * 4f).GetComponent<tubescript>();
+        Frames(30);
+        a.USE();
+        b.USE();
+        b.canttube = true;
+        hose.TryAttach(b);
+        Assert.False(b.tube || hose.CanDrain());
+        hose.TryAttach(a);
+        other.TryAttach(a);
+        Assert.False(other.CanDrain());
+        b.canttube = false;
+        hose.TryAttach(b);
+        Assert.False(a.tube);
+        Assert.True(b.tube && hose.CanDrain());
+        hose.transform.position = b.transform.position + Vector3.up;
+        Assert.False(hose.CanDrain());
+        hose.transform.position = b.transform.position + Vector3.down;
+        b.USE();
+        Assert.False(hose.CanDrain());
+        b.USE();
+        b.Tank.F.fluids.Clear();
+        Assert.False(hose.CanDrain());
+        hose.CoilingUp();
+        Assert.False(b.tube);
+    }
+
+    [Fact]
+    public void TheLeverStopsAtItsLimitWithItsEndSoundFeedsItsInputAndTurnsThroughItsStates()
+    {
+        usablescript lever = Spawn("lever", Ahead(3f)).GetComponent<usablescript>();
+        Frames(2);
+        lever.Rot(-45f, 0f);
+        Assert.Equal(45f, lever.xRot);
+        Assert.Equal(0f, lever.RotInputConnectX[0].value, 3);
+        lever.Rot(-100f, 0f);
+        Assert.Equal(90f, lever.xRot);
+        Assert.Equal(1f, lever.RotInputConnectX[0].value, 3);
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == lever.endPosEnd && s.isPlaying);
+        lever.Turn();
+        lever.Turn();
+        Assert.Equal(2, lever.currentTurnState);
+        lever.Turn();
+        Assert.Equal(0, lever.currentTurnState);
+    }
+
+    [Fact]
+    public void LootSkipsZeroChanceItemsAndUnknownCategoriesAndFillsTanksAsTheEntryAsks()
+    {
+        newRandomStuffSpawnScript.categories.Add(new newRandomStuffSpawnScript.category
+        {
+            name = "fuel",
+            items =
+            {
+                new newRandomStuffSpawnScript.item { id = newRandomStuffSpawnScript.SelectItem("cannedfood", true), chance = 0f },
+                new newRandomStuffSpawnScript.item { id = newRandomStuffSpawnScript.SelectItem("canister", true), chance = 1f, overrideFluidAmount = true,
+                    minFluid = 0.5f, maxFluid = 0.5f, overrideFluidType = true, fluids = { mainscript.fluidenum.diesel }, noMixedFluids = true }
+            }
+        });
+        Assert.Equal(-1, newRandomStuffSpawnScript.SelectItem("none", false));
+        Assert.Equal(-1, newRandomStuffSpawnScript.SelectItem("none", true));
+        int n = savedatascript.d.toSaveStuff.Count;
+        newRandomStuffSpawnScript spot = new GameObject("spot").AddComponent<newRandomStuffSpawnScript>();
+        spot.transform.position = Ahead(5f);
+        spot.chanceToSpawn = 1f;
+        spot.itemCategory = "none";
+        spot.Spawn();
+        Assert.Equal(n, savedatascript.d.toSaveStuff.Count);
+        spot.itemCategory = "fuel";
+        for (int i = 0; i < 5; i++) spot.Spawn();
+        Frames(1);
+        Assert.Equal(n + 5, savedatascript.d.toSaveStuff.Count);
+        foreach (tosaveitemscript t in savedatascript.d.toSaveStuff.Values.Skip(n))
+        {
+            Assert.Equal("canister(Clone)", t.name);
+            mainscript.fluid f = Assert.Single(t.tanks[0].F.fluids);
+            Assert.Equal(mainscript.fluidenum.diesel, f.type);
+            Assert.Equal(5f, f.amount, 4);
+        }
     }
 }
