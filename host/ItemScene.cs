@@ -17,8 +17,9 @@ public static partial class Scenes
         var M = d.GetComponent<mainscript>();
         M.repairValueIncrease = 1f; M.rotSens = 1f; // the brush's repair rate, the lever's mouse sensitivity
         d.items = new GameObject[0];
+        GameObject mag = Magazine();
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
-            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate(),
+            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(mag), mag, AmmoBox(), BreakableCrate(),
             Pistol(), AirGun(), Pellets() })
             Register(g);
         d.buildings = new[] { Building("building0") };
@@ -223,8 +224,8 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A magazine gun holding 30 rounds, loaded with 10.</summary>
-    static GameObject Gun()
+    /// <summary>A magazine gun holding 30 rounds; its magazine drops as the magazine item.</summary>
+    static GameObject Gun(GameObject mag)
     {
         GameObject g = Item("gun", 3f, 0.2f);
         var hold = g.GetComponent<pickupable>();
@@ -234,6 +235,7 @@ public static partial class Scenes
         a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
         w.geppityu = g.Add<geppityuscript>();
         w.geppityu.magPos = At("magpos", g, -0.3f);
+        w.geppityu.magPrefab = mag;
         w.hasMag = true; w.force = 20f; w.volume = 1f;
         w.weaponCrossHairColor = Color.white; w.weaponCrossHairColorEmpty = Color.red;
         return g;
@@ -293,10 +295,18 @@ public static partial class Scenes
         GameObject g = Item("breakablecrate", 10f);
         var b = g.Add<breakablescript>("AI newAI lamp");
         b.health = 15f; b.massModifier = 1f;
-        b.Gib = b.reducedGib = Prefab("gib");
-        b.Gib.AddComponent<BoxCollider>();
-        b.Gib.AddComponent<Rigidbody>();
-        b.Gib.Add<gibscript>().life = 30f;
+        b.Gib = Gib("gib");
+        b.reducedGib = Gib("smallgib");
+        return g;
+    }
+
+    /// <summary>Debris that lies for 2 seconds.</summary>
+    static GameObject Gib(string name)
+    {
+        GameObject g = Prefab(name);
+        g.AddComponent<BoxCollider>();
+        g.AddComponent<Rigidbody>();
+        g.Add<gibscript>().life = 2f;
         return g;
     }
 

@@ -87,4 +87,111 @@ public class WeaponTests
         Assert.True(crate == null);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<gibscript>(), g => g.name == "gib(Clone)");
     }
+
+    static T At<T>(string name, float x) where T : Component => Spawn(name, Ahead(3f) + Vector3.right * x).GetComponent<T>();
+
+    [Fact]
+    public void TheAirGunLoadsOnlyFullyOpenFiresOnlyClosedAndPumpsOnlyAfterAFullOpen()
+    {
+        weaponscript air = At<weaponscript>("airgun", 0f);
+        ammoscript box = At<ammoscript>("pellets", 1f);
+        box.SetIntAmmo(10);
+        Frames(2);
+        Assert.False(air.CanReload(box));
+        air.Csoletores(20f, 0f);
+        Assert.False(air.CanShoot() || air.CanReload(box));
+        air.Csoletores(0f, 20f);
+        Assert.Equal(0, air.bbgun.power);
+
+        air.Csoletores(45f, 0f);
+        air.Reload(box);
+        Assert.Equal(1f, air.ammo.GetAmmo());
+        Assert.Equal(9f, box.GetAmmo());
+        Assert.False(air.CanReload(box));
+        air.PullTrigger();
+        Assert.Equal(1f, air.ammo.GetAmmo());
+        air.Csoletores(0f, 45f);
+        Assert.Equal(2, air.bbgun.power);
+        air.Csoletores(45f, 0f);
+        air.Csoletores(0f, 45f);
+        Assert.Equal(4, air.bbgun.power);
+        air.Csoletores(10f, 10f);
+        Assert.True(air.CanShoot());
+
+        // each pull spends a pump charge; an empty gun spends it too and fires nothing
+        Frames(2);
+        air.PullTrigger();
+        Assert.Equal(0f, air.ammo.GetAmmo());
+        Assert.Equal(3, air.bbgun.power);
+        Frames(2);
+        air.PullTrigger();
+        Assert.Equal(0f, air.ammo.GetAmmo());
+        Assert.Equal(2, air.bbgun.power);
+    }
+
+    [Fact]
+    public void ReloadRefusesItselfAndEmptySourcesAMagazineGunTradesOnlyWholeMagazinesAndDropsItsMagazineAsAnItem()
+    {
+        weaponscript pistol = At<weaponscript>("pistol", 0f), gun = At<weaponscript>("gun", 1f);
+        ammoscript box = At<ammoscript>("ammobox", 2f), mag = At<ammoscript>("magazine", 3f);
+        gun.ammo.SetIntAmmo(10);
+        box.SetIntAmmo(20);
+        mag.SetIntAmmo(25);
+        Frames(2);
+        Assert.False(pistol.CanReload(pistol.ammo));
+        Assert.False(gun.CanReload(box));
+        Assert.False(box.CanReload(gun.ammo));
+        Assert.False(gun.CanUnload(box));
+
+        pistol.Reload(box);
+        Assert.Equal(6f, pistol.ammo.GetAmmo());
+        Assert.Equal(14f, box.GetAmmo());
+        pistol.PullTrigger();
+        Assert.Equal(5f, pistol.ammo.GetAmmo());
+        box.Decrease(30f, true);
+        Assert.False(pistol.CanReload(box));
+        Assert.True(pistol.CanUnload(box) && box.CanReload(pistol.ammo));
+        pistol.Reload(box, true);
+        Assert.Equal(0f, pistol.ammo.GetAmmo());
+        Assert.Equal(5f, box.GetAmmo());
+        Frames(2);
+        pistol.PullTrigger();
+        Assert.Equal(0f, pistol.ammo.GetAmmo());
+
+        // the loose magazine takes the gun's place and count; taken out, the magazine drops holding the rounds
+        Assert.True(gun.CanReload(mag));
+        gun.Reload(mag);
+        Assert.Equal(25f, gun.ammo.GetAmmo());
+        Assert.Equal(10f, mag.GetAmmo());
+        gun.Reload(null, true);
+        Assert.False(gun.hasMag);
+        Assert.Equal(0f, gun.ammo.GetAmmo());
+        ammoscript dropped = savedatascript.d.toSaveStuff.Values.Last().GetComponent<ammoscript>();
+        Assert.Equal("magazine(Clone)", dropped.name);
+        Assert.Equal(25f, dropped.GetAmmo());
+    }
+
+    [Fact]
+    public void AHardHitBreaksTheCrateIntoReducedGibsRemovedFromTheSaveAndTheDebrisExpires()
+    {
+        settingsscript.s.S.BReducedGibs = true;
+        breakablescript crate = At<breakablescript>("breakablecrate", 0f);
+        int key = crate.GetComponent<tosaveitemscript>().idInSave;
+        Frames(2);
+        Rigidbody slow = At<Rigidbody>("part", 2f), fast = At<Rigidbody>("part", 3f);
+        slow.velocity = Vector3.forward * 40f / slow.mass; // a quarter of momentum is the hit: 10, then 20 against 15 health
+        fast.velocity = Vector3.forward * 80f / fast.mass;
+        crate.TryBreak(slow);
+        Assert.False(crate.destroyed);
+        crate.TryBreak(fast);
+        Frames(1);
+        Assert.True(crate == null);
+        Assert.False(savedatascript.d.toSaveStuff.ContainsKey(key));
+        gibscript gib = UnityEngine.Object.FindObjectOfType<gibscript>();
+        Assert.Equal("smallgib(Clone)", gib.name);
+        for (int i = 0; i < 300 && gib != null && gib.GetComponent<BoxCollider>().enabled; i++) Frames(1);
+        Assert.False(gib.GetComponent<BoxCollider>().enabled);
+        for (int i = 0; i < 300 && gib != null; i++) Frames(1);
+        Assert.True(gib == null);
+    }
 }
