@@ -324,9 +324,9 @@ public static partial class Scenes
         n.breakable.shootDifferent = true; n.breakable.health = 30f;
         n.senses = r.Add<sensoryscript>();
         var s = r.Add<sensorScript>();
-        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 120f; s.rayCount = 1; s.eyeLayer = ~0;
+        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 170f; s.rayCount = 1; s.eyeLayer = ~0; // all round but behind
         n.senses.sensors = new[] { s };
-        r.Add<aiscript>();
+        r.Add<aiscript>().velocityLerp = 20f; // quick enough to outrun the ground's friction
         Register(r);
         t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
         Register(t.FEDOSPAWN.prefab = Fedo());
