@@ -16,7 +16,6 @@ public static class Play
         Scenes.Register();
         SceneManager.LoadScene("SceneNewRandom");
         Frames(2);
-        mainscript.M.player.useLayer &= ~(1 << mainscript.pickedUpLayer); // TODO: the scene's use ray should leave out the held item's layer
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         Frames(25);
         return p;

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Shared scene pieces for WeaponTests, RadioTests and DevPanelTests: the game's singletons on an
+// Shared scene pieces for RadioTests and DevPanelTests: the game's singletons on an
 // inactive holder, with fields filled as scene loading fills them (arrays and lists empty).
 static class G9
 {
