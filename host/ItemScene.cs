@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using static Build;
 
@@ -330,8 +329,7 @@ public static partial class Scenes
         Register(r);
         t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
         Register(t.FEDOSPAWN.prefab = Fedo());
-        var weeds = gen.GetComponentInChildren<thumbleweedMain>(true);
-        if (weeds != null && weeds.prefab != null) Register(weeds.prefab);
+        Register(gen.GetComponentInChildren<thumbleweedMain>(true).prefab);
     }
 
     /// <summary>The enemy: a newAiScript creature with its head, senses, ragdoll and breakable.</summary>
@@ -364,7 +362,7 @@ public static partial class Scenes
         ai.ragdol.animColliders = new Collider[] { ai.col };
         ai.breakable = g.Add<breakablescript>("AI lamp");
         ai.breakable.health = 50f; ai.breakable.noGib = ai.breakable.noDestroy = true;
-        foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23;
+        foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23; // the characters' layer, which its sight looks past
         ai.lm = ~0;
         ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
         ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
