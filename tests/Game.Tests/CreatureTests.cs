@@ -44,6 +44,9 @@ public class CreatureTests
             Frames(150);
             Assert.Equal(peaceful == 1, ai.isChasing);
             Assert.Equal(peaceful == 1, p.survival.hp + p.survival.toHp < 100f);
+            ai.breakable.TryBreakShoot(60f, Vector3.back);
+            Assert.True(ai.died && ai.ragdol.ragdollColliders[0].enabled && !ai.col.enabled);
+            Assert.False(ai.ragdol.ragdollColliders[0].GetComponent<Rigidbody>().isKinematic);
             Assert.Empty(Engine.Errors);
         }
     }
@@ -90,6 +93,7 @@ public class CreatureTests
         rabbit.SetBasedOnSize(1.25f);
         rabbit.breakable.TryBreakShoot(1f, Vector3.forward);
         rabbit.senses.LooseEars();
+        rabbit.AI.Die(true);
         int[] keys = new[] { rabbit.gameObject, weed, crate }.Select(o => o.GetComponent<tosaveitemscript>().idInSave).ToArray();
         mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "creatures");
         mainscript.M.menu.PressedMainMenu();
@@ -103,7 +107,8 @@ public class CreatureTests
         Assert.Equal(1.25f, r.size);
         Assert.Equal(Vector3.one * 1.25f, r.transform.localScale);
         Assert.Equal(11.5f, r.breakable.shootHealth);
-        Assert.False(r.senses.hasEars);
+        Assert.False(r.senses.hasEars || r.senses.alive);
+        Assert.True(r.senses.hasEyes);
         Assert.Empty(Engine.Errors);
     }
 
