@@ -17,22 +17,22 @@ public static partial class Scenes
         c.RB.mass = 1000f;
         c.RB.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ; // no tipping: the stand-in has no collision response
         var body = g.AddComponent<BoxCollider>();
-        body.center = new Vector3(0f, 0.9f, 0f); body.size = new Vector3(1.8f, 0.8f, 4f);
+        body.center = new Vector3(0f, 0.45f, 0f); body.size = new Vector3(1.8f, 0.3f, 4f); // the floor, below the seat
         g.Add<massScript>().mass = 1000f;
         c.gears = System.Array.ConvertAll(new[] { -3.5f, 0f, 3.5f, 2.2f, 1.5f, 1.1f }, r => new carscript.gearData { ratio = r });
         c.brakeForce = 3000f; c.handbrakeForce = 3000f; c.steerAngle = 30f;
 
         // the driver's seat (left front), the four wheels (rear driven, front steered)
         var seat = Obj("Seat", g).Add<seatscript>("tosave mainseat ForwardSeat RightSeat BackSeat LeftSeat");
-        seat.transform.localPosition = new Vector3(-0.4f, 1.1f, 0f);
-        seat.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.3f, 0.6f);
+        seat.transform.localPosition = new Vector3(-0.4f, 0.8f, 0f);
+        seat.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.4f, 0.6f);
         seat.Car = c; seat.driverSeat0 = true;
         seat.sitPos = At("SitPos", seat.gameObject, 0.2f);
         seat.rotLimit = 120f;
         for (int i = 0; i < 4; i++)
         {
             var w = Obj("Wheel" + i, g).AddComponent<WheelCollider>();
-            w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.4f, i < 2 ? 1.3f : -1.3f);
+            w.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.35f, i < 2 ? 1.3f : -1.3f);
             w.radius = 0.35f; w.suspensionDistance = 0.2f;
             c.wheels.Add(new carscript.kerek { W = w, driven = i >= 2, steered = i < 2, handbrake = i >= 2 });
         }
@@ -44,7 +44,7 @@ public static partial class Scenes
         c.Tank.F.maxC = 40f;
         c.Tank.F.fluids.Add(new mainscript.fluid(mainscript.fluidenum.gas, 30f));
         var cap = Obj("Cap", c.Tank.gameObject).Add<tankcapscript>("col player buildingid");
-        cap.transform.localPosition = new Vector3(0.9f, 0.9f, -1.5f);
+        cap.transform.localPosition = new Vector3(0.9f, 0.7f, -1.5f);
         cap.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         cap.Tank = c.Tank; c.Tank.TC.Add(cap);
         cap.radius = 0.02f; cap.defPourAngle = 90f; cap.maxRate = 1f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
@@ -81,7 +81,7 @@ public static partial class Scenes
 
         // the car radio on the dashboard, on the car's electronics
         var r = Obj("Radio", g).Add<radioscript>("tosave");
-        r.transform.localPosition = new Vector3(0f, 1.2f, 0.9f);
+        r.transform.localPosition = new Vector3(0f, 1.4f, 0.6f);
         r.electronics = el;
         r.Bvolume = Knob("Volume", r.gameObject, -0.1f); r.Btune = Knob("Tune", r.gameObject, 0.1f); r.BChangeAMFM = Knob("Band", r.gameObject, 0f);
         r.Bvolume.tuneAble = r.Btune.tuneAble = true; r.BChangeAMFM.turnable = true; r.BChangeAMFM.maxTurnState = 1;
