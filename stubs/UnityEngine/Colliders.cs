@@ -423,7 +423,8 @@ namespace UnityEngine
         public Vector3 point, normal;
     }
 
-    // Motor, brake and steer are held as data; ground contact is a ray down the suspension; rpm follows the body's speed.
+    // Ground contact is a ray down the suspension; a grounded wheel pushes its body along its steered forward by motor torque
+    // over radius and brakes the body's motion along it by brake torque over radius; rpm follows the body's speed.
     public class WheelCollider : RoundCollider
     {
         public Vector3 center;
@@ -458,15 +459,22 @@ namespace UnityEngine
             pos = WorldCenter - up * travel;
             quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Quaternion.Euler(spin, 0f, 0f);
         }
+        Vector3 Forward => transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Vector3.forward;
+        // The change this wheel makes to its body's velocity over dt: the motor's push, then the brake's pull toward no motion along the wheel (never past it).
+        internal Vector3 Drive(Rigidbody rb, Vector3 v, float dt)
+        {
+            if (!isGrounded) return v;
+            Vector3 fwd = Forward;
+            float r = Mathf.Max(WorldRadius, 1e-4f), m = Mathf.Max(rb.mass, 1e-7f);
+            v += fwd * (motorTorque / r / m * dt);
+            float along = Vector3.Dot(v, fwd), b = Mathf.Abs(brakeTorque) / r / m * dt;
+            return v - fwd * Mathf.Clamp(along, -b, b);
+        }
         internal void Step(float dt)
         {
             Rigidbody rb = attachedRigidbody;
             if (rb == null || !isGrounded) { rpm *= Mathf.Clamp01(1f - 0.25f * dt); }
-            else
-            {
-                Vector3 fwd = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Vector3.forward;
-                rpm = Vector3.Dot(rb.GetPointVelocity(WorldCenter), fwd) / (2f * Mathf.PI * Mathf.Max(WorldRadius, 1e-4f)) * 60f;
-            }
+            else rpm = Vector3.Dot(rb.GetPointVelocity(WorldCenter), Forward) / (2f * Mathf.PI * Mathf.Max(WorldRadius, 1e-4f)) * 60f;
             spin = (spin + rpm * 6f * dt) % 360f;
         }
     }

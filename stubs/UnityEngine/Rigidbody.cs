@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Rigidbody (velocity, gravity, forces and drag integrated each fixed step; resting contact is Physics.StepBodies').
+// Stand-in for the Unity engine: Rigidbody (velocity, gravity, forces, wheels and drag integrated each fixed step; resting contact is Physics.StepBodies').
 using System;
 
 namespace UnityEngine
@@ -56,6 +56,8 @@ namespace UnityEngine
             if (isKinematic) { dv = dw = Vector3.zero; return; }
             if (sleeping) return;
             vel += dv + (useGravity ? Physics.gravity * dt : Vector3.zero);
+            var wheels = Array.FindAll(GetComponentsInChildren<WheelCollider>(), wc => wc.enabled && wc.attachedRigidbody == this);
+            foreach (var wc in wheels) vel = wc.Drive(this, vel, dt);
             angVel += dw;
             dv = dw = Vector3.zero;
             vel *= Mathf.Clamp01(1f - drag * dt);
@@ -71,8 +73,7 @@ namespace UnityEngine
             transform.position += vel * dt;
             float w = angVel.magnitude;
             if (w > 0f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angVel / w) * transform.rotation;
-            foreach (var wc in GetComponentsInChildren<WheelCollider>())
-                if (wc.enabled && wc.attachedRigidbody == this) wc.Step(dt);
+            foreach (var wc in wheels) wc.Step(dt);
         }
     }
 }
