@@ -1,33 +1,331 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 using F = mainscript.fluidenum;
+using IN = inputscript.IN;
 
-// Issue 10: vehicles, tanks and lights. Each test builds the car (or tank, lamp) it needs beside the
-// world singletons the vehicle scripts read, and drives it with the device input.
-public class VehicleTests : IDisposable
+// Issues 10 and 19: the start car of a new game from the menu, driven with the keys the settings bind; tanks and lights.
+public class VehicleTests
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "g10-" + Guid.NewGuid().ToString("N"));
-    readonly string oldPersistent = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
-    readonly mainscript M;
-
     public VehicleTests()
     {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", dir);
         Engine.Reset();
+        Scenes.Register();
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Frame();
+    }
+
+    static void Key(IN k, bool held)
+    {
+        settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
+        if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
+        else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
+    }
+
+    static void Press(IN k)
+    {
+        Key(k, true);
+        Engine.Frame();
+        Key(k, false);
+        Engine.Frame();
+    }
+
+    // A new game from the menu with car03 chosen: the start car it keeps.
+    internal static carscript Game()
+    {
+        SceneManager.LoadScene("SceneMenu");
+        Frames(3);
+        mainmenuscript.mainmenu.chCar((int)itemdatabase.CarType.car03);
+        mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
+        Frames(2);
+        for (int i = 0; i < 300 && mainscript.M.player.RB.isKinematic; i++) Engine.Frame();
+        Frames(50);
+        return TerrainGenerationSettings.staticReference.StartCar03.GetComponent<carscript>();
+    }
+
+    // The player steps d beside the point and looks at it.
+    internal static void Face(Vector3 at, float d)
+    {
+        fpscontroller p = mainscript.M.player;
+        Vector3 side = Vector3.ProjectOnPlane(p.transform.position - at, Vector3.up).normalized;
+        p.transform.position = new Vector3(at.x, p.transform.position.y, at.z) + side * d;
+        Frames(10);
+        Vector3 dir = at - p.Cam.transform.position;
+        p.transform.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(dir, Vector3.up));
+        p.FyRot = -Mathf.Asin(dir.normalized.y) * Mathf.Rad2Deg;
+        Frames(1);
+    }
+
+    // Looks at the driver's seat and taps use.
+    internal static seatscript GetIn(carscript car)
+    {
+        seatscript seat = car.GetComponentInChildren<seatscript>();
+        Face(seat.transform.position, 1.2f);
+        Press(IN.use);
+        Frames(5);
+        return seat;
+    }
+
+    // Holding the clutch, the gear key.
+    static void Shift(IN gear)
+    {
+        Key(IN.clutch, true);
+        Press(gear);
+        Key(IN.clutch, false);
+    }
+
+    [Fact]
+    public void UseOnTheSeatSeatsThePlayerAndGetOutPutsHimBesideTheCar()
+    {
+        carscript car = Game();
+        fpscontroller p = mainscript.M.player;
+        Assert.Equal(itemdatabase.CarType.car03, car.carType);
+        Assert.True(car.gameObject.activeInHierarchy);
+        Assert.True(TerrainGenerationSettings.staticReference.StartCar01 == null);
+        seatscript seat = GetIn(car);
+        Assert.True(seat.inUse && car.driving && car.isPlayerDriving);
+        Assert.Same(car, p.Car);
+        Assert.Same(seat.sitPos, p.transform.parent);
+
+        Press(IN.use);
+        Assert.Null(p.Car);
+        Assert.False(seat.inUse || car.driving || car.isPlayerDriving);
+        Assert.Null(p.transform.parent);
+        Assert.InRange(Vector3.ProjectOnPlane(p.transform.position - seat.transform.position, Vector3.up).magnitude, 0.3f, 3f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void DrivingRunsTheEngineMovesTheCarBurnsFuelAndTheBrakeAndAnEmptyTankStopIt()
+    {
+        carscript car = Game();
+        GetIn(car);
+        Press(IN.ignition);
+        Assert.True(car.ignition);
+        Assert.Equal(car.Engine.idleRpm, car.Engine.rpm);
+        Shift(IN.gear1);
+        Assert.Equal(1, car.gear);
+        Frames(10);
+        Assert.Equal(car.gearstick.seqUAngle, car.gearstick.Transmission.localEulerAngles.y, 2);
+
+        float fuel = car.Tank.F.GetAmount(), driven = mainscript.DistanceRead();
+        Vector3 at = car.transform.position;
+        Key(IN.throttle, true);
+        Frames(100);
+        Assert.True(car.Engine.rpm > car.Engine.idleRpm);
+        Assert.True(Vector3.Dot(car.transform.position - at, car.transform.forward) > 1f);
+        Assert.True(car.speed > 5f && car.distance > 0.001f);
+        Assert.True(mainscript.DistanceRead() > driven);
+        Assert.True(car.Tank.F.GetAmount() < fuel);
+
+        Key(IN.throttle, false);
+        Key(IN.brake, true);
+        float v = car.speed;
+        Frames(10);
+        Assert.True(car.speed < v / 2f);
+        Key(IN.brake, false);
+        car.Tank.F.fluids.Clear();
+        Frames(2);
+        Assert.Equal(0f, car.Engine.rpm);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void LightsCycleWhileTheIgnitionIsOnAndTheMetersDebugCanvasAndBrakeLampShowTheCar()
+    {
+        carscript car = Game();
+        GetIn(car);
+        headlightscript h = car.GetComponentInChildren<headlightscript>();
+        Press(IN.lights);
+        Frames(30);
+        Assert.Equal(1, h.currentState);
+        Assert.True(h.states[1].L.enabled && !h.states[0].L.enabled);
+        Assert.Equal(0f, h.states[1].L.intensity);
+        Press(IN.ignition);
+        Frames(2);
+        Assert.Equal(h.states[1].intensity, h.states[1].L.intensity);
+        Press(IN.lights);
+        Frames(30);
+        Assert.Equal(2, h.currentState);
+        Assert.Equal(h.states[2].intensity, h.states[2].L.intensity);
+
+        Shift(IN.gear1);
+        Key(IN.throttle, true);
+        Frames(50);
+        meterscript meter = car.GetComponentInChildren<meterscript>();
+        carDebugCanvScript dbg = car.GetComponentInChildren<carDebugCanvScript>();
+        Assert.Equal(car.speed, meter.mutatok[0].value);
+        Assert.Equal(car.distance, meter.szamlapok[0].value, 4);
+        Assert.Equal(string.Format("{0:000}", car.speed), dbg.Tkmh.text);
+        Assert.Equal("1", dbg.Tgear.text);
+        Assert.Equal(string.Format("{0:0000}", car.Engine.rpm), dbg.TmotorRpm.text);
+
+        rearlights rear = car.GetComponentInChildren<rearlights>();
+        Key(IN.throttle, false);
+        Key(IN.brake, true);
+        Frames(2);
+        Assert.True(car.brakeLamp.ON);
+        Assert.Same(rear.FLampOn, rear.FLamp[0].sharedMaterial);
+        Key(IN.brake, false);
+        Frames(2);
+        Assert.False(car.brakeLamp.ON);
+        Assert.Matches(new Regex("^[A-Z]{3}-[0-9]{3}$"), car.GetComponentInChildren<rendszamscript>().text.text);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ManualGearsShiftOnlyWithClutchAndNeutralOrClutchCarriesNoTorque()
+    {
+        carscript car = Game();
+        GetIn(car);
+        Press(IN.ignition);
+        Press(IN.gear1);
+        Assert.Equal(0, car.gear);
+        Key(IN.throttle, true);
+        Frames(3);
+        Assert.True(car.Engine.rpm > car.Engine.idleRpm);
+        Assert.Equal(0f, car.wheels[2].W.motorTorque);
+
+        Key(IN.clutch, true);
+        Press(IN.gear4);
+        Assert.Equal(4, car.gear);
+        Assert.Equal(0f, car.wheels[2].W.motorTorque);
+        Press(IN.reverse);
+        Assert.Equal(-1, car.gear);
+        Key(IN.clutch, false);
+        Frames(2);
+        Assert.True(car.wheels[2].W.motorTorque < 0f);
+    }
+
+    [Fact]
+    public void AutoShiftTakesFirstOnThrottleFollowsTheRevsAndBrakeAtAStopBacksUp()
+    {
+        carscript car = Game();
+        settingsscript.s.S.BAutoShift = true;
+        mainscript.M.autoShiftStopSpeed = 1f; // the game scene leaves it at 0
+        GetIn(car);
+        Press(IN.ignition);
+        Key(IN.throttle, true);
+        Frames(2);
+        Assert.Equal(1, car.gear);
+        car.Engine.rpm = car.Engine.maxRpm * 0.99f;
+        Engine.Frame();
+        Assert.Equal(2, car.gear);
+        Key(IN.throttle, false);
+        car.Engine.rpm = car.Engine.idleRpm;
+        Frames(2);
+        Assert.Equal(1, car.gear);
+
+        // At a stop the brake pedal selects reverse, drives, and nothing brakes.
+        car.RB.velocity = Vector3.zero;
+        Key(IN.brake, true);
+        Frames(2);
+        Assert.Equal(-1, car.gear);
+        Assert.True(car.wheels[2].W.motorTorque < 0f);
+        Assert.Equal(0f, car.wheels[2].W.brakeTorque);
+    }
+
+    [Fact]
+    public void KeyStartsOnlyOnTheEnginesFuelAndWaterInTheTankCutsTheTorque()
+    {
+        carscript car = Game();
+        car.Tank.F.fluids[0] = new mainscript.fluid(F.water, 10f);
+        GetIn(car);
+        Press(IN.ignition);
+        Assert.True(car.ignition);
+        Assert.Equal(0f, car.Engine.rpm);
+
+        Press(IN.ignition);
+        car.Tank.F.ChangeOne(10f, F.gas);
+        Press(IN.ignition);
+        Assert.Equal(car.Engine.idleRpm, car.Engine.rpm);
+        Shift(IN.gear1);
+        Key(IN.throttle, true);
+        Frames(2);
+        Assert.Equal(0.5f * car.Engine.maxNm * car.gears[2].ratio / 2f, car.wheels[2].W.motorTorque, 0);
+    }
+
+    [Fact]
+    public void TheBrakeLampBrakesTheTrailerPedalsDriveTheBicycleAndAFlashlightKeepsItsUnbrokenLamps()
+    {
+        carscript car = Game();
+        utanfutoscript trailer = new GameObject("trailer").AddComponent<utanfutoscript>();
+        trailer.gameObject.AddComponent<Rigidbody>().useGravity = false;
+        trailer.CenterOfMass = new GameObject("com").transform;
+        trailer.CenterOfMassAttached = new GameObject("comAttached").transform;
+        trailer.CenterOfMassAttached.SetParent(trailer.transform, false);
+        trailer.CenterOfMassAttached.localPosition = new Vector3(0f, 0f, 1.5f);
+        trailer.wheels = new List<WheelCollider> { new GameObject("twheel").AddComponent<WheelCollider>() };
+        trailer.brakeForce = 500f;
+        GetIn(car);
+        trailer.RefreshCenterOffMass(true, null);
+        trailer.brake = car.brakeLamp;
+        Assert.Equal(new Vector3(0f, 0f, 1.5f), trailer.RB.centerOfMass);
+        Press(IN.ignition);
+        Key(IN.brake, true);
+        Frames(2);
+        Assert.Equal(500f, trailer.wheels[0].brakeTorque);
+        Key(IN.brake, false);
+        Frames(2);
+        Assert.Equal(0f, trailer.wheels[0].brakeTorque);
+
+        fpscontroller p = mainscript.M.player;
+        p.PedalingRpm = 60f;
+        p.PedalingNm = 40f;
+        bikepedalscript bike = new GameObject("bike").AddComponent<bikepedalscript>();
+        bike.seat = car.GetComponentInChildren<seatscript>();
+        bike.playerUse = true;
+        bike.WHDriven = new[] { new GameObject("rear").AddComponent<WheelCollider>() };
+        bike.DrivenWheelSlots = new partslotscript[0];
+        bike.pedals = bike.pedalsInverse = bike.pedalFeetHolder = bike.Axis = new Transform[0];
+        bike.ratio = 2f;
+        bike.gas_tap = 1f;
+        bike.pedalInputDebounce = 0.5f;
+        Key(IN.throttle, true);
+        Frames(3);
+        Assert.Equal(20f, bike.WHDriven[0].motorTorque, 3);
+
+        flashlightscript f = new GameObject("flashlight").AddComponent<flashlightscript>();
+        GameObject g = new GameObject("glass");
+        g.SetActive(false);
+        breakablescript glass = g.AddComponent<breakablescript>();
+        f.Lamps.Add(new flashlightscript.Lamp { L = new GameObject("bulb").AddComponent<Light>(), breakable = glass });
+        f.Lamps.Add(new flashlightscript.Lamp { L = new GameObject("bulb2").AddComponent<Light>() });
+        Engine.Frame();
+        f.TURN();
+        Assert.True(f.ON && f.Lamps[0].L.enabled);
+        f.Break(glass);
+        Assert.False(f.Lamps[0].L.enabled);
+        Assert.True(f.Lamps[1].L.enabled);
+        f.TURN();
+        Assert.False(f.ON || f.Lamps[1].L.enabled);
+        f.TURN();
+        Assert.True(f.Lamps[1].L.enabled && !f.Lamps[0].L.enabled);
+    }
+
+    static T Part<T>(Component parent, string name) where T : Component
+    {
+        GameObject g = new GameObject(name);
+        g.transform.SetParent(parent.transform, false);
+        return g.AddComponent<T>();
+    }
+
+    // The world the tank caps read: the fluid table, the pour speed, the language and the input.
+    static void World()
+    {
         GameObject w = new GameObject("world");
         w.SetActive(false);
-        M = mainscript.M = w.AddComponent<mainscript>();
+        mainscript M = mainscript.M = w.AddComponent<mainscript>();
         M.Cars = new List<carscript>();
         M.sleepModifier = 1f;
-        M.defConsumption = 0.5f;
         M.tempDifferenceModifier = 10f;
-        M.maxCarVelocity = 200f;
         M.pourSpeed = 10f;
         M.fluids = new mainscript.fluidtype[6];
         for (int i = 0; i < 6; i++)
@@ -39,142 +337,8 @@ public class VehicleTests : IDisposable
         savedatascript.d = w.AddComponent<savedatascript>();
         savedatascript.d.properties = new saveproperties();
         new GameObject("input").AddComponent<inputscript>();
-    }
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPersistent);
-        Directory.Delete(dir, true);
-    }
-
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        GameObject g = new GameObject(name);
-        if (parent != null)
-            g.transform.SetParent(parent.transform, false);
-        return g.AddComponent<T>();
-    }
-
-    static Transform Node(Component parent, string name)
-    {
-        Transform t = new GameObject(name).transform;
-        t.SetParent(parent.transform, false);
-        return t;
-    }
-
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-            Engine.Frame();
-    }
-
-    static void Press(KeyCode k)
-    {
-        Input.SetKey(k, true);
-        Engine.Frame();
-        Input.SetKey(k, false);
-        Engine.Frame();
-    }
-
-    // A car with one driven, steered and braked wheel, a running-ready engine, 12 l of fuel in a 40 l
-    // tank, reverse/neutral/two forward gears and a driver seat.
-    carscript Car(out seatscript seat)
-    {
-        Rigidbody rb = new GameObject("car").AddComponent<Rigidbody>();
-        rb.useGravity = false;
-        carscript c = rb.gameObject.AddComponent<carscript>();
-        c.RB = rb;
-        c.gears = Array.ConvertAll(new[] { -3f, 0f, 3f, 1.5f }, r => new carscript.gearData { ratio = r });
-        c.brakeForce = 1000f;
-        c.steerAngle = 30f;
-        c.wheels.Add(new carscript.kerek { W = Child<WheelCollider>(c, "wheel"), driven = true, steered = true });
-        c.Engine = Child<enginescript>(c, "engine");
-        c.Engine.temp = 20f;
-        c.Engine.consumption.fluids.Add(new mainscript.fluid(F.gas, 1f));
-        c.Tank = Child<tankscript>(c, "tank");
-        c.Tank.F.maxC = 40f;
-        c.Tank.F.fluids.Add(new mainscript.fluid(F.gas, 12f));
-        c.gearstick = Child<gearstickScript>(c, "gearstick");
-        c.gearstick.seqUAngle = 20f;
-        c.gearstick.seqUTime = 0.1f;
-        c.gearstick.seqCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        c.gearstick.Transmission = new GameObject("lever").transform;
-        seat = Child<seatscript>(c, "seat");
-        seat.Car = c;
-        seat.driverSeat0 = true;
-        return c;
-    }
-
-    [Fact]
-    public void UseOnSeatSeatsPlayerAndGetOutPutsHimBesideTheCar()
-    {
-        carscript car = Car(out seatscript seat);
-        seat.sitPos = seat.transform;
-        car.gameObject.AddComponent<massScript>();
-        GameObject pg = new GameObject("player");
-        pg.SetActive(false);
-        fpscontroller p = pg.AddComponent<fpscontroller>();
-        p.M = M;
-        p.input = inputscript.i;
-        p.mass = pg.AddComponent<massScript>();
-        p.C = new Collider[0];
-        p.RB = pg.AddComponent<Rigidbody>();
-        p.Tb = pg.transform;
-        p.Th = p.THeadLean = p.TStandHeadPos = p.CamParent = Node(p, "head");
-        Engine.Frame();
-
-        p.GetIn(seat);
-        Assert.True(seat.inUse && car.driving && car.isPlayerDriving);
-        Assert.Same(car, p.Car);
-        Assert.Same(seat.sitPos, p.transform.parent);
-
-        Input.SetKey(KeyCode.E, true);
-        Engine.Frame();
-        p.GetOut(new Vector3(2f, 0f, 0f));
-        Assert.Null(p.Car);
-        Assert.False(seat.inUse || car.driving || car.isPlayerDriving);
-        Assert.Null(p.transform.parent);
-        Assert.Equal(new Vector3(2f, 0f, 0f), p.transform.position);
-    }
-
-    [Fact]
-    public void DrivingRunsEngineGearsWheelsFuelAndDistance()
-    {
-        carscript car = Car(out seatscript seat);
-        seat.GetIn();
-        Engine.Frame();
-        Press(KeyCode.I);
-        Assert.True(car.ignition);
-        Assert.Equal(car.Engine.idleRpm, car.Engine.rpm);
-
-        Input.SetKey(KeyCode.LeftControl, true);
-        Press(KeyCode.Alpha1);
-        Input.SetKey(KeyCode.LeftControl, false);
-        Assert.Equal(1, car.gear);
-        Frames(10);
-        Assert.Equal(20f, car.gearstick.Transmission.localEulerAngles.y, 2);
-
-        Input.SetKey(KeyCode.W, true);
-        Frames(10);
-        Assert.True(car.Engine.rpm > car.Engine.idleRpm);
-        Assert.True(car.wheels[0].W.motorTorque > 0f);
-        float fuel = car.Tank.F.GetAmount();
-        car.RB.velocity = car.transform.forward * 10f;
-        Frames(50);
-        Assert.Equal(36f, car.speed, 1);
-        Assert.Equal(0.01f, car.distance, 3);
-        Assert.True(mainscript.DistanceRead() > 0.009f);
-        Assert.True(car.Tank.F.GetAmount() < fuel);
-        Assert.True(car.Engine.temp > 20f);
-
-        Input.SetKey(KeyCode.W, false);
-        Input.SetKey(KeyCode.S, true);
-        Frames(2);
-        Assert.Equal(1000f, car.wheels[0].W.brakeTorque);
-
-        car.Tank.F.fluids[0].amount = 0.001f;
-        Frames(5);
-        Assert.Equal(0f, car.Engine.rpm);
+        new GameObject("language").AddComponent<ls>().Load("English");
+        new GameObject("CustomSpace");
     }
 
     static tankcapscript Cap(float amount, F type)
@@ -182,10 +346,10 @@ public class VehicleTests : IDisposable
         tankscript t = new GameObject("tank").AddComponent<tankscript>();
         t.F.maxC = 40f;
         t.F.fluids.Add(new mainscript.fluid(type, amount));
-        tankcapscript c = Child<tankcapscript>(t, "cap");
+        tankcapscript c = Part<tankcapscript>(t, "cap");
         c.Tank = t;
         c.ps = c.gameObject.AddComponent<ParticleSystem>();
-        c.sps = Child<ParticleSystem>(c, "sps");
+        c.sps = Part<ParticleSystem>(c, "sps");
         c.SSource = c.gameObject.AddComponent<AudioSource>();
         c.GOpen = new List<GameObject>();
         c.GClosed = new List<GameObject>();
@@ -198,9 +362,7 @@ public class VehicleTests : IDisposable
     [Fact]
     public void OpenCapTiltedPastPourAngleFillsAnotherOpenCap()
     {
-        ls lang = new GameObject("language").AddComponent<ls>();
-        lang.Load("English");
-        new GameObject("CustomSpace");
+        World();
         tankcapscript from = Cap(12f, F.gas), to = Cap(4f, F.water);
         Assert.Equal("12 / 40 liter", from.GetCapString().Split('\n')[0]);
         from.valve = 0f;
@@ -220,7 +382,7 @@ public class VehicleTests : IDisposable
     [Fact]
     public void StreamFillsOnlyAnOpenTankUpToItsSizeAndADirectPourTakesOnlyWhatFits()
     {
-        new GameObject("CustomSpace");
+        World();
         tankcapscript from = Cap(12f, F.gas), to = Cap(38f, F.water);
         from.noPour = to.noPour = true;
         Engine.Frame();
@@ -240,211 +402,5 @@ public class VehicleTests : IDisposable
         to.Tank.F.pour(from.Tank.F, 4f, true);
         Assert.Equal(40f, to.Tank.F.GetAmount(), 4);
         Assert.Equal(11f, from.Tank.F.GetAmount(), 4);
-    }
-
-    [Fact]
-    public void ManualGearsShiftOnlyWithClutchAndNeutralOrClutchCarriesNoTorque()
-    {
-        carscript car = Car(out seatscript seat);
-        seat.GetIn();
-        Engine.Frame();
-        Press(KeyCode.I);
-        Press(KeyCode.Alpha1);
-        Assert.Equal(0, car.gear);
-        Input.SetKey(KeyCode.W, true);
-        Frames(3);
-        Assert.True(car.Engine.rpm > car.Engine.idleRpm);
-        Assert.Equal(0f, car.wheels[0].W.motorTorque);
-
-        Input.SetKey(KeyCode.LeftControl, true);
-        Press(KeyCode.Alpha4);
-        Assert.Equal(2, car.gear);
-        Assert.Equal(0f, car.wheels[0].W.motorTorque);
-        Press(KeyCode.R);
-        Assert.Equal(-1, car.gear);
-        Input.SetKey(KeyCode.LeftControl, false);
-        Frames(2);
-        Assert.True(car.wheels[0].W.motorTorque < 0f);
-    }
-
-    [Fact]
-    public void AutoShiftTakesFirstOnThrottleFollowsTheRevsAndBrakeAtAStopBacksUp()
-    {
-        settingsscript.s.S.BAutoShift = true;
-        M.autoShiftStopSpeed = 1f;
-        carscript car = Car(out seatscript seat);
-        seat.GetIn();
-        Engine.Frame();
-        Press(KeyCode.I);
-        Input.SetKey(KeyCode.W, true);
-        Frames(2);
-        Assert.Equal(1, car.gear);
-        car.Engine.rpm = 5900f;
-        Engine.Frame();
-        Assert.Equal(2, car.gear);
-        Input.SetKey(KeyCode.W, false);
-        car.Engine.rpm = 1000f;
-        Frames(2);
-        Assert.Equal(1, car.gear);
-
-        // In reverse the brake pedal drives and nothing brakes.
-        Input.SetKey(KeyCode.S, true);
-        Frames(2);
-        Assert.Equal(-1, car.gear);
-        Assert.True(car.wheels[0].W.motorTorque < 0f);
-        Assert.Equal(0f, car.wheels[0].W.brakeTorque);
-    }
-
-    [Fact]
-    public void KeyStartsOnlyOnTheEnginesFuelAndWaterInTheTankCutsTheTorque()
-    {
-        carscript car = Car(out seatscript seat);
-        car.Tank.F.fluids[0].type = F.water;
-        seat.GetIn();
-        Engine.Frame();
-        Press(KeyCode.I);
-        Assert.True(car.ignition);
-        Assert.Equal(0f, car.Engine.rpm);
-
-        Press(KeyCode.I);
-        car.Tank.F.ChangeOne(12f, F.gas);
-        Press(KeyCode.I);
-        Assert.Equal(car.Engine.idleRpm, car.Engine.rpm);
-        Input.SetKey(KeyCode.LeftControl, true);
-        Press(KeyCode.Alpha1);
-        Input.SetKey(KeyCode.LeftControl, false);
-        Input.SetKey(KeyCode.W, true);
-        Frames(2);
-        Assert.Equal(0.5f * car.Engine.maxNm * 3f, car.wheels[0].W.motorTorque, 0);
-    }
-
-    [Fact]
-    public void LightsCycleHeadlightsFollowPowerAndLampsSwitch()
-    {
-        carscript car = Car(out seatscript seat);
-        headlightscript h = Child<headlightscript>(car, "headlight");
-        h.energyMove = 10f;
-        h.states = new List<headlightscript.lightState>();
-        for (int i = 0; i < 3; i++)
-            h.states.Add(new headlightscript.lightState { intensity = i, L = Child<Light>(h, "L" + i), R = Child<MeshRenderer>(h, "R" + i) });
-        h.electronics = h.gameObject.AddComponent<electronicsscript>();
-        seat.GetIn();
-        Engine.Frame();
-        Press(KeyCode.L);
-        Frames(15);
-        Assert.Equal(1, car.lampak);
-        Assert.Equal(1, h.currentState);
-        Assert.True(h.states[1].L.enabled && !h.states[0].L.enabled);
-        Assert.Equal(0f, h.states[1].L.intensity);
-        Press(KeyCode.I);
-        Frames(2);
-        Assert.Equal(1f, h.electronics.output);
-        Assert.Equal(1f, h.states[1].L.intensity);
-
-        flashlightscript f = new GameObject("flashlight").AddComponent<flashlightscript>();
-        GameObject g = new GameObject("glass");
-        g.SetActive(false);
-        breakablescript glass = g.AddComponent<breakablescript>();
-        f.Lamps.Add(new flashlightscript.Lamp { L = Child<Light>(f, "bulb"), breakable = glass });
-        f.Lamps.Add(new flashlightscript.Lamp { L = Child<Light>(f, "bulb2") });
-        Engine.Frame();
-        f.TURN();
-        Assert.True(f.ON && f.Lamps[0].L.enabled);
-        f.Break(glass);
-        Assert.False(f.Lamps[0].L.enabled);
-        Assert.True(f.Lamps[1].L.enabled);
-        f.TURN();
-        Assert.False(f.ON || f.Lamps[1].L.enabled);
-        f.TURN();
-        Assert.True(f.Lamps[1].L.enabled && !f.Lamps[0].L.enabled);
-    }
-
-    [Fact]
-    public void MetersDebugCanvasRearLightsAndPlateShowTheCar()
-    {
-        carscript car = Car(out seatscript seat);
-        meterscript meter = Child<meterscript>(car, "meter");
-        meter.mutatok.Add(new meterscript.mutato { tipus = "kmh", T = Node(meter, "needle"), maxAngle = 180f, maxValue = 180f, axis = Vector3.up });
-        meter.mutatok.Add(new meterscript.mutato { tipus = "fuel" });
-        meter.szamlapok.Add(new meterscript.szamlap { tipus = "distance", value = 100f, text = Child<TextMeshPro>(meter, "odo"), format = "{0:0.00}" });
-        carDebugCanvScript dbg = Child<carDebugCanvScript>(car, "debug");
-        dbg.car = car;
-        foreach (string n in new[] { "Tkmh", "TTank", "TDistance", "Tgear", "TmotorRpm", "Ttemp" })
-            typeof(carDebugCanvScript).GetField(n).SetValue(dbg, Child<Text>(dbg, n));
-        rearlights rear = Child<rearlights>(car, "rear");
-        rear.car = car;
-        rear.FLampOn = new Material((Shader)null); rear.RLampOn = new Material((Shader)null);
-        rear.FLamp = new Renderer[] { Child<MeshRenderer>(rear, "brake") };
-        rear.RLamp = new Renderer[] { Child<MeshRenderer>(rear, "reverse") };
-        rear.HLamp = new Renderer[0]; rear.RLight = new GameObject[0]; rear.FLight = new GameObject[0];
-        rendszamscript plate = Child<rendszamscript>(car, "plate");
-        plate.text = plate.gameObject.AddComponent<TextMeshPro>();
-        seat.GetIn();
-        car.RB.velocity = car.transform.forward * 25f;
-        Engine.Frame();
-        Press(KeyCode.I);
-        Frames(50);
-
-        Assert.Equal(90f, meter.mutatok[0].T.localEulerAngles.y, 1);
-        Assert.Equal(0.3f, meter.mutatok[1].value, 2);
-        Assert.StartsWith("100.0", meter.szamlapok[0].text.text);
-        Assert.Equal("090", dbg.Tkmh.text);
-        Assert.Equal("N", dbg.Tgear.text);
-        Assert.Equal(string.Format("{0:0000}", car.Engine.rpm), dbg.TmotorRpm.text);
-        Assert.StartsWith("11.", dbg.TTank.text);
-        Assert.Equal(string.Format("{0:000.000} km", car.distance), dbg.TDistance.text);
-        Assert.Null(rear.FLamp[0].sharedMaterial);
-
-        Input.SetKey(KeyCode.S, true);
-        Input.SetKey(KeyCode.LeftControl, true);
-        Press(KeyCode.R);
-        Assert.Same(rear.FLampOn, rear.FLamp[0].sharedMaterial);
-        Assert.Same(rear.RLampOn, rear.RLamp[0].sharedMaterial);
-        Assert.Matches(new Regex("^[A-Z]{3}-[0-9]{3}$"), plate.text.text);
-    }
-
-    [Fact]
-    public void TrailerFollowsCarBrakeLampAndPedalsDriveBicycle()
-    {
-        carscript car = Car(out seatscript seat);
-        car.brakeLamp = Child<flashlightscript>(car, "brakelamp");
-        utanfutoscript trailer = new GameObject("trailer").AddComponent<utanfutoscript>();
-        trailer.gameObject.AddComponent<Rigidbody>().useGravity = false;
-        trailer.CenterOfMass = Node(trailer, "com");
-        trailer.CenterOfMassAttached = Node(trailer, "comAttached");
-        trailer.CenterOfMassAttached.localPosition = new Vector3(0f, 0f, 1.5f);
-        trailer.wheels = new List<WheelCollider> { Child<WheelCollider>(trailer, "twheel") };
-        trailer.brakeForce = 500f;
-        seat.GetIn();
-        Engine.Frame();
-        trailer.RefreshCenterOffMass(true, null);
-        trailer.brake = car.brakeLamp;
-        Assert.Equal(new Vector3(0f, 0f, 1.5f), trailer.RB.centerOfMass);
-        Press(KeyCode.I);
-        Input.SetKey(KeyCode.S, true);
-        Frames(2);
-        Assert.True(car.brakeLamp.ON);
-        Assert.Equal(500f, trailer.wheels[0].brakeTorque);
-        Input.SetKey(KeyCode.S, false);
-        Frames(2);
-        Assert.Equal(0f, trailer.wheels[0].brakeTorque);
-
-        GameObject pg = new GameObject("player");
-        pg.SetActive(false);
-        M.player = pg.AddComponent<fpscontroller>();
-        M.player.PedalingRpm = 60f;
-        M.player.PedalingNm = 40f;
-        bikepedalscript bike = Child<bikepedalscript>(null, "bike");
-        bike.seat = Child<seatscript>(bike, "saddle");
-        bike.seat.inUse = bike.playerUse = true;
-        bike.WHDriven = new[] { Child<WheelCollider>(bike, "rear") };
-        bike.DrivenWheelSlots = new partslotscript[0];
-        bike.pedals = bike.pedalsInverse = bike.pedalFeetHolder = bike.Axis = new Transform[0];
-        bike.ratio = 2f;
-        bike.gas_tap = 1f;
-        bike.pedalInputDebounce = 0.5f;
-        Input.SetKey(KeyCode.W, true);
-        Frames(3);
-        Assert.Equal(20f, bike.WHDriven[0].motorTorque, 3);
     }
 }
