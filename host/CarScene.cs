@@ -135,6 +135,7 @@ public static partial class Scenes
         b.readFromFile = true;
         b.defprogram = new List<string> { "c41 d41 e41 f41 g42 g42 a41 a41 a41 a41 g44" };
         b.pauseTime = 0.25f; b.sensModifier = 0.1f; b.volume = 1f;
+        b.clip = AudioClip.Create("note", 22050, 1, 44100, false); // a note sounds 0.5 s
         return g;
     }
 }

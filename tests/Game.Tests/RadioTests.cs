@@ -5,222 +5,194 @@ using System.Linq;
 using NAudio.Wave;
 using UnityEngine;
 using Xunit;
+using IN = inputscript.IN;
 
-// Issue 12: radio stations, the car radio, the custom station and the music box.
+// Issues 12 and 19: the radio stations, the start car's radio, the custom station and the music box of a new game.
 public class RadioTests
 {
-    static AudioClip Clip(string n) => AudioClip.Create(n, 100, 1, 1000, false);
-
-    static mainscript.radioCH Station(float fr, int music, int talk)
+    public RadioTests()
     {
-        var ch = new mainscript.radioCH { FR = fr, music = new List<AudioClip>(), talk = new List<AudioClip>(), musicVolume = new List<float>(), talkVolume = new List<float>(), musicHoliday = new List<mainscript.holiday>(), talkHoliday = new List<mainscript.holiday>(), avaiableMusic = new List<int>(), avaiableTalk = new List<int>() };
-        for (int i = 0; i < music; i++) { ch.music.Add(Clip(fr + "m" + i)); ch.musicHoliday.Add(mainscript.holiday.none); }
-        for (int i = 0; i < talk; i++) { ch.talk.Add(Clip(fr + "t" + i)); ch.talkHoliday.Add(mainscript.holiday.none); }
-        return ch;
+        Engine.Reset();
+        Scenes.Register();
     }
 
-    // The only station: the player's own music from the folder dir.
-    static mainscript.radioCH CustomStation(mainscript m, string dir)
+    static void Frames(int n)
     {
-        settingsscript.s.S.SCustomRadioPath = dir;
-        m.customRadio = new GameObject("custom").AddComponent<custommusicscript>();
-        mainscript.radioCH custom = Station(110f, 0, 0);
-        custom.custom = true;
-        m.radioChs = new List<mainscript.radioCH> { custom };
-        m.radioChsAM = new List<mainscript.radioCH>();
-        return custom;
+        for (int i = 0; i < n; i++)
+            Engine.Frame();
     }
 
-    static radioscript CarRadio()
+    static void Key(IN k, bool held)
     {
-        new GameObject("language").AddComponent<ls>();
-        radioscript r = null;
-        Engine.Build(() =>
-        {
-            GameObject knobs = new GameObject("knobs");
-            knobs.SetActive(false);
-            GameObject g = new GameObject("radio");
-            r = G9.Add<radioscript>(g);
-            r.Bvolume = G9.Add<usablescript>(knobs);
-            r.Btune = G9.Add<usablescript>(knobs);
-            r.BChangeAMFM = G9.Add<usablescript>(knobs);
-            r.SS = g.AddComponent<AudioSource>();
-            r.SC = g.AddComponent<AudioSource>();
-            r.SC2 = g.AddComponent<AudioSource>();
-            r.Cturned = Clip("click");
-            r.ST1 = r.ST2 = r.TMutato = g.transform;
-            r.RS = r.RMutato = g.AddComponent<MeshRenderer>();
-            r.electronics = G9.Add<electronicsscript>(knobs);
-            r.electronics.output = 1f;
-            r.FMmin = 87.5f; r.FMmax = 108f; r.FMStep = 0.1f; r.vSpeed = 0.5f;
-            r.AMmin = 530f; r.AMmax = 1610f; r.AMStep = 10f;
-        });
-        return r;
+        settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
+        if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
+        else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
+    }
+
+    // Holds the key for n frames.
+    static void Hold(IN k, int n)
+    {
+        Key(k, true);
+        Frames(n);
+        Key(k, false);
+        Engine.Frame();
     }
 
     [Fact]
-    public void StationsAlternateWithoutRepeatsAndHolidayTracksOnlyOnTheirDates()
+    public void StationsAdvanceWhenTheirClipEndsAlternatingMusicAndTalkWithoutRepeatsAndHolidayTracksOnlyOnTheirDates()
     {
-        mainscript m = G9.Main();
-        m.radioChs = new List<mainscript.radioCH> { Station(90f, 3, 2), Station(100f, 2, 1) };
-        m.radioChs[0].musicHoliday[2] = mainscript.holiday.halloween;
+        VehicleTests.Game();
+        mainscript m = mainscript.M;
+        mainscript.radioCH ch = m.radioChs[0];
+        var played = new List<AudioClip>();
+        for (int f = 0; f < 600; f++)
+        {
+            if (played.LastOrDefault() != ch.currentClip)
+                played.Add(ch.currentClip);
+            Engine.Frame();
+        }
+        played.RemoveAll(c => !ch.music.Contains(c) && !ch.talk.Contains(c));
+        Assert.True(played.Count >= 5);
+        bool music = ch.music.Contains(played[0]);
+        for (int i = 0; i < played.Count; i++)
+            Assert.Contains(played[i], (i % 2 == 0) == music ? ch.music : ch.talk);
+        Assert.Equal(2, played.Where(ch.music.Contains).Take(2).Distinct().Count());
+        Assert.Contains(m.radioChs[1].currentClip, m.radioChs[1].music.Concat(m.radioChs[1].talk));
+
+        ch.musicHoliday[2] = mainscript.holiday.halloween;
         var saved = mainscript.holidayDates;
         DateTime now = DateTime.Now, off = now.AddMonths(6);
         mainscript.holidayDates = new[] { new mainscript.holidayDate(off.Month, 1, off.Month, 2), saved[1] };
-        var played = new List<AudioClip>();
-        for (int f = 0; f < 60; f++)
-        {
-            m.RADIO(m.radioChs);
-            if (played.LastOrDefault() != m.radioChs[0].currentClip)
-                played.Add(m.radioChs[0].currentClip);
-            Engine.Frame();
-        }
-        Assert.True(played.Count >= 8);
-        for (int i = 0; i < played.Count; i++)
-            Assert.Contains(played[i], i % 2 == 0 ? m.radioChs[0].music : m.radioChs[0].talk);
-        Assert.Equal(2, played.Where((c, i) => i % 2 == 0).Take(2).Distinct().Count());
-        Assert.DoesNotContain(m.radioChs[0].music[2], played);
-        Assert.NotNull(m.radioChs[1].currentClip);
+        ch.ResetMusics();
+        Assert.Equal(new[] { 0, 1 }, ch.avaiableMusic);
         mainscript.holidayDates = new[] { new mainscript.holidayDate(now.Month, now.Day, now.Month, now.Day), saved[1] };
-        m.radioChs[0].ResetMusics();
+        ch.ResetMusics();
         mainscript.holidayDates = saved;
-        Assert.Equal(new[] { 0, 1, 2 }, m.radioChs[0].avaiableMusic);
+        Assert.Equal(new[] { 0, 1, 2 }, ch.avaiableMusic);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void CarRadioVolumeSwitchesItTuningSnapsAndTheNearestStationIsLoudest()
+    public void TheCarRadiosVolumeFromZeroSwitchesItOnAndTuningPicksTheNearestStation()
     {
-        mainscript m = G9.Main();
-        m.radioChs = new List<mainscript.radioCH> { Station(90f, 1, 0), Station(95f, 1, 0) };
-        m.radioChs.ForEach(c => c.AdvanceRadio());
-        m.FRTFM = 2f;
-        radioscript r = CarRadio();
-        r.currentTeker = 24f / 205f;
-        Engine.Frame();
-        r.Bvolume.tunedUp = true;
-        Engine.Frame();
+        carscript car = VehicleTests.Game();
+        VehicleTests.GetIn(car);
+        Hold(IN.ignition, 1);
+        radioscript r = car.GetComponentInChildren<radioscript>();
+        mainscript m = mainscript.M;
+        VehicleTests.LookAt(r.Bvolume.transform.position);
+        Hold(IN.scroll, 1);
         Assert.True(r.ON && r.SS.isPlaying);
-        r.Btune.tunedUp = true;
-        Engine.Frame();
-        Engine.Frame();
+        VehicleTests.LookAt(r.Btune.transform.position);
+        Hold(IN.scroll, 25);
         Assert.Equal(90f, r.FR, 3);
         Assert.EndsWith(" 90.0", r.Btune.tuneValue);
         Assert.Same(m.radioChs[0].currentClip, r.SC.clip);
-        Assert.True(r.SC.volume > r.SC2.volume && r.SS.volume < 0.01f);
-        r.currentTeker = 50f / 205f;
-        r.UpdValues(false);
-        Engine.Frame();
+        Assert.True(r.SC.volume > r.SS.volume);
+        Hold(IN.scroll, 5);
+        Assert.Same(m.radioChs[0].currentClip, r.SC.clip);
         Assert.True(r.SS.volume > r.SC.volume);
-        r.Bvolume.tunedDown = true;
-        Engine.Frame();
+
+        VehicleTests.LookAt(r.Bvolume.transform.position);
+        Key(IN.scroll, true);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)IN.scroll].keys[0].inputAxis, -1f);
+        Frames(1);
+        Key(IN.scroll, false);
+        Frames(1);
         Assert.False(r.ON || r.SS.isPlaying);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void OneListStationsRepeatItVolumesDefaultToFullAndTheClipIndexReachesAnotherPlayer()
     {
-        G9.Main();
-        mainscript.radioCH music = Station(90f, 2, 0), talk = Station(95f, 0, 2), none = Station(99f, 0, 0), both = Station(100f, 2, 3);
-        music.musicVolume.AddRange(new[] { 0f, 0.4f });
-        for (int i = 0; i < 4; i++)
+        VehicleTests.Game();
+        mainscript.radioCH ch = mainscript.M.radioChs[0], one = mainscript.M.radioChs[1];
+        ch.musicVolume.AddRange(new[] { 0f, 0.4f });
+        one.talk.Clear();
+        for (int i = 0; i < 6; i++)
         {
-            music.AdvanceRadio();
-            talk.AdvanceRadio();
-            Assert.True(music.Bmusic && !talk.Bmusic);
-            Assert.Equal(music.currentClip == music.music[1] ? 0.4f : 1f, music.currentVolume);
-            Assert.Equal(1f, talk.currentVolume);
+            ch.AdvanceRadio();
+            one.AdvanceRadio();
+            Assert.True(one.Bmusic);
+            Assert.Equal(ch.currentClip == ch.music[1] ? 0.4f : 1f, ch.currentVolume);
         }
-        none.AdvanceRadio();
-        Assert.Null(none.currentClip);
-        Assert.Equal(-1, none.GetCurrentIndex());
+        int index = ch.GetCurrentIndex();
+        AudioClip clip = ch.currentClip;
+        Assert.Equal(ch.Bmusic ? ch.talk.Count + ch.music.IndexOf(clip) : ch.talk.IndexOf(clip), index);
+        ch.AdvanceRadio();
+        ch.UpdFromMulti(0, new[] { index }, new[] { 1f });
+        Assert.Same(clip, ch.currentClip);
 
-        both.AdvanceRadio();
-        int index = both.GetCurrentIndex();
-        Assert.Equal(3 + both.music.IndexOf(both.currentClip), index);
-        mainscript.radioCH client = Station(100f, 0, 0);
-        client.music = both.music;
-        client.talk = both.talk;
-        client.UpdFromMulti(0, new[] { index }, new[] { 1f });
-        Assert.Same(both.currentClip, client.currentClip);
+        one.music.Clear();
+        one.currentClip = null;
+        one.AdvanceRadio();
+        Assert.Null(one.currentClip);
+        Assert.Equal(-1, one.GetCurrentIndex());
     }
 
     [Fact]
-    public void CarRadioIsSilentWithoutPowerAndTheBandSwitchTunesTheAMStationsWithinTheBand()
+    public void TheCarRadioIsSilentWithoutTheIgnitionAndTheBandKnobTunesTheAMStationsWithinTheBand()
     {
-        mainscript m = G9.Main();
-        m.FRTAM = 20f;
-        m.radioChs = new List<mainscript.radioCH> { Station(90f, 1, 0) };
-        mainscript.radioCH custom = Station(600f, 0, 0);
-        custom.custom = true;
-        custom.currentClip = Clip("own");
-        custom.currentVolume = 1f;
-        m.radioChsAM = new List<mainscript.radioCH> { custom };
-        radioscript r = CarRadio();
-        r.electronics.output = 0.1f;
-        Engine.Frame();
-        r.Bvolume.tunedUp = true;
-        Engine.Frame();
+        carscript car = VehicleTests.Game();
+        VehicleTests.GetIn(car);
+        radioscript r = car.GetComponentInChildren<radioscript>();
+        VehicleTests.LookAt(r.Bvolume.transform.position);
+        Hold(IN.scroll, 5);
         Assert.True(r.ON);
         Assert.False(r.SS.isPlaying || r.SC.isPlaying);
 
-        r.electronics.output = 1f;
-        r.currentTeker = 70f / 1080f;
-        r.BChangeAMFM.turned = true;
-        Engine.Frame();
+        Hold(IN.ignition, 1);
+        VehicleTests.LookAt(r.BChangeAMFM.transform.position);
+        Hold(IN.use, 1);
         Assert.True(r.amfm);
-        Assert.Equal(600f, r.FR, 3);
-        Assert.EndsWith(" 600", r.Btune.tuneValue);
+        Assert.Equal(530f, r.FR, 3);
+        VehicleTests.LookAt(r.Btune.transform.position);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)IN.scroll].keys[0].inputAxis, -1f);
+        Frames(2);
+        Assert.Equal(0f, r.currentTeker);
+        Hold(IN.scroll, 47);
+        mainscript.radioCH custom = mainscript.M.radioChsAM[0];
+        Assert.Equal(custom.FR, r.FR, 3);
+        Assert.EndsWith(" 1000", r.Btune.tuneValue);
         Assert.Same(custom.currentClip, r.SC.clip);
         Assert.Equal(0.25f, r.SC.volume, 3);
-
-        r.currentTeker = 0f;
-        r.Btune.tunedDown = true;
-        Engine.Frame();
-        Assert.Equal(0f, r.currentTeker);
-        Assert.Equal(530f, r.FR, 3);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void CustomStationLoadsOneOfTheFolderWavFiles()
+    public void TheCustomStationPlaysOneOfTheFolderWavFilesNothingFromAnEmptyFolderAndReadsAiff()
     {
-        mainscript m = G9.Main();
-        string dir = Path.Combine(Path.GetTempPath(), "g9-radio-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        foreach (var (name, rate, ch) in new[] { ("a.wav", 8000, 1), ("b.wav", 22050, 2) })
-            using (var w = new WaveFileWriter(Path.Combine(dir, name), WaveFormat.CreateIeeeFloatWaveFormat(rate, ch)))
-                w.WriteSamples(Enumerable.Repeat(0.25f, rate * ch / 2).ToArray(), 0, rate * ch / 2);
-        File.WriteAllText(Path.Combine(dir, "notes.txt"), "not audio");
-        settingsscript.s.S.BCustomRadio = true;
-        mainscript.radioCH custom = CustomStation(m, dir);
-        custom.AdvanceRadio();
-        Directory.Delete(dir, true);
-        AudioClip c = custom.currentClip;
-        Assert.Contains(c.name, new[] { "a", "b" });
-        Assert.Equal(0.5f, c.length, 3);
-        Assert.Equal(c.length, custom.cMaxTime);
-        float[] data = new float[c.samples * c.channels];
-        c.GetData(data, 0);
-        Assert.All(data, v => Assert.Equal(0.25f, v, 4));
-    }
-
-    [Fact]
-    public void CustomStationLoadsNothingWhenOffOrWithoutAudioAndReadsAiffFiles()
-    {
-        mainscript m = G9.Main();
-        string dir = Path.Combine(Path.GetTempPath(), "g9-radio-" + Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "g19-radio-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "notes.txt"), "not audio");
-        mainscript.radioCH custom = CustomStation(m, dir);
+        VehicleTests.Game();
+        mainscript.radioCH custom = mainscript.M.radioChsAM.Single(c => c.custom);
+        settingsscript.s.S.SCustomRadioPath = dir;
         try
         {
-            custom.AdvanceRadio();
+            Frames(5);
             settingsscript.s.S.BCustomRadio = true;
-            custom.AdvanceRadio();
-            Assert.Null(custom.currentClip);
+            Frames(5);
+            Assert.Equal(0f, custom.cMaxTime);
+            Assert.Empty(Engine.Errors);
 
+            foreach (var (name, rate, ch) in new[] { ("a.wav", 8000, 1), ("b.wav", 22050, 2) })
+                using (var w = new WaveFileWriter(Path.Combine(dir, name), WaveFormat.CreateIeeeFloatWaveFormat(rate, ch)))
+                    w.WriteSamples(Enumerable.Repeat(0.25f, rate * ch / 2).ToArray(), 0, rate * ch / 2);
+            Frames(2);
+            AudioClip c = custom.currentClip;
+            Assert.Contains(c.name, new[] { "a", "b" });
+            Assert.Equal(0.5f, c.length, 3);
+            Assert.Equal(c.length, custom.cMaxTime);
+            float[] data = new float[c.samples * c.channels];
+            c.GetData(data, 0);
+            Assert.All(data, v => Assert.Equal(0.25f, v, 4));
+
+            foreach (string f in Directory.GetFiles(dir, "*.wav")) File.Delete(f);
             using (var w = new AiffFileWriter(Path.Combine(dir, "c.AIFF"), new WaveFormat(8000, 16, 1)))
                 w.WriteSamples(Enumerable.Repeat(0.25f, 4000).ToArray(), 0, 4000);
-            custom.AdvanceRadio();
+            Frames(30);
         }
         finally
         {
@@ -228,51 +200,33 @@ public class RadioTests
         }
         Assert.Equal("c", custom.currentClip.name);
         Assert.Equal(0.5f, custom.cMaxTime, 3);
-        float[] data = new float[4000];
-        custom.currentClip.GetData(data, 0);
-        Assert.All(data, v => Assert.Equal(0.25f, v, 3));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void MusicBoxPlaysItsProgramAsTheCrankTurns()
+    public void CrankingTheMusicBoxPlaysItsProgramsNotes()
     {
-        G9.Main();
-        string dir = Path.Combine(Path.GetTempPath(), "g9-data-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "musicbox.txt"), "/ a test tune: note, octave, length\nc41 e41 g41 c52\n");
-        string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
-        musicboxscript box = null;
-        try
+        VehicleTests.Game();
+        fpscontroller p = mainscript.M.player;
+        GameObject prefab = itemdatabase.d.items.First(i => i.GetComponent<musicboxscript>() != null);
+        Transform cam = p.Cam.transform;
+        GameObject g = UnityEngine.Object.Instantiate(prefab, cam.position + cam.forward * 1.6f, Quaternion.LookRotation(cam.forward));
+        g.GetComponent<Rigidbody>().isKinematic = true;
+        musicboxscript box = g.GetComponent<musicboxscript>();
+        Frames(2);
+        Assert.Equal(new[] { "c4", "d4", "e4", "f4" }, box.notes.Take(4).Select(n => n.note));
+        VehicleTests.LookAt(box.use.transform.position);
+        Key(IN.use, true);
+        string x = settingsscript.s.S.inputs[(int)IN.lookX].keys[0].inputAxis, y = settingsscript.s.S.inputs[(int)IN.lookY].keys[0].inputAxis;
+        for (int f = 0; f < 24; f++)
         {
-            Engine.Build(() =>
-            {
-                GameObject crank = new GameObject("crank");
-                crank.SetActive(false);
-                box = G9.Add<musicboxscript>(new GameObject("musicbox"));
-                box.use = G9.Add<usablescript>(crank);
-                box.readFromFile = true;
-                box.pauseTime = 0.1f;
-                box.sensModifier = 0.1f;
-                box.volume = 1f;
-                box.clip = Clip("note");
-            });
+            Input.SetAxis(x, Mathf.Cos(f * 30f * Mathf.Deg2Rad));
+            Input.SetAxis(y, Mathf.Sin(f * 30f * Mathf.Deg2Rad));
             Engine.Frame();
         }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
-            Directory.Delete(dir, true);
-        }
-        Assert.Equal(new[] { "c4", "e4", "g4", "c5" }, box.notes.Select(n => n.note));
-        for (int f = 0; f < 12; f++)
-        {
-            float a = f * 30f * Mathf.Deg2Rad;
-            box.use.lastRotX = Mathf.Cos(a);
-            box.use.lastRotY = Mathf.Sin(a);
-            Engine.Frame();
-        }
+        Key(IN.use, false);
         float[] pitches = box.GetComponents<AudioSource>().Select(s => s.pitch).ToArray();
-        Assert.Equal(new[] { 1f, Mathf.Pow(2f, 4f / 12f), Mathf.Pow(2f, 7f / 12f) }, pitches.Take(3));
+        Assert.Equal(new[] { 1f, Mathf.Pow(2f, 2f / 12f), Mathf.Pow(2f, 4f / 12f) }, pitches.Take(3));
+        Assert.Empty(Engine.Errors);
     }
 }

@@ -37,11 +37,13 @@ public class VehicleTests
         Engine.Frame();
     }
 
-    // A new game from the menu with car03 chosen: the start car it keeps.
+    // A new game from the menu with car03 chosen and a fixed seed: the start car it keeps.
     internal static carscript Game()
     {
         SceneManager.LoadScene("SceneMenu");
         Frames(3);
+        mainmenuscript.mainmenu.IFseedTMP.text = "4242";
+        mainmenuscript.mainmenu.chSeed();
         mainmenuscript.mainmenu.chCar((int)itemdatabase.CarType.car03);
         mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
         Frames(2);
@@ -56,11 +58,22 @@ public class VehicleTests
         fpscontroller p = mainscript.M.player;
         Vector3 side = Vector3.ProjectOnPlane(p.transform.position - at, Vector3.up).normalized;
         p.transform.position = new Vector3(at.x, p.transform.position.y, at.z) + side * d;
-        Frames(10);
-        Vector3 dir = at - p.Cam.transform.position;
-        p.transform.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(dir, Vector3.up));
-        p.FyRot = -Mathf.Asin(dir.normalized.y) * Mathf.Rad2Deg;
-        Frames(1);
+        Frames(30);
+        LookAt(at);
+    }
+
+    // The player (standing or seated) turns his head to the point, aiming again while his head settles.
+    internal static void LookAt(Vector3 at)
+    {
+        fpscontroller p = mainscript.M.player;
+        for (int i = 0; i < 3; i++)
+        {
+            Vector3 dir = at - p.Cam.transform.position, flat = Vector3.ProjectOnPlane(dir, p.transform.up);
+            if (p.seat != null) p.FxRot = Vector3.SignedAngle(p.transform.forward, flat, p.transform.up);
+            else p.transform.rotation = Quaternion.LookRotation(flat);
+            p.FyRot = -Mathf.Asin(dir.normalized.y) * Mathf.Rad2Deg;
+            Frames(1);
+        }
     }
 
     // Looks at the driver's seat and taps use.
@@ -69,7 +82,7 @@ public class VehicleTests
         seatscript seat = car.GetComponentInChildren<seatscript>();
         Face(seat.transform.position, 1.2f);
         Press(IN.use);
-        Frames(5);
+        Frames(20);
         return seat;
     }
 
