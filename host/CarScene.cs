@@ -83,19 +83,21 @@ public static partial class Scenes
         var r = Obj("Radio", g).Add<radioscript>("tosave");
         r.transform.localPosition = new Vector3(0f, 1.4f, 0.6f);
         r.electronics = el;
-        r.Bvolume = Knob("Volume", r.gameObject, -0.1f); r.Btune = Knob("Tune", r.gameObject, 0.1f); r.BChangeAMFM = Knob("Band", r.gameObject, 0f);
+        r.Bvolume = Knob("Volume", r.gameObject, new Vector3(-0.1f, 0f, 0f), 0.05f);
+        r.Btune = Knob("Tune", r.gameObject, new Vector3(0.1f, 0f, 0f), 0.05f);
+        r.BChangeAMFM = Knob("Band", r.gameObject, Vector3.zero, 0.05f);
         r.Bvolume.tuneAble = r.Btune.tuneAble = true; r.BChangeAMFM.turnable = true; r.BChangeAMFM.maxTurnState = 1;
         r.FMmin = 87.5f; r.FMmax = 108f; r.FMStep = 0.1f; r.AMmin = 530f; r.AMmax = 1610f; r.AMStep = 10f;
         r.vSpeed = 0.1f; r.turnVolume = 1f;
         return g;
     }
 
-    /// <summary>A knob of the radio the player looks at and turns.</summary>
-    static usablescript Knob(string name, GameObject parent, float x)
+    /// <summary>A knob or handle the player looks at and turns.</summary>
+    static usablescript Knob(string name, GameObject parent, Vector3 at, float size)
     {
         GameObject g = Obj(name, parent);
-        g.transform.localPosition = new Vector3(x, 0f, 0f);
-        g.AddComponent<BoxCollider>().size = Vector3.one * 0.05f;
+        g.transform.localPosition = at;
+        g.AddComponent<BoxCollider>().size = Vector3.one * size;
         var u = g.Add<usablescript>("childGetValue anim building");
         u.turnedEvent = new UnityEngine.Events.UnityEvent();
         return u;
@@ -124,11 +126,7 @@ public static partial class Scenes
     static GameObject MusicBox()
     {
         GameObject g = Item("musicbox");
-        var crank = Obj("Crank", g);
-        crank.transform.localPosition = new Vector3(0f, 0f, -0.6f);
-        crank.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
-        var u = crank.Add<usablescript>("childGetValue anim building");
-        u.turnedEvent = new UnityEngine.Events.UnityEvent();
+        var u = Knob("Crank", g, new Vector3(0f, 0f, -0.6f), 0.2f);
         u.rotateAble = true; u.minX = u.minY = -1e9f; u.maxX = u.maxY = 1e9f;
         var b = g.Add<musicboxscript>();
         b.use = u;

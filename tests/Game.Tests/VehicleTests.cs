@@ -175,7 +175,10 @@ public class VehicleTests
         meterscript meter = car.GetComponentInChildren<meterscript>();
         carDebugCanvScript dbg = car.GetComponentInChildren<carDebugCanvScript>();
         Assert.Equal(car.speed, meter.mutatok[0].value);
+        Assert.Equal(car.speed / 180f * 270f, meter.mutatok[0].T.localEulerAngles.z, 2);
+        Assert.Equal(car.Tank.F.GetAmount() / car.Tank.F.maxC, meter.mutatok[2].value, 4);
         Assert.Equal(car.distance, meter.szamlapok[0].value, 4);
+        Assert.Equal(string.Format("{0:00000.0}", meter.szamlapok[0].value), meter.szamlapok[0].text.text);
         Assert.Equal(string.Format("{0:000}", car.speed), dbg.Tkmh.text);
         Assert.Equal("1", dbg.Tgear.text);
         Assert.Equal(string.Format("{0:0000}", car.Engine.rpm), dbg.TmotorRpm.text);
@@ -186,6 +189,8 @@ public class VehicleTests
         Frames(2);
         Assert.True(car.brakeLamp.ON);
         Assert.Same(rear.FLampOn, rear.FLamp[0].sharedMaterial);
+        Shift(IN.reverse);
+        Assert.Same(rear.RLampOn, rear.RLamp[0].sharedMaterial);
         Key(IN.brake, false);
         Frames(2);
         Assert.False(car.brakeLamp.ON);
