@@ -335,30 +335,6 @@ public class VehicleTests
         return g.AddComponent<T>();
     }
 
-    // The world the tank caps read: the fluid table, the pour speed, the language and the input.
-    static void World()
-    {
-        GameObject w = new GameObject("world");
-        w.SetActive(false);
-        mainscript M = mainscript.M = w.AddComponent<mainscript>();
-        M.Cars = new List<carscript>();
-        M.sleepModifier = 1f;
-        M.tempDifferenceModifier = 10f;
-        M.pourSpeed = 10f;
-        M.fluids = new mainscript.fluidtype[6];
-        for (int i = 0; i < 6; i++)
-            M.fluids[i] = new mainscript.fluidtype { type = (F)i, lname = ls.w.empty };
-        M.napszak = w.AddComponent<napszakvaltakozas>();
-        M.napszak.temp = 20f;
-        settingsscript.s = w.AddComponent<settingsscript>();
-        settingsscript.s.S = new settingsscript.setting();
-        savedatascript.d = w.AddComponent<savedatascript>();
-        savedatascript.d.properties = new saveproperties();
-        new GameObject("input").AddComponent<inputscript>();
-        new GameObject("language").AddComponent<ls>().Load("English");
-        new GameObject("CustomSpace");
-    }
-
     static tankcapscript Cap(float amount, F type)
     {
         tankscript t = new GameObject("tank").AddComponent<tankscript>();
@@ -380,7 +356,8 @@ public class VehicleTests
     [Fact]
     public void OpenCapTiltedPastPourAngleFillsAnotherOpenCap()
     {
-        World();
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(2);
         tankcapscript from = Cap(12f, F.gas), to = Cap(4f, F.water);
         Assert.Equal("12 / 40 liter", from.GetCapString().Split('\n')[0]);
         from.valve = 0f;
@@ -400,7 +377,8 @@ public class VehicleTests
     [Fact]
     public void StreamFillsOnlyAnOpenTankUpToItsSizeAndADirectPourTakesOnlyWhatFits()
     {
-        World();
+        SceneManager.LoadScene("SceneNewRandom");
+        Frames(2);
         tankcapscript from = Cap(12f, F.gas), to = Cap(38f, F.water);
         from.noPour = to.noPour = true;
         Engine.Frame();
