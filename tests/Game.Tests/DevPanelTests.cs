@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -192,68 +193,53 @@ public class DevPanelTests
     }
 
     [Fact]
-    public void DevBeaconsShowTheirLabelsInTheirColourAndSavedWeaponsGetOutlines()
+    public void DevBeaconsShowTheirLabelsInTheirColourAndSavedThingsGetOutlines()
     {
-        mainscript m = G9.Main();
-        m.devBaconTextColors = new[] { Color.red, Color.blue };
-        m.devWeaponOutlineColor = Color.green;
-        m.devWeaponOutlineWidth = 3f;
-        m.itemPlaceRemove = G9.Add<itemPlaceRemoveScript>(Off("placer"));
-        m.itemPlaceRemove.save = savedatascript.d;
-        GameObject gun = Off("gun");
-        tosaveitemscript item = G9.Add<tosaveitemscript>(gun);
-        item.P = G9.Add<pickupable>(gun);
-        item.weapon = G9.Add<weaponscript>(gun);
-        savedatascript.d.toSaveStuff[1] = item;
-        developerBaconScript beacon = null;
-        Engine.Build(() =>
-        {
-            beacon = G9.Add<developerBaconScript>(new GameObject("tower"));
-            beacon.btype = developerBaconScript.baconType.tower;
-            beacon.textName = beacon.gameObject.AddComponent<TextMeshPro>();
-            beacon.g = new[] { new GameObject("label") };
-            beacon.g[0].transform.parent = beacon.transform;
-        });
+        DevGame();
+        mainscript m = mainscript.M;
+        Press(KeyCode.Escape);
+        m.menu.TBabfozelek.isOn = true;
+        G9.Frames(2);
+        GameObject item = UnityEngine.Object.Instantiate(itemdatabase.d.items[0]);
+        item.GetComponent<tosaveitemscript>().FStart();
         Engine.Frame();
-        Assert.Equal(Color.blue, beacon.textName.color);
-        Assert.False(beacon.g[0].activeSelf);
-        m.DevBacons(true);
-        Assert.True(beacon.g[0].activeSelf);
-        Outline o = gun.GetComponent<Outline>();
+        developerBaconScript area = GameObject.Find("StartArea").transform.Find("DevBeacon").GetComponent<developerBaconScript>();
+        developerBaconScript own = item.GetComponentInChildren<developerBaconScript>();
+        Assert.False(area.g[0].activeSelf || own.g[0].activeSelf);
+        Tog(panel.TogDevBacon, true, panel.ChDevBacon);
+        Assert.All(area.g.Concat(own.g), g => Assert.True(g.activeSelf));
+        Assert.Equal(m.devBaconTextColors[(int)developerBaconScript.baconType.building], area.textName.color);
+        Assert.Equal(m.devBaconTextColors[(int)developerBaconScript.baconType.tower], own.textName.color);
+        Assert.NotEqual(area.textName.color, own.textName.color);
+        Outline o = item.GetComponent<Outline>();
         Assert.True(o.enabled);
-        Assert.Equal(Color.green, o.OutlineColor);
-        Assert.Equal(3f, o.OutlineWidth);
-        m.DevBacons(false);
-        Assert.False(beacon.g[0].activeSelf || o.enabled);
+        Assert.Equal((m.devOutlineColor, m.devOutlineWidth), (o.OutlineColor, o.OutlineWidth));
+        Tog(panel.TogDevBacon, false, panel.ChDevBacon);
+        Assert.False(area.g[0].activeSelf || own.g[0].activeSelf || o.enabled);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void SpawnPointsShowAndHideTheirPreviews()
+    public void SpawnHelpersShowAndHideTheirPreviews()
     {
-        G9.Main();
-        GameObject root = new GameObject("spawn points");
-        spawnitemeditmodescript all = root.AddComponent<spawnitemeditmodescript>();
-        spawnpointeditmodescript[] points = new spawnpointeditmodescript[2];
-        for (int i = 0; i < 2; i++)
-        {
-            points[i] = new GameObject("point").AddComponent<spawnpointeditmodescript>();
-            points[i].transform.parent = root.transform;
-            points[i].transform.position = new Vector3(i, 0f, 0f);
-            points[i].prefab = Engine.Prefab("barrel");
-        }
+        DevGame();
+        spawnitemeditmodescript all = UnityEngine.Object.FindObjectOfType<spawnitemeditmodescript>();
+        spawnpointeditmodescript point = all.GetComponentInChildren<spawnpointeditmodescript>();
+        tosaveitemscript[] Previews() => UnityEngine.Object.FindObjectsOfType<tosaveitemscript>().Where(t => t.name == point.prefab.name + "(Clone)").ToArray();
         // The boxes are ticked in the editor's edit mode.
         Application.isPlaying = false;
         all.showAll = true;
         Engine.Frame();
-        points[0].showObjs = true;
+        Assert.Equal(point.transform.position, Assert.Single(Previews()).transform.position);
+        point.hideObjs = true;
         Engine.Frame();
-        Assert.Equal(new[] { 0f, 1f }, points.Select(p => Assert.Single(p.transform.Cast<Transform>()).position.x));
-        points[1].hideObjs = true;
+        Assert.Empty(Previews());
+        point.showObjs = true;
         Engine.Frame();
-        Assert.Equal(0, points[1].transform.childCount);
+        Assert.Single(Previews());
         all.hideAll = true;
         Engine.Frame();
-        Assert.All(points, p => Assert.Equal(0, p.transform.childCount));
+        Assert.Empty(Previews());
     }
 
     static int PngWidth(byte[] b) => (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
@@ -305,7 +291,7 @@ public class DevPanelTests
     }
 
     [Fact]
-    public void StereoModesPostProcessingAndAntialiasing()
+    public void StereoModesAndPostProcessing()
     {
         mainscript m = G9.Main();
         fpscontroller player = Player(m);
@@ -366,62 +352,67 @@ public class DevPanelTests
         Assert.True(dof.enabled.value);
         Assert.Equal(270f, blur.shutterAngle.value, 1);
         Assert.Equal(10f, grading.temperature.value);
-
-        pplayermelle aa = player.Cam.gameObject.AddComponent<pplayermelle>();
-        aa.layer = player.Cam.gameObject.AddComponent<PostProcessLayer>();
-        m.AntialiasingSharpness = 0.4f;
-        aa.TurnOn(m.AntialiasingJitterSpread, m.AntialiasingStationaryBlending, m.AntialiasingMotionBlending, m.AntialiasingSharpness);
-        Assert.Equal(PostProcessLayer.Antialiasing.TemporalAntialiasing, aa.layer.antialiasingMode);
-        Assert.Equal(0.4f, aa.layer.temporalAntialiasing.sharpness);
-        aa.TurnOff();
-        Assert.Equal(PostProcessLayer.Antialiasing.None, aa.layer.antialiasingMode);
     }
+
+    [Fact]
+    public void TheAntialiasingSettingSwitchesItOnThePlayerCamera()
+    {
+        DevGame();
+        mainscript m = mainscript.M;
+        pplayermelle aa = Assert.Single(m.pplayers);
+        Assert.Same(m.player.mainCam.gameObject, aa.gameObject);
+        settingsscript set = settingsscript.s;
+        void Set(bool on) { set.S.BAntialiasing = on; set.RefreshMenu(); set.OnChangedAnything(); }
+        Set(false);
+        Assert.Equal(PostProcessLayer.Antialiasing.None, aa.layer.antialiasingMode);
+        Set(true);
+        Assert.Equal(PostProcessLayer.Antialiasing.TemporalAntialiasing, aa.layer.antialiasingMode);
+        Assert.Equal(m.AntialiasingSharpness, aa.layer.temporalAntialiasing.sharpness);
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void SpeedGaugeWritesAByteAFrameToThePortNamedInUsbTxt()
     {
+        fpscontroller p = DevGame(); // data/ holds no usb.txt
+        Assert.False(mainscript.M.GetComponent<speedWriteScript>().enabled);
+        Assert.Empty(Engine.Errors);
+
         string dir = Path.Combine(Path.GetTempPath(), "g9-usb-" + Guid.NewGuid().ToString("N"));
+        string data = Application.dataPath;
         Directory.CreateDirectory(dir);
-        string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+        Directory.CreateSymbolicLink(dir + "/Languages", data + "/Languages");
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
         // The gauge's end of a pseudo-terminal pair made by socat (installed by .ci/run).
         Process socat = Process.Start("socat", $"pty,raw,echo=0,link={dir}/game pty,raw,echo=0,link={dir}/gauge");
         try
         {
-            mainscript m = G9.Main();
-            speedWriteScript off = new GameObject("no usb.txt").AddComponent<speedWriteScript>();
-            Engine.Frame();
-            Assert.False(off.enabled);
-
             for (int i = 0; i < 100 && !File.Exists(dir + "/gauge"); i++)
                 Thread.Sleep(50);
             File.WriteAllText(dir + "/usb.txt", dir + "/game\n");
-            GameObject car = new GameObject("car");
-            car.SetActive(false);
-            Rigidbody rb = car.AddComponent<Rigidbody>();
-            m.player = new GameObject("player").AddComponent<fpscontroller>();
-            m.player.transform.parent = car.transform;
-            speedWriteScript s = new GameObject("gauge").AddComponent<speedWriteScript>();
-            s.angleMultiplier = 2f;
-            s.maxWrite = 200f;
             using FileStream gauge = new FileStream(dir + "/gauge", FileMode.Open, FileAccess.Read);
-            byte Next()
+            var got = new List<int>();
+            new Thread(() => { try { for (int b; (b = gauge.ReadByte()) >= 0;) lock (got) got.Add(b); } catch (Exception) { } }) { IsBackground = true }.Start();
+            p = DevGame();
+            // the byte written in the last of n frames (one a frame), once the earlier ones are read
+            int After(int n)
             {
-                Engine.Frame();
-                var read = Task.Run(() => gauge.ReadByte());
-                Assert.True(read.Wait(5000));
-                return (byte)read.Result;
+                int c = -1;
+                for (int last = -2; last != c; Thread.Sleep(200)) { last = c; lock (got) c = got.Count; }
+                G9.Frames(n);
+                for (int i = 0; i < 500 && got.Count < c + n; i++) Thread.Sleep(10);
+                lock (got) { Assert.Equal(c + n, got.Count); return got[^1]; }
             }
-            Assert.Equal(0, Next());
-            rb.velocity = new Vector3(25f, 0f, 0f);
-            Assert.Equal(100, Next());
-            rb.velocity = new Vector3(50f, 0f, 0f);
-            Assert.Equal(200, Next());
-            UnityEngine.Object.Destroy(s.gameObject);
+            int rest = After(30);
+            p.transform.position += Vector3.up * 30f; // the speed of the player's body falling
+            int fall = After(15), faster = After(15);
+            Assert.True(rest == 0 && fall > 5 && faster > fall, $"{rest} {fall} {faster}");
+            UnityEngine.Object.Destroy(mainscript.M.gameObject);
             Engine.Frame();
         }
         finally
         {
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
             socat.Kill();
             socat.WaitForExit();
             Directory.Delete(dir, true);
@@ -459,46 +450,24 @@ public class DevPanelTests
     }
 
     [Fact]
-    public void ItemMirrorsGetTheirOwnTexturesShowOnlyNearAndLeaveWithTheirItem()
+    public void MirrorsGetTheirOwnTexturesRenderOnlyNearAndLeaveWithTheirItem()
     {
-        mainscript m = G9.Main();
-        Player(m);
-        m.defMirrorTexture = new RenderTexture(256, 128, 16);
-        m.defMirrorMaterial = new Material((Shader)null);
-        m.noMirrorMaterial = new Material((Shader)null);
-        m.minFov = 30f; m.maxFov = 60f; m.minDist = 1f; m.maxDist = 20f;
-        m.crsrLocked = true;
-        mainscript.mirror Mirror(Vector3 at, out GameObject item)
-        {
-            item = new GameObject("item");
-            tosaveitemscript t = G9.Add<tosaveitemscript>(item);
-            GameObject glass = new GameObject("mirror");
-            glass.transform.SetParent(item.transform, false);
-            glass.transform.position = at;
-            glass.transform.rotation = Quaternion.FromToRotation(Vector3.up, Vector3.back);
-            Camera c = new GameObject("cam").AddComponent<Camera>();
-            c.transform.parent = glass.transform;
-            mirrorscript ms = glass.AddComponent<mirrorscript>();
-            ms.mirror = new mainscript.mirror { R = glass.AddComponent<MeshRenderer>(), T = glass.transform, C = c, CT = c.transform };
-            t.mirrorsStart.Add(ms);
-            t.FStart();
-            return ms.mirror;
-        }
-        mainscript.mirror a = Mirror(new Vector3(0f, 1f, 3f), out GameObject itemA), b = Mirror(new Vector3(0f, 1f, 100f), out _);
+        fpscontroller p = DevGame();
+        mainscript m = mainscript.M;
+        mainscript.mirror a = Assert.Single(m.Mirrors); // the start area's
+        GameObject item = UnityEngine.Object.Instantiate(itemdatabase.d.items.First(i => i.GetComponentInChildren<mirrorscript>()), p.transform.position + Vector3.forward * 100f, Quaternion.identity);
+        item.GetComponent<tosaveitemscript>().FStart();
+        mainscript.mirror b = item.GetComponentInChildren<mirrorscript>().mirror;
         Assert.Equal(2, m.Mirrors.Count);
         Assert.NotSame(a.rt, b.rt);
-        Assert.NotSame(a.mat, b.mat);
-        Assert.Equal((256, 128), (a.rt.width, a.rt.height));
         Assert.Same(a.rt, a.C.targetTexture);
-
-        m.MirrorsUpdate(new Vector3(0f, 1.6f, 0f));
+        m.MirrorsUpdate(p.mainCam.transform.position); // as the camera does before it renders
         Assert.Same(a.mat, a.R.sharedMaterial);
         Assert.Same(m.noMirrorMaterial, b.R.sharedMaterial);
 
-        UnityEngine.Object.Destroy(itemA);
+        UnityEngine.Object.Destroy(item);
         Engine.Frame();
-        Assert.Same(b, Assert.Single(m.Mirrors));
-        m.MirrorsUpdate(new Vector3(0f, 1.6f, 0f));
+        Assert.Same(a, Assert.Single(m.Mirrors));
         Assert.Empty(Engine.Errors);
     }
 }

@@ -310,44 +310,36 @@ public class WorldTests
     {
         mainscript m = Game(7);
         Ready();
-        GameObject g = new GameObject("ambience");
-        g.SetActive(false);
-        soundplayscript sp = g.AddComponent<soundplayscript>();
-        sp.SSource = g.AddComponent<AudioSource>();
-        sp.nap = m.napszak;
-        sp.chance = 1f; sp.minTime = sp.maxTime = 1000f; sp.minVolume = sp.maxVolume = 1f;
-        sp.nappal = sp.este = true;
-        sp.maxLerpNappal = sp.maxLerpEste = 1f;
-        AudioClip day = AudioClip.Create("day", 10, 1, 44100, false), night = AudioClip.Create("night", 10, 1, 44100, false);
-        sp.clipsNappal = new List<AudioClip> { day };
-        sp.clipsEste = new List<AudioClip> { night };
-        Clock(m.napszak, 400f);
-        g.SetActive(true);
-        Frames(2);
-        Assert.Same(day, sp.SSource.clip);
-        sp.SSource.Stop();
-        sp.lastTime = -1000f;
-        Clock(m.napszak, 900f);
-        Assert.Same(night, sp.SSource.clip);
+        soundplayscript sp = GameObject.Find("StartArea").GetComponentInChildren<soundplayscript>();
+        AudioClip Heard(float t)
+        {
+            Clock(m.napszak, t);
+            sp.SSource.Stop();
+            sp.SSource.clip = null;
+            for (int i = 0; i < 50 && sp.SSource.clip == null; i++) { sp.lastTime = -1000f; Engine.Frame(); } // the wait is over
+            return sp.SSource.clip;
+        }
+        Assert.Same(sp.clipsNappal[0], Heard(400f));
+        Assert.Same(sp.clipsEste[0], Heard(900f));
 
-        GameObject f = new GameObject("flyer");
-        f.SetActive(false);
-        f.transform.position = m.player.transform.position + Vector3.up * 30f;
-        Rigidbody rb = f.AddComponent<Rigidbody>();
-        rb.useGravity = false;
-        randomFlyer fl = f.AddComponent<randomFlyer>();
-        fl.minTime = 1f; fl.maxTime = 2f; fl.minRange = 5f; fl.maxRange = 20f; fl.maxRangeFromStart = 25f;
-        fl.minSpeed = fl.maxSpeed = 5f; fl.velocityLerp = fl.rotLerp = 5f; fl.soundMinTime = fl.soundMaxTime = 1000f;
-        Vector3 start = f.transform.position;
-        f.SetActive(true);
+        // the buildings' flyer spawn (forced, as on Halloween)
+        buildingscript.RandomFlyerSpawn(true, false, m.player.transform.position, 20f, 0.3f, 5f, 15f);
+        randomFlyer[] f = UnityEngine.Object.FindObjectsOfType<randomFlyer>();
+        Assert.True(f.Length >= 5);
+        Vector3[] start = f.Select(x => x.transform.position).ToArray();
         float moved = 0f;
         for (int i = 0; i < 300; i++)
         {
             Engine.Frame();
-            moved = Mathf.Max(moved, (f.transform.position - start).magnitude);
-            Assert.True((f.transform.position - start).magnitude < 30f);
+            for (int j = 0; j < f.Length; j++)
+            {
+                float d = (f[j].transform.position - start[j]).magnitude;
+                Assert.True(d < f[j].maxRangeFromStart + 2f);
+                moved = Mathf.Max(moved, d);
+            }
         }
         Assert.True(moved > 3f);
+        Assert.Empty(Engine.Errors);
     }
 
     static Vector3 Vertex(TerrainGenerator.tile t, Vector3 near) => t.mesh.vertices.Select(x => t.g.transform.TransformPoint(x))
