@@ -14,7 +14,7 @@ public static partial class Scenes
         var d = main.GetComponent<itemdatabase>();
         var s = M.terrainGenerationSettings;
         var t = Object.FindObjectOfType<temporaryTurnOffGeneration>();
-        GameObject start = s.StartObjs[0].gameObject;
+        GameObject start = M.world.Find("StartArea").gameObject;
 
         // ambience: an emitter in the start area and on each building; the flyer the buildings spawn (on Halloween)
         Ambience(start);
@@ -32,7 +32,7 @@ public static partial class Scenes
         M.minFov = 30f; M.maxFov = 60f; M.minDist = 1f; M.maxDist = 20f;
         Register(d, Mirror(Prefab("mirror")));
         GameObject mirror = Mirror(Obj("Mirror", start, false));
-        mirror.transform.position = new Vector3(0f, 0f, 4f);
+        mirror.transform.localPosition = new Vector3(0f, 0f, 4f);
         mirror.GetComponent<tosaveitemscript>().manualStart = true;
         s.EnableAfterStart = (s.EnableAfterStart ?? new GameObject[0]).Append(mirror).ToArray();
 
@@ -41,18 +41,20 @@ public static partial class Scenes
         M.devOutlineColor = Color.white; M.devWeaponOutlineColor = Color.green; M.devNpcOutlineColor = Color.yellow; M.devBuriedOutlineColor = Color.gray;
         M.devOutlineWidth = M.devWeaponOutlineWidth = M.devNpcOutlineWidth = M.devBuriedOutlineWidth = 3f;
         foreach (GameObject g in d.items.Concat(d.buildings).Concat(new[] { t.AISPAWN.prefab, t.FEDOSPAWN.prefab }))
-            if (g.GetComponent<tosaveitemscript>())
-            {
-                var b = Beacon(g, g.GetComponent<buildingscript>() ? developerBaconScript.baconType.building : developerBaconScript.baconType.tower);
-                if (g.GetComponent<buildingscript>()) g.GetComponent<buildingscript>().bacon = b;
-            }
+        {
+            var bs = g.GetComponent<buildingscript>();
+            if (!g.GetComponent<tosaveitemscript>()) continue;
+            var b = Beacon(g, bs ? developerBaconScript.baconType.building : developerBaconScript.baconType.tower);
+            if (bs) bs.bacon = b;
+        }
         Beacon(start, developerBaconScript.baconType.building);
 
         // the spawn helpers: a set of spawn points showing item previews in the editor
         var points = Obj("SpawnPoints", start).Add<spawnitemeditmodescript>();
         Obj("SpawnPoint", points.gameObject).Add<spawnpointeditmodescript>().prefab = d.items[0];
 
-        // the player camera's antialiasing and the serial speed gauge
+        // the player camera's antialiasing and its mirror updates, and the serial speed gauge
+        p.mainCam.gameObject.Add<camscript>("pcam depth heathaze").updMirrors = true;
         var aa = p.mainCam.gameObject.Add<pplayermelle>();
         aa.layer = p.mainCam.gameObject.AddComponent<PostProcessLayer>();
         M.pplayers = new List<pplayermelle> { aa };

@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 14: developer panel, beacons, spawn helpers, screenshots, display modes and the serial gauge.
+// Issues 14 and 21: developer panel, beacons, spawn helpers, screenshots, display modes, mirrors and the serial gauge.
 public class DevPanelTests
 {
     static GameObject Off(string n)
@@ -461,9 +460,15 @@ public class DevPanelTests
         Assert.Equal(2, m.Mirrors.Count);
         Assert.NotSame(a.rt, b.rt);
         Assert.Same(a.rt, a.C.targetTexture);
-        m.MirrorsUpdate(p.mainCam.transform.position); // as the camera does before it renders
+        // the engine calls this before the player camera renders
+        void Render() => typeof(camscript).GetMethod("OnPreRender", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(p.mainCam.GetComponent<camscript>(), null);
+        Render();
         Assert.Same(a.mat, a.R.sharedMaterial);
         Assert.Same(m.noMirrorMaterial, b.R.sharedMaterial);
+        p.transform.position = b.T.position + b.T.up * 3f; // in front of the far one
+        Render();
+        Assert.Same(m.noMirrorMaterial, a.R.sharedMaterial);
+        Assert.Same(b.mat, b.R.sharedMaterial);
 
         UnityEngine.Object.Destroy(item);
         Engine.Frame();
