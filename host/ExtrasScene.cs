@@ -26,11 +26,11 @@ public static partial class Scenes
             bs.randomFlyerOffsetty = 20f; bs.randomFlyerVertical = 0.3f; bs.randomFlyerHorizontalMin = 5f; bs.randomFlyerHorizontalMax = 15f;
         }
         M.randomFlyerPrefab = Flyer();
-        Register(d, M.randomFlyerPrefab);
+        Register(M.randomFlyerPrefab);
 
         // a standing mirror: its prefab in the item table, one put in the start area when a new game starts
         M.minFov = 30f; M.maxFov = 60f; M.minDist = 1f; M.maxDist = 20f;
-        Register(d, Mirror(Prefab("mirror")));
+        Register(Mirror(Prefab("mirror")));
         GameObject mirror = Mirror(Obj("Mirror", start, false));
         mirror.transform.localPosition = new Vector3(0f, 0f, 4f);
         mirror.GetComponent<tosaveitemscript>().manualStart = true;
@@ -103,13 +103,6 @@ public static partial class Scenes
         ms.mirror.CT = ms.mirror.C.transform;
         save.mirrorsStart = new List<mirrorscript> { ms };
         return g;
-    }
-
-    /// <summary>Adds a saved prefab to the item table under its own id.</summary>
-    static void Register(itemdatabase d, GameObject g)
-    {
-        g.GetComponent<tosaveitemscript>().id = d.items.Length;
-        d.items = d.items.Append(g).ToArray();
     }
 
     /// <summary>A developer beacon: its name and coordinate labels, shown by the developer panel's switch.</summary>

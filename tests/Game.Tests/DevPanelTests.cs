@@ -192,14 +192,14 @@ public class DevPanelTests
     }
 
     [Fact]
-    public void DevBeaconsShowTheirLabelsInTheirColourAndSavedThingsGetOutlines()
+    public void DevBeaconsShowTheirLabelsInTheirColourAndSavedWeaponsGetOutlines()
     {
         DevGame();
         mainscript m = mainscript.M;
         Press(KeyCode.Escape);
         m.menu.TBabfozelek.isOn = true;
         G9.Frames(2);
-        GameObject item = UnityEngine.Object.Instantiate(itemdatabase.d.items[0]);
+        GameObject item = UnityEngine.Object.Instantiate(itemdatabase.d.items.First(g => g.GetComponent<weaponscript>()));
         item.GetComponent<tosaveitemscript>().FStart();
         Engine.Frame();
         developerBaconScript area = GameObject.Find("StartArea").transform.Find("DevBeacon").GetComponent<developerBaconScript>();
@@ -212,7 +212,7 @@ public class DevPanelTests
         Assert.NotEqual(area.textName.color, own.textName.color);
         Outline o = item.GetComponent<Outline>();
         Assert.True(o.enabled);
-        Assert.Equal((m.devOutlineColor, m.devOutlineWidth), (o.OutlineColor, o.OutlineWidth));
+        Assert.Equal((m.devWeaponOutlineColor, m.devWeaponOutlineWidth), (o.OutlineColor, o.OutlineWidth));
         Tog(panel.TogDevBacon, false, panel.ChDevBacon);
         Assert.False(area.g[0].activeSelf || own.g[0].activeSelf || o.enabled);
         Assert.Empty(Engine.Errors);
