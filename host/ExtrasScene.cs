@@ -16,15 +16,9 @@ public static partial class Scenes
         var t = Object.FindObjectOfType<temporaryTurnOffGeneration>();
         GameObject start = M.world.Find("StartArea").gameObject;
 
-        // ambience: an emitter in the start area and on each building; the flyer the buildings spawn (on Halloween)
+        // ambience: an emitter in the start area and on each building; the flyer a building spawns (forced or on Halloween)
         Ambience(start);
-        foreach (GameObject b in d.buildings)
-        {
-            Ambience(b);
-            var bs = b.GetComponent<buildingscript>();
-            bs.randomFlyerOnHalloween = true;
-            bs.randomFlyerOffsetty = 20f; bs.randomFlyerVertical = 0.3f; bs.randomFlyerHorizontalMin = 5f; bs.randomFlyerHorizontalMax = 15f;
-        }
+        foreach (GameObject b in d.buildings) Ambience(b);
         M.randomFlyerPrefab = Flyer();
         Register(M.randomFlyerPrefab);
 

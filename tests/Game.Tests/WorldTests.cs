@@ -322,7 +322,7 @@ public class WorldTests
         Assert.Same(sp.clipsNappal[0], Heard(400f));
         Assert.Same(sp.clipsEste[0], Heard(900f));
 
-        // the buildings' flyer spawn (forced, as on Halloween)
+        // a building's flyer spawn (forced, as on Halloween)
         buildingscript.RandomFlyerSpawn(true, false, m.player.transform.position, 20f, 0.3f, 5f, 15f);
         randomFlyer[] f = UnityEngine.Object.FindObjectsOfType<randomFlyer>();
         Assert.True(f.Length >= 5);
