@@ -30,6 +30,7 @@ public static partial class Scenes
         M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1;
         M.showcrosshair2 = true;
         M.pourSpeed = 10f; M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
+        M.autoShiftMinTime = 0.5f; M.autoShiftStopSpeed = 1f;
         M.fluids = Fluids();
         M.conditionmaterials = new List<mainscript.conditionmaterial> { new mainscript.conditionmaterial { tipus = "metal", colors = new List<Color> { Color.white, Color.red, Color.blue } } };
         M.scanLayer = M.mountLayerMask = ~(1 << PlayerLayer); M.defScanRadius = 0.5f;
@@ -196,6 +197,7 @@ public static partial class Scenes
         GameObject cam = Obj("MainCamera", p.CamParent.gameObject);
         cam.tag = "MainCamera";
         p.Cam = p.mainCam = cam.AddComponent<Camera>();
+        p.ghostHead = At("GhostHead", cam, 0f);
         p.TpickedUpPos = At("TpickedUpPos", cam, 0f); p.TpickedUpPos.localPosition = new Vector3(0f, 0f, 1.2f);
         p.RH = At("RH", cam, -0.3f); p.RH.localPosition = new Vector3(0.3f, -0.3f, 0.5f);
         cam.AddComponent<AudioListener>();

@@ -131,8 +131,7 @@ public class ItemTests
 
         part.state = 4;
         drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
-        // used with the camera as its head: the player's ghostHead (fpscontroller passes it) stays at the feet
-        for (int i = 0; i < 10; i++) { brush.Use(p.Cam.transform, p.Th, p.Cam.transform); Frames(1); }
+        for (int i = 0; i < 10; i++) { brush.Use(p.ghostHead, p.Th, p.Cam.transform); Frames(1); }
         Assert.InRange(part.state, 0, 3);
         Assert.True(brush.ownCondition.state > 0);
     }

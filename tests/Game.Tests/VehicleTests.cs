@@ -226,7 +226,6 @@ public class VehicleTests
     {
         carscript car = Game();
         settingsscript.s.S.BAutoShift = true;
-        mainscript.M.autoShiftStopSpeed = 1f; // the game scene leaves it at 0
         GetIn(car);
         Press(IN.ignition);
         Key(IN.throttle, true);
@@ -234,16 +233,21 @@ public class VehicleTests
         Assert.Equal(1, car.gear);
         car.Engine.rpm = car.Engine.maxRpm * 0.99f;
         Engine.Frame();
+        Assert.Equal(1, car.gear); // a shift waits autoShiftMinTime after the last
+        Frames(25);
+        car.Engine.rpm = car.Engine.maxRpm * 0.99f;
+        Engine.Frame();
         Assert.Equal(2, car.gear);
         Key(IN.throttle, false);
+        Frames(25);
         car.Engine.rpm = car.Engine.idleRpm;
-        Frames(2);
+        Engine.Frame();
         Assert.Equal(1, car.gear);
 
         // At a stop the brake pedal selects reverse, drives, and nothing brakes.
         car.RB.velocity = Vector3.zero;
         Key(IN.brake, true);
-        Frames(2);
+        Frames(27);
         Assert.Equal(-1, car.gear);
         Assert.True(car.wheels[2].W.motorTorque < 0f);
         Assert.Equal(0f, car.wheels[2].W.brakeTorque);
