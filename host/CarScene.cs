@@ -6,10 +6,10 @@ using static Build;
 
 public static partial class Scenes
 {
-    /// <summary>A start car, inactive until the start keeps it: one layout for every car type (its name, StartCar01.., tells the type).</summary>
-    static GameObject Car(string name, GameObject world)
+    /// <summary>A start car at the scene's root, inactive until the start keeps it: one layout for every car type (its name, StartCar01.., tells the type).</summary>
+    static GameObject Car(string name)
     {
-        GameObject g = Obj(name, world, false);
+        GameObject g = Obj(name, null, false);
         g.transform.position = new Vector3(5f, 1f, 5f);
         var c = g.Add<carscript>("interior");
         System.Enum.TryParse("car" + name.Substring(8).TrimEnd('S'), out c.carType);
@@ -19,6 +19,8 @@ public static partial class Scenes
         var body = g.AddComponent<BoxCollider>();
         body.center = new Vector3(0f, 0.45f, 0f); body.size = new Vector3(1.8f, 0.3f, 4f); // the floor, below the seat
         g.Add<massScript>().mass = 1000f;
+        var v = g.Add<visszarako>();
+        v.rb = true; v.RB = c.RB;
         c.gears = System.Array.ConvertAll(new[] { -3.5f, 0f, 3.5f, 2.2f, 1.5f, 1.1f }, r => new carscript.gearData { ratio = r });
         c.brakeForce = 3000f; c.handbrakeForce = 3000f; c.steerAngle = 30f;
 

@@ -374,11 +374,14 @@ public static partial class Scenes
         M.terrainManager = tm;
         s.terranGenerator.manager = tm; s.terranGenerator.settings = tm.settings = s; tm.generator = s.terranGenerator;
 
-        // the start area (moved onto the terrain with the player): the start cars, one per car type, the chosen one kept
+        // the start area (moved onto the terrain with the player); the start cars, one per car type, each set on the
+        // ground, the chosen one kept
         GameObject start = Obj("StartArea", world);
         s.StartObjs = new[] { start.transform }; s.StartObjsDonTMoveOnLoad = new[] { p.transform };
+        var cars = new List<Transform>();
         foreach (var f in typeof(TerrainGenerationSettings).GetFields())
-            if (f.Name.StartsWith("StartCar")) f.SetValue(s, Car(f.Name, start));
+            if (f.Name.StartsWith("StartCar")) { GameObject car = Car(f.Name); f.SetValue(s, car); cars.Add(car.transform); }
+        s.StartObjsFix = cars.ToArray();
 
         // the road, its buildings and the homesick homes
         var road = Obj("Road", roadWorld).Add<roadGenScript>("parent doublePos");

@@ -392,7 +392,8 @@ public class DevPanelTests
             using FileStream gauge = new FileStream(dir + "/gauge", FileMode.Open, FileAccess.Read);
             var got = new List<int>();
             new Thread(() => { try { for (int b; (b = gauge.ReadByte()) >= 0;) lock (got) got.Add(b); } catch (Exception) { } }) { IsBackground = true }.Start();
-            p = DevGame();
+            carscript car = VehicleTests.Game();
+            VehicleTests.GetIn(car);
             // the byte written in the last of n frames (one a frame), once the earlier ones are read
             int After(int n)
             {
@@ -403,9 +404,11 @@ public class DevPanelTests
                 lock (got) { Assert.Equal(c + n, got.Count); return got[^1]; }
             }
             int rest = After(30);
-            p.transform.position += Vector3.up * 30f; // the speed of the player's body falling
-            int fall = After(15), faster = After(15);
-            Assert.True(rest == 0 && fall > 5 && faster > fall, $"{rest} {fall} {faster}");
+            car.RB.velocity = car.transform.forward * 10f; // the speed of the start car the player sits in
+            int slow = After(1);
+            car.RB.velocity = car.transform.forward * 30f;
+            int fast = After(1);
+            Assert.True(rest < 3 && slow > 5 && fast > slow, $"{rest} {slow} {fast}");
             UnityEngine.Object.Destroy(mainscript.M.gameObject);
             Engine.Frame();
         }
