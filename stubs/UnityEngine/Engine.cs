@@ -65,6 +65,7 @@ namespace UnityEngine
             Each("Update");
             Resume(0);
             Each("LateUpdate");
+            try { ParticleSystem.Collide(); } catch (Exception e) { Debug.LogException(e); }
             Resume(2);
             for (int i = 0; i < destroyQueue.Count; i++)
                 if (destroyQueue[i].at <= Time.time) { DestroyNow(destroyQueue[i].o); destroyQueue.RemoveAt(i--); }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: ParticleSystem and its modules, held as data (no simulation; emitted particles live for the start lifetime).
+// Stand-in for the Unity engine: ParticleSystem and its modules, held as data (no simulation; emitted particles live for the start lifetime;
+// a system plays from the start, as with the engine's Play On Awake, and its stream collides along a ray).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,8 +11,13 @@ namespace UnityEngine
 
     public static class ParticlePhysicsExtensions
     {
-        // No particles are simulated, so none collide.
-        public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, List<ParticleCollisionEvent> collisionEvents) { collisionEvents.Clear(); return 0; }
+        // The system's collisions of this frame with go's colliders.
+        public static int GetCollisionEvents(this ParticleSystem ps, GameObject go, List<ParticleCollisionEvent> collisionEvents)
+        {
+            collisionEvents.Clear();
+            foreach (var (g, e) in ps.hits) if (g == go) collisionEvents.Add(e);
+            return collisionEvents.Count;
+        }
     }
 
     public class ParticleSystem : Component
@@ -66,11 +72,12 @@ namespace UnityEngine
         MinMaxCurve startSpeed = 5f, startLifetime = 5f, rateOverTime = 10f, rateOverDistance, bounce = 1f, dampen;
         MinMaxGradient startColor = Color.white;
         float simulationSpeed = 1f, duration = 5f, shapeRadius = 1f, startAt, pausedAt;
-        bool loop = true, emissionEnabled = true, playing, stopping;
+        bool loop = true, emissionEnabled = true, playing = true, stopping;
         Vector3 shapeRotation;
         Transform customSpace;
         List<Component> triggerColliders = new List<Component>();
         List<float> born = new List<float>();
+        internal List<(GameObject, ParticleCollisionEvent)> hits = new List<(GameObject, ParticleCollisionEvent)>();
 
         public MainModule main => new MainModule { p = this };
         public EmissionModule emission => new EmissionModule { p = this };
@@ -108,5 +115,22 @@ namespace UnityEngine
         public void Clear(bool withChildren = true) => born.Clear();
         public bool IsAlive(bool withChildren = true) => isPlaying || particleCount > 0;
         public void Emit(int count) { for (int i = 0; i < count; i++) born.Add(Time.time); }
+
+        // Each frame a system that is emitting sends its stream along a ray (its shape's forward, as far as a particle flies in its
+        // lifetime); the first solid collider met gets OnParticleCollision with the system's object and the system's object with the collider's.
+        internal static void Collide()
+        {
+            foreach (var ps in Object.FindObjectsOfType<ParticleSystem>())
+            {
+                ps.hits.Clear();
+                if (!ps.playing || ps.stopping || !ps.emissionEnabled || ps.rateOverTime.constant <= 0f && ps.rateOverDistance.constant <= 0f || ps.startSpeed.constant <= 0f) continue;
+                Vector3 d = ps.transform.rotation * Quaternion.Euler(ps.shapeRotation) * Vector3.forward;
+                if (!Physics.Raycast(ps.transform.position, d, out RaycastHit h, ps.startSpeed.constant * ps.startLifetime.constant, Physics.AllLayers, QueryTriggerInteraction.Ignore)) continue;
+                GameObject g = h.collider.gameObject;
+                ps.hits.Add((g, new ParticleCollisionEvent { intersection = h.point }));
+                Engine.Send(ps.gameObject, "OnParticleCollision", g);
+                Engine.Send(g, "OnParticleCollision", ps.gameObject);
+            }
+        }
     }
 }
