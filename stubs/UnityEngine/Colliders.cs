@@ -424,7 +424,8 @@ namespace UnityEngine
     }
 
     // Ground contact is a ray down the suspension; a grounded wheel pushes its body along its steered forward by motor torque
-    // over radius and brakes the body's motion along it by brake torque over radius; rpm follows the body's speed.
+    // over radius, brakes the body's motion along it by brake torque over radius and holds the body from sliding sideways
+    // (the body does not yaw, so steering turns only the push); rpm follows the body's speed.
     public class WheelCollider : RoundCollider
     {
         public Vector3 center;
@@ -460,13 +461,13 @@ namespace UnityEngine
             quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Quaternion.Euler(spin, 0f, 0f);
         }
         Vector3 Forward => transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Vector3.forward;
-        // The change this wheel makes to its body's velocity over dt: the motor's push, then the brake's pull toward no motion along the wheel (never past it).
+        // The body's velocity after this wheel's dt: no sideways slide, the motor's push, then the brake's pull toward no motion along the wheel (never past it).
         internal Vector3 Drive(Rigidbody rb, Vector3 v, float dt)
         {
             if (!isGrounded) return v;
-            Vector3 fwd = Forward;
+            Vector3 fwd = Forward, side = transform.right;
             float r = Mathf.Max(WorldRadius, 1e-4f), m = Mathf.Max(rb.mass, 1e-7f);
-            v += fwd * (motorTorque / r / m * dt);
+            v += fwd * (motorTorque / r / m * dt) - side * Vector3.Dot(v, side);
             float along = Vector3.Dot(v, fwd), b = Mathf.Abs(brakeTorque) / r / m * dt;
             return v - fwd * Mathf.Clamp(along, -b, b);
         }
