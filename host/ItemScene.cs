@@ -14,13 +14,14 @@ public static partial class Scenes
     static void ItemTables(itemdatabase d)
     {
         db = d;
-        d.GetComponent<mainscript>().repairValueIncrease = 1f; // the brush's repair rate
+        var M = d.GetComponent<mainscript>();
+        M.repairValueIncrease = 1f; M.rotSens = 1f; // the brush's repair rate, the lever's mouse sensitivity
         d.items = new GameObject[0];
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
-            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate() })
+            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate(),
+            Pistol(), AirGun(), Pellets() })
             Register(g);
         d.buildings = new[] { Building("building0") };
-        d.buildings[0].GetComponent<tosaveitemscript>().category = 1;
         var loot = Obj("lootspot", d.buildings[0]).Add<newRandomStuffSpawnScript>();
         loot.transform.localPosition = new Vector3(0f, 1f, 0f);
         loot.itemCategory = "loot"; loot.chanceToSpawn = 1f;
@@ -47,7 +48,9 @@ public static partial class Scenes
         g.AddComponent<BoxCollider>().size = Vector3.one * size;
         g.AddComponent<Rigidbody>();
         Saved(g);
-        g.Add<pickupable>("disableThisWhenStored parentBeforeMount").canInventory = true;
+        var p = g.Add<pickupable>("disableThisWhenStored parentBeforeMount");
+        p.canInventory = true;
+        p.cols = new[] { g.Add<layerScript>() };
         g.Add<massScript>().mass = mass;
         g.Add<visszarako>().rb = true;
         return g;
@@ -63,6 +66,7 @@ public static partial class Scenes
         p.tipus = new[] { "part" };
         var c = g.Add<partconditionscript>();
         c.tipus = new[] { "metal" };
+        c.R = new Renderer[] { g.AddComponent<MeshRenderer>() };
         T(g).partconditions = new[] { c };
         return g;
     }
@@ -90,9 +94,9 @@ public static partial class Scenes
     /// <summary>A spray can: a litre of paint and its colour.</summary>
     static GameObject SprayCan()
     {
-        GameObject g = Item("spraycan", 1f, 0.3f);
+        GameObject g = Item("spraycan", 1f, 0.2f);
         var hold = g.GetComponent<pickupable>();
-        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.4f);
+        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.6f);
         var s = g.Add<sprayscript>();
         var a = s.ammo = g.Add<ammoscript>("w");
         a.floatOrInt = true; a.max = a.ammoRmin = a.ammoRmax = 1f; a.tipus = mainscript.ammoType.paint;
@@ -150,7 +154,7 @@ public static partial class Scenes
         var cap = Obj("cap", g).Add<tankcapscript>("player buildingid");
         cap.transform.localPosition = new Vector3(0f, 0.3f, 0f);
         cap.col = cap.gameObject.AddComponent<SphereCollider>();
-        cap.col.isTrigger = true;
+        cap.col.isTrigger = true; ((SphereCollider)cap.col).radius = 0.1f;
         cap.Tank = tank;
         cap.valve = 0f; cap.canToggle = true; cap.flowA = 1f; cap.radius = 0.05f; cap.maxRate = 10f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
         T(g).tanks = new[] { tank };
@@ -201,12 +205,12 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>Canned food in three portions of 10 food.</summary>
+    /// <summary>Canned food in three portions of 10 food (the values are the whole can's).</summary>
     static GameObject CannedFood()
     {
         GameObject g = Item("cannedfood", 1f, 0.3f);
         var e = g.Add<ediblescript>("ember");
-        e.foodValue = 10f; e.waterValue = 2f; e.eatSpeed = 1f;
+        e.foodValue = 30f; e.waterValue = 6f; e.eatSpeed = 1f;
         e.parts = new[] { Obj("portion0", g), Obj("portion1", g), Obj("portion2", g) };
         return g;
     }
@@ -222,7 +226,9 @@ public static partial class Scenes
     /// <summary>A magazine gun holding 30 rounds, loaded with 10.</summary>
     static GameObject Gun()
     {
-        GameObject g = Item("gun", 3f, 0.4f);
+        GameObject g = Item("gun", 3f, 0.2f);
+        var hold = g.GetComponent<pickupable>();
+        hold.canHoldRightHand = true; hold.RHP = new Vector3(0f, 0f, 0.6f);
         var w = g.Add<weaponscript>("bbgun revolver");
         var a = w.ammo = g.Add<ammoscript>();
         a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
@@ -246,6 +252,38 @@ public static partial class Scenes
         GameObject g = Item("ammobox", 1f, 0.3f);
         var a = g.Add<ammoscript>("w");
         a.tipus = mainscript.ammoType.geppityu; a.max = 100f; a.ammoRmin = a.ammoRmax = 60f;
+        return g;
+    }
+
+    /// <summary>A six-round pistol taking the ammo box's rounds.</summary>
+    static GameObject Pistol()
+    {
+        GameObject g = Item("pistol", 1f, 0.3f);
+        var w = g.Add<weaponscript>("bbgun revolver geppityu");
+        var a = w.ammo = g.Add<ammoscript>();
+        a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 6f;
+        w.force = 10f; w.volume = 1f;
+        return g;
+    }
+
+    /// <summary>A break-action air gun taking one pellet, pumped by opening and closing it.</summary>
+    static GameObject AirGun()
+    {
+        GameObject g = Item("airgun", 2f, 0.4f);
+        var w = g.Add<weaponscript>("revolver geppityu");
+        var a = w.ammo = g.Add<ammoscript>();
+        a.w = w; a.tipus = mainscript.ammoType.bbgun; a.max = 1f;
+        w.letorhetocso = true; w.force = 2f; w.volume = 1f;
+        w.bbgun = g.Add<bbgunscript>();
+        w.bbgun.powerGain = 2; w.bbgun.maxPower = 4; w.bbgun.ammoGain = 1;
+        return g;
+    }
+
+    static GameObject Pellets()
+    {
+        GameObject g = Item("pellets", 0.2f, 0.2f);
+        var a = g.Add<ammoscript>("w");
+        a.tipus = mainscript.ammoType.bbgun; a.max = 100f; a.ammoRmin = a.ammoRmax = 50f;
         return g;
     }
 
@@ -298,7 +336,10 @@ public static partial class Scenes
         g.Add<visszarako>().rb = true;
         ai.head = At("head", g, 1.5f);
         ai.target = At("target", g, 0f);
-        ai.sensU = ai.sensH = ai.sensD = ai.sensG = ai.sensCanGetUp = Obj("sens", g).Add<sens>("T");
+        ai.sensH = ai.sensG = ai.sensCanGetUp = Obj("sens", g).Add<sens>("T");
+        ai.sensU = ai.sensD = At("reach", g, 1f).gameObject.Add<sens>("T");
+        var reach = ai.sensU.gameObject.AddComponent<SphereCollider>();
+        reach.isTrigger = true; reach.radius = 0.5f; reach.center = new Vector3(0f, 0f, 0.4f);
         ai.anim = g.Add<newAiAnim>();
         ai.colDuck = ai.colStand = Obj("colTemplate", g).AddComponent<CapsuleCollider>();
         ai.colDuck.height = 1.8f; ai.colDuck.radius = 0.3f; ai.colDuck.center = ai.col.center;
@@ -316,21 +357,17 @@ public static partial class Scenes
         foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23;
         ai.lm = ~0;
         ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
-        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 0.8f; ai.velocityChange = 5f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
+        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
         ai.duckDebounceSpeedUp = 5f; ai.duckDebounceSpeedDown = 1f; ai.damage = 20f; ai.headRotLimit = 60f;
         ai.avoidRayX = ai.avoidRayY = 1; ai.avoidRayVertical = 2f; ai.avoidRayRange = 3f; ai.rayAttackDistRange = 2f;
         ai.startPatrolTimeMin = ai.startPatrolTimeMax = 100f;
         return g;
     }
 
-    /// <summary>The crate the developer panel spawns, in the item table.</summary>
+    /// <summary>The crate the developer panel spawns, a loose item in the item table.</summary>
     static void DevCrate(kaposztaleves dev)
     {
-        GameObject crate = Prefab("devcrate");
-        crate.AddComponent<BoxCollider>();
-        crate.AddComponent<Rigidbody>();
-        Saved(crate);
-        crate.Add<visszarako>().rb = true;
+        GameObject crate = Item("devcrate", 20f);
         crate.Add<partconditionscript>();
         crate.Add<cheatedStuff>();
         Register(crate);

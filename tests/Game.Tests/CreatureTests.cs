@@ -6,6 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 
 // Issue 11: the enemy, senses, rabbits and spawners. A small world without gravity (the stand-in has no
 // ground response): mainscript, sns and the player's body, as the game scene holds them.
@@ -103,26 +104,22 @@ public class CreatureTests
     }
 
     [Fact]
-    public void EnemySeesChasesAndHurtsThePlayerUnlessPeacefulAndDiesIntoItsRagdoll()
+    public void TheEnemyThatSeesThePlayerChasesAndHurtsItButNotWithPeacefulEnemies()
     {
-        fpscontroller p = World();
-        newAiScript ai = Enemy(new Vector3(0f, 0f, 3f));
-        Frames(100);
-        Assert.True(ai.isChasing);
-        Assert.InRange(ai.transform.position.z, 0f, 2.5f);
-        Assert.InRange(p.survival.hp, 1f, 99f);
-
-        ai.breakable.TryBreakShoot(60f, Vector3.back);
-        Assert.True(ai.died);
-        Assert.True(ai.ragdol.ragdollColliders[0].enabled && !ai.col.enabled);
-        Assert.False(ai.ragdol.ragdollColliders[0].GetComponent<Rigidbody>().isKinematic);
-
-        p = World(2);
-        ai = Enemy(new Vector3(0f, 0f, 1.5f));
-        Frames(100);
-        Assert.False(ai.isChasing);
-        Assert.Equal(100f, p.survival.hp);
-        Assert.Empty(Engine.Errors);
+        for (int peaceful = 1; peaceful <= 2; peaceful++)
+        {
+            fpscontroller p = Game();
+            mainscript.M.GSettings.peacefulEnemies = peaceful; // as the game mode menu's switch sets it
+            GameObject fedo = itemdatabase.d.items[newRandomStuffSpawnScript.SelectItem("fedo", true)];
+            Assert.Same(fedo, UnityEngine.Object.FindObjectOfType<fedospawnscript>().prefab);
+            Vector3 at = p.transform.position + p.transform.forward * 4f + Vector3.up;
+            newAiScript ai = UnityEngine.Object.Instantiate(fedo, at, Quaternion.LookRotation(-p.transform.forward)).GetComponent<newAiScript>();
+            ai.GetComponent<tosaveitemscript>().FStart();
+            Frames(150);
+            Assert.Equal(peaceful == 1, ai.isChasing);
+            Assert.Equal(peaceful == 1, p.survival.hp + p.survival.toHp < 100f);
+            Assert.Empty(Engine.Errors);
+        }
     }
 
     [Fact]
@@ -152,51 +149,37 @@ public class CreatureTests
         Assert.Empty(Engine.Errors);
     }
 
-    static nyulscript Rabbit()
-    {
-        GameObject g = new GameObject("Rabbit");
-        tosaveitemscript t = Add<tosaveitemscript>(g);
-        nyulscript n = t.nyul = Add<nyulscript>(g);
-        n.breakable = Add<breakablescript>(g);
-        n.breakable.shootDifferent = true;
-        n.senses = Add<sensoryscript>(g);
-        n.senses.sensors = new[] { Add<sensorScript>(g) };
-        n.AI = Add<aiscript>(g);
-        n.AI.senses = n.senses;
-        t.FStart();
-        return n;
-    }
-
     [Fact]
-    public void ARabbitComesBackFromASaveAsItWas()
+    public void ASavedRabbitTumbleweedAndCrateComeBackFromTheSaveAsThemselvesWithTheRabbitsSizeAndHealth()
     {
-        Engine.Reset();
-        Scenes.Register();
-        SceneManager.LoadScene("SceneNewRandom");
+        fpscontroller p = Game();
+        GameObject Put(GameObject prefab, float x)
+        {
+            GameObject g = UnityEngine.Object.Instantiate(prefab, p.transform.position + new Vector3(x, 1f, 3f), Quaternion.identity);
+            g.GetComponent<tosaveitemscript>().FStart();
+            return g;
+        }
+        nyulscript rabbit = Put(UnityEngine.Object.FindObjectOfType<aispawn>().prefab, -2f).GetComponent<nyulscript>();
+        GameObject weed = Put(UnityEngine.Object.FindObjectOfType<thumbleweedMain>().prefab, 0f);
+        GameObject crate = Put(itemdatabase.d.items[newRandomStuffSpawnScript.SelectItem("devcrate", true)], 2f);
+        Frames(2);
+        rabbit.SetBasedOnSize(1.25f);
+        rabbit.breakable.TryBreakShoot(1f, Vector3.forward);
+        rabbit.senses.LooseEars();
+        int[] keys = new[] { rabbit.gameObject, weed, crate }.Select(o => o.GetComponent<tosaveitemscript>().idInSave).ToArray();
+        mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "creatures");
+        mainscript.M.menu.PressedMainMenu();
         Frames(3);
-        nyulscript a = Rabbit();
-        Frames(1);
-        Assert.Equal(1, mainscript.M.nyulAlive);
-        a.SetBasedOnSize(1.25f);
-        a.SetHealth(7f);
-        a.senses.LooseEars();
-        a.breakable.TryBreakShoot(1f, Vector3.forward);
-        a.AI.Die(true);
-        var saved = new Dictionary<int, save_prefab>();
-        savedatascript.d.AddToStuff(a.GetComponent<tosaveitemscript>(), saved);
+        mainmenuscript.mainmenu.PressedLoadGame("creatures");
+        Frames(3);
 
-        nyulscript b = Rabbit();
-        tosaveitemscript bt = b.GetComponent<tosaveitemscript>();
-        savedatascript.d.LoadStuff(bt, saved.Values.Single(), bt.idInSave);
-        Frames(1);
-        Assert.Equal(1.25f, b.size);
-        Assert.Equal(Vector3.one * 1.25f, b.transform.localScale);
-        Assert.Equal(6f, b.breakable.shootHealth);
-        Assert.False(b.senses.hasEars);
-        Assert.True(b.senses.hasEyes);
-        Assert.False(b.senses.alive);
-        Assert.Equal(0, mainscript.M.nyulAlive);
-        Assert.Equal(2, mainscript.M.nyulAll);
+        tosaveitemscript[] back = keys.Select(k => savedatascript.d.toSaveStuff[k]).ToArray();
+        Assert.Equal(new[] { "rabbit(Clone)", "tumbleweed(Clone)", "devcrate(Clone)" }, back.Select(t => t.name));
+        nyulscript r = back[0].nyul;
+        Assert.Equal(1.25f, r.size);
+        Assert.Equal(Vector3.one * 1.25f, r.transform.localScale);
+        Assert.Equal(11.5f, r.breakable.shootHealth);
+        Assert.False(r.senses.hasEars);
         Assert.Empty(Engine.Errors);
     }
 

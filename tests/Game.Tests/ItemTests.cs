@@ -2,36 +2,39 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 
-// Issue 20: the item table's items in a new game, used through the bound keys and the game's own calls.
-public class ItemTests
+// The game scene played as a player plays it: the bound keys, the look, the items of the item table.
+public static class Play
 {
-    readonly fpscontroller p;
+    static fpscontroller p => mainscript.M.player;
 
-    public ItemTests()
+    /// <summary>A new game, with the player standing on the ground.</summary>
+    public static fpscontroller Game()
     {
         Engine.Reset();
         Scenes.Register();
         SceneManager.LoadScene("SceneNewRandom");
         Frames(2);
-        p = mainscript.M.player;
+        mainscript.M.player.useLayer &= ~(1 << mainscript.pickedUpLayer); // TODO: the scene's use ray should leave out the held item's layer
         for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
         Frames(25);
+        return p;
     }
 
-    static void Frames(int n)
+    public static void Frames(int n)
     {
         for (int i = 0; i < n; i++) Engine.Frame();
     }
 
-    static void Key(inputscript.IN k, bool held)
+    public static void Key(inputscript.IN k, bool held)
     {
         settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
         if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
         else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
     }
 
-    static void Press(inputscript.IN k, int frames = 1)
+    public static void Press(inputscript.IN k, int frames = 1)
     {
         Key(k, true);
         Frames(frames);
@@ -47,10 +50,10 @@ public class ItemTests
         return g;
     }
 
-    Vector3 Ahead(float d = 1.5f) => p.Cam.transform.position + p.Cam.transform.forward * d;
+    public static Vector3 Ahead(float d = 1.5f) => p.Cam.transform.position + p.Cam.transform.forward * d;
 
     /// <summary>Turns the body and tilts the head toward a point, as the mouse does.</summary>
-    void Look(Vector3 at)
+    public static void Look(Vector3 at)
     {
         Vector3 d = at - p.Cam.transform.position;
         p.transform.rotation = Quaternion.LookRotation(new Vector3(d.x, 0f, d.z));
@@ -58,10 +61,13 @@ public class ItemTests
         Frames(1);
     }
 
-    /// <summary>An item of the table put in front of the eyes and picked up with the key.</summary>
-    T Hold<T>(string name) where T : Component
+    /// <summary>An item of the table dropped in front of the player and picked up with the key.</summary>
+    public static T Hold<T>(string name) where T : Component => Take<T>(Spawn(name, Ahead()));
+
+    /// <summary>An item looked at and picked up with the key, once it has come to rest.</summary>
+    public static T Take<T>(GameObject g) where T : Component
     {
-        GameObject g = Spawn(name, Ahead());
+        Frames(40);
         Look(g.transform.position);
         Key(inputscript.IN.pickup, true);
         Frames(3);
@@ -70,12 +76,17 @@ public class ItemTests
         Assert.Same(g.GetComponent<pickupable>(), p.pickedUp);
         return g.GetComponent<T>();
     }
+}
+
+// Issue 20: the item table's items in a new game, used through the bound keys and the game's own calls.
+public class ItemTests
+{
+    readonly fpscontroller p = Game();
 
     [Fact]
     public void PartGoesIntoTheCratesSlotWithTheMountKeyAndOutAgainAndStorageLocksAnItemTillPickedUp()
     {
         settingsscript.s.S.IPhysicsLock = 1;
-        mainscript.M.mountLayerMask = ~0; // TODO i18
         GameObject crate = Spawn("slotcrate", Ahead(2f));
         GameObject can = Spawn("cannedfood", crate.transform.position + Vector3.up);
         Frames(100);
@@ -114,6 +125,10 @@ public class ItemTests
         Key(inputscript.IN.lmb, false);
         Assert.True(part.color.b > 0.9f && part.color.r < 0.1f);
         Assert.InRange(spray.ammo.GetAmmo(), 0.01f, 0.99f);
+        spray.ammo.SetFloatAmmo(0f);
+        Color painted = part.color;
+        Press(inputscript.IN.lmb, 10);
+        Assert.Equal(painted, part.color);
 
         part.state = 4;
         drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
@@ -121,5 +136,340 @@ public class ItemTests
         for (int i = 0; i < 10; i++) { brush.Use(p.Cam.transform, p.Th, p.Cam.transform); Frames(1); }
         Assert.InRange(part.state, 0, 3);
         Assert.True(brush.ownCondition.state > 0);
+    }
+
+    [Fact]
+    public void SignHangsOnTheHookAndComesOffAndTheHoseOnTheCanistersOpenCapDrainsIt()
+    {
+        attachTargetscript hook = Spawn("hook", Ahead(2f)).GetComponentInChildren<attachTargetscript>();
+        tankcapscript cap = Spawn("canister", Ahead(1.5f) + p.transform.right).GetComponentInChildren<tankcapscript>();
+        Frames(50);
+        attachablescript sign = Hold<attachablescript>("sign");
+        Look(hook.transform.position);
+        Press(inputscript.IN.mount);
+        Assert.True(sign.attached);
+        Assert.Contains(sign, hook.attachs);
+        Press(inputscript.IN.mount);
+        Assert.False(sign.attached);
+        Assert.Same(sign.GetComponent<pickupable>(), p.pickedUp);
+        Press(inputscript.IN.pickup);
+
+        Look(cap.transform.position);
+        Press(inputscript.IN.use);
+        Assert.True(cap.valve > 0f);
+        tubescript hose = Hold<tubescript>("hose");
+        Look(cap.transform.position);
+        Press(inputscript.IN.mount);
+        Assert.True(cap.tube);
+        Frames(20);
+        float full = cap.Tank.F.GetAmount();
+        for (int i = 0; i < 10; i++) { hose.JustDrain(1f); Frames(1); } // as the held hose does with the left button
+        Assert.True(hose.CanDrain());
+        Assert.True(cap.Tank.F.GetAmount() < full);
+    }
+
+    [Fact]
+    public void LeverMovesWithTheMouseWithinItsLimitsAndTheComputerConnectedToTheDisplayAndTurnedOnLightsIt()
+    {
+        usablescript lever = Spawn("lever", Ahead(1.5f)).GetComponent<usablescript>();
+        displayscript display = Spawn("display", Ahead(1.5f) + p.transform.right).GetComponent<displayscript>();
+        Frames(50);
+        Look(lever.transform.position);
+        Key(inputscript.IN.use, true);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)inputscript.IN.lookX].keys[0].inputAxis, -1f);
+        Frames(5);
+        float turned = lever.xRot;
+        Frames(200);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)inputscript.IN.lookX].keys[0].inputAxis, 0f);
+        Key(inputscript.IN.use, false);
+        Assert.InRange(turned, 1f, 89f);
+        Assert.Equal(90f, lever.xRot);
+        Assert.Equal(90f, lever.RT1.localEulerAngles.y, 1);
+
+        computerscript pc = Hold<computerscript>("computer");
+        Look(display.transform.position);
+        Press(inputscript.IN.use);
+        Assert.True(pc.connected);
+        Press(inputscript.IN.pickup);
+        Frames(30);
+        Look(pc.transform.position);
+        Press(inputscript.IN.reload);
+        Assert.True(pc.ON && display.ON);
+        Assert.Same(display.material, display.R.sharedMaterial);
+        Press(inputscript.IN.reload);
+        Assert.False(display.ON);
+        Assert.Same(display.OffMaterial, display.R.sharedMaterial);
+    }
+
+    [Fact]
+    public void TheBuildingsLootSpotAndOpenedLootBoxesSpawnItemsOfTheLootTableByTheirChances()
+    {
+        string[] loot = { "cannedfood(Clone)", "spraycan(Clone)", "glasses(Clone)", "ammobox(Clone)", "canister(Clone)" };
+        int n = savedatascript.d.toSaveStuff.Count;
+        GameObject house = Object.Instantiate(itemdatabase.d.buildings[0], Ahead(20f), Quaternion.identity);
+        house.GetComponent<buildingscript>().FStart(0); // as the road's building generation starts it
+        Frames(5);
+        Vector3 spot = house.GetComponentInChildren<newRandomStuffSpawnScript>().transform.position;
+        tosaveitemscript found = Assert.Single(savedatascript.d.toSaveStuff.Values.Skip(n));
+        Assert.Contains(found.name, loot);
+        Assert.True(Vector3.Distance(spot, found.transform.position) < 1f);
+
+        var names = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 40; i++)
+        {
+            spawnInBoxScript box = Spawn("lootbox", Ahead(3f)).GetComponent<spawnInBoxScript>();
+            n = savedatascript.d.toSaveStuff.Count;
+            box.Opened();
+            box.Opened();
+            names.AddRange(savedatascript.d.toSaveStuff.Values.Skip(n).Select(t => t.name));
+        }
+        Assert.All(names, x => Assert.Contains(x, loot));
+        Assert.Equal("cannedfood(Clone)", names.GroupBy(x => x).OrderByDescending(g => g.Count()).First().Key);
+        Assert.Equal(5, names.Distinct().Count());
+    }
+
+    [Fact]
+    public void EatingTheCannedFoodRaisesFoodByAPortionAndTheGlassesGoToTheirSlotAndOff()
+    {
+        survivalscript s = p.survival;
+        s.food = 50f;
+        ediblescript can = Hold<ediblescript>("cannedfood");
+        Press(inputscript.IN.lmb);
+        Frames(250);
+        Assert.Equal(60f, s.food, 1f);
+        Assert.Equal(1, can.index);
+        Assert.False(can.parts[0].activeSelf);
+
+        Press(inputscript.IN.pickup);
+        wearable glasses = Hold<wearable>("glasses");
+        Press(inputscript.IN.recenter);
+        Assert.Same(glasses.GetComponent<pickupable>(), p.weared[(int)EWearable.Glasses]);
+        Assert.Same(p.TWearablePos[(int)EWearable.Glasses], glasses.transform.parent);
+        Press(inputscript.IN.removesunglasses);
+        Assert.Null(p.weared[(int)EWearable.Glasses]);
+        Assert.Same(glasses.GetComponent<pickupable>(), p.pickedUp);
+    }
+
+    [Fact]
+    public void ASlotTakesOnlyAFittingPartOfASharedMainTypeACoverKeepsItInAndAFallingPartDropsWithItsColliders()
+    {
+        GameObject crate = Spawn("slotcrate", Ahead(3f));
+        partslotscript slot = crate.GetComponentInChildren<partslotscript>();
+        partscript part = Spawn("part", slot.transform.position + Vector3.right * 0.3f).GetComponent<partscript>();
+        partslotscript cover = Spawn("slotcrate", Ahead(3f) + Vector3.right * 3f).GetComponentInChildren<partslotscript>();
+        partscript lid = Spawn("part", cover.transform.position).GetComponent<partscript>();
+        Frames(2);
+        Assert.Same(slot, part.Scan());
+        slot.maintipus = new[] { "truck" };
+        part.maintipus = new[] { "bike" };
+        Assert.False(slot.CanCraft(part));
+        part.maintipus = new[] { "bike", "truck" };
+        Assert.True(slot.CanCraft(part));
+        slot.cantCraft = true;
+        Assert.Null(part.Scan());
+        slot.cantCraft = false;
+        slot.pick.pickedUp = true;
+        Assert.Null(part.Scan());
+        slot.pick.pickedUp = false;
+
+        // a part whose cover slot holds a part cannot go in nor come out; falling off it ignores the cover
+        cover.Craft(lid);
+        part.cover_CantCraftIfCovered = cover;
+        Assert.False(slot.CanCraft(part));
+        cover.part = null;
+        slot.Craft(part);
+        Frames(1);
+        Assert.Same(slot.transform, part.transform.parent);
+        Assert.Null(part.GetComponent<Rigidbody>());
+        Assert.False(part.GetComponent<Collider>().enabled);
+        Assert.Equal(30f, crate.GetComponent<massScript>().Mass());
+        cover.part = lid;
+        Assert.False(slot.UnCraft());
+        slot.DT = cover.transform;
+        Assert.True(slot.UnCraft(true));
+        Assert.True(part.p.dontMountTillPickup && part.GetComponent<Collider>().enabled);
+        Assert.Equal(cover.transform.position, part.transform.position);
+        Assert.NotNull(part.GetComponent<Rigidbody>());
+        Assert.Equal(20f, crate.GetComponent<massScript>().Mass());
+    }
+
+    [Fact]
+    public void ConditionKeepsASavedStateRollsAFreshOneAndRepairsAStepPerUnitOfWork()
+    {
+        partconditionscript saved = Spawn("part", Ahead(3f)).GetComponent<partconditionscript>();
+        partconditionscript fresh = Object.Instantiate(itemdatabase.d.items[newRandomStuffSpawnScript.SelectItem("part", true)]).GetComponent<partconditionscript>();
+        saved.state = 2;
+        saved.loaded = saved.randomStart = true;
+        saved.color = Color.green;
+        fresh.randomStart = true;
+        fresh.randomMin = fresh.randomMax = 3;
+        Frames(1);
+        Assert.Equal(2, saved.state);
+        Assert.Equal("Middle (Instance)", saved.R[0].sharedMaterial.name);
+        Assert.Equal(Color.green, saved.R[0].sharedMaterial.color);
+        Assert.Equal(new[] { 3, 3, 3 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        Assert.Contains(fresh.color, mainscript.M.conditionmaterials[0].colors);
+
+        // the spawn menu's overrides bound state2 and state3; state is the one asked for
+        fresh.enableOverrideMin = fresh.enableOverrideMax = true;
+        fresh.overRideMin = fresh.overRideMax = 1;
+        fresh.StartRandom3(4);
+        Assert.Equal(new[] { 4, 1, 1 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        // work gathers to whole steps; a clean part still takes a step, which wears the tool
+        Assert.False(fresh.Repair(1, 0.6f));
+        Assert.Equal(1, fresh.state2);
+        Assert.True(fresh.Repair(1, 0.6f));
+        Assert.Equal(new[] { 4, 0, 1 }, new[] { fresh.state, fresh.state2, fresh.state3 });
+        Assert.True(fresh.Repair(1, 1f));
+        Assert.Equal(0, fresh.state2);
+    }
+
+    [Fact]
+    public void TheBrushWearsAStepPerRepairAndWornOutRepairsNoMoreAndARagRubsALamp()
+    {
+        partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
+        drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
+        Frames(50);
+        Look(part.transform.position);
+        Transform eye = p.Cam.transform;
+        part.state = 4;
+        for (int i = 0; i < 4; i++) { brush.Use(eye, eye, eye); Frames(1); }
+        Assert.Equal(0, part.state);
+        Assert.Equal(4, brush.ownCondition.state);
+        part.state = 4;
+        brush.Use(eye, eye, eye);
+        Assert.Equal(3, part.state);
+        Assert.Equal(5, brush.ownCondition.state);
+        Assert.True(brush.slide.disabled);
+        brush.Use(eye, eye, eye);
+        Assert.Equal(3, part.state);
+
+        washtriggerscript lamp = new GameObject("lamp").AddComponent<washtriggerscript>();
+        lamp.gameObject.AddComponent<BoxCollider>().center = eye.position + eye.forward;
+        drotkefescript rag = Spawn("wirebrush", p.transform.position - Vector3.right * 3f).GetComponent<drotkefescript>();
+        rag.Use(eye, eye, eye);
+        Assert.True(lamp.repairValue > 0f);
+        Assert.True(rag.slide.doingWork);
+    }
+
+    [Fact]
+    public void ASignTakesAFreeTargetOnlyAndGluedOnASurfaceComesBackFromItsSavedPoint()
+    {
+        GameObject post = Spawn("hook", Ahead(3f));
+        attachTargetscript hook = post.GetComponentInChildren<attachTargetscript>();
+        attachablescript a = Spawn("sign", Ahead(3f) + Vector3.right * 2f).GetComponent<attachablescript>();
+        attachablescript b = Spawn("sign", Ahead(3f) - Vector3.right * 2f).GetComponent<attachablescript>();
+        Frames(40);
+        Assert.True(hook.CanAttach(a));
+        a.Attach(hook);
+        Frames(1);
+        Assert.True(Vector3.Distance(hook.transform.position, a.transform.position) < 0.01f);
+        Assert.Null(a.GetComponent<Rigidbody>());
+        Assert.False(hook.CanAttach(b));
+        a.Detach();
+        Assert.False(a.attached);
+        Assert.Null(a.transform.parent);
+        Assert.Empty(hook.attachs);
+        Assert.NotNull(a.GetComponent<Rigidbody>());
+        Frames(1);
+
+        Transform point = new GameObject("attachPoint").transform;
+        point.parent = post.transform;
+        point.localPosition = new Vector3(0.5f, 0.2f, 0f);
+        a.Attach(point, new RaycastHit());
+        Assert.True(a.hasColliderOrTarget && !a.colliderOrTarget);
+        Assert.Same(post.GetComponent<tosaveitemscript>(), a.targetTosave);
+        Vector3 saved = a.pointLocalPos;
+        a.Detach();
+        a.Load(saved);
+        Assert.True(a.attached);
+        Assert.Same(post.transform, a.transform.parent.parent);
+        Assert.True(Vector3.Distance(new Vector3(0.5f, 0.2f, 0f), a.transform.parent.localPosition) < 0.001f);
+    }
+
+    [Fact]
+    public void AHoseTakesOnlyAFreeCapMovesBetweenCapsAndDrainsOnlyHangingBelowAnOpenCapOfATankWithFluid()
+    {
+        tankcapscript a = Spawn("canister", Ahead(3f)).GetComponentInChildren<tankcapscript>();
+        tankcapscript b = Spawn("canister", Ahead(3f) + Vector3.right * 2f).GetComponentInChildren<tankcapscript>();
+        tubescript hose = Spawn("hose", Ahead(3f) - Vector3.right * 2f).GetComponent<tubescript>();
+        tubescript other = Spawn("hose", Ahead(3f) - Vector3.right * 4f).GetComponent<tubescript>();
+        Frames(30);
+        a.USE();
+        b.USE();
+        b.canttube = true;
+        hose.TryAttach(b);
+        Assert.False(b.tube || hose.CanDrain());
+        hose.TryAttach(a);
+        other.TryAttach(a);
+        Assert.False(other.CanDrain());
+        b.canttube = false;
+        hose.TryAttach(b);
+        Assert.False(a.tube);
+        Assert.True(b.tube && hose.CanDrain());
+        hose.transform.position = b.transform.position + Vector3.up;
+        Assert.False(hose.CanDrain());
+        hose.transform.position = b.transform.position + Vector3.down;
+        b.USE();
+        Assert.False(hose.CanDrain());
+        b.USE();
+        b.Tank.F.fluids.Clear();
+        Assert.False(hose.CanDrain());
+        hose.CoilingUp();
+        Assert.False(b.tube);
+    }
+
+    [Fact]
+    public void TheLeverStopsAtItsLimitWithItsEndSoundFeedsItsInputAndTurnsThroughItsStates()
+    {
+        usablescript lever = Spawn("lever", Ahead(3f)).GetComponent<usablescript>();
+        Frames(2);
+        lever.Rot(-45f, 0f);
+        Assert.Equal(45f, lever.xRot);
+        Assert.Equal(0f, lever.RotInputConnectX[0].value, 3);
+        lever.Rot(-100f, 0f);
+        Assert.Equal(90f, lever.xRot);
+        Assert.Equal(1f, lever.RotInputConnectX[0].value, 3);
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == lever.endPosEnd && s.isPlaying);
+        lever.Turn();
+        lever.Turn();
+        Assert.Equal(2, lever.currentTurnState);
+        lever.Turn();
+        Assert.Equal(0, lever.currentTurnState);
+    }
+
+    [Fact]
+    public void LootSkipsZeroChanceItemsAndUnknownCategoriesAndFillsTanksAsTheEntryAsks()
+    {
+        newRandomStuffSpawnScript.categories.Add(new newRandomStuffSpawnScript.category
+        {
+            name = "fuel",
+            items =
+            {
+                new newRandomStuffSpawnScript.item { id = newRandomStuffSpawnScript.SelectItem("cannedfood", true), chance = 0f },
+                new newRandomStuffSpawnScript.item { id = newRandomStuffSpawnScript.SelectItem("canister", true), chance = 1f, overrideFluidAmount = true,
+                    minFluid = 0.5f, maxFluid = 0.5f, overrideFluidType = true, fluids = { mainscript.fluidenum.diesel }, noMixedFluids = true }
+            }
+        });
+        Assert.Equal(-1, newRandomStuffSpawnScript.SelectItem("none", false));
+        Assert.Equal(-1, newRandomStuffSpawnScript.SelectItem("none", true));
+        int n = savedatascript.d.toSaveStuff.Count;
+        newRandomStuffSpawnScript spot = new GameObject("spot").AddComponent<newRandomStuffSpawnScript>();
+        spot.transform.position = Ahead(5f);
+        spot.chanceToSpawn = 1f;
+        spot.itemCategory = "none";
+        spot.Spawn();
+        Assert.Equal(n, savedatascript.d.toSaveStuff.Count);
+        spot.itemCategory = "fuel";
+        for (int i = 0; i < 5; i++) spot.Spawn();
+        Frames(1);
+        Assert.Equal(n + 5, savedatascript.d.toSaveStuff.Count);
+        foreach (tosaveitemscript t in savedatascript.d.toSaveStuff.Values.Skip(n))
+        {
+            Assert.Equal("canister(Clone)", t.name);
+            mainscript.fluid f = Assert.Single(t.tanks[0].F.fluids);
+            Assert.Equal(mainscript.fluidenum.diesel, f.type);
+            Assert.Equal(5f, f.amount, 4);
+        }
     }
 }
