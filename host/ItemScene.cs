@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using static Build;
 
@@ -17,8 +16,9 @@ public static partial class Scenes
         var M = d.GetComponent<mainscript>();
         M.repairValueIncrease = 1f; M.rotSens = 1f; // the brush's repair rate, the lever's mouse sensitivity
         d.items = new GameObject[0];
+        GameObject mag = Magazine();
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
-            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(), Magazine(), AmmoBox(), BreakableCrate(),
+            Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(mag), mag, AmmoBox(), BreakableCrate(),
             Pistol(), AirGun(), Pellets() })
             Register(g);
         d.buildings = new[] { Building("building0") };
@@ -223,8 +223,8 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A magazine gun holding 30 rounds, loaded with 10.</summary>
-    static GameObject Gun()
+    /// <summary>A magazine gun holding 30 rounds; its magazine drops as the magazine item.</summary>
+    static GameObject Gun(GameObject mag)
     {
         GameObject g = Item("gun", 3f, 0.2f);
         var hold = g.GetComponent<pickupable>();
@@ -234,6 +234,7 @@ public static partial class Scenes
         a.w = w; a.tipus = mainscript.ammoType.geppityu; a.max = 30f; a.ammoRmin = a.ammoRmax = 10f; a.isMag = true;
         w.geppityu = g.Add<geppityuscript>();
         w.geppityu.magPos = At("magpos", g, -0.3f);
+        w.geppityu.magPrefab = mag;
         w.hasMag = true; w.force = 20f; w.volume = 1f;
         w.weaponCrossHairColor = Color.white; w.weaponCrossHairColorEmpty = Color.red;
         return g;
@@ -293,10 +294,18 @@ public static partial class Scenes
         GameObject g = Item("breakablecrate", 10f);
         var b = g.Add<breakablescript>("AI newAI lamp");
         b.health = 15f; b.massModifier = 1f;
-        b.Gib = b.reducedGib = Prefab("gib");
-        b.Gib.AddComponent<BoxCollider>();
-        b.Gib.AddComponent<Rigidbody>();
-        b.Gib.Add<gibscript>().life = 30f;
+        b.Gib = Gib("gib");
+        b.reducedGib = Gib("smallgib");
+        return g;
+    }
+
+    /// <summary>Debris that lies for 2 seconds.</summary>
+    static GameObject Gib(string name)
+    {
+        GameObject g = Prefab(name);
+        g.AddComponent<BoxCollider>();
+        g.AddComponent<Rigidbody>();
+        g.Add<gibscript>().life = 2f;
         return g;
     }
 
@@ -314,14 +323,13 @@ public static partial class Scenes
         n.breakable.shootDifferent = true; n.breakable.health = 30f;
         n.senses = r.Add<sensoryscript>();
         var s = r.Add<sensorScript>();
-        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 120f; s.rayCount = 1; s.eyeLayer = ~0;
+        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 170f; s.rayCount = 1; s.eyeLayer = ~0; // all round but behind
         n.senses.sensors = new[] { s };
-        r.Add<aiscript>();
+        r.Add<aiscript>().velocityLerp = 20f; // quick enough to outrun the ground's friction
         Register(r);
         t.FEDOSPAWN = Obj("FedoSpawn", gen).Add<fedospawnscript>();
         Register(t.FEDOSPAWN.prefab = Fedo());
-        var weeds = gen.GetComponentInChildren<thumbleweedMain>(true);
-        if (weeds != null && weeds.prefab != null) Register(weeds.prefab);
+        Register(gen.GetComponentInChildren<thumbleweedMain>(true).prefab);
     }
 
     /// <summary>The enemy: a newAiScript creature with its head, senses, ragdoll and breakable.</summary>
@@ -354,7 +362,7 @@ public static partial class Scenes
         ai.ragdol.animColliders = new Collider[] { ai.col };
         ai.breakable = g.Add<breakablescript>("AI lamp");
         ai.breakable.health = 50f; ai.breakable.noGib = ai.breakable.noDestroy = true;
-        foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23;
+        foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23; // the characters' layer, which its sight looks past
         ai.lm = ~0;
         ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
         ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
