@@ -88,7 +88,7 @@ public class PhysicsTests
             Key(inputscript.IN.pickup, true);
             Frames(hold);
             breakablescript b = Spawn("breakablecrate", p.Cam.transform.position + p.Th.forward * 3f).GetComponent<breakablescript>();
-            b.health = 5f; // the scene's crate (health 15) is past any throw (at most 10 m/s): reported
+            b.health = 8f; // the scene's crate (health 15) is past any throw (at most 10 m/s): reported
             Key(inputscript.IN.pickup, false);
             Frames(20);
             Assert.Equal(hold > 8, b.destroyed);
