@@ -156,6 +156,8 @@ public static partial class Scenes
         cap.col = cap.gameObject.AddComponent<SphereCollider>();
         cap.col.isTrigger = true; ((SphereCollider)cap.col).radius = 0.1f;
         cap.Tank = tank;
+        cap.ps = Obj("Stream", cap.gameObject).AddComponent<ParticleSystem>();
+        cap.ps.gameObject.Add<tankcapparticledetectionscript>().T = cap;
         cap.valve = 0f; cap.canToggle = true; cap.flowA = 1f; cap.radius = 0.05f; cap.maxRate = 10f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
         T(g).tanks = new[] { tank };
         T(g).tankcapscripts = new[] { cap };
@@ -293,7 +295,7 @@ public static partial class Scenes
     {
         GameObject g = Item("breakablecrate", 10f);
         var b = g.Add<breakablescript>("AI newAI lamp");
-        b.health = 15f; b.massModifier = 1f;
+        b.health = 8f; b.massModifier = 1f;
         b.Gib = Gib("gib");
         b.reducedGib = Gib("smallgib");
         return g;

@@ -66,6 +66,9 @@ namespace UnityEngine
             Resume(0);
             Each("LateUpdate");
             try { ParticleSystem.Collide(); } catch (Exception e) { Debug.LogException(e); }
+            // the cameras render: OnPreRender on the scripts beside each enabled camera
+            foreach (MonoBehaviour b in scripts.ToArray())
+                if (b.started && Live(b) && Method(b.GetType(), "OnPreRender").m != null && b.GetComponent<Camera>() is Camera c && c.enabled) Call(b, "OnPreRender");
             Resume(2);
             for (int i = 0; i < destroyQueue.Count; i++)
                 if (destroyQueue[i].at <= Time.time) { DestroyNow(destroyQueue[i].o); destroyQueue.RemoveAt(i--); }

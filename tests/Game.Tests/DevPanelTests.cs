@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
@@ -463,13 +462,11 @@ public class DevPanelTests
         Assert.Equal(2, m.Mirrors.Count);
         Assert.NotSame(a.rt, b.rt);
         Assert.Same(a.rt, a.C.targetTexture);
-        // the engine calls this before the player camera renders
-        void Render() => typeof(camscript).GetMethod("OnPreRender", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(p.mainCam.GetComponent<camscript>(), null);
-        Render();
+        Engine.Frame();
         Assert.Same(a.mat, a.R.sharedMaterial);
         Assert.Same(m.noMirrorMaterial, b.R.sharedMaterial);
         p.transform.position = b.T.position + b.T.up * 3f; // in front of the far one
-        Render();
+        Engine.Frame();
         Assert.Same(m.noMirrorMaterial, a.R.sharedMaterial);
         Assert.Same(b.mat, b.R.sharedMaterial);
 

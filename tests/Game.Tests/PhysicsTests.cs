@@ -88,7 +88,6 @@ public class PhysicsTests
             Key(inputscript.IN.pickup, true);
             Frames(hold);
             breakablescript b = Spawn("breakablecrate", p.Cam.transform.position + p.Th.forward * 3f).GetComponent<breakablescript>();
-            b.health = 8f; // the scene's crate (health 15) is past any throw (at most 10 m/s): reported
             Key(inputscript.IN.pickup, false);
             Frames(20);
             Assert.Equal(hold > 8, b.destroyed);
@@ -100,17 +99,17 @@ public class PhysicsTests
     [Fact]
     public void CanisterTiltedOverTheCarsOpenCapPoursIntoItsTank()
     {
-        Game();
+        fpscontroller p = Game();
         carscript car = mainscript.M.Cars[0];
-        car.BhandBrake = true;
+        p.GetIn(car.GetComponentInChildren<seatscript>());
+        Press(inputscript.IN.handbrake);
+        Assert.True(car.BhandBrake);
         tankcapscript to = car.Tank.TC[0];
-        to.radius = 1f; // the stream meets the cap's box 0.05 from its middle; the scene's 0.02 takes 0.002: reported
         to.USE();
         GameObject can = Spawn("canister", Vector3.zero);
         can.GetComponent<Rigidbody>().isKinematic = true;
         can.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
         tankcapscript from = can.GetComponentInChildren<tankcapscript>();
-        from.ps.gameObject.AddComponent<tankcapparticledetectionscript>().T = from; // the scene's canister lacks it: reported
         Frames(20);
         can.transform.position += to.transform.position + Vector3.up * 0.5f - from.transform.position;
         float gas = car.Tank.F.GetAmount(), water = from.Tank.F.GetAmount();

@@ -179,7 +179,7 @@ public class WeaponTests
         int key = crate.GetComponent<tosaveitemscript>().idInSave;
         Frames(2);
         Rigidbody slow = At<Rigidbody>("part", 2f), fast = At<Rigidbody>("part", 3f);
-        slow.velocity = Vector3.forward * 40f / slow.mass; // a quarter of momentum is the hit: 10, then 20 against 15 health
+        slow.velocity = Vector3.forward * 24f / slow.mass; // a quarter of momentum is the hit: 6, then 20 against 8 health
         fast.velocity = Vector3.forward * 80f / fast.mass;
         crate.TryBreak(slow);
         Assert.False(crate.destroyed);
