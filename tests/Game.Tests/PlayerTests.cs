@@ -217,7 +217,7 @@ public class PlayerTests
         survivalscript s = p.survival;
         AudioClip none = AudioClip.Create("none", 1, 1, 44100, false);
         int burps = 0, farts = 0, shits = 0;
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < 200; i++)
         {
             s.shit = s.maxShit;
             p.SBurp.clip = p.SFart.clip = none;
@@ -227,8 +227,8 @@ public class PlayerTests
             else if (p.SFart.clip != none) farts++;
             else if (p.SBurp.clip != none) burps++;
         }
-        Assert.InRange(burps, 12, 28);
-        Assert.True(farts > 0 && shits > farts && burps + farts + shits == 40);
+        Assert.InRange(burps, 75, 125);
+        Assert.True(farts > 0 && shits > farts && burps + farts + shits == 200);
     }
 
     [Fact]

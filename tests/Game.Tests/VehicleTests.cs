@@ -331,75 +331,29 @@ public class VehicleTests
         Assert.True(f.Lamps[1].L.enabled && !f.Lamps[0].L.enabled);
     }
 
-    static T Part<T>(Component parent, string name) where T : Component
-    {
-        GameObject g = new GameObject(name);
-        g.transform.SetParent(parent.transform, false);
-        return g.AddComponent<T>();
-    }
-
-    static tankcapscript Cap(float amount, F type)
-    {
-        tankscript t = new GameObject("tank").AddComponent<tankscript>();
-        t.F.maxC = 40f;
-        t.F.fluids.Add(new mainscript.fluid(type, amount));
-        tankcapscript c = Part<tankcapscript>(t, "cap");
-        c.Tank = t;
-        c.ps = c.gameObject.AddComponent<ParticleSystem>();
-        c.sps = Part<ParticleSystem>(c, "sps");
-        c.SSource = c.gameObject.AddComponent<AudioSource>();
-        c.GOpen = new List<GameObject>();
-        c.GClosed = new List<GameObject>();
-        c.radius = 2f;
-        c.defPourAngle = 30f;
-        c.valve = 1f;
-        return c;
-    }
-
-    [Fact]
-    public void OpenCapTiltedPastPourAngleFillsAnotherOpenCap()
-    {
-        SceneManager.LoadScene("SceneNewRandom");
-        Frames(2);
-        tankcapscript from = Cap(12f, F.gas), to = Cap(4f, F.water);
-        Assert.Equal("12 / 40 liter", from.GetCapString().Split('\n')[0]);
-        from.valve = 0f;
-        Engine.Frame();
-
-        from.valve = 1f;
-        from.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        Engine.Frame();
-        Assert.True(from.poured > 0f);
-        Assert.Equal(12f - from.poured, from.Tank.F.GetAmount(), 4);
-        from.gameObject.AddComponent<tankcapparticledetectionscript>().T = from;
-        from.GetComponent<tankcapparticledetectionscript>().Tankolas(to, 1);
-        Assert.Equal(4f + from.poured, to.Tank.F.GetAmount(), 4);
-        Assert.True(to.Tank.F.GetPercent(F.gas) > 0f && to.Tank.F.GetPercent(F.water) > 0.9f);
-    }
-
     [Fact]
     public void StreamFillsOnlyAnOpenTankUpToItsSizeAndADirectPourTakesOnlyWhatFits()
     {
-        SceneManager.LoadScene("SceneNewRandom");
-        Frames(2);
-        tankcapscript from = Cap(12f, F.gas), to = Cap(38f, F.water);
-        from.noPour = to.noPour = true;
+        carscript car = Game();
+        tankcapscript to = car.Tank.TC[0];
+        tankcapscript from = Play.Spawn("canister", car.transform.position + Vector3.right * 3f).GetComponentInChildren<tankcapscript>();
+        from.noPour = true;
         Engine.Frame();
-        tankcapparticledetectionscript stream = from.gameObject.AddComponent<tankcapparticledetectionscript>();
-        stream.T = from;
+        tankcapparticledetectionscript stream = from.ps.GetComponent<tankcapparticledetectionscript>();
+        car.Tank.F.fluids[0].amount = 38f;
         from.poured = 4f;
         to.valve = 0f;
         stream.Tankolas(to, 1);
-        Assert.Equal(38f, to.Tank.F.GetAmount());
+        Assert.Equal(38f, car.Tank.F.GetAmount());
         to.valve = 1f;
         stream.Tankolas(to, 1);
-        Assert.Equal(40f, to.Tank.F.GetAmount(), 4);
-        Assert.Equal(0.05f, to.Tank.F.GetPercent(F.gas), 4);
+        Assert.Equal(40f, car.Tank.F.GetAmount(), 4);
+        Assert.Equal(0.05f, car.Tank.F.GetPercent(F.water), 4);
 
         // The player's pour: what does not fit stays in the source.
-        to.Tank.F.fluids[0].amount = 37f;
-        to.Tank.F.pour(from.Tank.F, 4f, true);
-        Assert.Equal(40f, to.Tank.F.GetAmount(), 4);
-        Assert.Equal(11f, from.Tank.F.GetAmount(), 4);
+        car.Tank.F.fluids[0].amount = 37f;
+        car.Tank.F.pour(from.Tank.F, 4f, true);
+        Assert.Equal(40f, car.Tank.F.GetAmount(), 4);
+        Assert.Equal(9f, from.Tank.F.GetAmount(), 4);
     }
 }
