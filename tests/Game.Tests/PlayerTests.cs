@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 
 // Issue 7: the player in the game scene, driven through the bound keys as a player presses them.
 public class PlayerTests
@@ -10,36 +11,6 @@ public class PlayerTests
     {
         Engine.Reset();
         Scenes.Register();
-    }
-
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++) Engine.Frame();
-    }
-
-    static fpscontroller Game()
-    {
-        SceneManager.LoadScene("SceneNewRandom");
-        Frames(2);
-        fpscontroller p = mainscript.M.player;
-        for (int i = 0; i < 300 && p.RB.isKinematic; i++) Engine.Frame();
-        Frames(25);
-        return p;
-    }
-
-    static void Key(inputscript.IN k, bool held)
-    {
-        settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
-        if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
-        else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
-    }
-
-    static void Press(inputscript.IN k, int frames = 1)
-    {
-        Key(k, true);
-        Frames(frames);
-        Key(k, false);
-        Frames(1);
     }
 
     static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;

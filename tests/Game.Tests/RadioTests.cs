@@ -5,6 +5,7 @@ using System.Linq;
 using NAudio.Wave;
 using UnityEngine;
 using Xunit;
+using static Play;
 using IN = inputscript.IN;
 
 // Issues 12 and 19: the radio stations, the start car's radio, the custom station and the music box of a new game.
@@ -14,19 +15,6 @@ public class RadioTests
     {
         Engine.Reset();
         Scenes.Register();
-    }
-
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-            Engine.Frame();
-    }
-
-    static void Key(IN k, bool held)
-    {
-        settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
-        if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
-        else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
     }
 
     // Holds the key for n frames.

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 using F = mainscript.fluidenum;
 using IN = inputscript.IN;
 
@@ -13,19 +14,6 @@ public class VehicleTests
     {
         Engine.Reset();
         Scenes.Register();
-    }
-
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-            Engine.Frame();
-    }
-
-    static void Key(IN k, bool held)
-    {
-        settingsscript.key key = settingsscript.s.S.inputs[(int)k].keys[0];
-        if (string.IsNullOrEmpty(key.inputAxis)) Input.SetKey(key.keyCode, held);
-        else Input.SetAxis(key.inputAxis, held ? 1f : 0f);
     }
 
     static void Press(IN k)
