@@ -34,7 +34,8 @@ public static partial class Scenes
         M.fluids = Fluids();
         M.conditionmaterials = new List<mainscript.conditionmaterial> { new mainscript.conditionmaterial { tipus = "metal", colors = new List<Color> { Color.white, Color.red, Color.blue } } };
         M.scanLayer = M.mountLayerMask = ~(1 << PlayerLayer); M.defScanRadius = 0.5f;
-        M.defConsumption = 0.002f; M.slowOilModifier = 1f; M.FRTFM = 0.5f; M.FRTAM = 20f; M.rotSens = 2f; M.slideSens = 0.01f;
+        M.defConsumption = 0.002f; M.slowOilModifier = 1f; M.FRTFM = 0.5f; M.FRTAM = 20f; M.rotSens = 1f; M.slideSens = 0.01f;
+        M.repairValueIncrease = 1f;
         M.kozlampakOn = true;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();

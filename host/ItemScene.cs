@@ -13,8 +13,6 @@ public static partial class Scenes
     static void ItemTables(itemdatabase d)
     {
         db = d;
-        var M = d.GetComponent<mainscript>();
-        M.repairValueIncrease = 1f; M.rotSens = 1f; // the brush's repair rate, the lever's mouse sensitivity
         d.items = new GameObject[0];
         GameObject mag = Magazine();
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),

@@ -243,8 +243,12 @@ public class ItemTests
         Press(inputscript.IN.recenter);
         Assert.Same(glasses.GetComponent<pickupable>(), p.weared[(int)EWearable.Glasses]);
         Assert.Same(p.TWearablePos[(int)EWearable.Glasses], glasses.transform.parent);
+        Assert.Same(glasses.profile, mainscript.M.PPVSunGlasses.profile);
+        Assert.Equal(p.playerIndex + 1, glasses.player);
         Press(inputscript.IN.removesunglasses);
         Assert.Null(p.weared[(int)EWearable.Glasses]);
+        Assert.Null(mainscript.M.PPVSunGlasses.profile);
+        Assert.Equal(0, glasses.player);
         Assert.Same(glasses.GetComponent<pickupable>(), p.pickedUp);
     }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static Play;
 using F = mainscript.fluidenum;
@@ -7,20 +6,6 @@ using F = mainscript.fluidenum;
 // Issue 22: wheels that push, collision messages and particle collisions, through the game scene's car, items and caps.
 public class PhysicsTests
 {
-    public PhysicsTests()
-    {
-        Engine.Reset();
-        Scenes.Register();
-    }
-
-    // An item of the item table by name, spawned as the game spawns it.
-    static GameObject Spawn(string name, Vector3 at)
-    {
-        GameObject g = Object.Instantiate(System.Array.Find(itemdatabase.d.items, i => i.name == name), at, Quaternion.identity);
-        g.GetComponent<tosaveitemscript>().FStart();
-        return g;
-    }
-
     [Fact]
     public void StartCarDrivesOnItsWheelsAndTheBrakeStopsIt()
     {

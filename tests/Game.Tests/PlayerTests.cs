@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Play;
@@ -7,20 +6,12 @@ using static Play;
 // Issue 7: the player in the game scene, driven through the bound keys as a player presses them.
 public class PlayerTests
 {
-    public PlayerTests()
-    {
-        Engine.Reset();
-        Scenes.Register();
-    }
-
     static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
 
     // An item of the item table, put in front of the player's eyes.
-    static pickupable InFront(fpscontroller p, GameObject prefab = null)
+    static pickupable InFront()
     {
-        Transform c = p.Cam.transform;
-        GameObject g = Object.Instantiate(prefab ?? itemdatabase.d.items[0], c.position + c.forward * 1.5f, Quaternion.identity);
-        g.GetComponent<tosaveitemscript>().FStart();
+        GameObject g = Spawn("item0", Ahead());
         Frames(1);
         return g.GetComponent<pickupable>();
     }
@@ -92,7 +83,7 @@ public class PlayerTests
     public void PickUpCarryThrowStoreAndTakeOut()
     {
         fpscontroller p = Game();
-        pickupable item = InFront(p);
+        pickupable item = InFront();
         Key(inputscript.IN.pickup, true);
         Frames(3);
         Assert.Same(item, p.pickedUp);
@@ -112,7 +103,7 @@ public class PlayerTests
         float[] speed = new float[2];
         for (int n = 0; n < 2; n++)
         {
-            if (p.pickedUp == null) { item = InFront(p); Key(inputscript.IN.pickup, true); Frames(3); Key(inputscript.IN.pickup, false); Frames(2); }
+            if (p.pickedUp == null) { item = InFront(); Key(inputscript.IN.pickup, true); Frames(3); Key(inputscript.IN.pickup, false); Frames(2); }
             Key(inputscript.IN.pickup, true);
             Frames(n == 0 ? 8 : 25);
             Key(inputscript.IN.pickup, false);
@@ -122,33 +113,6 @@ public class PlayerTests
             Object.Destroy(item.gameObject);
         }
         Assert.True(speed[1] > speed[0]);
-    }
-
-    [Fact]
-    public void GlassesGoToTheirSlotAndTakingThemOffClearsTheEffect()
-    {
-        fpscontroller p = Game();
-        GameObject prefab = Object.Instantiate(itemdatabase.d.items[0]);
-        wearable w = prefab.AddComponent<wearable>();
-        w.tipus = EWearable.Glasses;
-        w.profile = new PostProcessProfile();
-        prefab.GetComponent<tosaveitemscript>().wear = w;
-        pickupable glasses = prefab.GetComponent<pickupable>();
-        glasses.wear = w;
-        PickUp(p, prefab);
-        Frames(2);
-        Assert.Same(glasses, p.pickedUp);
-        Press(inputscript.IN.recenter);
-        Assert.Same(glasses, p.weared[(int)EWearable.Glasses]);
-        Assert.Same(p.TWearablePos[(int)EWearable.Glasses], glasses.transform.parent);
-        Assert.Same(w.profile, mainscript.M.PPVSunGlasses.profile);
-        Assert.Equal(p.playerIndex + 1, w.player);
-
-        Press(inputscript.IN.removesunglasses);
-        Assert.Null(p.weared[(int)EWearable.Glasses]);
-        Assert.Null(mainscript.M.PPVSunGlasses.profile);
-        Assert.Equal(0, w.player);
-        Assert.Same(glasses, p.pickedUp);
     }
 
     [Fact]
@@ -268,7 +232,7 @@ public class PlayerTests
         Assert.Equal(p.survival.food, menu.SFood.value);
         Assert.Equal(p.survival.water, menu.SWater.value);
         Assert.Equal(p.survival.shit, menu.SShit.value);
-        InFront(p);
+        InFront();
         Frames(2);
         Assert.True(menu.GPickup.activeSelf);
         Assert.StartsWith(" [" + settingsscript.s.S.inputs[(int)inputscript.IN.pickup].GetName() + "]: ", menu.TextPickup.text);
@@ -349,7 +313,7 @@ public class PlayerTests
     public void MassAddsWhatHangsInItWithoutABodyAndAHeldItemWeighsOneTillDropped()
     {
         fpscontroller p = Game();
-        pickupable item = InFront(p);
+        pickupable item = InFront();
         item.mass.mass = 5f;
         massScript Hang(string n, float mass, Transform parent, bool body = false)
         {
