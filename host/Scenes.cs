@@ -44,13 +44,37 @@ public static partial class Scenes
         return gs;
     }
 
-    /// <summary>The settings screen, closed: its controls are named after the setting fields they show.</summary>
+    /// <summary>The settings screen, closed: a control named after each setting field it shows (a toggle, slider, dropdown or
+    /// text field by the field's type), each telling the screen of a change, and the resolution dropdown.</summary>
     static settingsscript SettingsScreen(GameObject canvas)
     {
         GameObject g = Obj("Settings", canvas, false);
         var s = g.Add<settingsscript>();
         Obj("Player", g).Add<settingsplayercustomscript>();
+        // the sliders' tops and the dropdowns' option counts, in the fields' order (the display mode lists its own)
+        var top = new System.Collections.Generic.Queue<float>(new[] { 5f, 5f, 5f, 5f, 5f, 5f, 10f, 120f, 120f, 3f, 1f, 240f, 1000f });
+        var count = new System.Collections.Generic.Queue<int>(new[] { 3, 4, 2, 5, 1, 1, 0 });
+        foreach (var f in typeof(settingsscript.setting).GetFields())
+        {
+            GameObject c = Obj(f.Name, g);
+            System.Type t = f.FieldType;
+            if (t == typeof(bool)) c.AddComponent<Toggle>().onValueChanged.AddListener(_ => s.OnChangedAnything());
+            else if (t == typeof(string)) c.AddComponent<TMPro.TMP_InputField>().onValueChanged.AddListener(_ => s.OnChangedAnything());
+            else if (t == typeof(int)) Choice(c, s, count.Dequeue(), f.Name == "IFullScreenMode" ? dropdownsetting.dropdowntype.fullscreen : dropdownsetting.dropdowntype.none);
+            else if (t == typeof(float)) { var sl = c.AddComponent<Slider>(); sl.maxValue = top.Dequeue(); sl.onValueChanged.AddListener(_ => s.OnChangedAnything()); }
+        }
+        Choice(Obj("Resolution", g), s, 0, dropdownsetting.dropdowntype.resolution);
         return s;
+    }
+
+    /// <summary>A dropdown of n options telling the screen of a change; the display mode and resolution change the screen's.</summary>
+    static void Choice(GameObject g, settingsscript s, int n, dropdownsetting.dropdowntype type)
+    {
+        var d = g.Add<dropdownsetting>("settingPlayer");
+        d.dropdown = g.AddComponent<TMPro.TMP_Dropdown>();
+        for (int i = 0; i < n; i++) d.dropdown.options.Add(new TMPro.TMP_Dropdown.OptionData(i.ToString()));
+        d.setting = s; d.dtype = type; d.forceChangeRes = type != dropdownsetting.dropdowntype.none;
+        d.dropdown.onValueChanged.AddListener(_ => d.Changed());
     }
 
     /// <summary>The save/load screen, closed, with its list entry prefab (a button with a text).</summary>

@@ -1716,6 +1716,7 @@ public class mainscript : MonoBehaviour
         selectedNight = UnityEngine.Random.Range(minHorrorNight, maxHorrorNight + 1);
         elapsedFrames = 0;
         askedStartStuff = false;
+        SettingsRefreshed();
     }
 
     public static string SRound(float pF, string pI)

@@ -20,6 +20,7 @@ namespace UnityEngine.Events
     public class UnityEvent<T0>
     {
         [NonSerialized] List<UnityAction<T0>> calls;
+        public void AddListener(UnityAction<T0> call) => (calls ??= new List<UnityAction<T0>>()).Add(call);
         public void Invoke(T0 arg0) { if (calls != null) foreach (var c in calls.ToArray()) c(arg0); }
     }
 }

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
+using NAudio.Wave;
 using System.Runtime.Serialization.Formatters.Binary;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -252,5 +255,54 @@ public class SettingsTests : IDisposable
         Assert.Equal(KeyCode.Mouse1, s.S.inputs[(int)inputscript.IN.jump].keys[0].keyCode);
         Engine.Frame();
         Assert.True(inp.jump);
+    }
+
+    static T Control<T>(string _name) where T : Component => settingsscript.s.transform.Find(_name).GetComponent<T>();
+
+    // Issue 31: settings changed on the menu's settings screen are in force at the next start of the game, before anything changes
+    [Fact]
+    public void SettingsSavedOnTheMenusScreenAreInForceAtTheNextGameStart()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("SceneMenu");
+        Frames(3);
+        mainmenuscript.mainmenu.Settings.Open();
+        Control<Slider>("FCrosshairScale").value = 2f;
+        mainmenuscript.mainmenu.Settings.PBack();
+        Play.Game();
+        Assert.Equal(new Vector3(2f, 2f, 1f), mainscript.M.menu.TCrossHair.localScale);
+        Assert.Equal(PostProcessLayer.Antialiasing.TemporalAntialiasing, mainscript.M.pplayers[0].layer.antialiasingMode);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 31: the lock level, the custom radio, antialiasing and the display mode changed on the pause menu's settings screen
+    [Fact]
+    public void TheScreensLockLevelCustomRadioAntialiasingAndDisplayModeActAndAreSaved()
+    {
+        string dir = Path.Combine(home, "music");
+        Directory.CreateDirectory(dir);
+        using (var w = new WaveFileWriter(Path.Combine(dir, "a.wav"), WaveFormat.CreateIeeeFloatWaveFormat(8000, 1))) w.WriteSamples(new float[4000], 0, 4000);
+        Play.Game();
+        Press(KeyCode.Escape);
+        mainscript.M.menu.PressedSettings();
+        Control<TMP_Dropdown>("IPhysicsLock").value = 1;
+        Control<TMP_InputField>("SCustomRadioPath").text = dir;
+        Control<Toggle>("BCustomRadio").isOn = true;
+        Control<Toggle>("BAntialiasing").isOn = false;
+        Control<TMP_Dropdown>("IFullScreenMode").value = 3;
+        mainscript.M.menu.Settings.PBack();
+        Press(KeyCode.Escape);
+        Assert.Equal(PostProcessLayer.Antialiasing.None, mainscript.M.pplayers[0].layer.antialiasingMode);
+        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+        Assert.Equal("a", mainscript.M.radioChsAM.Single(c => c.custom).currentClip.name);
+        GameObject crate = Play.Spawn("slotcrate", Play.Ahead(2f));
+        GameObject can = Play.Spawn("cannedfood", crate.transform.position + Vector3.up);
+        Frames(100);
+        Assert.True(can.GetComponent<pickupable>().isPhyslocked);
+
+        settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
+        fresh.FStart();
+        Assert.True(fresh.S.IPhysicsLock == 1 && fresh.S.BCustomRadio && !fresh.S.BAntialiasing && fresh.S.IFullScreenMode == 3 && fresh.S.SCustomRadioPath == dir);
+        Assert.Empty(Engine.Errors);
     }
 }
