@@ -36,6 +36,7 @@ public static partial class Scenes
         M.scanLayer = M.mountLayerMask = ~(1 << PlayerLayer); M.defScanRadius = 0.5f;
         M.defConsumption = 0.002f; M.slowOilModifier = 1f; M.FRTFM = 0.5f; M.FRTAM = 20f; M.rotSens = 1f; M.slideSens = 0.01f;
         M.repairValueIncrease = 1f;
+        M.RHLayer = PlayerLayer + 1; Physics.IgnoreLayerCollision(PlayerLayer, M.RHLayer); // the layer matrix keeps the held item off the body
         M.kozlampakOn = true;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();
@@ -222,6 +223,7 @@ public static partial class Scenes
         p.sensNum = 4;
         p.sensPrefab = Prefab("StandSensor");
         p.sensPrefab.AddComponent<SphereCollider>().isTrigger = true;
+        p.sensPrefab.GetComponent<SphereCollider>().radius = 0.25f; // the lowest stands 0.4 m above the feet, clear of the ground
         p.sensPrefab.Add<sens>("T");
         p.sensPrefab.layer = PlayerLayer;
 
@@ -246,7 +248,7 @@ public static partial class Scenes
         p.wearedRenderer = g.Child<makeinvisible>("Wear");
         GameObject bladder = Obj("Bladder", g);
         p.bladder = bladder.Add<tankscript>("buildingid");
-        p.bladder.F.maxC = 1f;
+        p.bladder.F.maxC = 100f;
         p.piss = Obj("Piss", bladder).Add<tankcapscript>("col player buildingid");
         p.drink = Obj("Drink", bladder).Add<tankcapscript>("col player buildingid");
         p.piss.Tank = p.drink.Tank = p.bladder;

@@ -210,7 +210,7 @@ public static partial class Scenes
     {
         GameObject g = Item("cannedfood", 1f, 0.3f);
         var e = g.Add<ediblescript>("ember");
-        e.foodValue = 30f; e.waterValue = 6f; e.eatSpeed = 1f;
+        e.foodValue = 30f; e.waterValue = 6f; e.eatSpeed = 1f; e.destroyOnEnd = true;
         e.parts = new[] { Obj("portion0", g), Obj("portion1", g), Obj("portion2", g) };
         return g;
     }

@@ -16,18 +16,6 @@ public class PlayerTests
         return g.GetComponent<pickupable>();
     }
 
-    // An item made by the test, put in front of the player's eyes and picked up.
-    static void PickUp(fpscontroller p, GameObject g)
-    {
-        Transform c = p.Cam.transform;
-        g.transform.position = c.position + c.forward * 1.5f;
-        g.GetComponent<tosaveitemscript>().FStart();
-        Frames(1);
-        Key(inputscript.IN.pickup, true);
-        Frames(3);
-        Key(inputscript.IN.pickup, false);
-    }
-
     [Fact]
     public void WalkRunJumpAndCrouch()
     {
@@ -59,6 +47,12 @@ public class PlayerTests
         Frames(50);
         Assert.True(p.grounded.sensed);
         Assert.True(Flat(p.transform.position, a) > 1f);
+        // issue 29: let go, the head rises back to standing height
+        Key(inputscript.IN.forward, false);
+        Key(inputscript.IN.duck, false);
+        Frames(60);
+        Assert.Equal(1f, p.duckValue);
+        Assert.True(p.Th.position.y - p.transform.position.y > head - 0.05f);
     }
 
     [Fact]
@@ -113,36 +107,6 @@ public class PlayerTests
             Object.Destroy(item.gameObject);
         }
         Assert.True(speed[1] > speed[0]);
-    }
-
-    [Fact]
-    public void EatingWateryFoodAndDrinkingFillTheNeedsAndTheBladderWithNoError()
-    {
-        fpscontroller p = Game();
-        survivalscript s = p.survival;
-        s.food = 50f; s.water = 50f;
-        GameObject prefab = Object.Instantiate(itemdatabase.d.items[0]);
-        ediblescript e = prefab.AddComponent<ediblescript>();
-        e.foodValue = 20f; e.waterValue = 0.5f;
-        e.parts = new[] { new GameObject("Bite") };
-        prefab.GetComponent<pickupable>().edible = e;
-        PickUp(p, prefab);
-        Press(inputscript.IN.lmb);
-        Frames(250);
-        Assert.True(s.food > 65f);
-        Assert.Equal(1, e.index);
-        Assert.True(p.bladder.F.GetAmount() > 0f);
-
-        tankscript tank = new GameObject("Canister").AddComponent<tankscript>();
-        tank.F.maxC = 10f;
-        tank.F.fluids.Add(new mainscript.fluid(mainscript.fluidenum.water, 5f));
-        Key(inputscript.IN.lmb, true);
-        for (int i = 0; i < 50; i++) { p.DrinkFill(tank, p.drink, true); Engine.Frame(); }
-        Key(inputscript.IN.lmb, false);
-        Frames(100);
-        Assert.True(s.water > 50f);
-        Assert.True(tank.F.GetAmount() < 5f);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -351,5 +315,44 @@ public class PlayerTests
         Frames(1);
         Assert.Null(mounted.GetComponent<Rigidbody>());
         Assert.Equal(10f, item.mass.Mass());
+    }
+
+    // Issue 29: a gun held in the right hand, looking steeply down, does not push the player
+    [Fact]
+    public void AGunInTheRightHandLookingSteeplyDownLeavesThePlayerWhereHeStands()
+    {
+        fpscontroller p = Game();
+        pickupable gun = Hold<pickupable>("gun");
+        Press(inputscript.IN.recenter);
+        Assert.Same(gun, p.inHandP);
+        Look(p.Cam.transform.position + p.transform.forward + Vector3.down * 2.14f); // 65 degrees down
+        Vector3 a = p.transform.position;
+        Frames(100);
+        Assert.True(Flat(p.transform.position, a) < 0.05f);
+    }
+
+    // Issue 29: the canned food's three bites give its food once and the finished can is gone; drinking from the
+    // canister gives the water it loses
+    [Fact]
+    public void TheCannedFoodGivesItsFoodOnceAndTheCanisterTheWaterItLoses()
+    {
+        fpscontroller p = Game();
+        survivalscript s = p.survival;
+        mainscript.M.GSettings.survival = 1;
+        s.food = 50f;
+        ediblescript food = Hold<ediblescript>("cannedfood");
+        for (int i = 0; i < 5; i++) Press(inputscript.IN.lmb);
+        Frames(400);
+        Assert.Equal(50f + food.foodValue, s.food, 2);
+        Assert.True(food == null && p.pickedUp == null);
+
+        s.water = 50f;
+        tankscript can = Hold<tankscript>("canister");
+        float full = can.F.GetAmount();
+        Press(inputscript.IN.lmb, 100);
+        Frames(200);
+        Assert.True(full - can.F.GetAmount() > 5f);
+        Assert.Equal(50f + full - can.F.GetAmount(), s.water, 2);
+        Assert.Empty(Engine.Errors);
     }
 }
