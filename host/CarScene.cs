@@ -23,6 +23,7 @@ public static partial class Scenes
         v.rb = true; v.RB = c.RB;
         c.gears = System.Array.ConvertAll(new[] { -3.5f, 0f, 3.5f, 2.2f, 1.5f, 1.1f }, r => new carscript.gearData { ratio = r });
         c.brakeForce = 3000f; c.handbrakeForce = 3000f; c.steerAngle = 30f;
+        c.BhandBrake = true; // parked with the handbrake on
 
         // the driver's seat (left front), the four wheels (rear driven, front steered)
         var seat = Obj("Seat", g).Add<seatscript>("tosave mainseat ForwardSeat RightSeat BackSeat LeftSeat");

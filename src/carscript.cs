@@ -275,7 +275,7 @@ public class carscript : MonoBehaviour
     }
 
     /// <summary>
-    /// The engine revs freely toward the throttle's rpm and is held up by the wheels when a gear is
+    /// The engine revs freely toward the throttle's rpm and follows the wheels when a gear is
     /// engaged; it burns fuel by rpm and stops when the tank can no longer feed it.
     /// </summary>
     void RunEngine()
@@ -292,7 +292,7 @@ public class carscript : MonoBehaviour
                 float engage = ratio == 0f ? 0f : 1f - clutch;
                 float rpm = Mathf.MoveTowards(Engine.rpm, Mathf.Lerp(Engine.idleRpm, Engine.maxRpm, gas), mainscript.rpmChange * Time.deltaTime);
                 if (engage > 0.5f)
-                    rpm = Mathf.Max(rpm, Mathf.Abs(WheelRpm() * ratio));
+                    rpm = Mathf.Abs(WheelRpm() * ratio);
                 Engine.rpm = Mathf.Clamp(rpm, Engine.idleRpm, Engine.maxRpm);
                 if (rpm < Engine.maxRpm)
                     motor = gas * Engine.maxNm * fuel * ratio * engage;

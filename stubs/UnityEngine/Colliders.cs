@@ -423,9 +423,10 @@ namespace UnityEngine
         public Vector3 point, normal;
     }
 
-    // Ground contact is a ray down the suspension; a grounded wheel pushes its body along its steered forward by motor torque
-    // over radius, brakes the body's motion along it by brake torque over radius and holds the body from sliding sideways
-    // (the body does not yaw, so steering turns only the push); rpm follows the body's speed.
+    // Ground contact is a ray down the suspension; on the ground the suspension's spring and damper carry the body, a slope rolls
+    // it along the wheel's steered forward, the wheel pushes it along that by motor torque over radius, brakes its motion along
+    // it by brake torque over radius and grips it along its steered sideways axis at the contact (up to the load), so a steered
+    // wheel turns the body; rpm follows the body's speed.
     public class WheelCollider : RoundCollider
     {
         public Vector3 center;
@@ -461,15 +462,22 @@ namespace UnityEngine
             quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Quaternion.Euler(spin, 0f, 0f);
         }
         Vector3 Forward => transform.rotation * Quaternion.Euler(0f, steerAngle, 0f) * Vector3.forward;
-        // The body's velocity after this wheel's dt: no sideways slide, the motor's push, then the brake's pull toward no motion along the wheel (never past it).
-        internal Vector3 Drive(Rigidbody rb, Vector3 v, float dt)
+        // This wheel's dt on the body: the suspension's load up it (its share of the body's weight, the spring by the compression
+        // past its target position, the damper by the speed along it), the ground's push along the wheel on a slope (sideways the
+        // grip holds it) and the motor's push, the brake's pull toward no motion along the wheel (never past it), then the grip
+        // against sideways slip at the contact (up to the load).
+        internal void Drive(Rigidbody rb, float sprung, float dt)
         {
-            if (!isGrounded) return v;
-            Vector3 fwd = Forward, side = transform.right;
+            if (!GetGroundHit(out var hit)) return;
+            Vector3 up = transform.up, fwd = Forward, side = Vector3.Cross(up, fwd), p = hit.point;
             float r = Mathf.Max(WorldRadius, 1e-4f), m = Mathf.Max(rb.mass, 1e-7f);
-            v += fwd * (motorTorque / r / m * dt) - side * Vector3.Dot(v, side);
+            float x = Mathf.Clamp(suspensionDistance + r - Vector3.Dot(WorldCenter - p, up), 0f, suspensionDistance);
+            float load = Mathf.Max(0f, sprung * Physics.gravity.magnitude + suspensionSpring.spring * (x - suspensionSpring.targetPosition * suspensionDistance) - suspensionSpring.damper * Vector3.Dot(rb.GetPointVelocity(p), up)) * dt;
+            rb.Push(up * load, p);
+            Vector3 v = rb.velocity + fwd * ((Vector3.Dot(hit.normal, fwd) * load + motorTorque / r * dt) / m);
             float along = Vector3.Dot(v, fwd), b = Mathf.Abs(brakeTorque) / r / m * dt;
-            return v - fwd * Mathf.Clamp(along, -b, b);
+            rb.velocity = v - fwd * Mathf.Clamp(along, -b, b);
+            rb.Push(-side * Mathf.Clamp(Vector3.Dot(rb.GetPointVelocity(p), side) * rb.Mass(side, p), -load, load), p);
         }
         internal void Step(float dt)
         {

@@ -35,6 +35,17 @@ namespace UnityEngine
         public void WakeUp() => sleeping = false;
         internal bool Sleeping => sleeping;
         internal Vector3 GetPointVelocity(Vector3 worldPoint) => vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass);
+        // An impulse at a world point (the wheels'): the body's velocity and its spin about the axes its constraints leave free;
+        // Mass is the impulse along d at the point that changes the point's velocity along d by one.
+        internal void Push(Vector3 j, Vector3 at) { vel += j / Mathf.Max(mass, 1e-7f); angVel += Free(Vector3.Cross(at - worldCenterOfMass, j) / Inertia); }
+        internal float Mass(Vector3 d, Vector3 at) { Vector3 r = at - worldCenterOfMass; return 1f / (1f / Mathf.Max(mass, 1e-7f) + Vector3.Dot(Vector3.Cross(Free(Vector3.Cross(r, d)) / Inertia, r), d)); }
+        Vector3 Free(Vector3 w)
+        {
+            if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0;
+            if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0;
+            if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0;
+            return w;
+        }
 
         Vector3 Delta(Vector3 f, ForceMode mode, float m) => mode switch
         {
@@ -57,7 +68,7 @@ namespace UnityEngine
             if (sleeping) return;
             vel += dv + (useGravity ? Physics.gravity * dt : Vector3.zero);
             var wheels = Array.FindAll(GetComponentsInChildren<WheelCollider>(), wc => wc.enabled && wc.attachedRigidbody == this);
-            foreach (var wc in wheels) vel = wc.Drive(this, vel, dt);
+            foreach (var wc in wheels) wc.Drive(this, mass / wheels.Length, dt);
             angVel += dw;
             dv = dw = Vector3.zero;
             vel *= Mathf.Clamp01(1f - drag * dt);

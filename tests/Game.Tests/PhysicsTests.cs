@@ -9,13 +9,7 @@ public class PhysicsTests
     [Fact]
     public void StartCarDrivesOnItsWheelsAndTheBrakeStopsIt()
     {
-        fpscontroller p = Game();
-        carscript car = mainscript.M.Cars[0];
-        p.GetIn(car.GetComponentInChildren<seatscript>());
-        Press(inputscript.IN.ignition);
-        Key(inputscript.IN.clutch, true);
-        Press(inputscript.IN.gear1);
-        Key(inputscript.IN.clutch, false);
+        carscript car = InFirst();
         Assert.Equal(1, car.gear);
         Vector3 a = car.transform.position;
         Key(inputscript.IN.throttle, true);
@@ -58,7 +52,6 @@ public class PhysicsTests
         fpscontroller p = Game();
         carscript car = mainscript.M.Cars[0];
         p.GetIn(car.GetComponentInChildren<seatscript>());
-        Press(inputscript.IN.handbrake);
         Assert.True(car.BhandBrake);
         tankcapscript to = car.Tank.TC[0];
         to.USE();
@@ -74,6 +67,73 @@ public class PhysicsTests
         Assert.True(from.Tank.F.GetAmount() < water);
         Assert.True(car.Tank.F.GetAmount() > gas);
         Assert.True(car.Tank.F.GetPercent(F.water) > 0f && car.Tank.F.GetPercent(F.gas) > 0.99f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 26: the start car at full throttle and steered, from the driver's seat in first gear; parked, it stays on its wheels.
+    static carscript InFirst()
+    {
+        fpscontroller p = Game();
+        carscript car = mainscript.M.Cars[0];
+        p.GetIn(car.GetComponentInChildren<seatscript>());
+        Press(inputscript.IN.handbrake);
+        Press(inputscript.IN.ignition);
+        Key(inputscript.IN.clutch, true);
+        Press(inputscript.IN.gear1);
+        Key(inputscript.IN.clutch, false);
+        return car;
+    }
+
+    [Fact]
+    public void FullThrottleInFirstKeepsGainingSpeedPastHalfThrottle()
+    {
+        var v = new float[2];
+        for (int i = 0; i < 2; i++)
+        {
+            carscript car = InFirst();
+            settingsscript.s.S.inputs[(int)inputscript.IN.throttle].keys = new[] { new settingsscript.key { inputAxis = "Vertical" } }; // a pedal
+            Input.SetAxis("Vertical", i == 0 ? 0.5f : 1f);
+            Frames(300);
+            v[i] = car.speed;
+            Assert.True(car.wheels[2].W.motorTorque > 0f);
+        }
+        Assert.True(v[1] > v[0] * 1.5f);
+    }
+
+    [Fact]
+    public void SteeringLeftAndRightTurnsTheHeadingThatWay()
+    {
+        carscript car = InFirst();
+        Key(inputscript.IN.throttle, true);
+        Frames(100);
+        foreach (var (k, sign) in new[] { (inputscript.IN.steerLeft, -1f), (inputscript.IN.steerRight, 1f) })
+        {
+            Vector3 f = car.transform.forward;
+            Key(k, true);
+            Frames(60);
+            Key(k, false);
+            Frames(20);
+            Assert.True(sign * Vector3.SignedAngle(f, car.transform.forward, Vector3.up) > 15f);
+        }
+    }
+
+    [Fact]
+    public void ParkedStartCarStaysWhereTheStartPutItOnItsWheels()
+    {
+        Game();
+        carscript car = mainscript.M.Cars[0];
+        Vector3 a = car.transform.position;
+        Frames(250);
+        Assert.True(new Vector2(car.transform.position.x - a.x, car.transform.position.z - a.z).magnitude < 0.05f);
+        int held = 0;
+        foreach (carscript.kerek k in car.wheels)
+        {
+            if (!k.W.GetGroundHit(out WheelHit hit))
+                continue;
+            held++;
+            Assert.True(k.W.transform.position.y - hit.point.y > k.W.radius + 0.05f); // its suspension, not the tyre's rest on the ground, holds it up
+        }
+        Assert.True(held >= 3); // the scene keeps the body from tilting, so on uneven ground one wheel may hang
         Assert.Empty(Engine.Errors);
     }
 }

@@ -107,6 +107,7 @@ public class VehicleTests
     {
         carscript car = Game();
         GetIn(car);
+        Press(IN.handbrake);
         Press(IN.ignition);
         Assert.True(car.ignition);
         Assert.Equal(car.Engine.idleRpm, car.Engine.rpm);
@@ -119,7 +120,7 @@ public class VehicleTests
         Vector3 at = car.transform.position;
         Key(IN.throttle, true);
         Frames(100);
-        Assert.True(car.Engine.rpm > car.Engine.idleRpm);
+        Assert.True(car.Engine.rpm >= car.Engine.idleRpm); // in gear the engine follows the wheels, at this speed still below its idle
         Assert.True(Vector3.Dot(car.transform.position - at, car.transform.forward) > 1f);
         Assert.True(car.speed > 5f && car.distance > 0.001f);
         Assert.True(mainscript.DistanceRead() > driven);
@@ -215,6 +216,7 @@ public class VehicleTests
         carscript car = Game();
         settingsscript.s.S.BAutoShift = true;
         GetIn(car);
+        Press(IN.handbrake);
         Press(IN.ignition);
         Key(IN.throttle, true);
         Frames(2);
