@@ -1,7 +1,7 @@
 // What a scene file's loading gives the objects: arrays and lists empty, strings "", [Serializable] fields created,
 // art as blank placeholders (an array of art holds one), and the references the scene would hold: an engine-typed field gets a child object
 // carrying that component, a game-typed field the prefab's own component of that type (in a prefab) or the scene's first one.
-// Names in a skip list stay null.
+// Names in a skip list stay null, in the component and in the [Serializable] objects it holds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -76,9 +76,9 @@ public static class Build
             object v = f.GetValue(o);
             if (v is UnityEngine.Object u ? u : v != null)
             {
-                if (Serial(t) && depth < 6) Fill(v, owner, "  ", depth + 1);
+                if (Serial(t) && depth < 6) Fill(v, owner, skip, depth + 1);
                 else if (v is IList l && depth < 6 && Serial(t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : typeof(object)))
-                    foreach (object e in l) if (e != null) Fill(e, owner, "  ", depth + 1);
+                    foreach (object e in l) if (e != null) Fill(e, owner, skip, depth + 1);
                 continue;
             }
             object n = null;
@@ -100,7 +100,7 @@ public static class Build
                 if (IsPrefab(owner)) n = Array.Find(owner.transform.root.GetComponentsInChildren<Component>(true), t.IsInstanceOfType);
                 else if (single.TryGetValue(t, out Component c)) n = c;
             }
-            else if (Serial(t) && depth < 6) { n = Activator.CreateInstance(t, true); Fill(n, owner, "  ", depth + 1); }
+            else if (Serial(t) && depth < 6) { n = Activator.CreateInstance(t, true); Fill(n, owner, skip, depth + 1); }
             if (n != null) f.SetValue(o, n);
         }
     }

@@ -6,10 +6,10 @@ using static Build;
 
 public static partial class Scenes
 {
-    /// <summary>A start car at the scene's root, inactive until the start keeps it: one layout for every car type (its name, StartCar01.., tells the type).</summary>
-    static GameObject Car(string name)
+    /// <summary>A start car at the scene's root, inactive until the start keeps it (or its prefab): one layout for every car type (its name, StartCar01.., tells the type).</summary>
+    static GameObject Car(string name, bool prefab = false)
     {
-        GameObject g = Obj(name, null, false);
+        GameObject g = prefab ? Prefab(name) : Obj(name, null, false);
         g.transform.position = new Vector3(5f, 1f, 5f);
         var c = g.Add<carscript>("interior");
         System.Enum.TryParse("car" + name.Substring(8).TrimEnd('S'), out c.carType);
@@ -91,6 +91,12 @@ public static partial class Scenes
         r.Bvolume.tuneAble = r.Btune.tuneAble = true; r.BChangeAMFM.turnable = true; r.BChangeAMFM.maxTurnState = 1;
         r.FMmin = 87.5f; r.FMmax = 108f; r.FMStep = 0.1f; r.AMmin = 530f; r.AMmax = 1610f; r.AMStep = 10f;
         r.vSpeed = 0.1f; r.turnVolume = 1f;
+
+        // the save script, started with the car: its place, fuel, seat, radio, meters, plate and the car's own state
+        var save = Saved(g);
+        save.manualStart = true; seat.tosave = save;
+        save.car = c; save.engine = c.Engine; save.tanks = new[] { c.Tank }; save.seats = new[] { seat };
+        save.radio = r; save.meter = meter; save.rendszam = g.GetComponentInChildren<rendszamscript>();
         return g;
     }
 

@@ -28,6 +28,7 @@ public static partial class Scenes
         GameObject mirror = Mirror(Obj("Mirror", start, false));
         mirror.transform.localPosition = new Vector3(0f, 0f, 4f);
         mirror.GetComponent<tosaveitemscript>().manualStart = true;
+        mirror.GetComponent<tosaveitemscript>().id = T(d.items.Last(i => i.name == "mirror")).id;
         s.EnableAfterStart = (s.EnableAfterStart ?? new GameObject[0]).Append(mirror).ToArray();
 
         // developer beacons (building 0 red, tower 1 blue) on the saved prefabs and the start area, with the outlines the switch shows

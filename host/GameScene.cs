@@ -160,7 +160,7 @@ public static partial class Scenes
         g.transform.position = new Vector3(0f, 2f, 0f);
         var input = g.Add<inputscript>(); // reads the devices before the controller's Update
         var p = g.Add<fpscontroller>("T G spawnedRagdol usingHand nearestHand nearestLeg targetParent currentTarget weaponIcon interiorRB TpickedUp parentRigidbody"
-            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT S M toSeat lookedCap selectedCap pointedCap");
+            + " VCurrentLHT VCurrentRHT VLastLHT VLastRHT VCurrentLLT VCurrentRLT VLastLLT VLastRLT S M toSeat lookedCap selectedCap pointedCap seat Car lastCar lookedUsable lookedFlashlight rotatings");
         p.RB = g.AddComponent<Rigidbody>();
         p.RB.mass = 80f;
         p.RB.constraints = RigidbodyConstraints.FreezeRotation;
@@ -325,8 +325,8 @@ public static partial class Scenes
         return g.Add<sens>("T");
     }
 
-    /// <summary>The save script of a saved object (its own transform measures distance; parts are found on the object).</summary>
-    static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
+    /// <summary>The save script of a saved object (its own transform measures distance; parts are found on the object, a car's set by the car).</summary>
+    static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider car radio meter engine flashlight rendszam");
 
     /// <summary>The sandstorm prefab: a desert (biome 0) storm that starts weak, grows to full in 20 s in the desert, loses a fiftieth
     /// of its life a second elsewhere or 3 km from the player, and pushes every body within its radius while the player is near.</summary>
@@ -383,6 +383,8 @@ public static partial class Scenes
         foreach (var f in typeof(TerrainGenerationSettings).GetFields())
             if (f.Name.StartsWith("StartCar")) { GameObject car = Car(f.Name); f.SetValue(s, car); cars.Add(car.transform); }
         s.StartObjsFix = cars.ToArray();
+        // each start car's prefab in the item table: a save brings the car back from it
+        foreach (Transform car in cars) { Register(Car(car.name, true)); T(car.gameObject).id = db.items.Length - 1; }
 
         // the road, its buildings and the homesick homes
         var road = Obj("Road", roadWorld).Add<roadGenScript>("parent doublePos");

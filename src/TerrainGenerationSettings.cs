@@ -273,9 +273,9 @@ public GameObject     StartCar02;
             }
         }
 
-        if(mainscript.M.multi)
+        if(mainscript.M.multi || mainscript.M.load)
         {
-            // In multiplayer, none of the start cars are kept.
+            // In multiplayer, none of the start cars are kept; a loaded game brings its car back from the save.
             Destroy(StartCar01);
             Destroy(StartCar02);
             Destroy(StartCar02k);

@@ -145,6 +145,15 @@ public class RadioTests
         Assert.EndsWith(" 1000", r.Btune.tuneValue);
         Assert.Same(custom.currentClip, r.SC.clip);
         Assert.Equal(0.25f, r.SC.volume, 3);
+        // Issue 25: the custom station is off, so it holds no clip; a step beside it the radio plays static alone
+        Assert.False(settingsscript.s.S.BCustomRadio);
+        Assert.Null(r.SC.clip);
+        Input.SetAxis(settingsscript.s.S.inputs[(int)IN.scroll].keys[0].inputAxis, -1f);
+        Frames(1);
+        Key(IN.scroll, false);
+        Frames(1);
+        Assert.Equal(990f, r.FR, 3);
+        Assert.True(r.SS.isPlaying && r.SS.volume > 0f && r.SC.clip == null);
         Assert.Empty(Engine.Errors);
     }
 

@@ -293,4 +293,66 @@ public class SaveLoadTests : IDisposable
         Assert.Equal(1, gs.S.peacefulEnemies);
         Assert.Equal(2, gs.S.survival);
     }
+
+    // Issue 25: the start car, driven and saved with the player in it, comes back once, where it was left and with the
+    // fuel it had, the player in it, on Continue and on a new start's Continue.
+    [Fact]
+    public void TheStartCarComesBackOnceWhereItWasLeftWithItsFuel()
+    {
+        carscript car = VehicleTests.Game();
+        VehicleTests.GetIn(car);
+        Play.Press(inputscript.IN.ignition);
+        Play.Key(inputscript.IN.clutch, true);
+        Play.Press(inputscript.IN.gear1);
+        Play.Key(inputscript.IN.clutch, false);
+        Vector3 start = car.transform.position;
+        Play.Key(inputscript.IN.throttle, true);
+        Frames(100);
+        Play.Key(inputscript.IN.throttle, false);
+        Play.Press(inputscript.IN.ignition);
+        Play.Key(inputscript.IN.brake, true);
+        Frames(50);
+        Vector3 at = car.transform.position;
+        float fuel = car.Tank.F.GetAmount();
+        Assert.True((at - start).magnitude > 3f && fuel < 29.999f);
+        mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "test");
+        Play.Key(inputscript.IN.brake, false);
+
+        for (int way = 0; way < 2; way++)
+        {
+            if (way == 0) mainscript.M.menu.PressedMainMenu();
+            else { Engine.Reset(); Scenes.Register(); SceneManager.LoadScene("SceneMenu"); }
+            Frames(3);
+            mainmenuscript.mainmenu.PressedContinue();
+            Frames(30);
+            carscript back = Assert.Single(UnityEngine.Object.FindObjectsOfType<carscript>());
+            Assert.True(Vector3.Distance(at, back.transform.position) < 0.05f);
+            Assert.Equal(fuel, back.Tank.F.GetAmount(), 5);
+            Assert.Same(back, mainscript.M.player.Car);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    // Issue 25: the start area's mirror is saved as the item table's mirror and comes back as one; the start area's save
+    // scripts are not wired to the start car.
+    [Fact]
+    public void TheStartAreasMirrorComesBackAsAMirrorAndItsSaveScriptsHoldNoCar()
+    {
+        VehicleTests.Game(itemdatabase.CarType.car01);
+        tosaveitemscript mirror = GameObject.Find("Mirror").GetComponent<tosaveitemscript>();
+        tosaveitemscript home = GameObject.Find("FirstHome").GetComponent<tosaveitemscript>();
+        Assert.True(mirror.car == null && mirror.radio == null && home.car == null && home.rendszam == null);
+        mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "test");
+        mainscript.M.menu.PressedMainMenu();
+        Frames(3);
+        mainmenuscript.mainmenu.PressedContinue();
+        Frames(3);
+        tosaveitemscript back = savedatascript.d.toSaveStuff[mirror.idInSave];
+        Assert.Equal(mirror.id, back.id);
+        Assert.NotNull(back.GetComponentInChildren<mirrorscript>());
+        Assert.NotNull(GameObject.Find("FirstHome"));
+        Assert.DoesNotContain(savedatascript.d.toSaveStuff.Values, t => t.id == 0);
+        Assert.Empty(Engine.Errors);
+    }
 }
+

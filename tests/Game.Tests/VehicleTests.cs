@@ -24,19 +24,19 @@ public class VehicleTests
         Engine.Frame();
     }
 
-    // A new game from the menu with car03 chosen and a fixed seed: the start car it keeps.
-    internal static carscript Game()
+    // A new game from the menu with car03 (or the type given) chosen and a fixed seed: the start car it keeps.
+    internal static carscript Game(itemdatabase.CarType type = itemdatabase.CarType.car03)
     {
         SceneManager.LoadScene("SceneMenu");
         Frames(3);
         mainmenuscript.mainmenu.IFseedTMP.text = "4242";
         mainmenuscript.mainmenu.chSeed();
-        mainmenuscript.mainmenu.chCar((int)itemdatabase.CarType.car03);
+        mainmenuscript.mainmenu.chCar((int)type);
         mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
         Frames(2);
         for (int i = 0; i < 300 && mainscript.M.player.RB.isKinematic; i++) Engine.Frame();
         Frames(50);
-        return TerrainGenerationSettings.staticReference.StartCar03.GetComponent<carscript>();
+        return Object.FindObjectOfType<carscript>();
     }
 
     // The player steps d beside the point and looks at it.
@@ -343,5 +343,19 @@ public class VehicleTests
         car.Tank.F.pour(from.Tank.F, 4f, true);
         Assert.Equal(40f, car.Tank.F.GetAmount(), 4);
         Assert.Equal(9f, from.Tank.F.GetAmount(), 4);
+    }
+
+    // Issue 25: a new game starts with the player on foot, beside the scene's first start car; use at its seat seats him.
+    [Fact]
+    public void ANewGameStartsOnFootAndUseAtTheSeatSeatsThePlayer()
+    {
+        carscript car = Game(itemdatabase.CarType.car01);
+        fpscontroller p = mainscript.M.player;
+        Assert.True(p.seat == null && p.Car == null && p.lastCar == null && !p.Bsitting);
+        seatscript seat = GetIn(car);
+        Assert.True(p.Bsitting && seat.inUse);
+        Assert.Same(seat, p.seat);
+        Assert.Same(car, p.lastCar);
+        Assert.Empty(Engine.Errors);
     }
 }
