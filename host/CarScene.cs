@@ -49,7 +49,7 @@ public static partial class Scenes
         cap.transform.localPosition = new Vector3(0.9f, 0.7f, -1.5f);
         cap.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         cap.Tank = c.Tank; c.Tank.TC.Add(cap);
-        cap.radius = 0.6f; cap.defPourAngle = 90f; cap.maxRate = 1f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
+        cap.canToggle = true; cap.radius = 0.6f; cap.defPourAngle = 90f; cap.maxRate = 1f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
         c.gearstick = Obj("Gearstick", g).Add<gearstickScript>();
         c.gearstick.seqCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         c.gearstick.seqUAngle = 20f; c.gearstick.seqDAngle = -20f; c.gearstick.seqUTime = c.gearstick.seqDTime = c.gearstick.seqNTime = 0.2f;

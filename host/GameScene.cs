@@ -121,8 +121,9 @@ public static partial class Scenes
     static mainscript.fluidtype[] Fluids()
     {
         var c = new[] { new Color(0.9f, 0.8f, 0.3f, 0.5f), new Color(0.2f, 0.15f, 0.05f, 0.9f), new Color(1f, 1f, 1f, 0.3f), new Color(0.6f, 0.8f, 1f, 0.3f), new Color(0.6f, 0f, 0f, 1f), new Color(0.8f, 0.7f, 0.2f, 0.6f) };
+        var n = new[] { ls.w.gas, ls.w.oil, ls.w.alcohol, ls.w.water, ls.w.blood, ls.w.diesel };
         var f = new mainscript.fluidtype[c.Length];
-        for (int i = 0; i < c.Length; i++) f[i] = new mainscript.fluidtype { name = ((mainscript.fluidenum)i).ToString(), type = (mainscript.fluidenum)i, color = c[i], burnColor = c[i] };
+        for (int i = 0; i < c.Length; i++) f[i] = new mainscript.fluidtype { name = ((mainscript.fluidenum)i).ToString(), lname = n[i], type = (mainscript.fluidenum)i, color = c[i], burnColor = c[i] };
         return f;
     }
 

@@ -149,6 +149,7 @@ public static partial class Scenes
         var tank = g.Add<tankscript>("buildingid");
         tank.F.maxC = 10f; tank.minFluid = 0.5f; tank.maxFluid = 1f;
         tank.F.ChangeOne(10f, mainscript.fluidenum.water);
+        tank.randomFluids.Add(mainscript.fluidenum.gas); // spawned as loot, it holds the start car's fuel
         var cap = Obj("cap", g).Add<tankcapscript>("player buildingid");
         cap.transform.localPosition = new Vector3(0f, 0.3f, 0f);
         cap.col = cap.gameObject.AddComponent<SphereCollider>();
@@ -156,7 +157,7 @@ public static partial class Scenes
         cap.Tank = tank;
         cap.ps = Obj("Stream", cap.gameObject).AddComponent<ParticleSystem>();
         cap.ps.gameObject.Add<tankcapparticledetectionscript>().T = cap;
-        cap.valve = 0f; cap.canToggle = true; cap.flowA = 1f; cap.radius = 0.05f; cap.maxRate = 10f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
+        cap.valve = 0f; cap.canToggle = true; cap.flowA = 1f; cap.radius = 0.8f; cap.defPourAngle = 90f; cap.maxRate = 10f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
         T(g).tanks = new[] { tank };
         T(g).tankcapscripts = new[] { cap };
         return g;

@@ -18,17 +18,17 @@ public class ls : MonoBehaviour
     string[] words = new string[0];
     public enum w
     {
-        a, accelerate, alt, am, attach, b, backspace, backward, burp, c, camera, camera360, capslock, close,
-        closestPoint, coilup, connect, crouch, ctrl, d, desert, detach, disconnect, dismount, downarrow,
+        a, accelerate, alcohol, alt, am, attach, b, backspace, backward, blood, burp, c, camera, camera360, capslock, close,
+        closestPoint, coilup, connect, crouch, ctrl, d, desert, detach, diesel, disconnect, dismount, downarrow,
         downshift, drain, drink, drive, dropcamera, e, eatsmoke, empty, equip, exclusivefullscreen, f, f4, f5,
-        f6, f7, fart, fill, fire, fm, focus, forward, full, fullscreenwindow, g, getoutstand, grass, h, hidehud,
+        f6, f7, fart, fill, fire, fm, focus, forward, full, fullscreenwindow, g, gas, getoutstand, grass, h, hidehud,
         holdc, holdq, horn, hum, hz, i, ignition, inventory, jump, l, lean, leanupdown, left, lights, liter, look,
         m3dscreenshot, maximizedwindow, mdistancedriven, mixed, mkm, mmb, mount, mouse, move, mseed, multiply,
-        mwinter, n, neutral, off, on, open, origin, p, percent, pickup, piss, push, pushadnsteer, puton, q, r,
+        mwinter, n, neutral, off, oil, on, open, origin, p, percent, pickup, piss, push, pushadnsteer, puton, q, r,
         reload, resetlean, reverse, right, rmb, rotate, rubwave, run, s, screenshot360, scroll, shift, shiftgear,
         sit, sleep, smalldropcam, smoothcrouch, smoothopenclose, space, stand, stickin, swbrake, swclutch,
         swhandbrake, swsteer, szamok, tab, takeoffaccessories, takeone, toggleattachmode, togglecollision,
-        turnoff, turnon, turnonoff, unload, uparrow, upshift, use, v, volume, vrrecenter, w, windowed, x,
+        turnoff, turnon, turnonoff, unload, uparrow, upshift, use, v, volume, vrrecenter, w, water, windowed, x,
         xatstart, xcouldntcreatelobby, xcouldntjoinlobby, xcreatedlobby, xfriendsonly, xinviteonly, xleftlobby,
         xms, xnearhost, xpublic, xsettolobbyowner, xsomeonejoined, xsomeoneleft, xsuccesjoinedlobby,
         xvoicecontinous, xvoicepushtotalk, xvoicetoggle, y, z, zoom

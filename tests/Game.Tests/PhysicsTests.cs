@@ -73,7 +73,7 @@ public class PhysicsTests
         Frames(50);
         Assert.True(from.Tank.F.GetAmount() < water);
         Assert.True(car.Tank.F.GetAmount() > gas);
-        Assert.True(car.Tank.F.GetPercent(F.water) > 0f && car.Tank.F.GetPercent(F.gas) > 0.99f);
+        Assert.True(car.Tank.F.GetPercent(F.water) > 0f && car.Tank.F.GetPercent(F.gas) > 0.95f);
         Assert.Empty(Engine.Errors);
     }
 }

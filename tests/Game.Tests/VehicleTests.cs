@@ -344,4 +344,104 @@ public class VehicleTests
         Assert.Equal(40f, car.Tank.F.GetAmount(), 4);
         Assert.Equal(9f, from.Tank.F.GetAmount(), 4);
     }
+
+    // Issue 27: a canister of the loot spot's spawn carried to the parked start car with the walk and pickup keys, both
+    // caps opened with the use key, the canister lifted with the move button, turned and tipped with the rotate button and
+    // the mouse, and its stream held on the car's cap: the tank gains what the canister pours.
+    [Fact]
+    public void ALootCanisterTippedOverTheCarsOpenedCapPoursItsFuelIntoTheTank()
+    {
+        carscript car = Game();
+        fpscontroller p = mainscript.M.player;
+        tankcapscript to = car.Tank.TC[0];
+        Park(car);
+        var spot = Object.Instantiate(itemdatabase.d.buildings[0], to.transform.position + car.transform.right * 4f + car.transform.forward * 3f, Quaternion.identity)
+            .GetComponentInChildren<newRandomStuffSpawnScript>();
+        tankscript can = null;
+        while (can == null) { spot.Spawn(); can = System.Array.Find(Object.FindObjectsOfType<tankscript>(), t => t.name == "canister(Clone)"); }
+        Assert.Equal(F.gas, Assert.Single(can.F.fluids).type);
+        tankcapscript from = can.GetComponentInChildren<tankcapscript>();
+        float full = can.F.GetAmount();
+        Frames(40);
+        Walk(() => can.transform.position, 2.5f);
+        Look(from.transform.position);
+        Press(IN.use);
+        Take<tankscript>(can.gameObject);
+        WalkToCap(car);
+        Press(IN.use);
+        Assert.True(from.valve > 0f && to.valve > 0f);
+        Assert.Equal(full, can.F.GetAmount()); // carried upright, the open canister spills nothing
+
+        p.FyRot = 0f;
+        Drag(IN.move, () => new Vector3(0f, 5f), () => from.transform.position.y > to.transform.position.y + 0.5f);
+        Drag(IN.rotate, () => new Vector3(-5f * Mathf.Sign(Vector3.SignedAngle(can.transform.forward, p.transform.forward, Vector3.up)), 0f),
+            () => Vector3.Angle(Vector3.ProjectOnPlane(can.transform.forward, Vector3.up), p.transform.forward) < 2f);
+        Drag(IN.rotate, () => new Vector3(0f, 5f), () => from.angle > 170f);
+        Vector3 miss() => Vector3.ProjectOnPlane(to.transform.position - from.transform.position, Vector3.up);
+        Drag(IN.move, () => Vector3.ClampMagnitude(new Vector3(Vector3.Dot(miss(), p.transform.right), 0f, Vector3.Dot(miss(), p.transform.forward)) * 20f, 5f),
+            () => miss().magnitude < 0.005f && can.GetComponent<Rigidbody>().velocity.magnitude < 0.01f);
+        float fuel = car.Tank.F.GetAmount(), left = can.F.GetAmount();
+        Frames(100);
+        Assert.True(car.Tank.F.GetAmount() > fuel + 0.5f);
+        Assert.Equal(left - can.F.GetAmount(), car.Tank.F.GetAmount() - fuel, 3);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Seated, the handbrake key, and out again: on its slope the start car rolls away otherwise.
+    static void Park(carscript car)
+    {
+        GetIn(car);
+        Press(IN.handbrake);
+        Press(IN.use);
+    }
+
+    // Walks beside the car's fuel cap (a car not parked rolls away) and looks at it.
+    static void WalkToCap(carscript car)
+    {
+        Transform cap = car.Tank.TC[0].transform;
+        Walk(() => cap.position + car.transform.right, 0.2f);
+        Look(cap.position);
+    }
+
+    // Walks with the forward key, turning toward the point, until within d of it.
+    static void Walk(System.Func<Vector3> at, float d)
+    {
+        fpscontroller p = mainscript.M.player;
+        Key(IN.forward, true);
+        for (int i = 0; i < 600 && Vector3.ProjectOnPlane(at() - p.transform.position, Vector3.up).magnitude > d; i++)
+        {
+            p.transform.rotation = Quaternion.LookRotation(Vector3.ProjectOnPlane(at() - p.transform.position, Vector3.up));
+            Engine.Frame();
+        }
+        Key(IN.forward, false);
+        Frames(20);
+    }
+
+    // Holding a mouse button, moves the mouse (x, y and the wheel) as asked each frame until done.
+    static void Drag(IN button, System.Func<Vector3> mouse, System.Func<bool> done)
+    {
+        string[] axes = { Axis(IN.lookX), Axis(IN.lookY), Axis(IN.scroll) };
+        Key(button, true);
+        for (int i = 0; i < 300 && !done(); i++)
+        {
+            Vector3 m = mouse();
+            for (int a = 0; a < 3; a++) Input.SetAxis(axes[a], m[a]);
+            Engine.Frame();
+        }
+        foreach (string a in axes) Input.SetAxis(a, 0f);
+        Key(button, false);
+        Frames(10);
+    }
+
+    static string Axis(IN k) => settingsscript.s.S.inputs[(int)k].keys[0].inputAxis;
+
+    // Issue 27: the car's cap, looked at, names the fuel in its tank.
+    [Fact]
+    public void TheCarsCapTextNamesItsFuel()
+    {
+        carscript car = Game();
+        WalkToCap(car);
+        Frames(1);
+        Assert.Equal("30 / 40 liter\n100% Gasoline", mainscript.M.player.capString);
+    }
 }
