@@ -274,6 +274,7 @@ public static partial class Scenes
         // the player's own colliders and sensors are on their own layer, which its rays leave out
         foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;
         p.useLayer = p.pickupLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer);
+        p.pickupLayer = ~(1 << PlayerLayer | 1 << mainscript.pickedUpLayer); // nor the held item, on its own layer
         p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
         // getting out: places tried 0.25 m apart ahead of the head up to CanGetOutDist, each 0.1 m higher up to three times
         p.GetOutStepH = 0.25f; p.GetOutStepTimesH = 8; p.GetOutStepV = 0.1f; p.GetOutStepTimesV = 3;
@@ -435,6 +436,7 @@ public static partial class Scenes
 
         // the developer panel (shown by the pause menu's switch) under the switches it drives, with a crate to spawn
         var dev = menu.Kaposztaleves = Obj("Kaposztaleves", t.gameObject, false).Add<kaposztaleves>("lastSpawnedG");
+        dev.SWorn = Bar("SWorn", dev.gameObject, 4f); // the conditions 0 (new) to 4 (rusty)
         DevCrate(dev);
     }
 

@@ -25,7 +25,7 @@ public static partial class Scenes
         loot.itemCategory = "loot"; loot.chanceToSpawn = 1f;
         d.storms = new[] { Storm() };
         var items = new List<newRandomStuffSpawnScript.item>();
-        foreach (var (name, chance) in new[] { ("cannedfood", 4f), ("spraycan", 2f), ("glasses", 1f), ("ammobox", 1f), ("canister", 2f) })
+        foreach (var (name, chance) in new[] { ("cannedfood", 4f), ("spraycan", 2f), ("glasses", 1f), ("ammobox", 1f), ("canister", 2f), ("pellets", 1f) })
             items.Add(new newRandomStuffSpawnScript.item { id = System.Array.FindIndex(d.items, g => g.name == name), chance = chance, ir2 = 3 });
         newRandomStuffSpawnScript.categories = new List<newRandomStuffSpawnScript.category> { new newRandomStuffSpawnScript.category { name = "loot", items = items } };
     }
@@ -81,7 +81,7 @@ public static partial class Scenes
         GameObject zone = Obj("storage", g);
         zone.transform.localPosition = new Vector3(0f, 0.5f, 0f);
         var col = zone.AddComponent<BoxCollider>();
-        col.size = new Vector3(1f, 1f, 1f); col.isTrigger = true;
+        col.size = new Vector3(1f, 1f, 1f); col.isTrigger = true; col.enabled = false; // Scan reads its box; off, the player's rays pass it
         var store = zone.Add<mountStuff>("visual Pick");
         store.col = col; store.sType = mountStuff.storageType.basket;
         T(g).partslotscripts = new[] { slot };
@@ -98,6 +98,8 @@ public static partial class Scenes
         var s = g.Add<sprayscript>();
         var a = s.ammo = g.Add<ammoscript>("w");
         a.floatOrInt = true; a.max = a.ammoRmin = a.ammoRmax = 1f; a.tipus = mainscript.ammoType.paint;
+        a.SetFloatAmmo(1f); // a full can: spawned cans keep the paint their prefab holds
+        (s.R = g.AddComponent<MeshRenderer>()).sharedMaterial = (Material)Art(typeof(Material), "paint");
         var c = s.color = g.Add<colorscript>();
         c.color = Color.blue; c.set = true;
         T(g).colors = new[] { c };
@@ -111,6 +113,7 @@ public static partial class Scenes
     static GameObject WireBrush()
     {
         GameObject g = Item("wirebrush", 1f, 0.3f);
+        g.GetComponent<pickupable>().canHoldRightHand = true;
         var b = g.Add<drotkefescript>();
         b.slide = g.Add<objSlideOnColliderScript>();
         b.slide.LM = ~(1 << PlayerLayer); b.slide.distance = 2.5f;
@@ -197,11 +200,23 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A box that spawns loot when opened.</summary>
+    /// <summary>A box (its floor) that spawns loot on the floor when its lid is opened: the lid's turn swings it up behind
+    /// the box and calls Opened, as the scene wires it.</summary>
     static GameObject LootBox()
     {
         GameObject g = Item("lootbox", 3f, 0.6f);
-        g.Add<spawnInBoxScript>("mount spawnObj").spawn = new[] { new spawnInBoxScript.boxspawnclass { category = "loot", chance = 1f } };
+        g.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
+        var box = g.Add<spawnInBoxScript>("mount spawnObj");
+        box.spawn = new[] { new spawnInBoxScript.boxspawnclass { category = "loot", chance = 1f } };
+        box.spawnPos = At("spawnpos", g, 0.3f);
+        var lid = At("lid", g, 0.6f).gameObject.Add<usablescript>("childGetValue anim building");
+        lid.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.05f, 0.6f);
+        lid.turnable = true; lid.maxTurnState = 1;
+        Transform open = At("open", g, 0.9f);
+        open.localPosition += Vector3.forward * 0.3f; open.localRotation = Quaternion.Euler(90f, 0f, 0f);
+        lid.turnButtons = new List<usablescript.turnButton> { new usablescript.turnButton { T = lid.transform, states = new[] { At("shut", g, 0.6f), open }, speed = 4f } };
+        (lid.turnedEvent = new UnityEvent()).AddPersistentListener(box.Opened);
+        T(g).usables = new[] { lid };
         return g;
     }
 

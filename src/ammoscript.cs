@@ -19,8 +19,8 @@ public class ammoscript : MonoBehaviour
     public bool hideLookAtCount;
     public bool hideLookAtCountInInventory;
     public tosaveitemscript tosave;
-    int iammo;
-    float fammo;
+    [SerializeField] int iammo;
+    [SerializeField] float fammo;
 
     void Awake()
     {

@@ -7,13 +7,21 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    // Runtime listeners are not serialized, so a copy made by Instantiate starts without them.
+    // Runtime listeners are not serialized, so a copy made by Instantiate starts without them. Persistent listeners (an
+    // object and the name of its public method, as a scene sets them) are serialized: a copy calls the copied object.
     [Serializable]
     public class UnityEvent
     {
         [NonSerialized] List<UnityAction> calls;
+        [SerializeField] List<Object> targets = new List<Object>();
+        [SerializeField] List<string> methods = new List<string>();
         public void AddListener(UnityAction call) => (calls ??= new List<UnityAction>()).Add(call);
-        public void Invoke() { if (calls != null) foreach (var c in calls.ToArray()) c(); }
+        public void AddPersistentListener(UnityAction call) { targets.Add((Object)call.Target); methods.Add(call.Method.Name); }
+        public void Invoke()
+        {
+            for (int i = 0; i < targets.Count; i++) if (targets[i]) targets[i].GetType().GetMethod(methods[i], Type.EmptyTypes).Invoke(targets[i], null);
+            if (calls != null) foreach (var c in calls.ToArray()) c();
+        }
     }
 
     [Serializable]

@@ -49,6 +49,22 @@ public static class Play
         return g;
     }
 
+    /// <summary>A loot box ahead holding the named item (boxes holding others are removed), opened by its lid with the use key.</summary>
+    public static GameObject Loot(string name)
+    {
+        spawnInBoxScript box = Spawn("lootbox", Ahead(2f)).GetComponent<spawnInBoxScript>();
+        for (; box.spawnObj.name != name; box = Spawn("lootbox", Ahead(2f)).GetComponent<spawnInBoxScript>())
+        {
+            box.GetComponent<tosaveitemscript>().removeFromMemory = true;
+            Object.Destroy(box.gameObject);
+        }
+        Frames(40);
+        Look(box.GetComponentInChildren<usablescript>().transform.position);
+        Press(inputscript.IN.use);
+        Frames(40);
+        return GameObject.Find(name + "(Clone)");
+    }
+
     public static Vector3 Ahead(float d = 1.5f) => p.Cam.transform.position + p.Cam.transform.forward * d;
 
     /// <summary>Turns the body and tilts the head toward a point, as the mouse does.</summary>
@@ -116,7 +132,7 @@ public class ItemTests
         partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
         Frames(50);
         sprayscript spray = Hold<sprayscript>("spraycan");
-        spray.ammo.SetFloatAmmo(1f); // a full can: the count is not kept on a prefab
+        Assert.Empty(Engine.Errors);
         Press(inputscript.IN.recenter);
         Look(part.transform.position);
         Key(inputscript.IN.lmb, true);
@@ -202,7 +218,7 @@ public class ItemTests
     [Fact]
     public void TheBuildingsLootSpotAndOpenedLootBoxesSpawnItemsOfTheLootTableByTheirChances()
     {
-        string[] loot = { "cannedfood(Clone)", "spraycan(Clone)", "glasses(Clone)", "ammobox(Clone)", "canister(Clone)" };
+        string[] loot = { "cannedfood(Clone)", "spraycan(Clone)", "glasses(Clone)", "ammobox(Clone)", "canister(Clone)", "pellets(Clone)" };
         int n = savedatascript.d.toSaveStuff.Count;
         GameObject house = Object.Instantiate(itemdatabase.d.buildings[0], Ahead(20f), Quaternion.identity);
         house.GetComponent<buildingscript>().FStart(0); // as the road's building generation starts it
@@ -223,7 +239,7 @@ public class ItemTests
         }
         Assert.All(names, x => Assert.Contains(x, loot));
         Assert.Equal("cannedfood(Clone)", names.GroupBy(x => x).OrderByDescending(g => g.Count()).First().Key);
-        Assert.Equal(5, names.Distinct().Count());
+        Assert.Equal(6, names.Distinct().Count());
     }
 
     [Fact]
@@ -473,5 +489,65 @@ public class ItemTests
             Assert.Equal(mainscript.fluidenum.diesel, f.type);
             Assert.Equal(5f, f.amount, 4);
         }
+    }
+
+    // Issue 28: the loot box opens with the use key on its lid, once; its item lies in it.
+    [Fact]
+    public void TheUseKeyOnALootBoxsLidOpensItOnceAndItsItemAppearsInIt()
+    {
+        spawnInBoxScript box = Spawn("lootbox", Ahead(2f)).GetComponent<spawnInBoxScript>();
+        Frames(40);
+        usablescript lid = box.GetComponentInChildren<usablescript>();
+        int n = savedatascript.d.toSaveStuff.Count;
+        Look(lid.transform.position);
+        Press(inputscript.IN.use);
+        Assert.True(box.opened);
+        Assert.Equal(n + 1, savedatascript.d.toSaveStuff.Count);
+        Frames(40);
+        Assert.True(Vector3.Distance(box.transform.position, GameObject.Find(box.spawnObj.name + "(Clone)").transform.position) < 0.3f);
+        Look(lid.transform.position);
+        Press(inputscript.IN.use);
+        Assert.Equal(0, lid.currentTurnState);
+        Assert.Equal(n + 1, savedatascript.d.toSaveStuff.Count);
+    }
+
+    // Issue 28: the wire brush held in the right hand scrubs a part that the developer panel spawned worn.
+    [Fact]
+    public void TheWireBrushInTheRightHandScrubsAPanelSpawnedWornPartAndWears()
+    {
+        kaposztaleves panel = mainscript.M.menu.Kaposztaleves;
+        panel.SWorn.value = 4f;
+        panel.SpawnFull();
+        Frames(50);
+        partconditionscript part = Assert.Single(mainscript.M.cheatedStuffs).GetComponent<partconditionscript>();
+        Assert.Equal(4, part.state);
+        drotkefescript brush = Hold<drotkefescript>("wirebrush");
+        Press(inputscript.IN.recenter);
+        Assert.Same(brush.GetComponent<pickupable>(), p.inHandP);
+        Look(part.transform.position);
+        Key(inputscript.IN.lmb, true);
+        Frames(30);
+        Key(inputscript.IN.lmb, false);
+        Assert.InRange(part.state, 0, 3);
+        Assert.True(brush.ownCondition.state > 0);
+    }
+
+    // Issue 28: an item dropped into the slot crate's storage locks there; looking at it takes that item, not the crate.
+    [Fact]
+    public void AnItemDroppedIntoTheCratesStorageLocksAndLookingAtItPicksUpThatItem()
+    {
+        settingsscript.s.S.IPhysicsLock = 1;
+        GameObject crate = Spawn("slotcrate", Ahead(1.8f));
+        Frames(60);
+        pickupable food = Hold<pickupable>("cannedfood");
+        Look(crate.transform.position + Vector3.up * 0.5f);
+        Press(inputscript.IN.pickup);
+        Frames(150);
+        Assert.True(food.isPhyslocked);
+        Assert.Same(crate.transform, food.transform.root);
+        Look(food.transform.position);
+        Press(inputscript.IN.pickup);
+        Assert.Same(food, p.pickedUp);
+        Assert.False(food.isPhyslocked);
     }
 }

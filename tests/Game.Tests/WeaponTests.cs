@@ -194,4 +194,52 @@ public class WeaponTests
         for (int i = 0; i < 300 && gib != null; i++) Frames(1);
         Assert.True(gib == null);
     }
+
+    /// <summary>The held air gun's barrel moved with the reload key held and the mouse across (right opens).</summary>
+    static void Break(float x)
+    {
+        string axis = settingsscript.s.S.inputs[(int)inputscript.IN.lookX].keys[0].inputAxis;
+        Key(inputscript.IN.reload, true);
+        Input.SetAxis(axis, x);
+        Frames(60);
+        Input.SetAxis(axis, 0f);
+        Key(inputscript.IN.reload, false);
+        Frames(1);
+    }
+
+    // Issue 28: pellets from a loot box load the held air gun, opened and closed as a player does, and it fires one.
+    [Fact]
+    public void PelletsFromLootLoadTheHeldAirGunAndItFiresOne()
+    {
+        GameObject g = Spawn("airgun", Ahead() + p.transform.right);
+        ammoscript pellets = Loot("pellets").GetComponent<ammoscript>();
+        weaponscript air = Take<weaponscript>(g);
+        Break(1f);
+        Look(pellets.transform.position);
+        Frames(20);
+        Press(inputscript.IN.reload);
+        Assert.Equal(1f, air.ammo.GetAmmo());
+        Assert.Equal(99f, pellets.GetAmmo());
+        Break(-1f);
+        Press(inputscript.IN.lmb);
+        Assert.Equal(0f, air.ammo.GetAmmo());
+        Assert.Equal(1, air.bbgun.power);
+    }
+
+    // Issue 28: holding the pistol and looking at an ammo box from loot, the reload key fills it and the use key unloads it back.
+    [Fact]
+    public void TheHeldPistolReloadsFromALookedAtAmmoBoxAndUnloadsIntoIt()
+    {
+        GameObject g = Spawn("pistol", Ahead() + p.transform.right);
+        ammoscript box = Loot("ammobox").GetComponent<ammoscript>();
+        weaponscript pistol = Take<weaponscript>(g);
+        Look(box.transform.position);
+        Frames(20);
+        Press(inputscript.IN.reload);
+        Assert.Equal(6f, pistol.ammo.GetAmmo());
+        Assert.Equal(94f, box.GetAmmo());
+        Press(inputscript.IN.use);
+        Assert.Equal(0f, pistol.ammo.GetAmmo());
+        Assert.Equal(100f, box.GetAmmo());
+    }
 }
