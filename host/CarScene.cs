@@ -31,6 +31,7 @@ public static partial class Scenes
         seat.Car = c; seat.driverSeat0 = true;
         seat.sitPos = At("SitPos", seat.gameObject, 0.2f);
         seat.rotLimit = 120f;
+        Interior(g, new Vector3(0f, 1.2f, 0f), new Vector3(1.8f, 1.2f, 2.4f)); // the cabin, over the seats
         for (int i = 0; i < 4; i++)
         {
             var w = Obj("Wheel" + i, g).AddComponent<WheelCollider>();

@@ -7,6 +7,7 @@ using static Build;
 public static partial class Scenes
 {
     const int PlayerLayer = 8;
+    const int InteriorLayer = 14;
 
     public static void BuildGame()
     {
@@ -218,6 +219,8 @@ public static partial class Scenes
         p.canwalljump = Sensor("CanWallJump", g, new Vector3(0f, 1f, 0.4f));
         p.canwalljump2 = Sensor("CanWallJump2", g, new Vector3(0f, 1.7f, 0.4f));
         p.interiorsens = Obj("InteriorSens", g).Add<sens2>("T");
+        p.interiorsens.transform.localPosition = Vector3.up * 0.5f; p.interiorsens.radius = 0.1f; // at the hips, in the seat too
+        p.defInteriorM = 0.3f; p.interiorLerpM = 5f; // inside a closed interior the outside sounds fall to 0.3, fading in about a fifth of a second
         p.GTurd = Item("turd");
         p.sensNum = 4;
         p.sensPrefab = Prefab("StandSensor");
@@ -329,13 +332,14 @@ public static partial class Scenes
     static tosaveitemscript Saved(GameObject g) => g.Add<tosaveitemscript>("useThisForDistance outline outfit slideOnCollider");
 
     /// <summary>The sandstorm prefab: a desert (biome 0) storm that starts weak, grows to full in 20 s in the desert, loses a fiftieth
-    /// of its life a second elsewhere or 3 km from the player, and pushes every body within its radius while the player is near.</summary>
+    /// of its life a second elsewhere or 3 km from the player, and pushes the bodies within its radius while the player is near, by their
+    /// size and weight (a grown storm drifts a light 1 m box, not a 20 kg crate).</summary>
     static GameObject Storm()
     {
         GameObject storm = Prefab("sandstorm0");
         var s = storm.Add<sandstormscript>();
         s.life = 0.2f; s.lifeGain = 0.05f; s.lifeLossOnOtherBiome = 0.02f; s.destroyDist = 3000f; s.radius = 150f;
-        s.windForce = 2000f; s.windLm = ~0;
+        s.windForce = 250f; s.windLm = ~0;
         s.fogDensity = 0.02f; s.fogColor = s.skyGroundColor = s.skyColor = s.CloudColor = new Color(0.8f, 0.6f, 0.4f);
         s.atmosphereThickness = 2f; s.intensityMultipler = 0.4f; s.ambientMultipler = 0.6f; s.volume = 1f; s.ambientDecrease = 0.5f;
         storm.Add<visszarako>();
@@ -343,14 +347,29 @@ public static partial class Scenes
     }
 
     /// <summary>A road building: the ground is flat within 15 m of its base and blends back to the terrain by 40 m.
-    /// Its place in the road buildings' table keeps its state, so it carries no save script.</summary>
+    /// Its place in the road buildings' table keeps its state, so it carries no save script. Its inside (10 by 10 m, up to 4.5 m) is
+    /// an interior; on Halloween its start may send up a flock of flyers 20 m above it.</summary>
     static GameObject Building(string name)
     {
         GameObject g = Prefab(name);
         var t = g.Add<terrainHeightAlignToBuildingScript>();
         t.flatRange = 15f; t.blendRange = 40f;
-        g.Add<buildingscript>();
+        var b = g.Add<buildingscript>();
+        b.randomFlyerOnHalloween = true; b.randomFlyerOffsetty = 20f; b.randomFlyerVertical = 0.3f; b.randomFlyerHorizontalMin = 5f; b.randomFlyerHorizontalMax = 15f;
+        Interior(g, new Vector3(0f, 2f, 0f), new Vector3(10f, 5f, 10f));
         return g;
+    }
+
+    /// <summary>An interior: a trigger box on the interiors' layer, which its script registers in mainscript.interiorCols. It has
+    /// no doors, so it counts as closed.</summary>
+    static interiorscript Interior(GameObject parent, Vector3 center, Vector3 size)
+    {
+        GameObject g = Obj("Interior", parent);
+        g.layer = InteriorLayer;
+        g.transform.localPosition = center;
+        var c = g.AddComponent<BoxCollider>();
+        c.isTrigger = true; c.size = size;
+        return g.Add<interiorscript>("parent parentDoor parentDoorSlot");
     }
 
     /// <summary>The terrain, roads, road buildings, scattered objects, storms and tumbleweeds around the player.</summary>
@@ -402,6 +421,11 @@ public static partial class Scenes
         rb.distModifier = 1f; rb.minStartDist = 500f; rb.maxStartDist = 1500f;
         rb.defaultSides = new[] { new roadBuildingScript.randomside { minXpos = 20f, maxXpos = 40f }, new roadBuildingScript.randomside { minXpos = -40f, maxXpos = -20f } };
         rb.groups = new[] { new roadBuildingScript.buildingGroup { minCount = 1, maxCount = 2, types = new[] { new roadBuildingScript.buildingType { minDist = 2000f, maxDist = 6000f } } } };
+        // the interiors (the road building's, the cars' cabins) are on their own layer: the player's interior sensor and pickupable's check
+        // find it, his rays look past it
+        M.interiorLayer = p.interiorsens.LM = 1 << InteriorLayer;
+        p.useLayer &= ~M.interiorLayer; p.pickupLayer &= ~M.interiorLayer; p.attachLayer &= ~M.interiorLayer; p.pushLayer &= ~M.interiorLayer;
+        p.getOutLayer &= ~M.interiorLayer; p.pointingLayer &= ~M.interiorLayer; p.targetLayer &= ~M.interiorLayer;
         var home = Obj("Homesick", gen).Add<homesickscript>("tosave");
         s.HomeSick = road.homesick = home;
         home.Road = road; home.dist = 50000f;
@@ -421,7 +445,7 @@ public static partial class Scenes
         var weeds = Obj("Tumbleweeds", gen).Add<thumbleweedMain>();
         weeds.prefab = Prefab("tumbleweed");
         weeds.prefab.AddComponent<SphereCollider>();
-        weeds.prefab.AddComponent<Rigidbody>();
+        weeds.prefab.AddComponent<Rigidbody>().drag = 2f; // the air holds it to a steady roll of about 5 m/s
         weeds.prefab.Add<thumbleweedScript>().force = 15f;
         weeds.prefab.Add<visszarako>();
         Saved(weeds.prefab);

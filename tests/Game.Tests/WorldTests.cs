@@ -274,15 +274,21 @@ public class WorldTests
 
         Rigidbody crate = UnityEngine.Object.Instantiate(itemdatabase.d.items[0], m.player.transform.position + new Vector3(3f, 0.5f, 0f), Quaternion.identity).GetComponent<Rigidbody>();
         crate.GetComponent<tosaveitemscript>().FStart();
+        Rigidbody heavy = Play.Spawn("devcrate", m.player.transform.position + new Vector3(-3f, 0.5f, 0f)).GetComponent<Rigidbody>();
         Frames(20);
-        Vector3 at = crate.position;
+        Vector3 at = crate.position, heavyAt = heavy.position;
         float life = st.life;
         st.transform.position = at;
         st.speed = 0f;
         Frames(150);
         Assert.Equal(m.world.position.y + TG.GetTerrainHeight(new Vector2(st.transform.position.x, st.transform.position.z), true, true, true), st.transform.position.y, 3);
         Assert.True(st.life > life + 0.1f);
+        // issue 30: grown, it pushes by size and weight: the 1 kg box (1 m) drifts, not flung off, the 20 kg crate of its size stays
+        float fastest = 0f;
+        for (int i = 0; i < 1000; i++) { Engine.Frame(); fastest = Mathf.Max(fastest, crate.velocity.magnitude); }
         Assert.True(Flat(crate.position, at) > 0.5f);
+        Assert.InRange(fastest, 0.1f, 10f);
+        Assert.True(Flat(heavy.position, heavyAt) < 0.1f);
 
         m.GSettings.biome = 2;
         life = st.life;
@@ -456,5 +462,95 @@ public class WorldTests
         Ready();
         Frames(100);
         Assert.NotEqual(a, Objects());
+    }
+
+    // Issue 30: a tumbleweed the game spawns rolls with the wind at a steady speed and is still near after 20 s
+    [Fact]
+    public void ATumbleweedRollsWithTheWindAtASteadySpeedAndIsStillNearAfter20s()
+    {
+        mainscript m = Game(7);
+        Ready();
+        thumbleweedMain.s.Spawn(false);
+        Rigidbody w = thumbleweedMain.s.weeds.Last().GetComponent<Rigidbody>();
+        Frames(250);
+        float v = w.velocity.magnitude;
+        Frames(750);
+        Assert.True(w != null);
+        Assert.InRange(w.velocity.magnitude, v * 0.8f, v * 1.25f);
+        Assert.True(Vector3.Dot(new Vector3(w.velocity.x, 0f, w.velocity.z).normalized, thumbleweedMain.s.wind) > 0.9f);
+        Assert.True(Flat(w.position, m.player.transform.position) < m.DDS.ItemSpawnDist);
+    }
+
+    // Issue 30: the road building is an interior: the player walking in is inside and its outside sounds fall; a storm that
+    // pushes him outside leaves him be in there
+    [Fact]
+    public void ThePlayerWalkingIntoTheRoadBuildingIsInsideAndTheStormSparesHimThere()
+    {
+        mainscript m = Game(7);
+        Ready();
+        roadBuildingScript rb = S.roadBuildingGeneration;
+        fpscontroller p = m.player;
+        MovePlayer(new Vector3((float)(rb.road.world2.coord.x + rb.buildings[0].px), 0f, (float)(rb.road.world2.coord.z + rb.buildings[0].pz)) - p.transform.position + Vector3.right * 60f);
+        Frames(20);
+        Transform b = rb.placedBuildings[0].transform;
+        p.transform.position = b.position + new Vector3(9f, 0.5f, 0f);
+        Frames(50);
+        Assert.False(p.interior);
+        Play.Look(b.position + Vector3.up * 1.6f);
+        Play.Key(inputscript.IN.forward, true);
+        Frames(80);
+        Play.Key(inputscript.IN.forward, false);
+        Frames(20);
+        Assert.True(p.interior);
+        Assert.Same(b.GetComponentInChildren<interiorscript>(), p.currentInterior);
+        Assert.Equal(p.defInteriorM, p.outsideVolume, 2);
+
+        m.GSettings.biome = 1;
+        m.sandStormSpawn.lastTime = Time.time;
+        m.sandStormSpawn.nextTime = 0.5f;
+        Frames(30);
+        sandstormscript st = UnityEngine.Object.FindObjectOfType<sandstormscript>();
+        st.transform.position = p.transform.position;
+        st.speed = 0f;
+        st.windForce *= 20f; // a storm that pushes a man
+        Vector3 at = p.transform.position;
+        Frames(300);
+        Assert.True(Flat(p.transform.position, at) < 0.05f);
+        p.transform.position = b.position + new Vector3(12f, 0.5f, 0f);
+        Frames(30);
+        at = p.transform.position;
+        Frames(300);
+        Assert.True(Flat(p.transform.position, at) > 1f);
+    }
+
+    // Issue 30: with Halloween's dates covering the day, a road building's start sends up a flock of flyers at the code's odds (65%)
+    [Fact]
+    public void OnHalloweenRoadBuildingsStartsSendUpFlyersAtTheCodesOdds()
+    {
+        mainscript.holidayDate[] dates = mainscript.holidayDates;
+        try
+        {
+            mainscript.holidayDates = new[] { new mainscript.holidayDate(1, 1, 12, 31), dates[1] };
+            mainscript m = Game(7);
+            Ready();
+            int flocks = 0;
+            for (int i = 0; i < 40; i++)
+            {
+                int before = UnityEngine.Object.FindObjectsOfType<randomFlyer>().Length;
+                Vector3 at = m.player.transform.position + new Vector3((i % 8 - 3.5f) * 30f, 0f, (i / 8 - 2) * 30f); // each its own place in the save
+                GameObject b = UnityEngine.Object.Instantiate(itemdatabase.d.buildings[0], at, Quaternion.identity);
+                b.GetComponent<buildingscript>().FStart(0); // as the road's building generation starts it
+                Frames(1);
+                int n = UnityEngine.Object.FindObjectsOfType<randomFlyer>().Length - before;
+                Assert.True(n == 0 || n >= 5 && n < 30);
+                if (n > 0) flocks++;
+                UnityEngine.Object.Destroy(b);
+            }
+            Assert.InRange(flocks, 20, 32);
+        }
+        finally
+        {
+            mainscript.holidayDates = dates;
+        }
     }
 }
