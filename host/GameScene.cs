@@ -230,6 +230,8 @@ public static partial class Scenes
         p.stepScript = g.Child<stepSoundScript>("Steps");
         p.playercamsub = cam.Add<setsubshaderplayercamscript>();
         p.humStimul = g.Child<stimulscript>("HumStimul");
+        var seen = g.Add<stimulscript>(); // what creatures' eyes see of the player
+        seen.visible = true; seen.stimuls.Add(new stimul(g.transform.position, stimulType.threat, 1f));
         p.pointKefe = g.Child<drotkefescript>("PointKefe");
         p.pointKefe.slide = p.pointKefe.gameObject.Add<objSlideOnColliderScript>();
         p.meleeWeaponHandle = g.Child<weaponhandlingscript>("Melee");

@@ -321,9 +321,10 @@ public static partial class Scenes
         r.Add<visszarako>().rb = true;
         n.breakable = r.Add<breakablescript>("newAI lamp");
         n.breakable.shootDifferent = true; n.breakable.health = 30f;
+        n.breakable.noGib = n.breakable.noDestroy = true; // a shot rabbit dies (its aiscript) and lies, saved as dead
         n.senses = r.Add<sensoryscript>();
         var s = r.Add<sensorScript>();
-        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 170f; s.rayCount = 1; s.eyeLayer = ~0; // all round but behind
+        s.isOn = s.eye = s.ear = s.nose = true; s.range = 20f; s.fov = 360f; s.rayCount = 1; s.eyeLayer = ~0; // all round, behind too
         n.senses.sensors = new[] { s };
         r.Add<aiscript>().velocityLerp = 20f; // quick enough to outrun the ground's friction
         Register(r);
@@ -361,11 +362,12 @@ public static partial class Scenes
         ai.ragdol.ragdollColliders = new Collider[] { rc };
         ai.ragdol.animColliders = new Collider[] { ai.col };
         ai.breakable = g.Add<breakablescript>("AI lamp");
-        ai.breakable.health = 50f; ai.breakable.noGib = ai.breakable.noDestroy = true;
+        ai.breakable.health = ai.breakable.shootHealth = 50f; ai.breakable.shootDifferent = true; // shots wear their own pool: three of the gun's
+        ai.breakable.noGib = ai.breakable.noDestroy = ai.breakable.noTrigger = ai.breakable.noCollider = true; // bodies crossing its reach, and the ground it lands on, neither break nor turn it
         foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23; // the characters' layer, which its sight looks past
         ai.lm = ~0;
         ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;
-        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 0.2f;
+        ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 1.6f; // it stops with its target within 0.8 m of the head, as its rest target 0.75 m below the head needs
         ai.duckDebounceSpeedUp = 5f; ai.duckDebounceSpeedDown = 1f; ai.damage = 20f; ai.headRotLimit = 60f;
         ai.avoidRayX = ai.avoidRayY = 1; ai.avoidRayVertical = 2f; ai.avoidRayRange = 3f; ai.rayAttackDistRange = 2f;
         ai.startPatrolTimeMin = ai.startPatrolTimeMax = 100f;

@@ -52,7 +52,7 @@ public class CreatureTests
     }
 
     [Fact]
-    public void ASoundIsHeardWithinRangeAndFieldOfViewAndNotWithoutEars()
+    public void ASoundIsHeardWithinRangeAllRoundAndNotWithoutEars()
     {
         aiscript r = Rabbit();
         mainscript.M.AIDisable = true; // the developer panel's switch: the senses alone
@@ -64,10 +64,9 @@ public class CreatureTests
         mainscript.PlayClipAtPoint(clip, o - f * 5f, 1f);
         Frames(1);
         s.Scan();
-        stimul heard = Assert.Single(s.stimuls);
-        Assert.Equal(stimulType.sound, heard.tipus);
-        Assert.Equal(0.7f, heard.strength);
-        Assert.True(Vector3.Distance(o + f * 6f, heard.pos) < 0.01f);
+        Assert.Equal(new[] { 0.7f, 1f }, s.stimuls.Select(h => h.strength));
+        Assert.All(s.stimuls, h => Assert.Equal(stimulType.sound, h.tipus));
+        Assert.True(Vector3.Distance(o + f * 6f, s.stimuls[0].pos) < 0.01f);
 
         r.senses.LooseEars();
         s.Scan();
@@ -200,6 +199,106 @@ public class CreatureTests
         radio.SetAudioValue(0.4f);
         s.Scan();
         Assert.Equal(0.4f, Assert.Single(s.stimuls).strength);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // The gun of the item table, loaded as loot spawns it, in the right hand.
+    static weaponscript Gun()
+    {
+        weaponscript gun = Hold<weaponscript>("gun");
+        gun.GetComponent<tosaveitemscript>().RandomSpawned();
+        Press(inputscript.IN.recenter);
+        return gun;
+    }
+
+    // One shot with the trigger key, the gun's own line (beside the eye) laid on the point once it has swung round.
+    static void Fire(weaponscript gun, Vector3 at)
+    {
+        Look(at);
+        Frames(30);
+        Look(at + mainscript.M.player.Cam.transform.position - gun.transform.position);
+        Frames(30);
+        Press(inputscript.IN.lmb);
+    }
+
+    // Issue 32: the panel's enemy falls to a few shots of a loaded gun, with its ragdoll on.
+    [Fact]
+    public void TheEnemyFromThePanelFallsToAFewShotsOfTheGunWithItsRagdollOn()
+    {
+        Game();
+        mainscript.M.menu.Kaposztaleves.ForceSpawnFedo();
+        newAiScript ai = UnityEngine.Object.FindObjectOfType<newAiScript>();
+        weaponscript gun = Gun();
+        for (int i = 0; i < 6 && !ai.died; i++) Fire(gun, ai.transform.position + Vector3.up);
+        Assert.True(ai.died && ai.ragdol.ragdollColliders[0].enabled);
+        Assert.Equal(27f, gun.ammo.GetAmmo());
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 32: the idle enemy stands; the player walking up to and past it leaves it whole, and its attack hurts him.
+    [Fact]
+    public void AnIdleEnemyStandsAndThePlayerWalkingPastDoesNotBreakItButItsAttackHurtsHim()
+    {
+        fpscontroller p = Game();
+        mainscript.M.GSettings.peacefulEnemies = 2; // the game mode's switch: it neither sees nor attacks
+        mainscript.M.menu.Kaposztaleves.ForceSpawnFedo();
+        newAiScript ai = UnityEngine.Object.FindObjectOfType<newAiScript>();
+        Frames(50);
+        Vector3 at = ai.transform.position;
+        Quaternion rot = ai.transform.rotation;
+        Frames(100);
+        Assert.True(Vector3.Distance(at, ai.transform.position) < 0.05f && Quaternion.Angle(rot, ai.transform.rotation) < 1f);
+
+        mainscript.M.GSettings.peacefulEnemies = 1;
+        Look(ai.head.position);
+        Key(inputscript.IN.forward, true);
+        for (int i = 0; i < 600 && Vector3.Distance(p.transform.position, ai.transform.position) > 0.5f; i++) Frames(1);
+        Frames(100);
+        Key(inputscript.IN.forward, false);
+        Frames(50);
+        Assert.False(ai.died || ai.breakable.destroyed);
+        Assert.True(p.survival.hp + p.survival.toHp < 100f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 32: a rabbit that sees the player walk up runs away, and keeps running ahead while he follows.
+    [Fact]
+    public void ARabbitSeeingThePlayerWalkUpRunsAwayAndKeepsRunningWhileHeFollows()
+    {
+        fpscontroller p = Game();
+        mainscript.M.menu.Kaposztaleves.ForceSpawnAI();
+        aiscript r = UnityEngine.Object.FindObjectOfType<aiscript>();
+        Key(inputscript.IN.forward, true);
+        for (int i = 0; i < 1500 && Vector3.Distance(p.transform.position, r.transform.position) > 19f; i++) Look(r.transform.position);
+        Vector3 o = r.transform.position;
+        for (int i = 0; i < 250; i++) Look(r.transform.position);
+        Key(inputscript.IN.forward, false);
+        Assert.True(Vector3.Distance(o, r.transform.position) > 8f);
+        Assert.True(Vector3.Distance(p.transform.position, r.transform.position) > 15f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 32: a shot rabbit lies dead, and comes back dead from the save by Continue.
+    [Fact]
+    public void AShotRabbitLiesDeadAndComesBackDeadByContinue()
+    {
+        Game();
+        mainscript.M.menu.Kaposztaleves.ForceSpawnAI();
+        nyulscript r = UnityEngine.Object.FindObjectOfType<nyulscript>();
+        Fire(Gun(), r.transform.position);
+        Frames(100);
+        Assert.True(r != null && !r.senses.alive);
+        Vector3 at = r.transform.position;
+        Frames(50);
+        Assert.True(Vector3.Distance(at, r.transform.position) < 0.01f);
+        mainscript.M.menu.saveScreen.Save(new Texture2D(320, 180), "rabbit");
+        mainscript.M.menu.PressedMainMenu();
+        Frames(3);
+        mainmenuscript.mainmenu.PressedContinue();
+        Frames(3);
+        r = UnityEngine.Object.FindObjectOfType<nyulscript>();
+        Assert.False(r.senses.alive || r.senses.sensors[0].isOn);
+        Assert.Equal((1, 0), (mainscript.M.nyulAll, mainscript.M.nyulAlive));
         Assert.Empty(Engine.Errors);
     }
 }
