@@ -6,7 +6,7 @@ using static Build;
 
 public static partial class Scenes
 {
-    const int PlayerLayer = 8;
+    const int PlayerLayer = 12; // where the game's code puts the player (getting out, the first-person body, ladders)
     const int InteriorLayer = 14;
 
     public static void BuildGame()
@@ -28,7 +28,7 @@ public static partial class Scenes
         M.autoSaveInterval = 600f; M.canAutosaveTime = 5f; M.InventoryTime = 2f;
         M.sleepTimeInGame = 480f; M.sleepRealTime = 10f; M.minTimeBeforeSleep = 60f; M.sleepGain = 1f;
         M.sleepCamRingMin = 5f; M.sleepCamRingMax = 10f; M.sleepCamHeightMin = 1f; M.sleepCamHeightMax = 3f;
-        M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1;
+        M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1 | 1 << mainscript.sandLayer; // objects and the ground
         M.showcrosshair2 = true;
         M.pourSpeed = 10f; M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
         M.autoShiftMinTime = 0.5f; M.autoShiftStopSpeed = 1f;
@@ -38,6 +38,7 @@ public static partial class Scenes
         M.defConsumption = 0.002f; M.slowOilModifier = 1f; M.FRTFM = 0.5f; M.FRTAM = 20f; M.rotSens = 1f; M.slideSens = 0.01f;
         M.repairValueIncrease = 1f;
         M.RHLayer = PlayerLayer + 1; Physics.IgnoreLayerCollision(PlayerLayer, M.RHLayer); // the layer matrix keeps the held item off the body
+        Physics.IgnoreLayerCollision(PlayerLayer, InteriorLayer); // and the interiors' boxes off his ground sensors
         M.kozlampakOn = true;
         main.Add<displaySelectMain>();
         var dc = canvas.Add<displaycameratestscript>();
@@ -279,10 +280,10 @@ public static partial class Scenes
         p.pickedUpLerp = 10f; p.maxPickupForce = 10f; p.maxPickupDist = 1.5f; p.pickupForceM = 10f; p.dropDist = 3f;
         p.maxThrowForce = 1f; p.minThrowForce = 0.2f; p.throwForceM = 500f; p.throwForceGain = 1.5f;
         p.duckValue = 1f; p.deathVelocityChange = 15f; p.FrayRange = 2.5f; p.pointRange = 2.5f; p.CanGetOutDist = 2f;
-        // the player's own colliders and sensors are on their own layer, which its rays leave out
+        // the player's own colliders and sensors are on their own layer; his rays leave it out, and the interiors' boxes
         foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;
-        p.useLayer = p.pickupLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer);
-        p.pickupLayer = ~(1 << PlayerLayer | 1 << mainscript.pickedUpLayer); // nor the held item, on its own layer
+        p.useLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer | 1 << InteriorLayer);
+        p.pickupLayer = ~(1 << PlayerLayer | 1 << InteriorLayer | 1 << mainscript.pickedUpLayer); // nor the held item, on its own layer
         p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
         // getting out: places tried 0.25 m apart ahead of the head up to CanGetOutDist, each 0.1 m higher up to three times
         p.GetOutStepH = 0.25f; p.GetOutStepTimesH = 8; p.GetOutStepV = 0.1f; p.GetOutStepTimesV = 3;
@@ -432,8 +433,6 @@ public static partial class Scenes
         // the interiors (the road building's, the cars' cabins) are on their own layer: the player's interior sensor and pickupable's check
         // find it, his rays look past it
         M.interiorLayer = p.interiorsens.LM = 1 << InteriorLayer;
-        p.useLayer &= ~M.interiorLayer; p.pickupLayer &= ~M.interiorLayer; p.attachLayer &= ~M.interiorLayer; p.pushLayer &= ~M.interiorLayer;
-        p.getOutLayer &= ~M.interiorLayer; p.pointingLayer &= ~M.interiorLayer; p.targetLayer &= ~M.interiorLayer;
         var home = Obj("Homesick", gen).Add<homesickscript>("tosave");
         s.HomeSick = road.homesick = home;
         home.Road = road; home.dist = 50000f;

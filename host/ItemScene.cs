@@ -379,7 +379,7 @@ public static partial class Scenes
         ai.ragdol.animColliders = new Collider[] { ai.col };
         ai.breakable = g.Add<breakablescript>("AI lamp");
         ai.breakable.health = ai.breakable.shootHealth = 50f; ai.breakable.shootDifferent = true; // shots wear their own pool: three of the gun's
-        ai.breakable.noGib = ai.breakable.noDestroy = ai.breakable.noTrigger = ai.breakable.noCollider = true; // bodies crossing its reach, and the ground it lands on, neither break nor turn it
+        ai.breakable.noGib = ai.breakable.noDestroy = ai.breakable.noTrigger = true; // bodies crossing its reach neither break nor turn it; the ground it lands on is sand, which its breakable passes by
         foreach (Transform c in g.GetComponentsInChildren<Transform>(true)) c.gameObject.layer = 23; // the characters' layer, which its sight looks past
         ai.lm = ~0;
         ai.fov = 90f; ai.range = 30f; ai.chaseTimeMin = ai.chaseTimeMax = 100f; ai.idleVoiceMaxTime = ai.chaseVoiceMaxTime = 100f;

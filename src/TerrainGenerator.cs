@@ -149,6 +149,7 @@ public class TerrainGenerator : MonoBehaviour
         t.g.AddComponent<MeshRenderer>().sharedMaterial = d == 0 ? settings.MaterialTerrain : d == 1 ? settings.MaterialDistantTerrain : settings.MaterialDistant2Terrain;
         if (d == 0)
             t.col = t.g.AddComponent<MeshCollider>();
+        t.g.layer = mainscript.sandLayer; // the ground the code reads as sand (dirt under the wheels, what creatures walk on)
         Build(t);
         tiles[d].Add(Key(p), t);
         allterrains.Add(t);

@@ -370,7 +370,8 @@ public class VehicleTests
         carscript car = Game();
         fpscontroller p = mainscript.M.player;
         tankcapscript to = car.Tank.TC[0];
-        Park(car);
+        GetIn(car);
+        Press(IN.use); // in and out of the parked car first: out again, his rays still look past his own body to what lies low
         var spot = Object.Instantiate(itemdatabase.d.buildings[0], to.transform.position + car.transform.right * 4f + car.transform.forward * 3f, Quaternion.identity)
             .GetComponentInChildren<newRandomStuffSpawnScript>();
         tankscript can = null;
@@ -401,14 +402,6 @@ public class VehicleTests
         Assert.True(car.Tank.F.GetAmount() > fuel + 0.5f);
         Assert.Equal(left - can.F.GetAmount(), car.Tank.F.GetAmount() - fuel, 3);
         Assert.Empty(Engine.Errors);
-    }
-
-    // Seated, the handbrake key, and out again: on its slope the start car rolls away otherwise.
-    static void Park(carscript car)
-    {
-        GetIn(car);
-        Press(IN.handbrake);
-        Press(IN.use);
     }
 
     // Walks beside the car's fuel cap (a car not parked rolls away) and looks at it.
