@@ -28,7 +28,7 @@ public static partial class Scenes
         M.autoSaveInterval = 600f; M.canAutosaveTime = 5f; M.InventoryTime = 2f;
         M.sleepTimeInGame = 480f; M.sleepRealTime = 10f; M.minTimeBeforeSleep = 60f; M.sleepGain = 1f;
         M.sleepCamRingMin = 5f; M.sleepCamRingMax = 10f; M.sleepCamHeightMin = 1f; M.sleepCamHeightMax = 3f;
-        M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = 1 | 1 << mainscript.sandLayer; // objects and the ground
+        M.sleepLayerMask = M.UnderMapSensLayerMask = M.statLayer = M.floorLayerMask = 1 | 1 << mainscript.sandLayer; // objects and the ground
         M.showcrosshair2 = true;
         M.pourSpeed = 10f; M.maxCarVelocity = 50f; M.tempDifferenceModifier = 10f; M.outsideTempM = 1f;
         M.autoShiftMinTime = 0.5f; M.autoShiftStopSpeed = 1f;
