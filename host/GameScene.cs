@@ -339,13 +339,13 @@ public static partial class Scenes
 
     /// <summary>The sandstorm prefab: a desert (biome 0) storm that starts weak, grows to full in 20 s in the desert, loses a fiftieth
     /// of its life a second elsewhere or 3 km from the player, and pushes the bodies within its radius while the player is near, by their
-    /// size and weight (a grown storm drifts a light 1 m box, not a 20 kg crate).</summary>
+    /// size and weight (a grown storm slides a 20 kg crate and blows a 1 kg item along at the speed its drag allows).</summary>
     static GameObject Storm()
     {
         GameObject storm = Prefab("sandstorm0");
         var s = storm.Add<sandstormscript>();
         s.life = 0.2f; s.lifeGain = 0.05f; s.lifeLossOnOtherBiome = 0.02f; s.destroyDist = 3000f; s.radius = 150f;
-        s.windForce = 250f; s.windLm = ~0;
+        s.windForce = 5000f; s.windLm = ~0;
         s.fogDensity = 0.02f; s.fogColor = s.skyGroundColor = s.skyColor = s.CloudColor = new Color(0.8f, 0.6f, 0.4f);
         s.atmosphereThickness = 2f; s.intensityMultipler = 0.4f; s.ambientMultipler = 0.6f; s.volume = 1f; s.ambientDecrease = 0.5f;
         storm.Add<visszarako>();

@@ -44,9 +44,11 @@ public static partial class Scenes
     {
         GameObject g = Prefab(name);
         g.AddComponent<BoxCollider>().size = Vector3.one * size;
-        g.AddComponent<Rigidbody>();
+        // its air drag: 2 a second for each metre of the sides the storm's wind takes (sandstormscript.Wind) per kg, so that wind
+        // carries a light item at most at about 25 m/s
+        g.AddComponent<Rigidbody>().drag = 2f * Mathf.Clamp(3f * size, 1f, 30f) / mass;
         Saved(g);
-        var p = g.Add<pickupable>("disableThisWhenStored parentBeforeMount");
+        var p = g.Add<pickupable>("disableThisWhenStored parentBeforeMount ScrollPos");
         p.canInventory = true;
         p.cols = new[] { g.Add<layerScript>() };
         g.Add<massScript>().mass = mass;
@@ -201,23 +203,32 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A box (its floor) that spawns loot on the floor when its lid is opened: the lid's turn swings it up behind
-    /// the box and calls Opened, as the scene wires it.</summary>
+    /// <summary>A box (its floor) that spawns loot on the floor when its lid is opened: the use key turns the lid, which calls
+    /// Opened as the scene wires it, and the mouse swings it up on its hinge at the back; the box's storage holds the loot
+    /// (forcedOn, at any lock level) while the lid is shut and lets it go once the lid stands open.</summary>
     static GameObject LootBox()
     {
         GameObject g = Item("lootbox", 3f, 0.6f);
         g.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.1f, 0.6f);
-        var box = g.Add<spawnInBoxScript>("mount spawnObj");
+        var box = g.Add<spawnInBoxScript>("spawnObj");
         box.spawn = new[] { new spawnInBoxScript.boxspawnclass { category = "loot", chance = 1f } };
         box.spawnPos = At("spawnpos", g, 0.3f);
-        var lid = At("lid", g, 0.6f).gameObject.Add<usablescript>("childGetValue anim building");
+        Transform hinge = At("hinge", g, 0.8f);
+        hinge.localPosition += Vector3.forward * 0.3f;
+        var lid = Obj("lid", hinge.gameObject).Add<usablescript>("childGetValue anim building");
+        lid.transform.localPosition = Vector3.back * 0.3f;
         lid.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.05f, 0.6f);
         lid.turnable = true; lid.maxTurnState = 1;
-        Transform open = At("open", g, 0.9f);
-        open.localPosition += Vector3.forward * 0.3f; open.localRotation = Quaternion.Euler(90f, 0f, 0f);
-        lid.turnButtons = new List<usablescript.turnButton> { new usablescript.turnButton { T = lid.transform, states = new[] { At("shut", g, 0.6f), open }, speed = 4f } };
+        lid.rotateAble = true; lid.Yto1X = true; lid.maxY = 90f; lid.RT1 = lid.RT2 = hinge;
         (lid.turnedEvent = new UnityEvent()).AddPersistentListener(box.Opened);
+        GameObject zone = Obj("storage", g);
+        zone.transform.localPosition = new Vector3(0f, 0.4f, 0f);
+        var col = zone.AddComponent<BoxCollider>();
+        col.size = new Vector3(0.6f, 0.7f, 0.6f); col.isTrigger = true; col.enabled = false;
+        var store = zone.Add<mountStuff>("visual Pick");
+        store.col = col; store.sType = mountStuff.storageType.forcedOn; store.susable = new[] { lid };
         T(g).usables = new[] { lid };
+        T(g).physlocks = new[] { store };
         return g;
     }
 

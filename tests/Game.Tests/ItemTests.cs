@@ -49,7 +49,8 @@ public static class Play
         return g;
     }
 
-    /// <summary>A loot box ahead holding the named item (boxes holding others are removed), opened by its lid with the use key.</summary>
+    /// <summary>A loot box ahead holding the named item (boxes holding others are removed), opened by its lid: the use key
+    /// held on it, the mouse swinging it up; the item, once the box lets it go.</summary>
     public static GameObject Loot(string name)
     {
         spawnInBoxScript box = Spawn("lootbox", Ahead(2f)).GetComponent<spawnInBoxScript>();
@@ -59,10 +60,22 @@ public static class Play
             Object.Destroy(box.gameObject);
         }
         Frames(40);
-        Look(box.GetComponentInChildren<usablescript>().transform.position);
-        Press(inputscript.IN.use);
-        Frames(40);
+        Open(box.GetComponentInChildren<usablescript>());
         return GameObject.Find(name + "(Clone)");
+    }
+
+    /// <summary>A lid looked at, turned with the use key and swung up with the mouse while the key is held.</summary>
+    public static void Open(usablescript lid)
+    {
+        Look(lid.transform.position);
+        string up = settingsscript.s.S.inputs[(int)inputscript.IN.lookY].keys[0].inputAxis;
+        Key(inputscript.IN.use, true);
+        Frames(1);
+        Input.SetAxis(up, 1f);
+        Frames(30);
+        Input.SetAxis(up, 0f);
+        Key(inputscript.IN.use, false);
+        Frames(80);
     }
 
     public static Vector3 Ahead(float d = 1.5f) => p.Cam.transform.position + p.Cam.transform.forward * d;
@@ -229,7 +242,7 @@ public class ItemTests
         Assert.True(Vector3.Distance(spot, found.transform.position) < 1f);
 
         var names = new System.Collections.Generic.List<string>();
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < 100; i++) // enough boxes that a chance of 1 in 11 shows (40 miss it one time in 45)
         {
             spawnInBoxScript box = Spawn("lootbox", Ahead(3f)).GetComponent<spawnInBoxScript>();
             n = savedatascript.d.toSaveStuff.Count;
@@ -491,9 +504,10 @@ public class ItemTests
         }
     }
 
-    // Issue 28: the loot box opens with the use key on its lid, once; its item lies in it.
+    // Issue 28: the loot box opens with the use key on its lid, once; its item lies in it, held by the box till the lid
+    // is swung open, then taken with the pickup key.
     [Fact]
-    public void TheUseKeyOnALootBoxsLidOpensItOnceAndItsItemAppearsInIt()
+    public void TheUseKeyOnALootBoxsLidOpensItOnceAndItsItemAppearsInItAndIsTakenOnceTheLidIsUp()
     {
         spawnInBoxScript box = Spawn("lootbox", Ahead(2f)).GetComponent<spawnInBoxScript>();
         Frames(40);
@@ -504,11 +518,17 @@ public class ItemTests
         Assert.True(box.opened);
         Assert.Equal(n + 1, savedatascript.d.toSaveStuff.Count);
         Frames(40);
-        Assert.True(Vector3.Distance(box.transform.position, GameObject.Find(box.spawnObj.name + "(Clone)").transform.position) < 0.3f);
+        GameObject item = GameObject.Find(box.spawnObj.name + "(Clone)");
+        Assert.True(Vector3.Distance(box.transform.position, item.transform.position) < 0.4f);
+        Assert.Contains(item.GetComponent<pickupable>(), box.mount.stored);
+        Assert.True(item.GetComponent<pickupable>().cantPickupWhileMount);
         Look(lid.transform.position);
         Press(inputscript.IN.use);
         Assert.Equal(0, lid.currentTurnState);
         Assert.Equal(n + 1, savedatascript.d.toSaveStuff.Count);
+        Open(lid);
+        Assert.Equal(n + 1, savedatascript.d.toSaveStuff.Count);
+        Take<pickupable>(item);
     }
 
     // Issue 28: the wire brush held in the right hand scrubs a part that the developer panel spawned worn.

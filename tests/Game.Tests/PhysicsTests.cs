@@ -37,7 +37,7 @@ public class PhysicsTests
             Assert.NotNull(crate);
             Key(inputscript.IN.pickup, true);
             Frames(hold);
-            breakablescript b = Spawn("breakablecrate", p.Cam.transform.position + p.Th.forward * 3f).GetComponent<breakablescript>();
+            breakablescript b = Spawn("breakablecrate", p.Cam.transform.position + p.Th.forward * 2.6f).GetComponent<breakablescript>(); // near: the light 1 m box slows in the air
             Key(inputscript.IN.pickup, false);
             Frames(20);
             Assert.Equal(hold > 8, b.destroyed);

@@ -272,23 +272,25 @@ public class WorldTests
         Vector3 d = st.transform.position - m.player.transform.position;
         Assert.InRange(new Vector2(d.x, d.z).magnitude, 900f, 1100f);
 
-        Rigidbody crate = UnityEngine.Object.Instantiate(itemdatabase.d.items[0], m.player.transform.position + new Vector3(3f, 0.5f, 0f), Quaternion.identity).GetComponent<Rigidbody>();
+        Rigidbody crate = UnityEngine.Object.Instantiate(itemdatabase.d.items[0], m.player.transform.position + new Vector3(-3f, 0.5f, 3f), Quaternion.identity).GetComponent<Rigidbody>();
         crate.GetComponent<tosaveitemscript>().FStart();
-        Rigidbody heavy = Play.Spawn("devcrate", m.player.transform.position + new Vector3(-3f, 0.5f, 0f)).GetComponent<Rigidbody>();
+        Rigidbody heavy = Play.Spawn("devcrate", m.player.transform.position + new Vector3(-3f, 0.5f, -3f)).GetComponent<Rigidbody>();
         Frames(20);
         Vector3 at = crate.position, heavyAt = heavy.position;
         float life = st.life;
         st.transform.position = at;
         st.speed = 0f;
+        st.size = 1f; // a storm of the middle size (0.5 to 1.5)
         Frames(150);
         Assert.Equal(m.world.position.y + TG.GetTerrainHeight(new Vector2(st.transform.position.x, st.transform.position.z), true, true, true), st.transform.position.y, 3);
         Assert.True(st.life > life + 0.1f);
-        // issue 30: grown, it pushes by size and weight: the 1 kg box (1 m) drifts, not flung off, the 20 kg crate of its size stays
-        float fastest = 0f;
-        for (int i = 0; i < 1000; i++) { Engine.Frame(); fastest = Mathf.Max(fastest, crate.velocity.magnitude); }
+        // issue 30: grown, it pushes by size and weight: the 20 kg crate slides and the 1 kg box (1 m) is blown along, neither flung off
+        float fastest = 0f, heavyFastest = 0f;
+        for (int i = 0; i < 1000; i++) { Engine.Frame(); fastest = Mathf.Max(fastest, crate.velocity.magnitude); heavyFastest = Mathf.Max(heavyFastest, heavy.velocity.magnitude); }
         Assert.True(Flat(crate.position, at) > 0.5f);
-        Assert.InRange(fastest, 0.1f, 10f);
-        Assert.True(Flat(heavy.position, heavyAt) < 0.1f);
+        Assert.InRange(fastest, 1f, 35f);
+        Assert.True(Flat(heavy.position, heavyAt) > 0.5f);
+        Assert.InRange(heavyFastest, 0.1f, 10f);
 
         m.GSettings.biome = 2;
         life = st.life;
@@ -512,7 +514,7 @@ public class WorldTests
         sandstormscript st = UnityEngine.Object.FindObjectOfType<sandstormscript>();
         st.transform.position = p.transform.position;
         st.speed = 0f;
-        st.windForce *= 20f; // a storm that pushes a man
+        st.size = 1.5f; // the biggest storm, which pushes a man standing in it
         Vector3 at = p.transform.position;
         Frames(300);
         Assert.True(Flat(p.transform.position, at) < 0.05f);
