@@ -227,8 +227,8 @@ public static partial class Scenes
         p.GTurd = Item("turd");
         p.sensNum = 4;
         p.sensPrefab = Prefab("StandSensor");
-        p.sensPrefab.AddComponent<SphereCollider>().isTrigger = true;
-        p.sensPrefab.GetComponent<SphereCollider>().radius = 0.25f; // the lowest stands 0.4 m above the feet, clear of the ground
+        var stand = p.sensPrefab.AddComponent<SphereCollider>();
+        stand.isTrigger = true; stand.radius = 0.25f; // the lowest stands 0.4 m above the feet, clear of the ground
         p.sensPrefab.Add<sens>("T");
         p.sensPrefab.layer = PlayerLayer;
 
@@ -283,7 +283,7 @@ public static partial class Scenes
         // the player's own colliders and sensors are on their own layer; his rays leave it out, and the interiors' boxes
         foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;
         p.useLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer | 1 << InteriorLayer);
-        p.pickupLayer = ~(1 << PlayerLayer | 1 << InteriorLayer | 1 << mainscript.pickedUpLayer); // nor the held item, on its own layer
+        p.pickupLayer = p.useLayer & ~(1 << mainscript.pickedUpLayer); // nor the held item, on its own layer
         p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
         // getting out: places tried 0.25 m apart ahead of the head up to CanGetOutDist, each 0.1 m higher up to three times
         p.GetOutStepH = 0.25f; p.GetOutStepTimesH = 8; p.GetOutStepV = 0.1f; p.GetOutStepTimesV = 3;
