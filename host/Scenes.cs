@@ -29,6 +29,12 @@ public static partial class Scenes
         mm.Canvas = canvas.transform;
         mm.DFMSPrefab = DataFromMenuPrefab();
         mm.menuCharacter = Obj("MenuCharacter").Add<menuIkScript>();
+        // the new game's seed field with its label
+        mm.SeedObj = Obj("Seed", canvas);
+        mm.IFseedTMP = Obj("IFseed", mm.SeedObj).AddComponent<TMPro.TMP_InputField>();
+        GameObject label = Obj("Label", mm.SeedObj);
+        label.AddComponent<TMPro.TextMeshProUGUI>();
+        label.AddComponent<languagetext>().w = ls.w.mseed;
         Multiplayer();
         End();
     }
@@ -51,9 +57,9 @@ public static partial class Scenes
         GameObject g = Obj("Settings", canvas, false);
         var s = g.Add<settingsscript>();
         Obj("Player", g).Add<settingsplayercustomscript>();
-        // the sliders' tops and the dropdowns' option counts, in the fields' order (the display mode lists its own)
+        // the sliders' tops and the dropdowns' option counts, in the fields' order
         var top = new System.Collections.Generic.Queue<float>(new[] { 5f, 5f, 5f, 5f, 5f, 5f, 10f, 120f, 120f, 3f, 1f, 240f, 1000f });
-        var count = new System.Collections.Generic.Queue<int>(new[] { 3, 4, 2, 5, 1, 1, 0 });
+        var count = new System.Collections.Generic.Queue<int>(new[] { 3, 4, 2, 5, 1, 1, 4 });
         foreach (var f in typeof(settingsscript.setting).GetFields())
         {
             GameObject c = Obj(f.Name, g);

@@ -87,7 +87,7 @@ namespace UnityEngine
             Time.frames = 0; Time.t = Time.unscaled = Time.fixedT = Time.levelLoad = 0; Time.frameDelta = 0; Time.inFixed = false;
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f; FrameTime = 0.02f;
             Input.Reset(); PlayerPrefs.Load(); SceneManager.Reset(); Physics.Reset(); Steamworks.SteamAPI.Shutdown(); Random.InitState(1);
-            Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow); Cursor.visible = true; Cursor.lockState = CursorLockMode.None;
+            Screen.Start(); Cursor.visible = true; Cursor.lockState = CursorLockMode.None;
         }
 
         /// <summary>Runs build with Awake/OnEnable held back until it returns, as a scene load does.</summary>

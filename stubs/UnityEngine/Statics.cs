@@ -116,6 +116,8 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value);
         public static string GetString(string key, string defaultValue = "") => P.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => P.TryGetValue(key, out object v) && (v is double || v is float || v is long) ? Convert.ToSingle(v) : defaultValue;
+        internal static void SetInt(string key, int value) => Set(key, value);
+        internal static int GetInt(string key, int defaultValue) => P.TryGetValue(key, out object v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
     }
 
     public struct Resolution
@@ -124,14 +126,19 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    /// <summary>A 1920x1080 display offering three sizes; the mode is kept in PlayerPrefs for the next start, as the engine keeps it.</summary>
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        const string ModeKey = "Screenmanager Fullscreen mode";
+        static FullScreenMode mode;
+        static Screen() => Start();
+        internal static void Start() { width = 1920; height = 1080; mode = (FullScreenMode)PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.FullScreenWindow); }
+        public static int width { get; private set; }
+        public static int height { get; private set; }
+        public static FullScreenMode fullScreenMode { get => mode; set { mode = value; PlayerPrefs.SetInt(ModeKey, (int)value); } }
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
+        public static Resolution[] resolutions => new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1600, height = 900, refreshRate = 60 }, currentResolution };
     }
     public class Display
     {

@@ -15,18 +15,20 @@ using Xunit;
 public class SettingsTests : IDisposable
 {
     readonly string home = Path.Combine(Path.GetTempPath(), "g3-" + Guid.NewGuid().ToString("N"));
-    readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
+    readonly string oldHome = Environment.GetEnvironmentVariable("HOME"), oldPrefs = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
 
     public SettingsTests()
     {
         Directory.CreateDirectory(Path.Combine(home, "Documents"));
         Environment.SetEnvironmentVariable("HOME", home);
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(home, "persistent"));
         Engine.Reset();
     }
 
     public void Dispose()
     {
         Environment.SetEnvironmentVariable("HOME", oldHome);
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", oldPrefs);
         Directory.Delete(home, true);
     }
 
@@ -304,5 +306,55 @@ public class SettingsTests : IDisposable
         fresh.FStart();
         Assert.True(fresh.S.IPhysicsLock == 1 && fresh.S.BCustomRadio && !fresh.S.BAntialiasing && fresh.S.IFullScreenMode == 3 && fresh.S.SCustomRadioPath == dir);
         Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>A start of the program at the main menu.</summary>
+    static mainmenuscript Menu()
+    {
+        Engine.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene("SceneMenu");
+        Frames(3);
+        return mainmenuscript.mainmenu;
+    }
+
+    // Issue 35: the size chosen on the menu's settings screen is in force, the display mode at the next start, and a save from the
+    // menu's auto clutch (the screen closed) keeps the mode
+    [Fact]
+    public void TheChosenSizeActsAndTheDisplayModeStaysAtTheNextStartAndThroughTheMenusAutoClutch()
+    {
+        mainmenuscript mm = Menu();
+        mm.Settings.Open();
+        Control<TMP_Dropdown>("IFullScreenMode").value = 3;
+        Control<TMP_Dropdown>("Resolution").value = 0;
+        mm.Settings.PBack();
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
+
+        mm = Menu();
+        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+        mm.TAutoClutch.isOn = true;
+        mm.SetAutoClutch();
+        settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
+        fresh.FStart();
+        Assert.True(fresh.S.BAutoClutch && fresh.S.IFullScreenMode == 3);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 35: the new game's seed label in the chosen language
+    [Fact]
+    public void TheSeedLabelShowsTheChosenLanguage()
+    {
+        string test = pathscript.languagePath() + "TestLang.txt";
+        File.WriteAllText(test, "mseed=Mag\n");
+        try
+        {
+            mainmenuscript mm = Menu();
+            mm.PressedSeed();
+            TextMeshProUGUI label = mm.SeedObj.GetComponentInChildren<TextMeshProUGUI>();
+            Assert.Equal("Seed", label.text);
+            ls.l.Change("TestLang");
+            Assert.Equal("Mag", label.text);
+        }
+        finally { File.Delete(test); }
     }
 }
