@@ -157,6 +157,7 @@ public static partial class Scenes
         tank.randomFluids.Add(mainscript.fluidenum.gas); // spawned as loot, it holds the start car's fuel
         var cap = Obj("cap", g).Add<tankcapscript>("player buildingid");
         cap.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+        cap.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f); // its forward (and its stream's) out of the mouth: upright is 0 degrees of tilt
         cap.col = cap.gameObject.AddComponent<SphereCollider>();
         cap.col.isTrigger = true; ((SphereCollider)cap.col).radius = 0.1f;
         cap.Tank = tank;

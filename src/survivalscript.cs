@@ -58,8 +58,8 @@ public class survivalscript : MonoBehaviour
                 hp -= starveDamage * dt;
         }
         food = Mathf.Min(food + Pending(ref toEat, dt), maxFood);
-        float drunk = Pending(ref toDrink, dt);
-        water = Mathf.Min(water + drunk, maxWater);
+        float drunk = Mathf.Min(Pending(ref toDrink, dt), maxWater - water);
+        water += drunk;
         if (drunk > 0f)
             ConvWaterToPiss(drunk * waterToPiss);
         shit += Pending(ref toShit, dt);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: ParticleSystem and its modules, held as data (no simulation; emitted particles live for the start lifetime;
-// a system plays from the start, as with the engine's Play On Awake, and its stream collides along a ray).
+// a system plays from the start, as with the engine's Play On Awake, and its stream collides along a particle's falling path).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -116,16 +116,30 @@ namespace UnityEngine
         public bool IsAlive(bool withChildren = true) => isPlaying || particleCount > 0;
         public void Emit(int count) { for (int i = 0; i < count; i++) born.Add(Time.time); }
 
-        // Each frame a system that is emitting sends its stream along a ray (its shape's forward, as far as a particle flies in its
-        // lifetime); the first solid collider met gets OnParticleCollision with the system's object and the system's object with the collider's.
+        // Each frame a system that is emitting sends its stream along a particle's path (from its shape's forward at the start speed,
+        // falling under gravity for its lifetime); the first solid collider met gets OnParticleCollision with the system's object and the system's object with the collider's.
         internal static void Collide()
         {
+            var cols = new List<(Collider, Bounds)>(); // the solid colliders and their bounds, once a frame
+            foreach (var c in Physics.Candidates(Physics.AllLayers, QueryTriggerInteraction.Ignore)) cols.Add((c, c.bounds));
             foreach (var ps in Object.FindObjectsOfType<ParticleSystem>())
             {
                 ps.hits.Clear();
                 if (!ps.playing || ps.stopping || !ps.emissionEnabled || ps.rateOverTime.constant <= 0f && ps.rateOverDistance.constant <= 0f || ps.startSpeed.constant <= 0f) continue;
-                Vector3 d = ps.transform.rotation * Quaternion.Euler(ps.shapeRotation) * Vector3.forward;
-                if (!Physics.Raycast(ps.transform.position, d, out RaycastHit h, ps.startSpeed.constant * ps.startLifetime.constant, Physics.AllLayers, QueryTriggerInteraction.Ignore)) continue;
+                Vector3 a = ps.transform.position, v = ps.transform.rotation * Quaternion.Euler(ps.shapeRotation) * Vector3.forward * ps.startSpeed.constant;
+                float dt = ps.startLifetime.constant / 20f;
+                RaycastHit h = default;
+                for (int i = 0; i < 20 && h.collider == null; i++, v += Physics.gravity * dt)
+                {
+                    Vector3 s = v * dt + 0.5f * dt * dt * Physics.gravity; // the path's chord over a twentieth of the lifetime
+                    Bounds sb = new Bounds(a, Vector3.zero);
+                    sb.Encapsulate(a + s);
+                    h.distance = s.magnitude;
+                    foreach (var (c, b) in cols)
+                        if (b.Intersects(sb) && c.RayTest(a, s.normalized, h.distance, out float t, out _)) h = new RaycastHit { point = a + s.normalized * t, distance = t, col = c };
+                    a += s;
+                }
+                if (h.collider == null) continue;
                 GameObject g = h.collider.gameObject;
                 ps.hits.Add((g, new ParticleCollisionEvent { intersection = h.point }));
                 Engine.Send(ps.gameObject, "OnParticleCollision", g);

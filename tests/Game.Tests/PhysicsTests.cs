@@ -46,27 +46,32 @@ public class PhysicsTests
         Assert.NotNull(Object.FindObjectOfType<gibscript>());
     }
 
+    // Issue 37: a canister held upright over the car's open cap pours nothing; tipped past level forward, back and sideways, the
+    // car gains what it loses, to its last drop.
     [Fact]
-    public void CanisterTiltedOverTheCarsOpenCapPoursIntoItsTank()
+    public void CanisterOverTheCarsOpenCapPoursOnlyTippedAndAllOfItGoesIn()
     {
         fpscontroller p = Game();
         carscript car = mainscript.M.Cars[0];
         p.GetIn(car.GetComponentInChildren<seatscript>());
-        Assert.True(car.BhandBrake);
         tankcapscript to = car.Tank.TC[0];
         to.USE();
         GameObject can = Spawn("canister", Vector3.zero);
         can.GetComponent<Rigidbody>().isKinematic = true;
-        can.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
         tankcapscript from = can.GetComponentInChildren<tankcapscript>();
-        Frames(20);
-        can.transform.position += to.transform.position + Vector3.up * 0.5f - from.transform.position;
-        float gas = car.Tank.F.GetAmount(), water = from.Tank.F.GetAmount();
         from.USE();
-        Frames(50);
-        Assert.True(from.Tank.F.GetAmount() < water);
-        Assert.True(car.Tank.F.GetAmount() > gas);
-        Assert.True(car.Tank.F.GetPercent(F.water) > 0f && car.Tank.F.GetPercent(F.gas) > 0.95f);
+        from.Tank.F.fluids[0] = new mainscript.fluid(F.gas, 1.5f);
+        float gas = car.Tank.F.GetAmount(), full = from.Tank.F.GetAmount();
+        foreach (Vector3 tip in new[] { Vector3.zero, new Vector3(170f, 0f, 0f), new Vector3(-170f, 0f, 0f), new Vector3(0f, 0f, 170f) })
+        {
+            can.transform.rotation = Quaternion.Euler(tip);
+            can.transform.position += to.transform.position + Vector3.up * 0.5f - from.transform.position;
+            float left = from.Tank.F.GetAmount();
+            for (int i = 0; i < 300 && from.Tank.F.GetAmount() > 0f && (tip.z != 0f || i < 40); i++) Engine.Frame();
+            Assert.Equal(tip == Vector3.zero, from.Tank.F.GetAmount() == left);
+            Assert.Equal(full - from.Tank.F.GetAmount(), car.Tank.F.GetAmount() - gas, 0.01f); // the last frame's drop lands after the canister has emptied
+        }
+        Assert.Equal(0f, from.Tank.F.GetAmount());
         Assert.Empty(Engine.Errors);
     }
 

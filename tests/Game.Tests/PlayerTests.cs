@@ -208,7 +208,7 @@ public class PlayerTests
         fpscontroller p = Game();
         survivalscript s = p.survival;
         mainscript.M.GSettings.survival = 1;
-        s.food = 90f; s.hp = 80f;
+        s.food = 90f; s.hp = 80f; s.water = 50f;
         float bladder = p.bladder.F.GetAmount();
         s.Eat(30f, 0f, 0f, 0f);
         s.Drink(0.4f);
@@ -353,6 +353,13 @@ public class PlayerTests
         Frames(200);
         Assert.True(full - can.F.GetAmount() > 5f);
         Assert.Equal(50f + full - can.F.GetAmount(), s.water, 2);
+
+        s.water = s.maxWater; // issue 37: with full water, the bladder gains what he drinks, once
+        float bladder = p.bladder.F.GetAmount(), left = can.F.GetAmount();
+        Press(inputscript.IN.lmb, 50);
+        Frames(200);
+        Assert.True(left - can.F.GetAmount() > 1f);
+        Assert.Equal(left - can.F.GetAmount(), p.bladder.F.GetAmount() - bladder, 2);
         Assert.Empty(Engine.Errors);
     }
 }
