@@ -241,7 +241,8 @@ public static partial class Scenes
         seen.visible = true; seen.stimuls.Add(new stimul(g.transform.position, stimulType.threat, 1f));
         p.pointKefe = g.Child<drotkefescript>("PointKefe");
         p.pointKefe.slide = p.pointKefe.gameObject.Add<objSlideOnColliderScript>();
-        p.meleeWeaponHandle = g.Child<weaponhandlingscript>("Melee");
+        p.meleeWeaponHandle = cam.Child<weaponhandlingscript>("Melee"); // swings along the look
+        p.meleeWeaponHandle.reach = 2f; p.meleeWeaponHandle.swingTime = 0.5f;
         p.outfit = Outfit(Obj("Outfit", g));
         // the 3D screenshot's depth pass: off but while a screenshot takes its depth image
         var depth = cam.Add<postprocessingscript>("C");

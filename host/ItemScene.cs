@@ -17,7 +17,7 @@ public static partial class Scenes
         GameObject mag = Magazine();
         foreach (GameObject g in new[] { Item("item0"), MusicBox(), Part(), SlotCrate(), SprayCan(), WireBrush(), Sign(), Hook(), Canister(), Hose(),
             Lever(), Computer(), Display(), LootBox(), CannedFood(), Glasses(), Gun(mag), mag, AmmoBox(), BreakableCrate(),
-            Pistol(), AirGun(), Pellets() })
+            Pistol(), AirGun(), Pellets(), Crowbar() })
             Register(g);
         d.buildings = new[] { Building("building0") };
         var loot = Obj("lootspot", d.buildings[0]).Add<newRandomStuffSpawnScript>();
@@ -103,7 +103,7 @@ public static partial class Scenes
         a.SetFloatAmmo(1f); // a full can: spawned cans keep the paint their prefab holds
         (s.R = g.AddComponent<MeshRenderer>()).sharedMaterial = (Material)Art(typeof(Material), "paint");
         var c = s.color = g.Add<colorscript>();
-        c.color = Color.blue; c.set = true;
+        s.colorTypes = new[] { "metal" }; // Start picks one of the scene's metal colours
         T(g).colors = new[] { c };
         s.hole = At("hole", g, 0f);
         s.hole.localPosition = new Vector3(0f, 0f, 0.2f);
@@ -315,6 +315,14 @@ public static partial class Scenes
         return g;
     }
 
+    /// <summary>A melee weapon: held, the fire key swings it (the player's swing) and strikes the crate hard enough to break it.</summary>
+    static GameObject Crowbar()
+    {
+        GameObject g = Item("crowbar", 2f, 0.3f);
+        g.Add<meleeweaponscript>("handling").force = 10f;
+        return g;
+    }
+
     /// <summary>A crate that a shot or a hard hit breaks into gibs.</summary>
     static GameObject BreakableCrate()
     {
@@ -397,7 +405,9 @@ public static partial class Scenes
         ai.minSpeed = ai.maxSpeed = 1f; ai.maxVelocity = 2f; ai.velocityChange = 30f; ai.rotSpeed = 5f; ai.targetDist = 1.6f; // it stops with its target within 0.8 m of the head, as its rest target 0.75 m below the head needs
         ai.duckDebounceSpeedUp = 5f; ai.duckDebounceSpeedDown = 1f; ai.damage = 20f; ai.headRotLimit = 60f;
         ai.avoidRayX = ai.avoidRayY = 1; ai.avoidRayVertical = 2f; ai.avoidRayRange = 3f; ai.rayAttackDistRange = 2f;
-        ai.startPatrolTimeMin = ai.startPatrolTimeMax = 100f;
+        // standing within 1 m for 5 to 10 s, it walks to a spot a ring of 8 rays from its head finds, 3.5 to 8.5 m out (or stays, if it picks its own)
+        ai.startPatrolTimeMin = 5f; ai.startPatrolTimeMax = 10f;
+        ai.startPatrolDist = 1f; ai.patrolIteration = 1; ai.patrolRayCount = 8; ai.patrolRayStartDist = 0.5f; ai.patrolRayRangeMin = 3f; ai.patrolRayRangeMax = 8f;
         return g;
     }
 

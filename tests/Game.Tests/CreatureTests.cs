@@ -301,4 +301,19 @@ public class CreatureTests
         Assert.Equal((1, 0), (mainscript.M.nyulAll, mainscript.M.nyulAlive));
         Assert.Empty(Engine.Errors);
     }
+
+    // Issue 37: an enemy left alone walks to a new patrol spot after its patrol time.
+    [Fact]
+    public void AnIdleEnemyLeftAloneWalksToANewPatrolSpotAfterItsPatrolTime()
+    {
+        Game();
+        mainscript.M.GSettings.peacefulEnemies = 2; // it neither sees nor chases the player
+        mainscript.M.menu.Kaposztaleves.ForceSpawnFedo();
+        newAiScript ai = UnityEngine.Object.FindObjectOfType<newAiScript>();
+        Frames(50);
+        Vector3 at = ai.transform.position;
+        for (int i = 0; i < 3000 && Vector3.Distance(at, ai.transform.position) < 2f; i++) Frames(1);
+        Assert.True(Vector3.Distance(at, ai.transform.position) > 2f);
+        Assert.Empty(Engine.Errors);
+    }
 }

@@ -151,7 +151,7 @@ public class ItemTests
         Key(inputscript.IN.lmb, true);
         Frames(30);
         Key(inputscript.IN.lmb, false);
-        Assert.True(part.color.b > 0.9f && part.color.r < 0.1f);
+        Assert.True(Off(part.color, spray.color.color) < 0.1f);
         Assert.InRange(spray.ammo.GetAmmo(), 0.01f, 0.99f);
         spray.ammo.SetFloatAmmo(0f);
         Color painted = part.color;
@@ -569,5 +569,29 @@ public class ItemTests
         Press(inputscript.IN.pickup);
         Assert.Same(food, p.pickedUp);
         Assert.False(food.isPhyslocked);
+    }
+
+    static float Off(Color a, Color b) => new Vector3(a.r - b.r, a.g - b.g, a.b - b.b).magnitude;
+
+    // Issue 37: spawned spray cans take the scene's paint colours, so two cans paint a part two colours.
+    [Fact]
+    public void SpawnedSprayCansTakeTheScenesColoursAndTwoCansPaintAPartTwoColours()
+    {
+        partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
+        sprayscript[] cans = Enumerable.Range(1, 5).Select(i => Spawn("spraycan", Ahead(1.5f) + p.transform.right * i * 0.4f).GetComponent<sprayscript>()).ToArray();
+        Frames(2);
+        Assert.All(cans, c => Assert.Contains(c.color.color, mainscript.M.conditionmaterials[0].colors));
+        sprayscript a = cans[0], b = cans.First(c => !c.color.color.Equals(a.color.color));
+        foreach (sprayscript can in new[] { a, b })
+        {
+            Take<sprayscript>(can.gameObject);
+            Press(inputscript.IN.recenter); // into the right hand, spraying along the look
+            Look(part.transform.position);
+            Press(inputscript.IN.lmb, 60);
+            Assert.True(Off(part.color, can.color.color) < 0.1f);
+            Frames(30);
+            Press(inputscript.IN.recenter);
+            Press(inputscript.IN.pickup);
+        }
     }
 }

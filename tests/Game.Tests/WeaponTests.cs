@@ -242,4 +242,21 @@ public class WeaponTests
         Assert.Equal(0f, pistol.ammo.GetAmmo());
         Assert.Equal(100f, box.GetAmmo());
     }
+
+    // Issue 37: the held crowbar swung with the fire key breaks a crate within its reach; one out of reach takes nothing.
+    [Fact]
+    public void TheHeldCrowbarSwungWithTheFireKeyBreaksACrateInReachButNotOneOutOfReach()
+    {
+        Vector3 o = p.transform.position + Vector3.up;
+        breakablescript far = Spawn("breakablecrate", o + p.transform.forward * 3.5f).GetComponent<breakablescript>();
+        breakablescript near = Spawn("breakablecrate", o + p.transform.right * 1.5f).GetComponent<breakablescript>();
+        Hold<meleeweaponscript>("crowbar");
+        Look(far.transform.position);
+        Press(inputscript.IN.lmb);
+        Frames(30);
+        Look(near.transform.position);
+        Press(inputscript.IN.lmb);
+        Assert.False(far.destroyed);
+        Assert.True(near == null);
+    }
 }
