@@ -45,8 +45,8 @@ public static partial class Scenes
         dc.isCanvas = true; dc.canv = new[] { canvas.GetComponent<Canvas>() };
         main.Add<soundMainScript>().clips = Sounds();
         M.walkSounds = new List<mainscript.walkSound>();
-        foreach (var _ in System.Enum.GetValues(typeof(mainscript.walkSoundType)))
-            M.walkSounds.Add(new mainscript.walkSound { volume = 1f, clips = new List<AudioClip> { (AudioClip)Art(typeof(AudioClip), "step") } });
+        foreach (var k in System.Enum.GetValues(typeof(mainscript.walkSoundType)))
+            M.walkSounds.Add(new mainscript.walkSound { volume = 1f, clips = new List<AudioClip> { (AudioClip)Art(typeof(AudioClip), "step " + k) } });
         M.napszak = DayNight(main);
         M.Audio = Prefab("OneShotAudio");
         M.Audio.AddComponent<AudioSource>();
@@ -490,6 +490,19 @@ public static partial class Scenes
         for (int i = 0; i < bones; i++) { b = Obj("bone" + i, b); b.transform.localPosition = new Vector3(0f, 0f, i == 0 ? 0f : 20f); r.bones[i] = b.transform; }
         r.meshCollider = g.AddComponent<MeshCollider>();
         r.skinnedMeshRenderer = g.AddComponent<SkinnedMeshRenderer>();
+        // the placeholder strip, 8 m wide with shoulders sloping 2 m out into the ground: a row of vertices at each bone and one 20 m
+        // past the last, each on its bone
+        var m = new Mesh { name = name };
+        float[] x = { -6f, -4f, 4f, 6f }, y = { -0.5f, 0f, 0f, -0.5f };
+        var v = new Vector3[(bones + 1) * 4]; var w = new BoneWeight[v.Length]; var t = new List<int>(); var bp = new Matrix4x4[bones];
+        for (int i = 0; i < v.Length; i++) { v[i] = new Vector3(x[i % 4], y[i % 4], i / 4 * 20f); w[i] = new BoneWeight { boneIndex0 = Mathf.Min(i / 4, bones - 1), weight0 = 1f }; }
+        for (int i = 0; i < bones; i++)
+        {
+            bp[i] = Matrix4x4.Translate(new Vector3(0f, 0f, -20f * i));
+            for (int c = 4 * i; c < 4 * i + 3; c++) t.AddRange(new[] { c, c + 4, c + 1, c + 1, c + 4, c + 5 });
+        }
+        m.vertices = v; m.triangles = t.ToArray(); m.boneWeights = w; m.bindposes = bp;
+        r.skinnedMeshRenderer.sharedMesh = m; r.skinnedMeshRenderer.bones = r.bones;
         r.rope = Obj("Rope", g).Add<ropeScript>();
         r.koz = Obj("Lamp", g).Add<kozlampa>();
         r.koz.electronics = r.koz.gameObject.Add<electronicsscript>();

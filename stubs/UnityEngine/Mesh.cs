@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Mesh (vertex data held; bounds, normals and tangents recalculated for real).
+// Stand-in for the Unity engine: Mesh (vertex data held; bounds, normals and tangents recalculated for real), BoneWeight.
 namespace UnityEngine
 {
     public class Mesh : Object
@@ -9,6 +9,8 @@ namespace UnityEngine
         public Vector3[] normals = new Vector3[0];
         public Vector4[] tangents = new Vector4[0];
         public Color[] colors = new Color[0];
+        public BoneWeight[] boneWeights = new BoneWeight[0];
+        public Matrix4x4[] bindposes = new Matrix4x4[0];
         public Bounds bounds;
         internal MeshFilter owner;
 
@@ -18,11 +20,12 @@ namespace UnityEngine
             name = m.name;
             verts = (Vector3[])m.verts.Clone(); tris = (int[])m.tris.Clone(); uv = (Vector2[])m.uv.Clone();
             normals = (Vector3[])m.normals.Clone(); tangents = (Vector4[])m.tangents.Clone(); colors = (Color[])m.colors.Clone();
+            boneWeights = (BoneWeight[])m.boneWeights.Clone(); bindposes = (Matrix4x4[])m.bindposes.Clone();
             bounds = m.bounds;
         }
         public Vector3[] vertices { get => (Vector3[])verts.Clone(); set { verts = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public int[] triangles { get => (int[])tris.Clone(); set { tris = value == null ? new int[0] : (int[])value.Clone(); RecalculateBounds(); } }
-        public void Clear() { verts = new Vector3[0]; tris = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; tangents = new Vector4[0]; colors = new Color[0]; bounds = default; }
+        public void Clear() { boneWeights = new BoneWeight[0]; bindposes = new Matrix4x4[0]; verts = new Vector3[0]; tris = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; tangents = new Vector4[0]; colors = new Color[0]; bounds = default; }
 
         public void RecalculateBounds()
         {
@@ -63,5 +66,11 @@ namespace UnityEngine
                 tangents[i] = new Vector4(t.x, t.y, t.z, 1f);
             }
         }
+    }
+
+    public struct BoneWeight
+    {
+        public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
+        public float weight0, weight1, weight2, weight3;
     }
 }

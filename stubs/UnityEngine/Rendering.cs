@@ -69,12 +69,29 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
+        public Transform[] bones = new Transform[0];
+        // The vertices (and normals) in this renderer's space, each moved by its bones' localToWorld * bindpose, weighted.
         public void BakeMesh(Mesh mesh)
         {
             if (sharedMesh == null) { mesh.Clear(); return; }
             var c = new Mesh(sharedMesh);
-            mesh.vertices = c.vertices; mesh.triangles = c.triangles; mesh.uv = c.uv; mesh.normals = c.normals; mesh.tangents = c.tangents; mesh.colors = c.colors;
-            mesh.bounds = c.bounds;
+            Vector3[] v = c.vertices;
+            if (c.boneWeights.Length == v.Length && bones.Length > 0)
+                for (int i = 0; i < v.Length; i++)
+                {
+                    BoneWeight w = c.boneWeights[i];
+                    Vector3 p = Vector3.zero, n = Vector3.zero;
+                    foreach (var (b, k) in new[] { (w.boneIndex0, w.weight0), (w.boneIndex1, w.weight1), (w.boneIndex2, w.weight2), (w.boneIndex3, w.weight3) })
+                        if (k != 0f)
+                        {
+                            p += bones[b].TransformPoint(c.bindposes[b].MultiplyPoint(v[i])) * k;
+                            if (i < c.normals.Length) n += bones[b].TransformDirection(c.bindposes[b].MultiplyVector(c.normals[i])) * k;
+                        }
+                    v[i] = transform.InverseTransformPoint(p);
+                    if (i < c.normals.Length) c.normals[i] = transform.InverseTransformDirection(n).normalized;
+                }
+            mesh.vertices = v; mesh.triangles = c.triangles; mesh.uv = c.uv; mesh.normals = c.normals; mesh.tangents = c.tangents; mesh.colors = c.colors;
+            mesh.RecalculateBounds();
         }
     }
 

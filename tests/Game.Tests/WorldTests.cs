@@ -555,4 +555,25 @@ public class WorldTests
             mainscript.holidayDates = dates;
         }
     }
+
+    // Issue 36: the player walks from the start onto the generated road, bent up its slope: he stands on the road's baked surface,
+    // and his step sounds like road
+    [Fact]
+    public void ThePlayerWalksOntoTheRoadStandsOnItsBentSurfaceAndHisStepSaysRoad()
+    {
+        fpscontroller p = Play.Game();
+        roadscript r = UnityEngine.Object.FindObjectsOfType<roadscript>().OrderBy(x => Flat(x.transform.position, p.transform.position)).First();
+        Play.Look(r.bones[2].position + Vector3.up * 1.6f);
+        Play.Key(inputscript.IN.forward, true);
+        Frames(350);
+        Play.Key(inputscript.IN.forward, false);
+        Frames(20);
+        Assert.True(Physics.Raycast(p.transform.position + Vector3.up, Vector3.down, out RaycastHit hit, 3f, mainscript.M.floorLayerMask));
+        Assert.Same(r.meshCollider, hit.collider);
+        Assert.Same(r.transform, p.grounded.T);
+        Assert.True(p.transform.position.y - r.transform.position.y > 0.5f, $"{p.transform.position}"); // the road climbs with its bones
+        Assert.Equal(hit.point.y, p.transform.position.y, 1);
+        p.stepScript.Step(1f);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "step road");
+    }
 }
