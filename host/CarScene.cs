@@ -15,13 +15,12 @@ public static partial class Scenes
         System.Enum.TryParse("car" + name.Substring(8).TrimEnd('S'), out c.carType);
         c.RB = g.AddComponent<Rigidbody>();
         c.RB.mass = 1000f;
-        c.RB.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ; // no tipping: the stand-in has no collision response
         var body = g.AddComponent<BoxCollider>();
         body.center = new Vector3(0f, 0.45f, 0f); body.size = new Vector3(1.8f, 0.3f, 4f); // the floor, below the seat
         g.Add<massScript>().mass = 1000f;
         var v = g.Add<visszarako>();
         v.rb = true; v.RB = c.RB;
-        c.gears = System.Array.ConvertAll(new[] { -3.5f, 0f, 3.5f, 2.2f, 1.5f, 1.1f }, r => new carscript.gearData { ratio = r });
+        c.gears = System.Array.ConvertAll(new[] { -3.5f, 0f, 3.5f, 2.2f, 1.5f, 1.1f }, r => new carscript.gearData { ratio = r * 4f }); // with a final drive of 4: 6000 rpm at 57, 90, 132 and 180 km/h
         c.brakeForce = 3000f; c.handbrakeForce = 3000f; c.steerAngle = 30f;
         c.BhandBrake = true; // parked with the handbrake on
 

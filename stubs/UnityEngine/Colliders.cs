@@ -472,7 +472,7 @@ namespace UnityEngine
             Vector3 up = transform.up, fwd = Forward, side = Vector3.Cross(up, fwd), p = hit.point;
             float r = Mathf.Max(WorldRadius, 1e-4f), m = Mathf.Max(rb.mass, 1e-7f);
             float x = Mathf.Clamp(suspensionDistance + r - Vector3.Dot(WorldCenter - p, up), 0f, suspensionDistance);
-            float load = Mathf.Max(0f, sprung * Physics.gravity.magnitude + suspensionSpring.spring * (x - suspensionSpring.targetPosition * suspensionDistance) - suspensionSpring.damper * Vector3.Dot(rb.GetPointVelocity(p), up)) * dt;
+            float load = Mathf.Max(0f, (sprung * Physics.gravity.magnitude + suspensionSpring.spring * (x - suspensionSpring.targetPosition * suspensionDistance)) * dt - suspensionSpring.damper * dt * Vector3.Dot(rb.StartPointVelocity(p), up));
             rb.Push(up * load, p);
             Vector3 v = rb.velocity + fwd * ((Vector3.Dot(hit.normal, fwd) * load + motorTorque / r * dt) / m);
             float along = Vector3.Dot(v, fwd), b = Mathf.Abs(brakeTorque) / r / m * dt;

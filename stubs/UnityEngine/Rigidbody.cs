@@ -19,7 +19,7 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
         public Vector3 centerOfMass;
-        Vector3 vel, angVel, dv, dw;
+        Vector3 vel, angVel, dv, dw, v0, w0;
         bool sleeping;
 
         public Vector3 velocity { get => vel; set { vel = value; sleeping = false; } }
@@ -27,7 +27,27 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         internal Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-        float Inertia => Mathf.Max(mass * 0.1f, 1e-4f);
+        // The inertia about the body's axes, as the engine derives it from the colliders: a box of the body's mass spanning its
+        // solid colliders (not the wheels) and its centre of mass.
+        Vector3 Inertia
+        {
+            get
+            {
+                Vector3 lo = centerOfMass, hi = centerOfMass;
+                Quaternion q = Quaternion.Inverse(transform.rotation);
+                foreach (var c in GetComponentsInChildren<Collider>())
+                    if (c.enabled && !c.isTrigger && !(c is WheelCollider) && c.attachedRigidbody == this)
+                        foreach (Vector3 p in c.Extremes()) { Vector3 l = q * (p - transform.position); lo = Vector3.Min(lo, l); hi = Vector3.Max(hi, l); }
+                Vector3 s = Vector3.Scale(hi - lo, hi - lo);
+                return Vector3.Max(new Vector3(s.y + s.z, s.x + s.z, s.x + s.y) * mass / 12f, Vector3.one * 1e-4f);
+            }
+        }
+        // A torque's change of the spin (per unit time) about the axes the constraints leave free.
+        Vector3 Spin(Vector3 t)
+        {
+            Vector3 i = Inertia, l = Quaternion.Inverse(transform.rotation) * t;
+            return Free(transform.rotation * new Vector3(l.x / i.x, l.y / i.y, l.z / i.z));
+        }
 
         public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
@@ -35,10 +55,12 @@ namespace UnityEngine
         public void WakeUp() => sleeping = false;
         internal bool Sleeping => sleeping;
         internal Vector3 GetPointVelocity(Vector3 worldPoint) => vel + Vector3.Cross(angVel, worldPoint - worldCenterOfMass);
+        // The point's velocity as this step began (the suspension's dampers all act on it, none on another wheel's push).
+        internal Vector3 StartPointVelocity(Vector3 worldPoint) => v0 + Vector3.Cross(w0, worldPoint - worldCenterOfMass);
         // An impulse at a world point (the wheels'): the body's velocity and its spin about the axes its constraints leave free;
         // Mass is the impulse along d at the point that changes the point's velocity along d by one.
-        internal void Push(Vector3 j, Vector3 at) { vel += j / Mathf.Max(mass, 1e-7f); angVel += Free(Vector3.Cross(at - worldCenterOfMass, j) / Inertia); }
-        internal float Mass(Vector3 d, Vector3 at) { Vector3 r = at - worldCenterOfMass; return 1f / (1f / Mathf.Max(mass, 1e-7f) + Vector3.Dot(Vector3.Cross(Free(Vector3.Cross(r, d)) / Inertia, r), d)); }
+        internal void Push(Vector3 j, Vector3 at) { vel += j / Mathf.Max(mass, 1e-7f); angVel += Spin(Vector3.Cross(at - worldCenterOfMass, j)); }
+        internal float Mass(Vector3 d, Vector3 at) { Vector3 r = at - worldCenterOfMass; return 1f / (1f / Mathf.Max(mass, 1e-7f) + Vector3.Dot(Vector3.Cross(Spin(Vector3.Cross(r, d)), r), d)); }
         Vector3 Free(Vector3 w)
         {
             if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0;
@@ -55,7 +77,7 @@ namespace UnityEngine
             _ => f,
         };
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { dv += Delta(force, mode, Mathf.Max(mass, 1e-7f)); sleeping = false; }
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { dw += Delta(torque, mode, Inertia); sleeping = false; }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { dw += mode == ForceMode.Force || mode == ForceMode.Impulse ? Spin(Delta(torque, mode, 1f)) : Delta(torque, mode, 1f); sleeping = false; }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
             AddForce(force, mode);
@@ -66,6 +88,7 @@ namespace UnityEngine
         {
             if (isKinematic) { dv = dw = Vector3.zero; return; }
             if (sleeping) return;
+            v0 = vel; w0 = angVel;
             vel += dv + (useGravity ? Physics.gravity * dt : Vector3.zero);
             var wheels = Array.FindAll(GetComponentsInChildren<WheelCollider>(), wc => wc.enabled && wc.attachedRigidbody == this);
             foreach (var wc in wheels) wc.Drive(this, mass / wheels.Length, dt);

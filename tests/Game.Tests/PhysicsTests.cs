@@ -93,7 +93,7 @@ public class PhysicsTests
             carscript car = InFirst();
             settingsscript.s.S.inputs[(int)inputscript.IN.throttle].keys = new[] { new settingsscript.key { inputAxis = "Vertical" } }; // a pedal
             Input.SetAxis("Vertical", i == 0 ? 0.5f : 1f);
-            Frames(300);
+            Frames(100);
             v[i] = car.speed;
             Assert.True(car.wheels[2].W.motorTorque > 0f);
         }

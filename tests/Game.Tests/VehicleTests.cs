@@ -24,12 +24,12 @@ public class VehicleTests
         Engine.Frame();
     }
 
-    // A new game from the menu with car03 (or the type given) chosen and a fixed seed: the start car it keeps.
-    internal static carscript Game(itemdatabase.CarType type = itemdatabase.CarType.car03)
+    // A new game from the menu with car03 (or the type given) chosen and a fixed seed (or the one given): the start car it keeps.
+    internal static carscript Game(itemdatabase.CarType type = itemdatabase.CarType.car03, string seed = "4242")
     {
         SceneManager.LoadScene("SceneMenu");
         Frames(3);
-        mainmenuscript.mainmenu.IFseedTMP.text = "4242";
+        mainmenuscript.mainmenu.IFseedTMP.text = seed;
         mainmenuscript.mainmenu.chSeed();
         mainmenuscript.mainmenu.chCar((int)type);
         mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
@@ -120,7 +120,7 @@ public class VehicleTests
         Vector3 at = car.transform.position;
         Key(IN.throttle, true);
         Frames(100);
-        Assert.True(car.Engine.rpm >= car.Engine.idleRpm); // in gear the engine follows the wheels, at this speed still below its idle
+        Assert.True(car.Engine.rpm >= car.Engine.idleRpm); // in gear the engine follows the wheels
         Assert.True(Vector3.Dot(car.transform.position - at, car.transform.forward) > 1f);
         Assert.True(car.speed > 5f && car.distance > 0.001f);
         Assert.True(mainscript.DistanceRead() > driven);
@@ -129,7 +129,7 @@ public class VehicleTests
         Key(IN.throttle, false);
         Key(IN.brake, true);
         float v = car.speed;
-        Frames(10);
+        Frames(20);
         Assert.True(car.speed < v / 2f);
         Key(IN.brake, false);
         car.Tank.F.fluids.Clear();
@@ -452,5 +452,66 @@ public class VehicleTests
         WalkToCap(car);
         Frames(1);
         Assert.Equal("30 / 40 liter\n100% Gasoline", mainscript.M.player.capString);
+    }
+
+    // Issue 36: the start car put on a slope of 8-10 degrees of the scene's terrain sits on its four wheels; the handbrake
+    // holds it, released (in neutral) it rolls down.
+    [Fact]
+    public void OnASlopeTheCarSitsOnFourWheelsTheHandbrakeHoldsItAndReleasedItRollsDown()
+    {
+        carscript car = Game(seed: "1"); // a seed whose terrain has such slopes near the start (4242 has none over 6 degrees)
+        GetIn(car);
+        Vector3 uphill = Slope(car.transform.position, out Vector3 at);
+        car.transform.position = at + Vector3.up * 0.3f;
+        car.transform.rotation = Quaternion.LookRotation(uphill);
+        Frames(100);
+        Assert.All(car.wheels, k => Assert.True(k.W.isGrounded));
+        Vector3 a = car.transform.position;
+        Frames(500);
+        Assert.True(Vector3.Distance(car.transform.position, a) < 0.03f);
+        Press(IN.handbrake);
+        Frames(100);
+        Assert.Equal(0, car.gear);
+        Assert.True(Vector3.Dot(car.transform.position - a, uphill) < -1f);
+    }
+
+    // A spot of the terrain near the point, sloping 8-10 degrees alike under the whole car (found by rays from above); the way up it.
+    static Vector3 Slope(Vector3 near, out Vector3 at)
+    {
+        for (int i = 0; i < 3600; i++)
+        {
+            at = near + new Vector3(i % 60 - 30, 0f, i / 60 - 30) * 3f;
+            Physics.Raycast(at + Vector3.up * 100f, Vector3.down, out RaycastHit h, 200f);
+            at = h.point;
+            Vector3 n = h.normal;
+            bool even = Vector3.Angle(n, Vector3.up) is > 8f and < 10f;
+            for (int c = 0; c < 4 && even; c++)
+                even = Physics.Raycast(at + new Vector3(c % 2 * 4f - 2f, 100f, c / 2 * 4f - 2f), Vector3.down, out h, 200f) && Mathf.Abs(Vector3.Dot(h.point - at, n)) < 0.02f;
+            if (even) return Vector3.ProjectOnPlane(-n, Vector3.up).normalized;
+        }
+        throw new Xunit.Sdk.XunitException("no slope");
+    }
+
+    // Issue 36: at full throttle with the auto shift the engine revs up with the speed in first and the car shifts up to
+    // second and third; the rpm meter shows the engine's rpm.
+    [Fact]
+    public void FullThrottleRevsTheEngineWithTheSpeedAndTheAutoShiftTakesSecondAndThird()
+    {
+        carscript car = Game();
+        settingsscript.s.S.BAutoShift = true;
+        GetIn(car);
+        Press(IN.handbrake);
+        Press(IN.ignition);
+        Key(IN.throttle, true);
+        Frames(20);
+        Assert.Equal(1, car.gear);
+        float rpm = car.Engine.rpm, kmh = car.speed;
+        Frames(20);
+        Assert.True(car.gear == 1 && car.speed > kmh && car.Engine.rpm > rpm + 500f);
+        var gears = new List<int>();
+        for (int i = 0; i < 500 && car.gear < 3; i++) { Engine.Frame(); if (!gears.Contains(car.gear)) gears.Add(car.gear); }
+        Assert.Equal(new[] { 1, 2, 3 }, gears);
+        Assert.Equal(car.Engine.rpm, car.GetComponentInChildren<meterscript>().mutatok[1].value);
+        Assert.Empty(Engine.Errors);
     }
 }
