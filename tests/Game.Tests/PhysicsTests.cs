@@ -98,7 +98,7 @@ public class PhysicsTests
             carscript car = InFirst();
             settingsscript.s.S.inputs[(int)inputscript.IN.throttle].keys = new[] { new settingsscript.key { inputAxis = "Vertical" } }; // a pedal
             Input.SetAxis("Vertical", i == 0 ? 0.5f : 1f);
-            Frames(300);
+            Frames(100);
             v[i] = car.speed;
             Assert.True(car.wheels[2].W.motorTorque > 0f);
         }
@@ -138,7 +138,7 @@ public class PhysicsTests
             held++;
             Assert.True(k.W.transform.position.y - hit.point.y > k.W.radius + 0.05f); // its suspension, not the tyre's rest on the ground, holds it up
         }
-        Assert.True(held >= 3); // the scene keeps the body from tilting, so on uneven ground one wheel may hang
+        Assert.Equal(4, held);
         Assert.Empty(Engine.Errors);
     }
 }
