@@ -210,8 +210,8 @@ public class VehicleTests
         Assert.True(car.wheels[2].W.motorTorque < 0f);
     }
 
-    [Fact]
-    public void AutoShiftTakesFirstOnThrottleFollowsTheRevsAndBrakeAtAStopBacksUp()
+    // The start car with the auto shift on, its driver in: handbrake off, engine started, the throttle held.
+    static carscript AutoShiftAway()
     {
         carscript car = Game();
         settingsscript.s.S.BAutoShift = true;
@@ -219,6 +219,13 @@ public class VehicleTests
         Press(IN.handbrake);
         Press(IN.ignition);
         Key(IN.throttle, true);
+        return car;
+    }
+
+    [Fact]
+    public void AutoShiftTakesFirstOnThrottleFollowsTheRevsAndBrakeAtAStopBacksUp()
+    {
+        carscript car = AutoShiftAway();
         Frames(2);
         Assert.Equal(1, car.gear);
         car.Engine.rpm = car.Engine.maxRpm * 0.99f;
@@ -497,12 +504,7 @@ public class VehicleTests
     [Fact]
     public void FullThrottleRevsTheEngineWithTheSpeedAndTheAutoShiftTakesSecondAndThird()
     {
-        carscript car = Game();
-        settingsscript.s.S.BAutoShift = true;
-        GetIn(car);
-        Press(IN.handbrake);
-        Press(IN.ignition);
-        Key(IN.throttle, true);
+        carscript car = AutoShiftAway();
         Frames(20);
         Assert.Equal(1, car.gear);
         float rpm = car.Engine.rpm, kmh = car.speed;
