@@ -22,6 +22,8 @@ public static partial class Scenes
         main.Add<mainScript2>();
         var mm = main.Add<mainmenuscript>();
         mm.gsettings = GameModeSettings(main);
+        mm.TAutoClutch = Tick(main, "TAutoClutch", mm.SetAutoClutch);
+        mm.TAutoShift = Tick(main, "TAutoShift", mm.SetAutoShift);
         mm.Settings = SettingsScreen(canvas);
         mm.SettingsScreenObj = mm.Settings.gameObject;
         mm.saveScreen = SaveScreen(canvas);
@@ -47,7 +49,19 @@ public static partial class Scenes
         gs.S = new gamemodesettingsscript.gamemodesettings();
         gs.DDefBiome = Obj("DefBiome", g).AddComponent<TMPro.TMP_Dropdown>();
         gs.DDefBiome.AddOptions(new System.Collections.Generic.List<string> { "mixed", "desert", "winter", "grass" });
+        gs.DDefBiome.onValueChanged.AddListener(_ => gs.SetDefBiome());
+        gs.TSurvival = Tick(g, "TSurvival", gs.SetSurvival);
+        gs.TPeaceful = Tick(g, "TPeaceful", gs.SetPeaceful);
+        gs.THomesick = Tick(g, "THomesick", gs.SetHomesick);
         return gs;
+    }
+
+    /// <summary>A toggle calling its handler when changed.</summary>
+    static Toggle Tick(GameObject g, string name, UnityEngine.Events.UnityAction handler)
+    {
+        var t = Obj(name, g).AddComponent<Toggle>();
+        t.onValueChanged.AddListener(_ => handler());
+        return t;
     }
 
     /// <summary>The settings screen, closed: a control named after each setting field it shows (a toggle, slider, dropdown or

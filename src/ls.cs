@@ -44,6 +44,7 @@ public class ls : MonoBehaviour
         l = this;
         language = PlayerPrefs.GetString("language", language);
         Load(language);
+        if (mainscript.M != null) mainscript.M.menu.UpdText();
     }
 
     /// <summary>

@@ -217,7 +217,7 @@ public class settingsscript : MonoBehaviour
 
     /// <summary>
     /// Shows S on the screen; noChange keeps the controls' events from taking the half-shown
-    /// screen back into S.
+    /// screen back into S, and a display mode shown is no resolution change of the player's.
     /// </summary>
     public void RefreshMenu()
     {
@@ -226,7 +226,7 @@ public class settingsscript : MonoBehaviour
         Each<Slider>((f, c) => c.value = (float)f.GetValue(S));
         Each<TMP_Dropdown>((f, c) => c.value = (int)f.GetValue(S));
         Each<TMP_InputField>((f, c) => c.text = (string)f.GetValue(S));
-        noChange = false;
+        noChange = forceChangeRes = false;
     }
 
     /// <summary>

@@ -126,17 +126,17 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    /// <summary>A 1920x1080 display offering three sizes; the mode is kept in PlayerPrefs for the next start, as the engine keeps it.</summary>
+    /// <summary>A 1920x1080 display offering three sizes; the size and mode are kept in PlayerPrefs for the next start, as the engine keeps them.</summary>
     public static class Screen
     {
-        const string ModeKey = "Screenmanager Fullscreen mode";
+        const string ModeKey = "Screenmanager Fullscreen mode", WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height";
         static FullScreenMode mode;
         static Screen() => Start();
-        internal static void Start() { width = 1920; height = 1080; mode = (FullScreenMode)PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.FullScreenWindow); }
+        internal static void Start() { width = PlayerPrefs.GetInt(WidthKey, 1920); height = PlayerPrefs.GetInt(HeightKey, 1080); mode = (FullScreenMode)PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.FullScreenWindow); }
         public static int width { get; private set; }
         public static int height { get; private set; }
         public static FullScreenMode fullScreenMode { get => mode; set { mode = value; PlayerPrefs.SetInt(ModeKey, (int)value); } }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
+        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; PlayerPrefs.SetInt(WidthKey, w); PlayerPrefs.SetInt(HeightKey, h); fullScreenMode = mode; }
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
         public static Resolution[] resolutions => new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1600, height = 900, refreshRate = 60 }, currentResolution };
     }

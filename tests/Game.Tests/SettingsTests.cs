@@ -357,4 +357,68 @@ public class SettingsTests : IDisposable
         }
         finally { File.Delete(test); }
     }
+    // Issue 40: the pause menu's controls help is in the chosen language from the start of the game
+    [Fact]
+    public void TheControlsHelpListsTheActionsAndKeysFromTheStart()
+    {
+        Play.Game();
+        Press(KeyCode.Escape);
+        menuhandler menu = mainscript.M.menu;
+        Assert.StartsWith("Forward:\nBackward:\n", menu.TextCF1.text);
+        Assert.StartsWith("W\nS\n", menu.TextCF2.text);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 40: a new start with a saved display mode: ticking the menu's auto clutch and auto shift keeps the screen's size
+    [Fact]
+    public void TheMenusAutoTicksAfterANewStartKeepTheScreenSize()
+    {
+        mainmenuscript mm = Menu();
+        mm.Settings.Open();
+        Frames(1);
+        Control<TMP_Dropdown>("IFullScreenMode").value = 3;
+        mm.Settings.PBack();
+        mm = Menu();
+        mm.TAutoClutch.isOn = true;
+        mm.TAutoShift.isOn = true;
+        Assert.Equal((1920, 1080, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
+        settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
+        fresh.FStart();
+        Assert.True(fresh.S.BAutoClutch && fresh.S.BAutoShift);
+    }
+
+    // Issue 40: the main menu's toggles and biome dropdown save their values when changed
+    [Fact]
+    public void TheMenusTogglesAndBiomeAreKeptForTheNextStart()
+    {
+        mainmenuscript mm = Menu();
+        gamemodesettingsscript gs = mm.gsettings;
+        mm.TAutoClutch.isOn = true;
+        mm.TAutoShift.isOn = true;
+        gs.TSurvival.isOn = false;
+        gs.TPeaceful.isOn = true;
+        gs.THomesick.isOn = true;
+        gs.DDefBiome.value = 2;
+        mm = Menu();
+        gs = mm.gsettings;
+        Assert.True(mm.TAutoClutch.isOn && mm.TAutoShift.isOn);
+        Assert.Equal((1, 2, 2, 2), (gs.S.survival, gs.S.peacefulEnemies, gs.S.homesickMode, gs.S.biome));
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Issue 40: the size chosen on the settings screen is the screen's size at the next start, and the dropdown shows it
+    [Fact]
+    public void TheChosenSizeIsKeptForTheNextStart()
+    {
+        mainmenuscript mm = Menu();
+        mm.Settings.Open();
+        Frames(1);
+        Control<TMP_Dropdown>("Resolution").value = 1;
+        mm.Settings.PBack();
+        mm = Menu();
+        Assert.Equal((1600, 900), (Screen.width, Screen.height));
+        mm.Settings.Open();
+        Frames(1);
+        Assert.Equal(1, Control<TMP_Dropdown>("Resolution").value);
+    }
 }
