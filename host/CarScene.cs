@@ -48,6 +48,7 @@ public static partial class Scenes
         c.Tank.F.fluids.Add(new mainscript.fluid(mainscript.fluidenum.gas, 30f));
         var cap = Obj("Cap", c.Tank.gameObject).Add<tankcapscript>("col player buildingid");
         cap.transform.localPosition = new Vector3(0.9f, 0.7f, -1.5f);
+        cap.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f); // its forward out of the filler, as the canister's: on its wheels the car never pours
         cap.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
         cap.Tank = c.Tank; c.Tank.TC.Add(cap);
         cap.canToggle = true; cap.radius = 0.6f; cap.defPourAngle = 90f; cap.maxRate = 1f; cap.maxSpeed = 1f; cap.tuneSpeed = 1f;
@@ -92,6 +93,7 @@ public static partial class Scenes
         r.Bvolume.tuneAble = r.Btune.tuneAble = true; r.BChangeAMFM.turnable = true; r.BChangeAMFM.maxTurnState = 1;
         r.FMmin = 87.5f; r.FMmax = 108f; r.FMStep = 0.1f; r.AMmin = 530f; r.AMmax = 1610f; r.AMStep = 10f;
         r.vSpeed = 0.1f; r.turnVolume = 1f;
+        r.SS = r.gameObject.Child<AudioSource>("SS"); r.SS.clip = (AudioClip)Art(typeof(AudioClip), "static"); r.SS.loop = true; // the static's placeholder clip
 
         // the save script, started with the car: its place, fuel, seat, radio, meters, plate and the car's own state
         var save = Saved(g);

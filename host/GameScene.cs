@@ -8,6 +8,7 @@ public static partial class Scenes
 {
     const int PlayerLayer = 12; // where the game's code puts the player (getting out, the first-person body, ladders)
     const int InteriorLayer = 14;
+    const int SeatedLayer = 10; // where the game puts the seated player's colliders
 
     public static void BuildGame()
     {
@@ -281,9 +282,10 @@ public static partial class Scenes
         p.pickedUpLerp = 10f; p.maxPickupForce = 10f; p.maxPickupDist = 1.5f; p.pickupForceM = 10f; p.dropDist = 3f;
         p.maxThrowForce = 1f; p.minThrowForce = 0.2f; p.throwForceM = 500f; p.throwForceGain = 1.5f;
         p.duckValue = 1f; p.deathVelocityChange = 15f; p.FrayRange = 2.5f; p.pointRange = 2.5f; p.CanGetOutDist = 2f;
-        // the player's own colliders and sensors are on their own layer; his rays leave it out, and the interiors' boxes
+        // the player's own colliders and sensors are on their own layer (seated, on another); his rays leave both out, and the interiors' boxes
         foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = PlayerLayer;
-        p.useLayer = p.attachLayer = p.pushLayer = p.getOutLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer | 1 << InteriorLayer);
+        p.useLayer = p.attachLayer = p.pushLayer = p.pointingLayer = p.targetLayer = ~(1 << PlayerLayer | 1 << SeatedLayer | 1 << InteriorLayer);
+        p.getOutLayer = ~(1 << PlayerLayer | 1 << InteriorLayer); // not a ray: the places tried for getting out still meet his seated body, so he steps out past it
         p.pickupLayer = p.useLayer & ~(1 << mainscript.pickedUpLayer); // nor the held item, on its own layer
         p.mind = true; p.maxWeight = 80f; p.minWeight = 10f; p.hearing = 1f;
         // getting out: places tried 0.25 m apart ahead of the head up to CanGetOutDist, each 0.1 m higher up to three times

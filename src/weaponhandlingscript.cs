@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's swing of a held melee weapon: one swing on each fire press, at most one a
-/// swingTime, reaching along this object's forward axis.
+/// The player's swing of a held melee weapon: one swing on each fire press with the cursor
+/// locked (as the guns fire), at most one a swingTime, reaching along this object's forward axis.
 /// </summary>
 public class weaponhandlingscript : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class weaponhandlingscript : MonoBehaviour
 
     public bool Swing()
     {
-        if (!mainscript.M.player.input.lmbDown || Time.time - lastSwing < swingTime)
+        if (!mainscript.M.player.input.lmbDown || !mainscript.M.crsrLocked || Time.time - lastSwing < swingTime)
             return false;
         lastSwing = Time.time;
         return true;

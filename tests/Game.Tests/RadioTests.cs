@@ -80,6 +80,7 @@ public class RadioTests
         Hold(IN.scroll, 5);
         Assert.Same(m.radioChs[0].currentClip, r.SC.clip);
         Assert.True(r.SS.volume > r.SC.volume);
+        Assert.True(r.SS.clip != null && r.SS.isPlaying && r.SS.volume == r.v * r.staticVolume); // issue 41: between the stations the static plays its clip
 
         VehicleTests.LookAt(r.Bvolume.transform.position);
         Key(IN.scroll, true);

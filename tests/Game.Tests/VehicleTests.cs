@@ -58,7 +58,7 @@ public class VehicleTests
             Vector3 dir = at - p.Cam.transform.position, flat = Vector3.ProjectOnPlane(dir, p.transform.up);
             if (p.seat != null) p.FxRot = Vector3.SignedAngle(p.transform.forward, flat, p.transform.up);
             else p.transform.rotation = Quaternion.LookRotation(flat);
-            p.FyRot = -Mathf.Asin(dir.normalized.y) * Mathf.Rad2Deg;
+            p.FyRot = -Mathf.Asin(Vector3.Dot(dir.normalized, p.transform.up)) * Mathf.Rad2Deg;
             Frames(1);
         }
     }
@@ -466,12 +466,8 @@ public class VehicleTests
     [Fact]
     public void OnASlopeTheCarSitsOnFourWheelsTheHandbrakeHoldsItAndReleasedItRollsDown()
     {
-        carscript car = Game(seed: "1"); // a seed whose terrain has such slopes near the start (4242 has none over 6 degrees)
-        GetIn(car);
-        Vector3 uphill = Slope(car.transform.position, out Vector3 at);
-        car.transform.position = at + Vector3.up * 0.3f;
-        car.transform.rotation = Quaternion.LookRotation(uphill);
-        Frames(100);
+        carscript car = OnSlope(1f);
+        Vector3 uphill = car.transform.forward;
         Assert.All(car.wheels, k => Assert.True(k.W.isGrounded));
         Vector3 a = car.transform.position;
         Frames(500);
@@ -480,6 +476,51 @@ public class VehicleTests
         Frames(100);
         Assert.Equal(0, car.gear);
         Assert.True(Vector3.Dot(car.transform.position - a, uphill) < -1f);
+    }
+
+    // Issue 41: seated in the start car on a slope, his look finds the radio's knobs past his own body: scroll and use turn them.
+    [Fact]
+    public void SeatedInTheCarOnASlopeThePlayerTurnsTheRadiosKnobs()
+    {
+        carscript car = OnSlope(1f);
+        Press(IN.ignition);
+        radioscript r = car.GetComponentInChildren<radioscript>();
+        foreach (usablescript k in new[] { r.Bvolume, r.Btune })
+        {
+            LookAt(k.transform.position);
+            Key(IN.scroll, true);
+            Frames(5);
+            Key(IN.scroll, false);
+        }
+        LookAt(r.BChangeAMFM.transform.position);
+        Press(IN.use);
+        Assert.True(r.v > 0f && r.currentTeker > 0f && r.amfm);
+    }
+
+    // Issue 41: parked nose-down on a slope with its fuel cap opened by the use key, the start car keeps its fuel.
+    [Fact]
+    public void ParkedNoseDownOnASlopeTheCarsOpenCapKeepsItsFuel()
+    {
+        carscript car = OnSlope(-1f);
+        Press(IN.use);
+        WalkToCap(car);
+        Press(IN.use);
+        float fuel = car.Tank.F.GetAmount();
+        Frames(500);
+        Assert.True(car.Tank.TC[0].valve > 0f);
+        Assert.Equal(fuel, car.Tank.F.GetAmount());
+    }
+
+    // The start car (seed 1) with the player in its seat put on a slope of 8-10 degrees, nose up (1) or down (-1).
+    static carscript OnSlope(float up)
+    {
+        carscript car = Game(seed: "1"); // a seed whose terrain has such slopes near the start (4242 has none over 6 degrees)
+        GetIn(car);
+        Vector3 uphill = Slope(car.transform.position, out Vector3 at);
+        car.transform.position = at + Vector3.up * 0.3f;
+        car.transform.rotation = Quaternion.LookRotation(uphill * up);
+        Frames(100);
+        return car;
     }
 
     // A spot of the terrain near the point, sloping 8-10 degrees alike under the whole car (found by rays from above); the way up it.

@@ -259,4 +259,22 @@ public class WeaponTests
         Assert.False(far.destroyed);
         Assert.True(near == null);
     }
+
+    // Issue 41: with the pause menu open (its key) a click swings no held crowbar; back in the game the fire key breaks the crate in reach.
+    [Fact]
+    public void TheHeldCrowbarSwingsNotWhileThePauseMenuIsOpen()
+    {
+        breakablescript crate = Spawn("breakablecrate", p.transform.position + Vector3.up + p.transform.right * 1.5f).GetComponent<breakablescript>();
+        Hold<meleeweaponscript>("crowbar");
+        Look(crate.transform.position);
+        Input.SetKey(KeyCode.Escape, true);
+        Frames(2);
+        Input.SetKey(KeyCode.Escape, false);
+        Press(inputscript.IN.lmb);
+        Assert.False(crate.destroyed);
+        mainscript.M.menu.PressedContinue();
+        Frames(2);
+        Press(inputscript.IN.lmb);
+        Assert.True(crate == null);
+    }
 }
