@@ -194,7 +194,6 @@ public class SaveLoadTests : IDisposable
     {
         gamemodesettingsscript gs = Menu().gsettings;
         gs.TPeaceful.isOn = true;
-        gs.SetPeaceful();
         string file = pathscript.path() + "/gamemodeSettings.tldc";
         Assert.True(File.Exists(file));
 
@@ -278,9 +277,7 @@ public class SaveLoadTests : IDisposable
     {
         gamemodesettingsscript gs = Menu().gsettings;
         gs.TPeaceful.isOn = true;
-        gs.SetPeaceful();
         gs.TSurvival.isOn = false;
-        gs.SetSurvival();
         mainmenuscript.mainmenu.PressedLoadScene("SceneNewRandom");
         Frames(3);
         Assert.Equal(2, mainscript.M.GSettings.peacefulEnemies);

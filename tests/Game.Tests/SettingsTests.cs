@@ -333,7 +333,6 @@ public class SettingsTests : IDisposable
         mm = Menu();
         Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
         mm.TAutoClutch.isOn = true;
-        mm.SetAutoClutch();
         settingsscript fresh = new GameObject("Settings2").AddComponent<settingsscript>();
         fresh.FStart();
         Assert.True(fresh.S.BAutoClutch && fresh.S.IFullScreenMode == 3);
