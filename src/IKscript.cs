@@ -49,7 +49,7 @@ public class IKscript : MonoBehaviour
             lengths[i] = (bones[i].position - bones[i + 1].position).magnitude;
             sumLength += lengths[i];
         }
-        endBoneOffset = target.rotation * Quaternion.Inverse(endBone.rotation);
+        endBoneOffset = Quaternion.Inverse(target.rotation) * endBone.rotation;
         startDirs = new Vector3[chainLength];
         for (int num2 = chainLength - 1; num2 >= 0; num2--)
         {
