@@ -110,10 +110,16 @@ public class setcenterofmass : MonoBehaviour
     public void UnPause()
     {
         R = GetComponent<Rigidbody>();
-        // If a body still exists, it is saved and destroyed again first; R stays non-null this
-        // frame, so the rebuild below is skipped.
+        // If a body still exists, it is saved and removed at once first, so the rebuild below
+        // can add a new one.
         if (hadRigidbodyOnPause && R != null)
+        {
             Pause();
+            if (hadJoint && j != null)
+                DestroyImmediate(j);
+            DestroyImmediate(R);
+            R = null;
+        }
         if (R == null && hadRigidbodyOnPause)
         {
             R = gameObject.AddComponent<Rigidbody>();
@@ -169,8 +175,8 @@ public class setcenterofmass : MonoBehaviour
     public void SaveJointInfo()
     {
         // Stores the transform, not the Rigidbody, since that body may also be destroyed during
-        // the pause; a joint with no connected body throws here.
-        connectedBody = j.connectedBody.transform;
+        // the pause; a joint anchored to the world stores null.
+        connectedBody = j.connectedBody != null ? j.connectedBody.transform : null;
         anchor = j.anchor;
         connectedAnchor = j.connectedAnchor;
         xMotion = j.xMotion;
@@ -197,7 +203,7 @@ public class setcenterofmass : MonoBehaviour
     {
         // Lines up with the connected body while the joint is made, then SetConnectedBody restores
         // the stored rotation.
-        if (setRotationBeforeJoin)
+        if (setRotationBeforeJoin && connectedBody != null)
             transform.rotation = connectedBody.rotation;
 
         j = gameObject.AddComponent<ConfigurableJoint>();
@@ -235,6 +241,8 @@ public class setcenterofmass : MonoBehaviour
     }
     public bool SetConnectedBody()
     {
+        if (connectedBody == null)
+            return true;
         cr = connectedBody.GetComponent<Rigidbody>();
         if (cr == null)
         {
