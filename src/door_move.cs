@@ -11,7 +11,7 @@ public class door_move : MonoBehaviour {
     void FixedUpdate()
     {
         isMoving = false;
-        if (input != state)
+        if (state != Mathf.Lerp(0, 1, Mathf.InverseLerp(-1, 1, input)))
         {
             Move(Time.fixedDeltaTime);
         }
