@@ -79,6 +79,7 @@ public class drotkefescript : MonoBehaviour
                     return;
                 }
             }
+            condition = null;
             slot = hit.collider.GetComponentInParent<partslotscript>();
             if (slot!=null && slot.part!=null)
             {
@@ -90,7 +91,7 @@ public class drotkefescript : MonoBehaviour
                     condition = null;
                 }
             }
-            // A condition kept from an earlier frame stays when this hit provides none.
+            // When the slot provides no condition, the collider's own condition is used.
             if (condition == null)
             {
                 condition = hit.collider.GetComponentInParent<partconditionscript>();
