@@ -1093,12 +1093,12 @@ public partial class fpscontroller : MonoBehaviour {
                 THeadDir.position = Vector3.Lerp(TProneHeadPos.position, TStandHeadPos.position, duckValue);
                 if (CanDuck()) {
                     if (rotatings == null || (rotatings != null && !rotatings.slideAble)) {
-                        if (input.scroll < 0f) {
+                        if (scroll < 0f) {
                             lastDucked = false;
                             getup = false;
                             duckValue = Mathf.Clamp(duckValue + scroll * duckSens, 0f, 1f);
                         } else {
-                            if (input.scroll > 0f) {
+                            if (scroll > 0f) {
                                 lastDucked = false;
                                 getup = false;
                                 duckValue = Mathf.Clamp(duckValue + CanStandUp(scroll * duckSens), 0f, 1f);
