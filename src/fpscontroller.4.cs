@@ -440,6 +440,7 @@ public partial class fpscontroller : MonoBehaviour
         // steps. The first free capsule wins, and no point lies past rh.
         for (int i = 0; i < GetOutStepTimesH && h < rh; i++)
         {
+            sh = 0f;
             for (int j = 0; j < GetOutStepTimesV; j++)
             {
                 hpoint = Th.position + Vector3.up * sh + Th.forward * h;
