@@ -161,7 +161,7 @@ public void UpdHandPos() {
             VLHR =  LHSitPose[seat.defPose].rotation;
             VCurrentLHT = LHSitPose[seat.defPose];
         }
-    }else if (!inHandP || (inHandP && !inHandP.doubleHand)) {
+    }else if (!inHandP || (inHandP && !inHandP.doubleHand && inHandP.mass.Mass() <= onehandLimit)) {
         VLHP = defLHPos.position;
         VLHR = defLHPos.rotation;
         VCurrentLHT = defLHPos;
