@@ -27,9 +27,9 @@ public class lightdither : MonoBehaviour
     }
     void Update(){
         foreach(dither d in dithers){
-            // Time.deltaTime is the frame duration rather than accumulated time, so the sample
-            // point only jitters around offsetX instead of moving steadily.
-            f= Mathf.PerlinNoise(d.offsetX+Time.deltaTime*d.speed*d.speed2, d.offsetY);
+            // Time.time is accumulated time, so the sample point moves steadily away from
+            // offsetX.
+            f= Mathf.PerlinNoise(d.offsetX+Time.time*d.speed*d.speed2, d.offsetY);
             if(f<d.minThershold){
                 d.value=d.minValue;
             }else if(f>d.maxThershold){
