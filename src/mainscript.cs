@@ -4104,12 +4104,12 @@ public class mainscript : MonoBehaviour
         aSource.outputAudioMixerGroup = pGroup;
         aSource.clip = clip;
         // Volume above 1 cannot go louder, so the excess widens the hearing range instead, e.g.
-        // volume 3 doubles min and max distance.
+        // volume 3 triples min and max distance.
         if (volume > 1)
         {
             aSource.volume = 1;
-            aSource.minDistance *= (volume - 1);
-            aSource.maxDistance *= (volume - 1);
+            aSource.minDistance *= volume;
+            aSource.maxDistance *= volume;
         }
         else
         {
