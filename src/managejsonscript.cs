@@ -172,12 +172,12 @@ public class save_painting
         index = _asd.index;
     }
     /// <summary>
-    /// Always marks the painting selected on load, even when the stored index is -1.
+    /// Marks the painting selected on load only when the stored index is not -1.
     /// </summary>
     public void SetTosave(ref paintingScript _asd)
     {
         _asd.index = index;
-        _asd.selected = true;
+        _asd.selected = index != -1;
         _asd.Refresh();
     }
 }
