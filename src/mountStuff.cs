@@ -119,7 +119,7 @@ public class mountStuff : MonoBehaviour
                     if (sType == storageType.trunk)
                     {
                         carscript c = cols[a].GetComponentInParent<carscript>();
-                        if (c != null)
+                        if (c != null && NotInIgnoreCar(c))
                         {
                             c.Lock(true);
                             if (!storedcars.Contains(c))
