@@ -4119,8 +4119,8 @@ public class mainscript : MonoBehaviour
         aSource.spatialBlend = spat;
         aSource.Play();
         aSource.GetComponent<stimulscript>().SetAudioValue(volume);
-        // The source object is destroyed when the clip ends; pitch is not taken into account.
-        Destroy(aSource.gameObject, aSource.clip.length);
+        // The source object is destroyed when the clip ends at its pitch.
+        Destroy(aSource.gameObject, aSource.clip.length / Mathf.Abs(pitch));
         return aSource.gameObject;
     }
 

@@ -132,7 +132,7 @@ public class musicboxscript : MonoBehaviour
         source.Play();
         // Each note gets its own temporary source so notes can overlap; the source is removed when
         // the clip ends.
-        Destroy(source, source.clip.length);
+        Destroy(source, source.clip.length / Mathf.Abs(source.pitch));
 
 
 
@@ -302,14 +302,16 @@ public class musicboxscript : MonoBehaviour
                     PlayNote(notes[a].note);
                 }
             }
-            // Wraps at the last note's time. notes must not be empty here.
-            if (currentTime > notes[notes.Count - 1].timeToPlay)
+            // Wraps at the latest note's time across all voices. notes must not be empty here.
+            float endTime = notes[0].timeToPlay;
+            for (int a = 1; a < notes.Count; a++) { endTime = Mathf.Max(endTime, notes[a].timeToPlay); }
+            if (currentTime > endTime)
             {
                 currentTime = 0;
             }
             else if (currentTime < 0)
             {
-                currentTime = notes[notes.Count - 1].timeToPlay;
+                currentTime = endTime;
             }
             for (int a = 0; a < notes.Count; a++)
             {
