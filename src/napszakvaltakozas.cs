@@ -20,8 +20,8 @@ public class napszakvaltakozas : MonoBehaviour
 	public float CloudHighDensityMin, CloudHighDensityMax, CloudHighDensityCurrent;
 
 	/// <summary>
-	/// With _lerp at 0 the speed is Max, at 0.5 it is Mid, and at 1 it is Min; Start passes 1, so
-	/// clouds start at their minimum speed.
+	/// With _lerp at 0 the speed is Mid and rises toward Max below 0.5; from 0.5 it rises from Min
+	/// back to Mid at 1. Start and the end of a sleep pass 1, so outside sleep clouds move at Mid.
 	/// </summary>
 	public void Felho(float _lerp)
 	{
@@ -628,7 +628,7 @@ public class napszakvaltakozas : MonoBehaviour
 
 		moonAngle = Mathf.Lerp(minMoonAngle, maxMoonAngle, lerp);
 
-		exposure = maxExposure;
+		exposure = minExposure;
 		starMaterial.color = starColorNight;
 		RenderSettings.skybox.SetColor("_GroundColor", LerpColor(nightSkyGroundColors));
 
