@@ -897,7 +897,7 @@ public class newAiScript : MonoBehaviour
                     {
                         // The hit point is pulled 0.05 back along the normal, toward the ray's
                         // start, so later rays from it don't begin inside the surface they hit.
-                        ppoints.Add(phit.point + phit.normal * -0.05f);
+                        ppoints.Add(phit.point + phit.normal * 0.05f);
                     }
                     else
                     {
