@@ -37,7 +37,7 @@ public class partscript : MonoBehaviour
     }
     /// <summary>
     /// Marks the part mounted or unmounted; an UnCraft refused by a cover leaves it marked
-    /// unmounted while still attached.
+    /// mounted.
     /// </summary>
     public void Crafted(bool _crafted)
     {

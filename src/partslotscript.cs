@@ -170,15 +170,11 @@ public class partslotscript : MonoBehaviour
         return UnCraft(false);
     }
     /// <summary>
-    /// Unmounts the part. Returns false, leaving the part marked unmounted but still attached, when
-    /// a cover is still mounted, unless falling off. Assumes part is not null.
+    /// Unmounts the part. Returns false, leaving the part mounted, when a cover is still mounted,
+    /// unless falling off. Assumes part is not null.
     /// </summary>
     public bool UnCraft(bool _fallOff)
     {
-        if (part != null)
-        {
-            part.Crafted(false);
-        }
         if (!_fallOff)
         {
             if (part.cover_CantCraftIfCovered != null)
@@ -187,7 +183,11 @@ public class partslotscript : MonoBehaviour
                     return false;
             }
         }
-        else
+        if (part != null)
+        {
+            part.Crafted(false);
+        }
+        if (_fallOff)
         {
             if (part != null)
             {
@@ -231,7 +231,7 @@ public class partslotscript : MonoBehaviour
             }
         }
         // Detach first so the drop position below is set in world space.
-        part.transform.parent = null;
+        part.T.parent = null;
         if (DT != null)
         {
             part.T.position = DT.position;
@@ -250,6 +250,7 @@ public class partslotscript : MonoBehaviour
         // Restores the pivot under the part, reversing the parenting done in Craft.
         if (part.T != part.transform)
         {
+            part.transform.parent = null;
             part.T.parent = part.transform;
         }
         part.p.RB = part.p.RBs.AddRB(part.p.gameObject);
