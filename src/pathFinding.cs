@@ -123,22 +123,22 @@ public class pathFinding : MonoBehaviour
     {
         List<ncoord> nearby = new List<ncoord>();
         // Neighbours are the four straight cells one nodeSize away; edge cells have fewer.
-        ncoord _n = new ncoord(_c.x - nodeSize, _c.y);
+        ncoord _n = GridOffset(_c, -1, 0);
         if (nodes.ContainsKey(_n))
         {
             nearby.Add(_n);
         }
-        _n = new ncoord(_c.x + nodeSize, _c.y);
+        _n = GridOffset(_c, 1, 0);
         if (nodes.ContainsKey(_n))
         {
             nearby.Add(_n);
         }
-        _n = new ncoord(_c.x, _c.y - nodeSize);
+        _n = GridOffset(_c, 0, -1);
         if (nodes.ContainsKey(_n))
         {
             nearby.Add(_n);
         }
-        _n = new ncoord(_c.x, _c.y + nodeSize);
+        _n = GridOffset(_c, 0, 1);
         if (nodes.ContainsKey(_n))
         {
             nearby.Add(_n);
@@ -163,6 +163,14 @@ public class pathFinding : MonoBehaviour
         }
     }
     
+
+    // Builds a key the same way Start does (grid index times nodeSize, in float).
+    private ncoord GridOffset(ncoord _c, int dx, int dy)
+    {
+        int X = Mathf.RoundToInt((float)(_c.x / nodeSize)) + dx;
+        int Z = Mathf.RoundToInt((float)(_c.y / nodeSize)) + dy;
+        return new ncoord(X * nodeSize, Z * nodeSize);
+    }
 
     /// <summary>
     /// Euclidean distance; for (0,0) and (3,4) it is 5.
