@@ -289,10 +289,10 @@ public class pickupable : MonoBehaviour
         foreach (partslotscript s in slots)
         {
             // Headlights in child slots turn off when this part sits in no slot, and refresh
-            // otherwise. This reads part.slot, so part must be set when slots holds headlights.
+            // otherwise. An item without a partscript counts as sitting in no slot.
             if ((s.part != null) && (s.part.p.headlight != null))
             {
-                if (part.slot == null)
+                if ((part == null) || (part.slot == null))
                 {
                     s.part.p.headlight.SwitchState(0);
                 }
@@ -304,7 +304,7 @@ public class pickupable : MonoBehaviour
         }
         if (headlight != null)
         {
-            if (part.slot == null)
+            if ((part == null) || (part.slot == null))
             {
                 headlight.SwitchState(0);
             }
