@@ -712,6 +712,7 @@ public class newNewRandomMapGenRegi : MonoBehaviour
     public float gridSize;
     public int genDistance;
     public System.Threading.Thread TH1;
+    volatile bool stopThread;
     void InitNewThreads()
     {
         TH1 = new System.Threading.Thread(MasikMag);
@@ -721,6 +722,10 @@ public class newNewRandomMapGenRegi : MonoBehaviour
     {
         InitNewThreads();
     }
+    void OnDestroy()
+    {
+        stopThread = true;
+    }
     public bool mag2disable;
     public float controlDist;
     public int genDist2;
@@ -728,7 +733,7 @@ public class newNewRandomMapGenRegi : MonoBehaviour
     {
         // mag2disable hands the list between threads: true means Update is consuming it, false
         // lets the thread rebuild it.
-        if (mag2disable)
+        if (System.Threading.Volatile.Read(ref mag2disable))
         {
             int x = 0;
             // Skips coordinates that already have a tile; x caps the loop by the shrinking count.
@@ -754,7 +759,7 @@ public class newNewRandomMapGenRegi : MonoBehaviour
             if (Dist(playerPos, lastPlayerPos) > controlDist && TerrainCoords.Count < 1)
             {
                 lastPlayerPos = playerPos;
-                mag2disable = false;
+                System.Threading.Volatile.Write(ref mag2disable, false);
             }
         }
     }
@@ -795,9 +800,9 @@ public class newNewRandomMapGenRegi : MonoBehaviour
     }
     public void MasikMag()
     {
-        while (true)
+        while (!stopThread)
         {
-            if (!mag2disable)
+            if (!System.Threading.Volatile.Read(ref mag2disable))
             {
                 // Snaps the player to the grid, e.g. x 37 with gridSize 10 becomes 40.
                 playerPos2 = new Vector3(Mathf.RoundToInt(playerPos.x / gridSize) * gridSize, 0, Mathf.RoundToInt(playerPos.z / gridSize) * gridSize);
@@ -820,7 +825,7 @@ public class newNewRandomMapGenRegi : MonoBehaviour
                             TerrainCoords[j] = TerrainCoords[j - 1];
                             TerrainCoords[j - 1] = t;
                         }
-                mag2disable = true;
+                System.Threading.Volatile.Write(ref mag2disable, true);
             }
         }
     }
