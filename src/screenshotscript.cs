@@ -55,7 +55,7 @@ public class screenshotscript : MonoBehaviour
                 ps = psnext;
                 psnext = null;
             }
-            if (inputscript.i.GetKeyDown(inputscript.IN.screenshot3D))
+            if (ps != null && inputscript.i.GetKeyDown(inputscript.IN.screenshot3D))
             {
                 // grab counts down one step per frame: 4 enables the pass, 3 captures depth, 2
                 // disables it, 1 captures the normal image.
