@@ -394,6 +394,7 @@ public class snl : MonoBehaviour
             if (sns.s.SendP2P(SteamMatchmaking.GetLobbyOwner((CSteamID)enter.m_ulSteamIDLobby), pass, EP2PSend.k_EP2PSendReliable))
             {
                 sentPassword = true;
+                acceptedPassword = false;
                 StartCoroutine(WaitForPasswordAccept(enter));
             }
             else
@@ -1223,6 +1224,10 @@ public class snl : MonoBehaviour
         SteamUser.DecompressVoice(_compressedBytes, _written, decompressed, (uint)decompressed.Length, out newBytesWritten, sampleRate);
         // Each packet makes a new one-second clip. The random name only gives clips distinct
         // names.
+        if (SSource.clip != null)
+        {
+            Destroy(SSource.clip);
+        }
         SSource.clip = AudioClip.Create(UnityEngine.Random.Range(100, 1000000).ToString(), (int)sampleRate, 1, (int)sampleRate, false);
         float[] barr = new float[(int)sampleRate];
         for (int i = 0; i < barr.Length; i++)
@@ -1387,7 +1392,7 @@ public class snl : MonoBehaviour
     }
     public bool noInput()//Something is focused that has input, maybe modstuff
     {
-        return IF_Chat.isFocused || IF_LobbyName.isFocused || IF_MaxPlayers.isFocused;
+        return IF_Chat.isFocused || IF_LobbyName.isFocused || IF_MaxPlayers.isFocused || IF_Password.isFocused;
     }
 
     [Serializable]
