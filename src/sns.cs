@@ -816,7 +816,7 @@ public class sns : MonoBehaviour {
         if(_sid == SteamUser.GetSteamID()) {
             return;
         }
-        if (lobby.isServer && _id == SteamUser.GetSteamID()) {
+        if (lobby.isServer && (_id == SteamUser.GetSteamID() || _sid != _id)) {
             return;
         }
         if (lobby.isServer) {
@@ -1216,7 +1216,7 @@ public class sns : MonoBehaviour {
         if (_sid == SteamUser.GetSteamID()) {
             return;
         }
-        if (lobby.isServer && _id == SteamUser.GetSteamID()) {
+        if (lobby.isServer && (_id == SteamUser.GetSteamID() || _sid != _id)) {
             return;
         }
         if (lobby.isServer) {
