@@ -219,7 +219,7 @@ public class sprayscript : MonoBehaviour
 		}
 		if (num == 0)
 		{
-			if (num3 != -1)
+			if (num4 != -1)
 			{
 				color.color = mainscript.M.conditionmaterials[num3].colors[num4];
 			}
