@@ -64,6 +64,7 @@ public class tankcapscript : MonoBehaviour {
 		// pB is the wanted state: true opens a cap that is not fully open, false closes a cap that
 		// is partly open.
 		if ((valve>0f && !pB) || (valve<1f && pB)){
+			if (pB){valve=0f;}
 	    	USE();
 	    }
 	}
