@@ -599,10 +599,14 @@ public class tosaveitemscript : MonoBehaviour
             {
                 if (!unClaimCoroutineStarted)
                 {
-                    unClaimCoroutineStarted = true;
                     if (gameObject.activeInHierarchy)
                     {
+                        unClaimCoroutineStarted = true;
                         StartCoroutine(unClaim());
+                    }
+                    else
+                    {
+                        DoClaim(false);
                     }
                 }
             }
