@@ -36,11 +36,11 @@ public class visszarako : MonoBehaviour
     }
     /// <summary>
     /// world objects track the shift in coord. The transform is moved unless the shift is a warp on
-    /// a terrain object. When it is moved, the overload adds dir to coord a second time.
+    /// a terrain object. When it is moved, the overload adds dir to coord instead.
     /// </summary>
     public void Visszarakas(Vector3 dir, bool warp)
     {
-        if (world)
+        if (world && ((warp && terrain) || dont))
         {
             coord.x += dir.x;
             coord.y += dir.y;
