@@ -72,6 +72,10 @@ public class CreatureTests
         s.Scan();
         Assert.Empty(s.stimuls);
         Assert.False(r.senses.hasEars);
+        // a sound louder than 1 carries further than one of 1
+        AudioSource one = mainscript.PlayClipAtPoint(clip, o, 1f).GetComponent<AudioSource>();
+        AudioSource loud = mainscript.PlayClipAtPoint(clip, o, 1.2f).GetComponent<AudioSource>();
+        Assert.True(loud.maxDistance > one.maxDistance);
         Assert.Empty(Engine.Errors);
     }
 

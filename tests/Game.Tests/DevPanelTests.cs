@@ -256,13 +256,20 @@ public class DevPanelTests
             m.menu = G9.Add<menuhandler>(Off("menu"));
             m.menu.menuBackGroundImage = m.menu.gameObject.AddComponent<Image>();
             KeyCode key = settingsscript.s.S.inputs[(int)inputscript.IN.screenshot3D].keys[0].keyCode;
+            screenshotscript shot = null;
             Engine.Build(() =>
             {
                 new GameObject("input").AddComponent<inputscript>();
-                new GameObject("shot").AddComponent<screenshotscript>().ps = new GameObject("depth").AddComponent<postprocessingscript>();
+                shot = new GameObject("shot").AddComponent<screenshotscript>();
             });
             Engine.Frame();
             m.player.ppc.enabled = false;
+            // a press before the depth effect is given takes no shot and holds back none after it
+            Input.SetKey(key, true);
+            G9.Frames(2);
+            Input.SetKey(key, false);
+            shot.psnext = new GameObject("depth").AddComponent<postprocessingscript>();
+            G9.Frames(1);
             Input.SetKey(key, true);
             G9.Frames(6);
             Input.SetKey(key, false);

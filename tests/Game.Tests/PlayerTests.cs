@@ -56,6 +56,18 @@ public class PlayerTests
     }
 
     [Fact]
+    public void WithTheScrollInvertedScrollingUpDucks()
+    {
+        fpscontroller p = Game();
+        settingsscript.s.S.BInvertMouseSensZ = true;
+        Key(inputscript.IN.scroll, true);
+        Frames(5);
+        Key(inputscript.IN.scroll, false);
+        settingsscript.s.S.BInvertMouseSensZ = false;
+        Assert.True(p.duckValue < 0.9f);
+    }
+
+    [Fact]
     public void MouseTurnsTheBodyAndTiltsTheHeadUpToItsLimit()
     {
         fpscontroller p = Game();

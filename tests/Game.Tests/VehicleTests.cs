@@ -93,9 +93,12 @@ public class VehicleTests
         Assert.True(seat.inUse && car.driving && car.isPlayerDriving);
         Assert.Same(car, p.Car);
         Assert.Same(seat.sitPos, p.transform.parent);
+        float head = p.Th.position.y;
 
         Press(IN.use);
         Assert.Null(p.Car);
+        // the places tried rise at most two steps above the head
+        Assert.True(p.transform.position.y < head + 0.25f);
         Assert.False(seat.inUse || car.driving || car.isPlayerDriving);
         Assert.Null(p.transform.parent);
         Assert.InRange(Vector3.ProjectOnPlane(p.transform.position - seat.transform.position, Vector3.up).magnitude, 0.3f, 3f);
