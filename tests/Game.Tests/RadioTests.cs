@@ -201,30 +201,58 @@ public class RadioTests
         Assert.Empty(Engine.Errors);
     }
 
-    [Fact]
-    public void CrankingTheMusicBoxPlaysItsProgramsNotes()
+    // The item table's music box held still in front of the player in a new game, with its own program or the one given.
+    static musicboxscript MusicBox(List<string> program = null)
     {
         VehicleTests.Game();
-        fpscontroller p = mainscript.M.player;
+        Transform cam = mainscript.M.player.Cam.transform;
         GameObject prefab = itemdatabase.d.items.First(i => i.GetComponent<musicboxscript>() != null);
-        Transform cam = p.Cam.transform;
         GameObject g = UnityEngine.Object.Instantiate(prefab, cam.position + cam.forward * 1.6f, Quaternion.LookRotation(cam.forward));
         g.GetComponent<Rigidbody>().isKinematic = true;
         musicboxscript box = g.GetComponent<musicboxscript>();
+        if (program != null)
+        {
+            box.readFromFile = false;
+            box.defprogram = program;
+        }
         Frames(2);
-        Assert.Equal(new[] { "c4", "d4", "e4", "f4" }, box.notes.Take(4).Select(n => n.note));
+        return box;
+    }
+
+    // Cranks the box as a player does: looking at its handle with the use key held, circling the mouse 30 degrees a frame.
+    static void Crank(musicboxscript box, int frames)
+    {
         VehicleTests.LookAt(box.use.transform.position);
         Key(IN.use, true);
         string x = settingsscript.s.S.inputs[(int)IN.lookX].keys[0].inputAxis, y = settingsscript.s.S.inputs[(int)IN.lookY].keys[0].inputAxis;
-        for (int f = 0; f < 24; f++)
+        for (int f = 0; f < frames; f++)
         {
             Input.SetAxis(x, Mathf.Cos(f * 30f * Mathf.Deg2Rad));
             Input.SetAxis(y, Mathf.Sin(f * 30f * Mathf.Deg2Rad));
             Engine.Frame();
         }
         Key(IN.use, false);
+    }
+
+    [Fact]
+    public void CrankingTheMusicBoxPlaysItsProgramsNotes()
+    {
+        musicboxscript box = MusicBox();
+        Assert.Equal(new[] { "c4", "d4", "e4", "f4" }, box.notes.Take(4).Select(n => n.note));
+        Crank(box, 24);
         float[] pitches = box.GetComponents<AudioSource>().Select(s => s.pitch).ToArray();
         Assert.Equal(new[] { 1f, Mathf.Pow(2f, 2f / 12f), Mathf.Pow(2f, 4f / 12f) }, pitches.Take(3));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheMusicBoxPlaysTheLongestVoiceThroughAndLowNotesToTheirEnd()
+    {
+        musicboxscript box = MusicBox(new List<string> { "c31 d31 e31 f31", "g41" }); // the second voice is shorter
+        Crank(box, 12);
+        Assert.Contains(Mathf.Pow(2f, -10f / 12f), box.GetComponents<AudioSource>().Select(s => s.pitch)); // d3
+        Frames(30); // 0.6 s: a 0.5 s clip at half pitch (c3) sounds for 1 s
+        Assert.Contains(0.5f, box.GetComponents<AudioSource>().Select(s => s.pitch));
         Assert.Empty(Engine.Errors);
     }
 }

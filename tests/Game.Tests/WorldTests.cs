@@ -233,6 +233,7 @@ public class WorldTests
         Assert.True(n.este);
         Assert.Equal(n.nightIntensity, n.Sun.intensity, 3);
         Assert.Equal(n.nightAmbient, RenderSettings.ambientLight.r, 3);
+        Assert.Equal(n.minExposure, n.exposure, 3); // the night sky as dark as dusk ends
         Assert.True(m.kozlampakSwitchedOn && lamp.GLight.activeSelf);
         Assert.True(day.fog.r > RenderSettings.fogColor.r && day.density < RenderSettings.fogDensity && day.ambient > RenderSettings.ambientLight.r);
 
