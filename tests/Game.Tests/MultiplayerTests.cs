@@ -179,6 +179,21 @@ public class MultiplayerTests : IDisposable
         Assert.True(L.isJoined);
         Assert.Equal(777, mainscript.M.seed);
         Assert.True(mainscript.M.multi);
+
+        // leaving, then a wrong password for another password lobby is not taken as accepted
+        L.PressedDisconnect();
+        peer.Edit(l => l.members.Remove(peer.id));
+        peer.Host(778, "pw2");
+        L.ListLobbies();
+        Frames(1);
+        L.PressedSelectLobby(0);
+        L.PressedJoin();
+        L.IF_Password.text = "wrong";
+        L.PressedPasswordOk();
+        Assert.True(Until(() => peer.Read(sns.msgType.password).Count == 3));
+        Frames(260);
+        Assert.True(L.wrongpassword);
+        Assert.False(L.isJoined);
         NoErrors();
     }
 
@@ -284,6 +299,23 @@ public class MultiplayerTests : IDisposable
         Frames(2);
         Assert.Equal("devcrate(Clone)", savedatascript.d.toSaveStuff[5001].name);
         Assert.Equal(5001, BitConverter.ToInt32(Assert.Single(peer.Read(sns.msgType.requestData)), 1));
+        NoErrors();
+    }
+
+    [Fact]
+    public void AnItemLetGoWhileInactiveIsUnclaimed()
+    {
+        Hosting(12);
+        mainscript.M.menu.Kaposztaleves.SpawnFull();
+        Frames(2);
+        tosaveitemscript crate = savedatascript.d.toSaveStuff.Values.Single(t => t.name == "devcrate(Clone)");
+        crate.Claim(true);
+        crate.gameObject.SetActive(false);
+        crate.Claim(false);
+        crate.gameObject.SetActive(true);
+        crate.Claim(false);
+        Frames(5);
+        Assert.False(crate.claimed);
         NoErrors();
     }
 
