@@ -316,6 +316,7 @@ public class ItemTests
         Assert.Equal(30f, crate.GetComponent<massScript>().Mass());
         cover.part = lid;
         Assert.False(slot.UnCraft());
+        Assert.True(part.p.crafted);
         slot.DT = cover.transform;
         Assert.True(slot.UnCraft(true));
         Assert.True(part.p.dontMountTillPickup && part.GetComponent<Collider>().enabled);
@@ -381,6 +382,22 @@ public class ItemTests
         rag.Use(eye, eye, eye);
         Assert.True(lamp.repairValue > 0f);
         Assert.True(rag.slide.doingWork);
+    }
+
+    [Fact]
+    public void TheBrushTurnedFromAPartToTheBareGroundScrubsThePartNoMore()
+    {
+        partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
+        drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
+        Frames(50);
+        Transform eye = p.Cam.transform;
+        Look(part.transform.position);
+        part.state = 4;
+        brush.Use(eye, eye, eye);
+        Assert.Equal(3, part.state);
+        Look(p.transform.position - p.transform.forward);
+        for (int i = 0; i < 3; i++) { brush.Use(eye, eye, eye); Frames(1); }
+        Assert.Equal(3, part.state);
     }
 
     [Fact]
@@ -593,5 +610,14 @@ public class ItemTests
             Press(inputscript.IN.recenter);
             Press(inputscript.IN.pickup);
         }
+    }
+
+    [Fact]
+    public void ASprayCanOfAColourTypeTheSceneLacksStartsWithoutAnError()
+    {
+        sprayscript can = Spawn("spraycan", Ahead(2f)).GetComponent<sprayscript>();
+        can.colorTypes = new[] { "plastic" };
+        Frames(2);
+        Assert.Empty(Engine.Errors);
     }
 }
