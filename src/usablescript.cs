@@ -259,8 +259,8 @@ public class usablescript : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets rotation and slide to zero, then rotates _t by the same change this transform went
-    /// through, so _t keeps its rotation relative to this object.
+    /// Resets rotation and slide to zero, then turns _t back by the inverse of the change this
+    /// transform went through, so this object keeps its world rotation while its angles reset.
     /// </summary>
     public void UnCrafted(Transform _t)
     {
