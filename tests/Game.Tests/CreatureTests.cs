@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Issues 11 and 20: the enemy, senses, rabbits and spawners of the game scene.
+// The enemy, senses, rabbits and spawners of the game scene.
 public class CreatureTests
 {
     // The scene's rabbit, put down facing +z a hundred metres from the player, out of reach of its stimuli.
@@ -225,7 +225,7 @@ public class CreatureTests
         Press(inputscript.IN.lmb);
     }
 
-    // Issue 32: the panel's enemy falls to a few shots of a loaded gun, with its ragdoll on.
+    // The panel's enemy falls to a few shots of a loaded gun, with its ragdoll on.
     [Fact]
     public void TheEnemyFromThePanelFallsToAFewShotsOfTheGunWithItsRagdollOn()
     {
@@ -239,7 +239,7 @@ public class CreatureTests
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 32: the idle enemy stands; the player walking up to and past it leaves it whole, and its attack hurts him.
+    // The idle enemy stands; the player walking up to and past it leaves it whole, and its attack hurts him.
     [Fact]
     public void AnIdleEnemyStandsAndThePlayerWalkingPastDoesNotBreakItButItsAttackHurtsHim()
     {
@@ -265,7 +265,7 @@ public class CreatureTests
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 32: a rabbit that sees the player walk up runs away, and keeps running ahead while he follows.
+    // A rabbit that sees the player walk up runs away, and keeps running ahead while he follows.
     [Fact]
     public void ARabbitSeeingThePlayerWalkUpRunsAwayAndKeepsRunningWhileHeFollows()
     {
@@ -282,7 +282,7 @@ public class CreatureTests
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 32: a shot rabbit lies dead, and comes back dead from the save by Continue.
+    // A shot rabbit lies dead, and comes back dead from the save by Continue.
     [Fact]
     public void AShotRabbitLiesDeadAndComesBackDeadByContinue()
     {
@@ -306,7 +306,7 @@ public class CreatureTests
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 37: an enemy left alone walks to a new patrol spot after its patrol time.
+    // An enemy left alone walks to a new patrol spot after its patrol time.
     [Fact]
     public void AnIdleEnemyLeftAloneWalksToANewPatrolSpotAfterItsPatrolTime()
     {

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issues 14 and 21: developer panel, beacons, spawn helpers, screenshots, display modes, mirrors and the serial gauge.
+// Developer panel, beacons, spawn helpers, screenshots, display modes, mirrors and the serial gauge.
 public class DevPanelTests
 {
     static GameObject Off(string n)

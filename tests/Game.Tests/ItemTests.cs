@@ -106,7 +106,7 @@ public static class Play
     }
 }
 
-// Issue 20: the item table's items in a new game, used through the bound keys and the game's own calls.
+// The item table's items in a new game, used through the bound keys and the game's own calls.
 public class ItemTests
 {
     readonly fpscontroller p = Game();
@@ -521,7 +521,7 @@ public class ItemTests
         }
     }
 
-    // Issue 28: the loot box opens with the use key on its lid, once; its item lies in it, held by the box till the lid
+    // The loot box opens with the use key on its lid, once; its item lies in it, held by the box till the lid
     // is swung open, then taken with the pickup key.
     [Fact]
     public void TheUseKeyOnALootBoxsLidOpensItOnceAndItsItemAppearsInItAndIsTakenOnceTheLidIsUp()
@@ -548,7 +548,7 @@ public class ItemTests
         Take<pickupable>(item);
     }
 
-    // Issue 28: the wire brush held in the right hand scrubs a part that the developer panel spawned worn.
+    // The wire brush held in the right hand scrubs a part that the developer panel spawned worn.
     [Fact]
     public void TheWireBrushInTheRightHandScrubsAPanelSpawnedWornPartAndWears()
     {
@@ -569,7 +569,7 @@ public class ItemTests
         Assert.True(brush.ownCondition.state > 0);
     }
 
-    // Issue 28: an item dropped into the slot crate's storage locks there; looking at it takes that item, not the crate.
+    // An item dropped into the slot crate's storage locks there; looking at it takes that item, not the crate.
     [Fact]
     public void AnItemDroppedIntoTheCratesStorageLocksAndLookingAtItPicksUpThatItem()
     {
@@ -590,7 +590,7 @@ public class ItemTests
 
     static float Off(Color a, Color b) => new Vector3(a.r - b.r, a.g - b.g, a.b - b.b).magnitude;
 
-    // Issue 37: spawned spray cans take the scene's paint colours, so two cans paint a part two colours.
+    // Spawned spray cans take the scene's paint colours, so two cans paint a part two colours.
     [Fact]
     public void SpawnedSprayCansTakeTheScenesColoursAndTwoCansPaintAPartTwoColours()
     {

@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 13: multiplayer between two instances on this machine. The game runs here as one instance; the test plays
+// Multiplayer between two instances on this machine. The game runs here as one instance; the test plays
 // the other one: a Steam user of its own in the stand-in's registry, sending and reading UDP packets.
 public class MultiplayerTests : IDisposable
 {

@@ -3,7 +3,7 @@ using Xunit;
 using static Play;
 using F = mainscript.fluidenum;
 
-// Issue 22: wheels that push, collision messages and particle collisions, through the game scene's car, items and caps.
+// Wheels that push, collision messages and particle collisions, through the game scene's car, items and caps.
 public class PhysicsTests
 {
     [Fact]
@@ -46,7 +46,7 @@ public class PhysicsTests
         Assert.NotNull(Object.FindObjectOfType<gibscript>());
     }
 
-    // Issue 37: a canister held upright over the car's open cap pours nothing; tipped past level forward, back and sideways, the
+    // A canister held upright over the car's open cap pours nothing; tipped past level forward, back and sideways, the
     // car gains what it loses, to its last drop.
     [Fact]
     public void CanisterOverTheCarsOpenCapPoursOnlyTippedAndAllOfItGoesIn()
@@ -75,7 +75,7 @@ public class PhysicsTests
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 26: the start car at full throttle and steered, from the driver's seat in first gear; parked, it stays on its wheels.
+    // The start car at full throttle and steered, from the driver's seat in first gear; parked, it stays on its wheels.
     static carscript InFirst()
     {
         fpscontroller p = Game();

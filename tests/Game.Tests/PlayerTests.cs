@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Play;
 
-// Issue 7: the player in the game scene, driven through the bound keys as a player presses them.
+// The player in the game scene, driven through the bound keys as a player presses them.
 public class PlayerTests
 {
     static float Flat(Vector3 a, Vector3 b) => new Vector2(a.x - b.x, a.z - b.z).magnitude;
@@ -47,7 +47,7 @@ public class PlayerTests
         Frames(50);
         Assert.True(p.grounded.sensed);
         Assert.True(Flat(p.transform.position, a) > 1f);
-        // issue 29: let go, the head rises back to standing height
+        // let go, the head rises back to standing height
         Key(inputscript.IN.forward, false);
         Key(inputscript.IN.duck, false);
         Frames(60);
@@ -329,7 +329,7 @@ public class PlayerTests
         Assert.Equal(10f, item.mass.Mass());
     }
 
-    // Issue 29: a gun held in the right hand, looking steeply down, does not push the player
+    // A gun held in the right hand, looking steeply down, does not push the player
     [Fact]
     public void AGunInTheRightHandLookingSteeplyDownLeavesThePlayerWhereHeStands()
     {
@@ -343,7 +343,7 @@ public class PlayerTests
         Assert.True(Flat(p.transform.position, a) < 0.05f);
     }
 
-    // Issue 29: the canned food's three bites give its food once and the finished can is gone; drinking from the
+    // The canned food's three bites give its food once and the finished can is gone; drinking from the
     // canister gives the water it loses
     [Fact]
     public void TheCannedFoodGivesItsFoodOnceAndTheCanisterTheWaterItLoses()
@@ -366,7 +366,7 @@ public class PlayerTests
         Assert.True(full - can.F.GetAmount() > 5f);
         Assert.Equal(50f + full - can.F.GetAmount(), s.water, 2);
 
-        s.water = s.maxWater; // issue 37: with full water, the bladder gains what he drinks, once
+        s.water = s.maxWater; // with full water, the bladder gains what he drinks, once
         float bladder = p.bladder.F.GetAmount(), left = can.F.GetAmount();
         Press(inputscript.IN.lmb, 50);
         Frames(200);

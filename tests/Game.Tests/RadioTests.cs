@@ -8,7 +8,7 @@ using Xunit;
 using static Play;
 using IN = inputscript.IN;
 
-// Issues 12 and 19: the radio stations, the start car's radio, the custom station and the music box of a new game.
+// The radio stations, the start car's radio, the custom station and the music box of a new game.
 public class RadioTests
 {
     public RadioTests()
@@ -80,7 +80,7 @@ public class RadioTests
         Hold(IN.scroll, 5);
         Assert.Same(m.radioChs[0].currentClip, r.SC.clip);
         Assert.True(r.SS.volume > r.SC.volume);
-        Assert.True(r.SS.clip != null && r.SS.isPlaying && r.SS.volume == r.v * r.staticVolume); // issue 41: between the stations the static plays its clip
+        Assert.True(r.SS.clip != null && r.SS.isPlaying && r.SS.volume == r.v * r.staticVolume); // between the stations the static plays its clip
 
         VehicleTests.LookAt(r.Bvolume.transform.position);
         Key(IN.scroll, true);
@@ -146,7 +146,7 @@ public class RadioTests
         Assert.EndsWith(" 1000", r.Btune.tuneValue);
         Assert.Same(custom.currentClip, r.SC.clip);
         Assert.Equal(0.25f, r.SC.volume, 3);
-        // Issue 25: the custom station is off, so it holds no clip; a step beside it the radio plays static alone
+        // The custom station is off, so it holds no clip; a step beside it the radio plays static alone
         Assert.False(settingsscript.s.S.BCustomRadio);
         Assert.Null(r.SC.clip);
         Input.SetAxis(settingsscript.s.S.inputs[(int)IN.scroll].keys[0].inputAxis, -1f);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 4: main menu, new game, save and load, through the host's two scenes. Saves, settings and
+// Main menu, new game, save and load, through the host's two scenes. Saves, settings and
 // PlayerPrefs go to a fresh temporary HOME (the game's folder in its Documents) and data folder for each test.
 public class SaveLoadTests : IDisposable
 {
@@ -291,7 +291,7 @@ public class SaveLoadTests : IDisposable
         Assert.Equal(2, gs.S.survival);
     }
 
-    // Issue 25: the start car, driven and saved with the player in it, comes back once, where it was left and with the
+    // The start car, driven and saved with the player in it, comes back once, where it was left and with the
     // fuel it had, the player in it, on Continue and on a new start's Continue.
     [Fact]
     public void TheStartCarComesBackOnceWhereItWasLeftWithItsFuel()
@@ -331,7 +331,7 @@ public class SaveLoadTests : IDisposable
         }
     }
 
-    // Issue 25: the start area's mirror is saved as the item table's mirror and comes back as one; the start area's save
+    // The start area's mirror is saved as the item table's mirror and comes back as one; the start area's save
     // scripts are not wired to the start car.
     [Fact]
     public void TheStartAreasMirrorComesBackAsAMirrorAndItsSaveScriptsHoldNoCar()

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3: language, settings and input bindings. The settings folder (pathscript.path(), under
+// Language, settings and input bindings. The settings folder (pathscript.path(), under
 // the Documents folder) is pointed at a fresh temporary HOME for each test.
 public class SettingsTests : IDisposable
 {
@@ -261,7 +261,7 @@ public class SettingsTests : IDisposable
 
     static T Control<T>(string _name) where T : Component => settingsscript.s.transform.Find(_name).GetComponent<T>();
 
-    // Issue 31: settings changed on the menu's settings screen are in force at the next start of the game, before anything changes
+    // Settings changed on the menu's settings screen are in force at the next start of the game, before anything changes
     [Fact]
     public void SettingsSavedOnTheMenusScreenAreInForceAtTheNextGameStart()
     {
@@ -277,7 +277,7 @@ public class SettingsTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 31: the lock level, the custom radio, antialiasing and the display mode changed on the pause menu's settings screen
+    // The lock level, the custom radio, antialiasing and the display mode changed on the pause menu's settings screen
     [Fact]
     public void TheScreensLockLevelCustomRadioAntialiasingAndDisplayModeActAndAreSaved()
     {
@@ -318,7 +318,7 @@ public class SettingsTests : IDisposable
         return mainmenuscript.mainmenu;
     }
 
-    // Issue 35: the size chosen on the menu's settings screen is in force, the display mode at the next start, and a save from the
+    // The size chosen on the menu's settings screen is in force, the display mode at the next start, and a save from the
     // menu's auto clutch (the screen closed) keeps the mode
     [Fact]
     public void TheChosenSizeActsAndTheDisplayModeStaysAtTheNextStartAndThroughTheMenusAutoClutch()
@@ -339,7 +339,7 @@ public class SettingsTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 35: the new game's seed label in the chosen language
+    // The new game's seed label in the chosen language
     [Fact]
     public void TheSeedLabelShowsTheChosenLanguage()
     {
@@ -356,7 +356,7 @@ public class SettingsTests : IDisposable
         }
         finally { File.Delete(test); }
     }
-    // Issue 40: the pause menu's controls help is in the chosen language from the start of the game
+    // The pause menu's controls help is in the chosen language from the start of the game
     [Fact]
     public void TheControlsHelpListsTheActionsAndKeysFromTheStart()
     {
@@ -368,7 +368,7 @@ public class SettingsTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 40: a new start with a saved display mode: ticking the menu's auto clutch and auto shift keeps the screen's size
+    // A new start with a saved display mode: ticking the menu's auto clutch and auto shift keeps the screen's size
     [Fact]
     public void TheMenusAutoTicksAfterANewStartKeepTheScreenSize()
     {
@@ -386,7 +386,7 @@ public class SettingsTests : IDisposable
         Assert.True(fresh.S.BAutoClutch && fresh.S.BAutoShift);
     }
 
-    // Issue 40: the main menu's toggles and biome dropdown save their values when changed
+    // The main menu's toggles and biome dropdown save their values when changed
     [Fact]
     public void TheMenusTogglesAndBiomeAreKeptForTheNextStart()
     {
@@ -405,7 +405,7 @@ public class SettingsTests : IDisposable
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 40: the size chosen on the settings screen is the screen's size at the next start, and the dropdown shows it
+    // The size chosen on the settings screen is the screen's size at the next start, and the dropdown shows it
     [Fact]
     public void TheChosenSizeIsKeptForTheNextStart()
     {

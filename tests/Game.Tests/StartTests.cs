@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 15: the host builds the two scenes and the game runs from the main menu.
+// The host builds the two scenes and the game runs from the main menu.
 public class StartTests
 {
     public StartTests()

@@ -7,7 +7,7 @@ using static Play;
 using F = mainscript.fluidenum;
 using IN = inputscript.IN;
 
-// Issues 10 and 19: the start car of a new game from the menu, driven with the keys the settings bind; tanks and lights.
+// The start car of a new game from the menu, driven with the keys the settings bind; tanks and lights.
 public class VehicleTests
 {
     public VehicleTests()
@@ -357,7 +357,7 @@ public class VehicleTests
         Assert.Equal(9f, from.Tank.F.GetAmount(), 4);
     }
 
-    // Issue 25: a new game starts with the player on foot, beside the scene's first start car; use at its seat seats him.
+    // A new game starts with the player on foot, beside the scene's first start car; use at its seat seats him.
     [Fact]
     public void ANewGameStartsOnFootAndUseAtTheSeatSeatsThePlayer()
     {
@@ -371,7 +371,7 @@ public class VehicleTests
         Assert.Empty(Engine.Errors);
     }
 
-    // Issue 27: a canister of the loot spot's spawn carried to the parked start car with the walk and pickup keys, both
+    // A canister of the loot spot's spawn carried to the parked start car with the walk and pickup keys, both
     // caps opened with the use key, the canister lifted with the move button, turned and tipped with the rotate button and
     // the mouse, and its stream held on the car's cap: the tank gains what the canister pours.
     [Fact]
@@ -454,7 +454,7 @@ public class VehicleTests
 
     static string Axis(IN k) => settingsscript.s.S.inputs[(int)k].keys[0].inputAxis;
 
-    // Issue 27: the car's cap, looked at, names the fuel in its tank.
+    // The car's cap, looked at, names the fuel in its tank.
     [Fact]
     public void TheCarsCapTextNamesItsFuel()
     {
@@ -464,7 +464,7 @@ public class VehicleTests
         Assert.Equal("30 / 40 liter\n100% Gasoline", mainscript.M.player.capString);
     }
 
-    // Issue 36: the start car put on a slope of 8-10 degrees of the scene's terrain sits on its four wheels; the handbrake
+    // The start car put on a slope of 8-10 degrees of the scene's terrain sits on its four wheels; the handbrake
     // holds it, released (in neutral) it rolls down.
     [Fact]
     public void OnASlopeTheCarSitsOnFourWheelsTheHandbrakeHoldsItAndReleasedItRollsDown()
@@ -481,7 +481,7 @@ public class VehicleTests
         Assert.True(Vector3.Dot(car.transform.position - a, uphill) < -1f);
     }
 
-    // Issue 41: seated in the start car on a slope, his look finds the radio's knobs past his own body: scroll and use turn them.
+    // Seated in the start car on a slope, his look finds the radio's knobs past his own body: scroll and use turn them.
     [Fact]
     public void SeatedInTheCarOnASlopeThePlayerTurnsTheRadiosKnobs()
     {
@@ -500,7 +500,7 @@ public class VehicleTests
         Assert.True(r.v > 0f && r.currentTeker > 0f && r.amfm);
     }
 
-    // Issue 41: parked nose-down on a slope with its fuel cap opened by the use key, the start car keeps its fuel.
+    // Parked nose-down on a slope with its fuel cap opened by the use key, the start car keeps its fuel.
     [Fact]
     public void ParkedNoseDownOnASlopeTheCarsOpenCapKeepsItsFuel()
     {
@@ -543,7 +543,7 @@ public class VehicleTests
         throw new Xunit.Sdk.XunitException("no slope");
     }
 
-    // Issue 36: at full throttle with the auto shift the engine revs up with the speed in first and the car shifts up to
+    // At full throttle with the auto shift the engine revs up with the speed in first and the car shifts up to
     // second and third; the rpm meter shows the engine's rpm.
     [Fact]
     public void FullThrottleRevsTheEngineWithTheSpeedAndTheAutoShiftTakesSecondAndThird()

@@ -49,7 +49,7 @@ static class G9
     }
 }
 
-// Issues 9 and 20: the item table's guns, ammunition and breakable crate in a new game.
+// The item table's guns, ammunition and breakable crate in a new game.
 public class WeaponTests
 {
     readonly fpscontroller p = Game();
@@ -207,7 +207,7 @@ public class WeaponTests
         Frames(1);
     }
 
-    // Issue 28: pellets from a loot box load the held air gun, opened and closed as a player does, and it fires one.
+    // Pellets from a loot box load the held air gun, opened and closed as a player does, and it fires one.
     [Fact]
     public void PelletsFromLootLoadTheHeldAirGunAndItFiresOne()
     {
@@ -226,7 +226,7 @@ public class WeaponTests
         Assert.Equal(1, air.bbgun.power);
     }
 
-    // Issue 28: holding the pistol and looking at an ammo box from loot, the reload key fills it and the use key unloads it back.
+    // Holding the pistol and looking at an ammo box from loot, the reload key fills it and the use key unloads it back.
     [Fact]
     public void TheHeldPistolReloadsFromALookedAtAmmoBoxAndUnloadsIntoIt()
     {
@@ -243,7 +243,7 @@ public class WeaponTests
         Assert.Equal(100f, box.GetAmmo());
     }
 
-    // Issue 37: the held crowbar swung with the fire key breaks a crate within its reach; one out of reach takes nothing.
+    // The held crowbar swung with the fire key breaks a crate within its reach; one out of reach takes nothing.
     [Fact]
     public void TheHeldCrowbarSwungWithTheFireKeyBreaksACrateInReachButNotOneOutOfReach()
     {
@@ -260,7 +260,7 @@ public class WeaponTests
         Assert.True(near == null);
     }
 
-    // Issue 41: with the pause menu open (its key) a click swings no held crowbar; back in the game the fire key breaks the crate in reach.
+    // With the pause menu open (its key) a click swings no held crowbar; back in the game the fire key breaks the crate in reach.
     [Fact]
     public void TheHeldCrowbarSwingsNotWhileThePauseMenuIsOpen()
     {

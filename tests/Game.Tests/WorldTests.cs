@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issues 5 and 6: world generation and the running world, in the host's game scene entered from
+// World generation and the running world, in the host's game scene entered from
 // the menu (its DataFromMenu object carries the seed).
 public class WorldTests
 {
@@ -285,7 +285,7 @@ public class WorldTests
         Frames(150);
         Assert.Equal(m.world.position.y + TG.GetTerrainHeight(new Vector2(st.transform.position.x, st.transform.position.z), true, true, true), st.transform.position.y, 3);
         Assert.True(st.life > life + 0.1f);
-        // issue 30: grown, it pushes by size and weight: the 20 kg crate slides and the 1 kg box (1 m) is blown along, neither flung off
+        // grown, it pushes by size and weight: the 20 kg crate slides and the 1 kg box (1 m) is blown along, neither flung off
         float fastest = 0f, heavyFastest = 0f;
         for (int i = 0; i < 1000; i++) { Engine.Frame(); fastest = Mathf.Max(fastest, crate.velocity.magnitude); heavyFastest = Mathf.Max(heavyFastest, heavy.velocity.magnitude); }
         Assert.True(Flat(crate.position, at) > 0.5f);
@@ -467,7 +467,7 @@ public class WorldTests
         Assert.NotEqual(a, Objects());
     }
 
-    // Issue 30: a tumbleweed the game spawns rolls with the wind at a steady speed and is still near after 20 s
+    // A tumbleweed the game spawns rolls with the wind at a steady speed and is still near after 20 s
     [Fact]
     public void ATumbleweedRollsWithTheWindAtASteadySpeedAndIsStillNearAfter20s()
     {
@@ -484,7 +484,7 @@ public class WorldTests
         Assert.True(Flat(w.position, m.player.transform.position) < m.DDS.ItemSpawnDist);
     }
 
-    // Issue 30: the road building is an interior: the player walking in is inside and its outside sounds fall; a storm that
+    // The road building is an interior: the player walking in is inside and its outside sounds fall; a storm that
     // pushes him outside leaves him be in there
     [Fact]
     public void ThePlayerWalkingIntoTheRoadBuildingIsInsideAndTheStormSparesHimThere()
@@ -526,7 +526,7 @@ public class WorldTests
         Assert.True(Flat(p.transform.position, at) > 1f);
     }
 
-    // Issue 30: with Halloween's dates covering the day, a road building's start sends up a flock of flyers at the code's odds (65%)
+    // With Halloween's dates covering the day, a road building's start sends up a flock of flyers at the code's odds (65%)
     [Fact]
     public void OnHalloweenRoadBuildingsStartsSendUpFlyersAtTheCodesOdds()
     {
@@ -557,7 +557,7 @@ public class WorldTests
         }
     }
 
-    // Issue 36: the player walks from the start onto the generated road, bent up its slope: he stands on the road's baked surface,
+    // The player walks from the start onto the generated road, bent up its slope: he stands on the road's baked surface,
     // and his step sounds like road
     [Fact]
     public void ThePlayerWalksOntoTheRoadStandsOnItsBentSurfaceAndHisStepSaysRoad()
