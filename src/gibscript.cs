@@ -106,10 +106,7 @@ public class gibscript : MonoBehaviour
         {
             // At 95% of life the colliders go off, so with life 10 this happens at 9.5 s; colsOff
             // then switches to destroying at life.
-            Collider[] componentsInChildren = GetComponentsInChildren<Collider>();
-            Collider[] array = componentsInChildren;
-            Collider[] array2 = array;
-            foreach (Collider collider in array2)
+            foreach (Collider collider in GetComponentsInChildren<Collider>())
             {
                 collider.enabled = false;
             }
