@@ -243,10 +243,9 @@ public class playermodeloutfitscript : MonoBehaviour
                             // Reading .materials gives per-renderer instances; these are destroyed
                             // here so they do not outlive the model.
                             Material[] materials = characters[i].ch.segments[j].Renderer[k].materials;
-                            Material[] array = materials;
-                            for (int m = 0; m < array.Length; m++)
+                            for (int m = 0; m < materials.Length; m++)
                             {
-                                Object.Destroy(array[m]);
+                                Object.Destroy(materials[m]);
                             }
                         }
                     }
@@ -266,10 +265,9 @@ public class playermodeloutfitscript : MonoBehaviour
                     // .materials gives per-renderer instances, so the value changes only this
                     // model and not the shared assets.
                     Material[] materials = characters[i].ch.renderers[j].materials;
-                    Material[] array = materials;
-                    for (int k = 0; k < array.Length; k++)
+                    for (int k = 0; k < materials.Length; k++)
                     {
-                        array[k].SetFloat("_Dist", distance);
+                        materials[k].SetFloat("_Dist", distance);
                     }
                 }
             }
@@ -285,10 +283,9 @@ public class playermodeloutfitscript : MonoBehaviour
                 for (int j = 0; j < characters[i].ch.renderers.Length; j++)
                 {
                     Material[] materials = characters[i].ch.renderers[j].materials;
-                    Material[] array = materials;
-                    for (int k = 0; k < array.Length; k++)
+                    for (int k = 0; k < materials.Length; k++)
                     {
-                        array[k].SetFloat("_Dist", 0f);
+                        materials[k].SetFloat("_Dist", 0f);
                     }
                 }
             }

@@ -102,23 +102,23 @@ public class spawnInBoxScript : MonoBehaviour
 				pos += Random.onUnitSphere * spawnPos.localScale.x * 0.15f;
 			}
 			go = UnityEngine.Object.Instantiate(spawnObj, pos, spawnPos.rotation);
-			massScript component = go.GetComponent<massScript>();
+			massScript mass = go.GetComponent<massScript>();
 			// The count is set only from the first instance: a random value from 1 to
 			// maxCountIfSpawnedInBox.
-			if (null != component && spawnedcount == 0 && component.maxCountIfSpawnedInBox > 0)
+			if (null != mass && spawnedcount == 0 && mass.maxCountIfSpawnedInBox > 0)
 			{
-				currentCount = Random.Range(1, component.maxCountIfSpawnedInBox + 1);
+				currentCount = Random.Range(1, mass.maxCountIfSpawnedInBox + 1);
 			}
-			tosaveitemscript component2 = go.GetComponent<tosaveitemscript>();
-			pickupable component3 = go.GetComponent<pickupable>();
-			if (null != component3)
+			tosaveitemscript save = go.GetComponent<tosaveitemscript>();
+			pickupable pickup = go.GetComponent<pickupable>();
+			if (null != pickup)
 			{
-				component3.cantPickupWhileMount = true;
+				pickup.cantPickupWhileMount = true;
 			}
-			if (null != component2)
+			if (null != save)
 			{
-				component2.FStart();
-				component2.RandomSpawned();
+				save.FStart();
+				save.RandomSpawned();
 			}
 			pos = Random.onUnitSphere;
 			spawnedcount++;

@@ -21,19 +21,17 @@ public class spawnitemeditmodescript : MonoBehaviour
 		if (showAll)
 		{
 			showAll = false;
-			spawnpointeditmodescript[] componentsInChildren = GetComponentsInChildren<spawnpointeditmodescript>();
-			foreach (spawnpointeditmodescript spawnpointeditmodescript2 in componentsInChildren)
+			foreach (spawnpointeditmodescript point in GetComponentsInChildren<spawnpointeditmodescript>())
 			{
-				spawnpointeditmodescript2.SpawnItem();
+				point.SpawnItem();
 			}
 		}
 		if (hideAll)
 		{
 			hideAll = false;
-			spawnpointeditmodescript[] componentsInChildren = GetComponentsInChildren<spawnpointeditmodescript>();
-			foreach (spawnpointeditmodescript spawnpointeditmodescript3 in componentsInChildren)
+			foreach (spawnpointeditmodescript point in GetComponentsInChildren<spawnpointeditmodescript>())
 			{
-				spawnpointeditmodescript3.DestroyItem();
+				point.DestroyItem();
 			}
 		}
 		if (!convToEmpty)
