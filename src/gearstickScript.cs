@@ -56,7 +56,7 @@ public class gearstickScript : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if ((Object)Transmission != (Object)null)
+        if (Transmission != null)
         {
             if (seqTransmissionLerp < 0f)
             {
@@ -69,7 +69,7 @@ public class gearstickScript : MonoBehaviour
                 UpdTransmission();
             }
         }
-        if ((Object)KickNition != (Object)null)
+        if (KickNition != null)
         {
             if (kickNitionLerp < 0f)
             {
@@ -94,7 +94,7 @@ public class gearstickScript : MonoBehaviour
     {
         currentKickAngle = kickNitionCurve.Evaluate(Mathf.InverseLerp(kickNitionTime, 0f, kickNitionLerp)) * kickNitionAngle;
         KickNition.localEulerAngles = new Vector3(KickNition.localEulerAngles.x, currentKickAngle, KickNition.localEulerAngles.z);
-        if ((Object)KickNitionHandRot != (Object)null && (Object)KickNitionHandPos != (Object)null)
+        if (KickNitionHandRot != null && KickNitionHandPos != null)
         {
             KickNitionHandPos.rotation = KickNitionHandRot.rotation;
         }

@@ -32,22 +32,22 @@ public class geppityuscript : MonoBehaviour
         {
             if (_ammo.isMag)
             {
-                weaponscript component = _ammo.GetComponent<weaponscript>();
-                if ((Object)component != (Object)null)
+                weaponscript weapon = _ammo.GetComponent<weaponscript>();
+                if (weapon != null)
                 {
                     // A weapon with no magazine has nothing to give, so nothing changes.
-                    if (!component.geppityu.w.hasMag)
+                    if (!weapon.geppityu.w.hasMag)
                     {
                         return;
                     }
                     Reload(null, true);
-                    component.geppityu.w.hasMag = false;
-                    component.geppityu.Refresh();
+                    weapon.geppityu.w.hasMag = false;
+                    weapon.geppityu.Refresh();
                 }
                 else
                 {
-                    pickupable component2 = _ammo.GetComponent<pickupable>();
-                    if ((Object)component2 != (Object)null && component2.pickedUp)
+                    pickupable pickup = _ammo.GetComponent<pickupable>();
+                    if (pickup != null && pickup.pickedUp)
                     {
                         Reload(null, true);
                     }
@@ -64,9 +64,9 @@ public class geppityuscript : MonoBehaviour
                 _ammo.SetIntAmmo(ammo);
                 // An empty weapon leaves the loose magazine nothing to represent, so it is dropped
                 // from the save and destroyed.
-                if (!w.hasMag && (Object)component == (Object)null)
+                if (!w.hasMag && weapon == null)
                 {
-                    if ((Object)_ammo.GetComponent<tosaveitemscript>() != (Object)null)
+                    if (_ammo.GetComponent<tosaveitemscript>() != null)
                     {
                         _ammo.GetComponent<tosaveitemscript>().removeFromMemory = true;
                     }
