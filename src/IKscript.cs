@@ -38,9 +38,9 @@ public class IKscript : MonoBehaviour
         // Segment lengths are fixed here.
         bones = new Transform[chainLength + 1];
         bones[chainLength] = endBone;
-        for (int num = chainLength - 1; num >= 0; num--)
+        for (int i = chainLength - 1; i >= 0; i--)
         {
-            bones[num] = bones[num + 1].parent;
+            bones[i] = bones[i + 1].parent;
         }
         sumLength = 0f;
         lengths = new float[chainLength];
@@ -51,9 +51,9 @@ public class IKscript : MonoBehaviour
         }
         endBoneOffset = Quaternion.Inverse(target.rotation) * endBone.rotation;
         startDirs = new Vector3[chainLength];
-        for (int num2 = chainLength - 1; num2 >= 0; num2--)
+        for (int i = chainLength - 1; i >= 0; i--)
         {
-            startDirs[num2] = bones[num2 + 1].position - bones[num2].position;
+            startDirs[i] = bones[i + 1].position - bones[i].position;
         }
         // All bones become direct children of this object, so their local positions share one
         // space for the rotation step.
@@ -62,18 +62,18 @@ public class IKscript : MonoBehaviour
             bones[j].parent = base.transform;
         }
         startRots = new Quaternion[chainLength];
-        for (int num3 = chainLength - 1; num3 >= 0; num3--)
+        for (int i = chainLength - 1; i >= 0; i--)
         {
-            startRots[num3] = bones[num3].rotation;
+            startRots[i] = bones[i].rotation;
         }
         sumLengthSqr = sumLength * sumLength;
     }
 
     private void LateUpdate()
     {
-        if ((Object)target != (Object)null && (Object)endBone != (Object)null)
+        if (target != null && endBone != null)
         {
-            if (usePole && (Object)pole != (Object)null)
+            if (usePole && pole != null)
             {
                 // The pole pass runs first so the chain bends toward it before the target pass.
                 DoStuff(pole);
@@ -90,18 +90,18 @@ public class IKscript : MonoBehaviour
     public void DoStuff(Transform _target)
     {
         endBone.position = _target.position;
-        for (int num = chainLength - 1; num > 0; num--)
+        for (int i = chainLength - 1; i > 0; i--)
         {
-            bones[num].position = bones[num + 1].position + (bones[num].position - bones[num + 1].position).normalized * lengths[num];
+            bones[i].position = bones[i + 1].position + (bones[i].position - bones[i + 1].position).normalized * lengths[i];
         }
         for (int i = 1; i < bones.Length; i++)
         {
             bones[i].position = bones[i - 1].position + (bones[i].position - bones[i - 1].position).normalized * lengths[i - 1];
         }
         endBone.position = _target.position;
-        for (int num2 = chainLength - 1; num2 > 1; num2--)
+        for (int i = chainLength - 1; i > 1; i--)
         {
-            bones[num2].position = bones[num2 + 1].position + (bones[num2].position - bones[num2 + 1].position).normalized * lengths[num2];
+            bones[i].position = bones[i + 1].position + (bones[i].position - bones[i + 1].position).normalized * lengths[i];
         }
         // Beyond full reach each bone slides toward the target by its segment's share of the
         // total: lengths 1 and 3 move the bones 25% and 75% of the way.
@@ -118,9 +118,9 @@ public class IKscript : MonoBehaviour
         }
         endBone.rotation = _target.rotation * endBoneOffset;
         // Each bone turns from its start direction to its current one, working toward the root.
-        for (int num3 = chainLength - 1; num3 >= 0; num3--)
+        for (int i = chainLength - 1; i >= 0; i--)
         {
-            bones[num3].localRotation = Quaternion.FromToRotation(startDirs[num3], bones[num3 + 1].localPosition - bones[num3].localPosition) * startRots[num3] * Quaternion.Euler(offsets);
+            bones[i].localRotation = Quaternion.FromToRotation(startDirs[i], bones[i + 1].localPosition - bones[i].localPosition) * startRots[i] * Quaternion.Euler(offsets);
         }
     }
 }

@@ -3815,7 +3815,7 @@ public class mainscript : MonoBehaviour
 
         // Beyond 2500 from the origin everything is shifted back toward it by the player's offset
         // plus 2000 further, e.g. player at x 2600 ends at -2000, keeping float precision.
-        if (player.transform.position.sqrMagnitude > (float)2500 * (float)2500)
+        if (player.transform.position.sqrMagnitude > 2500f * 2500f)
         {
             visszarakva++;
             dirvissza = -player.transform.position;

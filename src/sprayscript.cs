@@ -180,31 +180,31 @@ public class sprayscript : MonoBehaviour
 
 	public void SelectRandomColor()
 	{
-		int num = -1;
-		int num2 = -1;
-		int num3 = -1;
-		int num4 = -1;
+		int source = -1;
+		int colorIndex = -1;
+		int typeIndex = -1;
+		int materialColorIndex = -1;
 		if (colorTypes.Length != 0)
 		{
 			if (colors.Length != 0)
 			{
 				// When both sources exist, Range(0, 10) <= 1 picks the fixed colors list 2 times
 				// in 10.
-				num = ((Random.Range(0, 10) <= 1) ? 1 : 0);
+				source = ((Random.Range(0, 10) <= 1) ? 1 : 0);
 			}
 			else
 			{
-				num = 0;
+				source = 0;
 			}
-			num3 = Random.Range(0, colorTypes.Length);
+			typeIndex = Random.Range(0, colorTypes.Length);
 			for (int i = 0; i < mainscript.M.conditionmaterials.Count; i++)
 			{
-				if (mainscript.M.conditionmaterials[i].tipus == colorTypes[num3])
+				if (mainscript.M.conditionmaterials[i].tipus == colorTypes[typeIndex])
 				{
-					// num3 changes meaning here, from a colorTypes index to a conditionmaterials
-					// index. If no tipus matches, num4 stays -1.
-					num3 = i;
-					num4 = Random.Range(0, mainscript.M.conditionmaterials[i].colors.Count);
+					// typeIndex changes meaning here, from a colorTypes index to a conditionmaterials
+					// index. If no tipus matches, materialColorIndex stays -1.
+					typeIndex = i;
+					materialColorIndex = Random.Range(0, mainscript.M.conditionmaterials[i].colors.Count);
 					break;
 				}
 			}
@@ -213,20 +213,20 @@ public class sprayscript : MonoBehaviour
 		{
 			if (colorTypes.Length == 0)
 			{
-				num = 1;
+				source = 1;
 			}
-			num2 = Random.Range(0, colors.Length);
+			colorIndex = Random.Range(0, colors.Length);
 		}
-		if (num == 0)
+		if (source == 0)
 		{
-			if (num4 != -1)
+			if (materialColorIndex != -1)
 			{
-				color.color = mainscript.M.conditionmaterials[num3].colors[num4];
+				color.color = mainscript.M.conditionmaterials[typeIndex].colors[materialColorIndex];
 			}
 		}
 		else
 		{
-			color.color = colors[num2];
+			color.color = colors[colorIndex];
 		}
 		// The alpha is forced to opaque whichever source was used.
 		color.color.a = 1f;
