@@ -3815,7 +3815,7 @@ public class mainscript : MonoBehaviour
 
         // Beyond 2500 from the origin everything is shifted back toward it by the player's offset
         // plus 2000 further, e.g. player at x 2600 ends at -2000, keeping float precision.
-        if (player.transform.position.sqrMagnitude > (float)2500 * (float)2500)
+        if (player.transform.position.sqrMagnitude > 2500f * 2500f)
         {
             visszarakva++;
             dirvissza = -player.transform.position;
@@ -4104,12 +4104,12 @@ public class mainscript : MonoBehaviour
         aSource.outputAudioMixerGroup = pGroup;
         aSource.clip = clip;
         // Volume above 1 cannot go louder, so the excess widens the hearing range instead, e.g.
-        // volume 3 doubles min and max distance.
+        // volume 3 triples min and max distance.
         if (volume > 1)
         {
             aSource.volume = 1;
-            aSource.minDistance *= (volume - 1);
-            aSource.maxDistance *= (volume - 1);
+            aSource.minDistance *= volume;
+            aSource.maxDistance *= volume;
         }
         else
         {
@@ -4119,8 +4119,8 @@ public class mainscript : MonoBehaviour
         aSource.spatialBlend = spat;
         aSource.Play();
         aSource.GetComponent<stimulscript>().SetAudioValue(volume);
-        // The source object is destroyed when the clip ends; pitch is not taken into account.
-        Destroy(aSource.gameObject, aSource.clip.length);
+        // The source object is destroyed when the clip ends at its pitch.
+        Destroy(aSource.gameObject, aSource.clip.length / Mathf.Abs(pitch));
         return aSource.gameObject;
     }
 

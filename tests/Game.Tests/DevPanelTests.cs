@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issues 14 and 21: developer panel, beacons, spawn helpers, screenshots, display modes, mirrors and the serial gauge.
+// Developer panel, beacons, spawn helpers, screenshots, display modes, mirrors and the serial gauge.
 public class DevPanelTests
 {
     static GameObject Off(string n)
@@ -256,13 +256,20 @@ public class DevPanelTests
             m.menu = G9.Add<menuhandler>(Off("menu"));
             m.menu.menuBackGroundImage = m.menu.gameObject.AddComponent<Image>();
             KeyCode key = settingsscript.s.S.inputs[(int)inputscript.IN.screenshot3D].keys[0].keyCode;
+            screenshotscript shot = null;
             Engine.Build(() =>
             {
                 new GameObject("input").AddComponent<inputscript>();
-                new GameObject("shot").AddComponent<screenshotscript>().ps = new GameObject("depth").AddComponent<postprocessingscript>();
+                shot = new GameObject("shot").AddComponent<screenshotscript>();
             });
             Engine.Frame();
             m.player.ppc.enabled = false;
+            // a press before the depth effect is given takes no shot and holds back none after it
+            Input.SetKey(key, true);
+            G9.Frames(2);
+            Input.SetKey(key, false);
+            shot.psnext = new GameObject("depth").AddComponent<postprocessingscript>();
+            G9.Frames(1);
             Input.SetKey(key, true);
             G9.Frames(6);
             Input.SetKey(key, false);

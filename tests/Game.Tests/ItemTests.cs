@@ -106,7 +106,7 @@ public static class Play
     }
 }
 
-// Issue 20: the item table's items in a new game, used through the bound keys and the game's own calls.
+// The item table's items in a new game, used through the bound keys and the game's own calls.
 public class ItemTests
 {
     readonly fpscontroller p = Game();
@@ -316,6 +316,7 @@ public class ItemTests
         Assert.Equal(30f, crate.GetComponent<massScript>().Mass());
         cover.part = lid;
         Assert.False(slot.UnCraft());
+        Assert.True(part.p.crafted);
         slot.DT = cover.transform;
         Assert.True(slot.UnCraft(true));
         Assert.True(part.p.dontMountTillPickup && part.GetComponent<Collider>().enabled);
@@ -381,6 +382,22 @@ public class ItemTests
         rag.Use(eye, eye, eye);
         Assert.True(lamp.repairValue > 0f);
         Assert.True(rag.slide.doingWork);
+    }
+
+    [Fact]
+    public void TheBrushTurnedFromAPartToTheBareGroundScrubsThePartNoMore()
+    {
+        partconditionscript part = Spawn("part", Ahead(2f)).GetComponent<partconditionscript>();
+        drotkefescript brush = Spawn("wirebrush", p.transform.position + Vector3.right * 3f).GetComponent<drotkefescript>();
+        Frames(50);
+        Transform eye = p.Cam.transform;
+        Look(part.transform.position);
+        part.state = 4;
+        brush.Use(eye, eye, eye);
+        Assert.Equal(3, part.state);
+        Look(p.transform.position - p.transform.forward);
+        for (int i = 0; i < 3; i++) { brush.Use(eye, eye, eye); Frames(1); }
+        Assert.Equal(3, part.state);
     }
 
     [Fact]
@@ -504,7 +521,7 @@ public class ItemTests
         }
     }
 
-    // Issue 28: the loot box opens with the use key on its lid, once; its item lies in it, held by the box till the lid
+    // The loot box opens with the use key on its lid, once; its item lies in it, held by the box till the lid
     // is swung open, then taken with the pickup key.
     [Fact]
     public void TheUseKeyOnALootBoxsLidOpensItOnceAndItsItemAppearsInItAndIsTakenOnceTheLidIsUp()
@@ -531,7 +548,7 @@ public class ItemTests
         Take<pickupable>(item);
     }
 
-    // Issue 28: the wire brush held in the right hand scrubs a part that the developer panel spawned worn.
+    // The wire brush held in the right hand scrubs a part that the developer panel spawned worn.
     [Fact]
     public void TheWireBrushInTheRightHandScrubsAPanelSpawnedWornPartAndWears()
     {
@@ -552,7 +569,7 @@ public class ItemTests
         Assert.True(brush.ownCondition.state > 0);
     }
 
-    // Issue 28: an item dropped into the slot crate's storage locks there; looking at it takes that item, not the crate.
+    // An item dropped into the slot crate's storage locks there; looking at it takes that item, not the crate.
     [Fact]
     public void AnItemDroppedIntoTheCratesStorageLocksAndLookingAtItPicksUpThatItem()
     {
@@ -573,7 +590,7 @@ public class ItemTests
 
     static float Off(Color a, Color b) => new Vector3(a.r - b.r, a.g - b.g, a.b - b.b).magnitude;
 
-    // Issue 37: spawned spray cans take the scene's paint colours, so two cans paint a part two colours.
+    // Spawned spray cans take the scene's paint colours, so two cans paint a part two colours.
     [Fact]
     public void SpawnedSprayCansTakeTheScenesColoursAndTwoCansPaintAPartTwoColours()
     {
@@ -593,5 +610,14 @@ public class ItemTests
             Press(inputscript.IN.recenter);
             Press(inputscript.IN.pickup);
         }
+    }
+
+    [Fact]
+    public void ASprayCanOfAColourTypeTheSceneLacksStartsWithoutAnError()
+    {
+        sprayscript can = Spawn("spraycan", Ahead(2f)).GetComponent<sprayscript>();
+        can.colorTypes = new[] { "plastic" };
+        Frames(2);
+        Assert.Empty(Engine.Errors);
     }
 }
