@@ -304,7 +304,7 @@ public class mainmenuscript : MonoBehaviour
             return;
 
         Settings.FStart();
-        Settings.S.BAutoShift = TAutoShift.isOn;
+        gsettings.SetPeaceful();
         Settings.OnChangedAnything();
         Settings.SaveSettings();
     }

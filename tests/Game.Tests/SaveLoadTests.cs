@@ -201,6 +201,11 @@ public class SaveLoadTests : IDisposable
         gs = Menu().gsettings;
         Assert.Equal(2, gs.S.peacefulEnemies);
         Assert.True(gs.TPeaceful.isOn);
+        // the main menu's own handler stores the peaceful choice too
+        gs.TPeaceful.SetIsOnWithoutNotify(false);
+        mainmenuscript.mainmenu.SetPeaceful();
+        Engine.Reset();
+        Assert.Equal(1, Menu().gsettings.S.peacefulEnemies);
 
         using (Stream s = File.Create(file))
             new BinaryFormatter().Serialize(s, new saveproperties { seed = 2 });
