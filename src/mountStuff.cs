@@ -227,9 +227,8 @@ public class mountStuff : MonoBehaviour
 
             }
             _p.isPhyslocked = true;
-            // parentTosave is dereferenced here, before the null log further down, so that log is
-            // only reached when it is set.
-            _p.physLockParentID = parentTosave.idInSave;
+            // Without parentTosave the lock has no parent to be saved with (0).
+            _p.physLockParentID = parentTosave != null ? parentTosave.idInSave : 0;
             _p.physLockID = id;
             if (mainscript.M.multi && sns.s.lobby.isServer)
             {
@@ -238,7 +237,7 @@ public class mountStuff : MonoBehaviour
                     Debug.Log(gameObject.name + " parentTosave null" ,gameObject);
                 }
                 // On the server, the item's position is sent relative to the owning save object.
-                _p.SLocalPos(parentTosave.idInSave, parentTosave.transform);
+                else _p.SLocalPos(parentTosave.idInSave, parentTosave.transform);
             }
             if (!stored.Contains(_p))
             {
@@ -279,7 +278,7 @@ public class mountStuff : MonoBehaviour
                     {
                         Debug.Log(gameObject.name + " parentTosave null, root: " +transform.root.name, gameObject);
                     }
-                    stored[a].SLocalPos(parentTosave.idInSave, parentTosave.transform);
+                    else stored[a].SLocalPos(parentTosave.idInSave, parentTosave.transform);
                 }
             }
             if (!noPhysicsLock)
@@ -580,7 +579,7 @@ public class mountStuff : MonoBehaviour
             if (stored[0] != null && stored[0].transform.parent == transform)
             {
                 stored[0].UnPhysicsLock();
-                if (parentTosave.buried)
+                if (parentTosave != null && parentTosave.buried)
                 {
                     stored[0].tosave.Bury();
                 }

@@ -586,6 +586,15 @@ public class ItemTests
         Press(inputscript.IN.pickup);
         Assert.Same(food, p.pickedUp);
         Assert.False(food.isPhyslocked);
+
+        // A zone with no save object of its own holds an item all the same, with no parent to be saved with.
+        crate = Spawn("slotcrate", Ahead(1.8f) + Vector3.right * 3f);
+        mountStuff store = crate.GetComponentInChildren<mountStuff>();
+        store.parentTosave = null;
+        pickupable can = Spawn("cannedfood", crate.transform.position + Vector3.up).GetComponent<pickupable>();
+        Frames(100);
+        Assert.Contains(can, store.stored);
+        Assert.Equal(0, can.physLockParentID);
     }
 
     static float Off(Color a, Color b) => new Vector3(a.r - b.r, a.g - b.g, a.b - b.b).magnitude;
